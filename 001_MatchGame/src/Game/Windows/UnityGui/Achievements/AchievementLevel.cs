@@ -1,0 +1,10 @@
+namespace Game.Windows.UnityGui.Achievements
+{
+	public enum AchievementLevel
+	{
+		None,
+		First,
+		Second,
+		Three
+	}
+}

@@ -1,0 +1,8 @@
+namespace Game.Windows.UnityGui.Achievements
+{
+	public enum AchievementState
+	{
+		InProgress,
+		Complete
+	}
+}

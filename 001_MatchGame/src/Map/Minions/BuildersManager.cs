@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace Map.Minions
+{
+	/// <summary>
+	/// Holds no fields or logic of its own.
+	/// </summary>
+	public class BuildersManager : MonoBehaviour
+	{
+	}
+}

@@ -1,0 +1,42 @@
+using HoudiniEngine.Match3;
+
+
+namespace MatchGame
+{
+    public class BigLightningVView : SuperElementBaseView
+    {
+        public override void Kill(CellView.KillEnemyParams killParams)
+        {
+            GameControllerBase.StarBonusController.AddReward(this);
+            SetStartKillparams(killParams);
+            ClearCellAreaPosition();
+            // Hits a cross around this cell and then the whole column; GetExplosionArea makes the
+            // same calls so the preview matches the real kill.
+            KillElementsByCross(killParams, 1, 2, PrepareToKill);
+            KillElementsInColumn(killParams, 12, PrepareToKill);
+            GameControllerBase.ScoreController.Points = 3;
+            DeleteSelf(ExplosionEffectType.Vertical, killParams, GetCellPosition());
+            DeleteElements();
+            DeleteSuperCells();
+        }
+
+        public override int GetStarBonusPoints()
+        {
+            return 150;
+        }
+
+        /// <summary>
+        /// Builds its own params from the cell's column and row, because a preview has no incoming
+        /// kill params.
+        /// </summary>
+        public override void GetExplosionArea(CellView cell)
+        {
+            CellView.KillEnemyParams kep = new CellView.KillEnemyParams();
+            kep.Column = cell.CellModel.m_column;
+            kep.Row = cell.CellModel.m_row;
+            KillElementsByCross(kep, 1, 2, CreateArea);
+            KillElementsInColumn(kep, 12, CreateArea);
+            ShowEffect(cell);
+        }
+    }
+}

@@ -1,0 +1,18 @@
+using DG.Tweening;
+using Modules.General;
+using UnityEngine;
+
+namespace MatchGame
+{
+    /// <summary>
+    /// Скриптовая дырка под камни
+    /// </summary>
+    public class CellHole : CellBase
+    {
+        public CellHole()
+        {
+            // Without this the cell would report None and IsHole would be false.
+            m_type = CellBase.CellType.Hole;
+        }
+    }
+}

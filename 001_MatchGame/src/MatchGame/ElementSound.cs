@@ -1,0 +1,7 @@
+namespace MatchGame
+{
+	public interface ElementSound
+	{
+		void PlayMusic();
+	}
+}

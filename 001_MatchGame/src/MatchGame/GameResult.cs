@@ -1,0 +1,8 @@
+namespace MatchGame
+{
+	public enum GameResult
+	{
+		Lose,
+		Win
+	}
+}

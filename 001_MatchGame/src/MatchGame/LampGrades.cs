@@ -1,0 +1,13 @@
+namespace MatchGame
+{
+	public enum LampGrades
+	{
+		StartGrade,
+		
+		FirstGrade,
+		
+		SecondGrade,
+
+		ThirdGrade
+	}
+}

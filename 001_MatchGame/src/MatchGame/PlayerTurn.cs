@@ -1,0 +1,9 @@
+namespace MatchGame
+{
+    /// <summary>
+    /// Holds no members.
+    /// </summary>
+    public class PlayerTurn
+    {
+    }
+}

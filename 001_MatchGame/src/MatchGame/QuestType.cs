@@ -1,0 +1,10 @@
+namespace MatchGame
+{
+	public enum QuestType
+	{
+		None,
+		PlayLine,
+		Finisher,
+		GameEvent
+	}
+}

@@ -1,0 +1,8 @@
+namespace MatchGame
+{
+	public enum ShakeType
+	{
+		Default,
+		Inert
+	}
+}

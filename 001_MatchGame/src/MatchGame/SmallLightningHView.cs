@@ -1,0 +1,48 @@
+using DG.Tweening;
+using UnityEngine;
+using UnityEngine.UI;
+using GameObjectsFactory;
+
+namespace MatchGame
+{
+    public class SmallLightningHView : SuperElementBaseView
+    {
+        /// <summary>
+        /// Clears a radius-1 cross around the cell, then removes itself and the marked elements.
+        /// </summary>
+        public override void Kill(CellView.KillEnemyParams killParams)
+        {
+            GameControllerBase.StarBonusController.AddReward(this);
+
+            SetStartKillparams(killParams);
+
+            ClearCellAreaPosition();
+            KillElementsByCross(killParams, 1, 1, PrepareToKill);
+
+            DeleteSelf(ExplosionEffectType.Small, killParams, GetCellPosition());
+
+            GameControllerBase.ScoreController.Points = 2;
+
+            DeleteElements();
+            DeleteSuperCells();
+        }
+
+        public override int GetStarBonusPoints() {
+            return 100;
+        }
+
+        /// <summary>
+        /// Marks the same cross as Kill would clear, for preview, without killing anything.
+        /// </summary>
+        public override void GetExplosionArea(CellView cell) 
+        {
+            CellView.KillEnemyParams motherKillparams = new CellView.KillEnemyParams();
+            motherKillparams.Column = cell.CellModel.m_column;
+            motherKillparams.Row = cell.CellModel.m_row;
+
+            KillElementsByCross(motherKillparams, 1, 1, CreateArea);
+
+            ShowEffect(cell);
+        }
+    }
+}

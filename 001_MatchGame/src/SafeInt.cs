@@ -1,0 +1,131 @@
+using UnityEngine;
+
+/// <summary>
+/// Keeps an int only in encoded form, value * mult + offset, with mult between ±1 and ±99.
+/// </summary>
+[System.Serializable]
+public struct SafeInt
+{
+	[SerializeField,HideInInspector] private int value;
+	[SerializeField,HideInInspector] private int offset;
+	[SerializeField,HideInInspector] private int mult;
+	
+	
+	public SafeInt(int val) {
+		value = offset = 0;
+		mult = 1;
+		this.Val = val;
+	}
+	
+	public SafeInt(int value, int offset, int mult){
+		this.value = value;
+		this.offset = offset;
+		this.mult = mult;
+	}
+
+	public int Val {
+		get {
+			// A default struct decodes as 0 instead of dividing by zero.
+			if(mult == 0) mult = 1;
+			return (value - offset) / mult;
+		}
+		set {
+			offset = Random.Range(-1000,1000);
+			bool negate = Random.value > 0.5f;
+			mult = 0;
+			while(mult == 0)
+				mult = Random.Range(1,100) * (negate ? 1 : -1);
+			// Large values overflow. Example: 30,000,000 × 99 is more than int.MaxValue, so the
+			// value does not decode back.
+			this.value = value * mult + offset;
+		}
+	}
+	
+	public override string ToString()
+	{
+		return string.Format("{0}:{1}:{2}",value,offset,mult);
+	}
+	
+	public override bool Equals (object obj)
+	{
+		// Throws on null.
+		if(obj.GetType() == typeof(int))
+			return this.Val == (int)obj;
+		else if(obj.GetType() == typeof(SafeInt))
+			return this.Val == ((SafeInt)obj).Val;
+		
+		return base.Equals (obj);
+	}
+	
+	public override int GetHashCode ()
+	{
+		return this.Val.GetHashCode();
+	}
+	
+	public static implicit operator int(SafeInt a){
+		return a.Val;
+	}
+	public static implicit operator SafeInt(int a){
+		return new SafeInt(a);
+	}
+	
+	public static SafeInt operator +(SafeInt a, SafeInt b){
+		return new SafeInt(a.Val + b.Val);
+	}
+	public static SafeInt operator +(SafeInt a, int b){
+		return new SafeInt(a.Val + b);
+	}
+	public static SafeInt operator +(int a, SafeInt b){
+		return new SafeInt(a + b.Val);
+	}
+	
+	public static SafeInt operator -(SafeInt a, SafeInt b){
+		return new SafeInt(a.Val - b.Val);
+	}
+	public static SafeInt operator -(SafeInt a, int b){
+		return new SafeInt(a.Val - b);
+	}
+	public static SafeInt operator -(int a, SafeInt b){
+		return new SafeInt(a - b.Val);
+	}
+	
+	public static SafeInt operator *(SafeInt a, SafeInt b){
+		return new SafeInt(a.Val * b.Val);
+	}
+	public static SafeInt operator *(SafeInt a, int b){
+		return new SafeInt(a.Val * b);
+	}
+	public static SafeInt operator *(int a, SafeInt b){
+		return new SafeInt(a * b.Val);
+	}
+	
+	public static SafeInt operator /(SafeInt a, SafeInt b){
+		return new SafeInt(a.Val / b.Val);
+	}
+	public static SafeInt operator /(SafeInt a, int b){
+		return new SafeInt(a.Val / b);
+	}
+	public static SafeInt operator /(int a, SafeInt b){
+		return new SafeInt(a / b.Val);
+	}
+	
+	public static bool operator ==(SafeInt a, SafeInt b) {
+		return a.Val == b.Val;
+	}
+	public static bool operator ==(SafeInt a, int b) {
+		return a.Val == b;
+	}
+	public static bool operator ==(int a, SafeInt b) {
+		return a == b.Val;
+	}
+	
+	public static bool operator !=(SafeInt a, SafeInt b) {
+		return !(a.Val == b.Val);
+	}
+	public static bool operator !=(SafeInt a, int b) {
+		return !(a.Val == b);
+	}
+	public static bool operator !=(int a, SafeInt b) {
+		return !(a == b.Val);
+	}
+}

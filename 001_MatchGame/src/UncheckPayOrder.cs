@@ -1,0 +1,6 @@
+[System.Serializable]
+public class UncheckPayOrder {
+    public string orderNo;
+    public string iapID;
+    public string time;
+}
