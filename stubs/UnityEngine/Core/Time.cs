@@ -1,0 +1,38 @@
+// Stand-in for the Unity engine: UnityEngine.Time, advanced by the EngineLoop.
+using System.Diagnostics;
+
+namespace UnityEngine
+{
+    public static class Time
+    {
+        static readonly Stopwatch s_clock = Stopwatch.StartNew();
+        internal static bool s_realTime;
+        static float s_unscaledTime;
+
+        public static float time { get; private set; }
+        public static float deltaTime { get; private set; }
+        public static float unscaledTime { get { return s_unscaledTime; } }
+        public static float unscaledDeltaTime { get; private set; }
+        public static float timeScale { get; set; } = 1f;
+        public static float fixedDeltaTime { get; set; } = 0.02f;
+        public static float smoothDeltaTime { get { return deltaTime; } }
+        public static int frameCount { get; private set; }
+        public static int renderedFrameCount { get { return frameCount; } }
+        public static float timeSinceLevelLoad { get { return time; } }
+        public static float realtimeSinceStartup { get { return s_realTime ? (float)s_clock.Elapsed.TotalSeconds : s_unscaledTime; } }
+
+        internal static void Advance(float dt)
+        {
+            frameCount++;
+            unscaledDeltaTime = dt;
+            s_unscaledTime += dt;
+            deltaTime = dt * timeScale;
+            time += deltaTime;
+        }
+
+        internal static void Reset()
+        {
+            time = 0f; deltaTime = 0f; s_unscaledTime = 0f; unscaledDeltaTime = 0f; timeScale = 1f; frameCount = 0;
+        }
+    }
+}
