@@ -1,0 +1,84 @@
+// Stand-in for the Unity engine: UnityEngine.Vector2Int (integer 2D vector with Unity's maths).
+using System;
+using System.Globalization;
+
+namespace UnityEngine;
+
+[Serializable]
+public struct Vector2Int : IEquatable<Vector2Int>
+{
+    private int m_X;
+    private int m_Y;
+
+    public Vector2Int(int x, int y) { m_X = x; m_Y = y; }
+
+    public int x { get => m_X; set => m_X = value; }
+    public int y { get => m_Y; set => m_Y = value; }
+
+    public int this[int index]
+    {
+        get
+        {
+            switch (index)
+            {
+                case 0: return x;
+                case 1: return y;
+                default: throw new IndexOutOfRangeException("Invalid Vector2Int index addressed: " + index + "!");
+            }
+        }
+        set
+        {
+            switch (index)
+            {
+                case 0: x = value; break;
+                case 1: y = value; break;
+                default: throw new IndexOutOfRangeException("Invalid Vector2Int index addressed: " + index + "!");
+            }
+        }
+    }
+
+    public void Set(int x, int y) { m_X = x; m_Y = y; }
+
+    public static Vector2Int zero => new Vector2Int(0, 0);
+    public static Vector2Int one => new Vector2Int(1, 1);
+    public static Vector2Int up => new Vector2Int(0, 1);
+    public static Vector2Int down => new Vector2Int(0, -1);
+    public static Vector2Int left => new Vector2Int(-1, 0);
+    public static Vector2Int right => new Vector2Int(1, 0);
+
+    public float magnitude => (float)Math.Sqrt(x * x + y * y);
+    public int sqrMagnitude => x * x + y * y;
+
+    public static float Distance(Vector2Int a, Vector2Int b)
+    {
+        float dx = a.x - b.x, dy = a.y - b.y;
+        return (float)Math.Sqrt(dx * dx + dy * dy);
+    }
+
+    public static Vector2Int Min(Vector2Int lhs, Vector2Int rhs) => new Vector2Int(Mathf.Min(lhs.x, rhs.x), Mathf.Min(lhs.y, rhs.y));
+    public static Vector2Int Max(Vector2Int lhs, Vector2Int rhs) => new Vector2Int(Mathf.Max(lhs.x, rhs.x), Mathf.Max(lhs.y, rhs.y));
+    public static Vector2Int Scale(Vector2Int a, Vector2Int b) => new Vector2Int(a.x * b.x, a.y * b.y);
+
+    public static Vector2Int FloorToInt(Vector2 v) => new Vector2Int(Mathf.FloorToInt(v.x), Mathf.FloorToInt(v.y));
+    public static Vector2Int CeilToInt(Vector2 v) => new Vector2Int(Mathf.CeilToInt(v.x), Mathf.CeilToInt(v.y));
+    public static Vector2Int RoundToInt(Vector2 v) => new Vector2Int(Mathf.RoundToInt(v.x), Mathf.RoundToInt(v.y));
+
+    public static implicit operator Vector2(Vector2Int v) => new Vector2(v.x, v.y);
+
+    public static Vector2Int operator -(Vector2Int v) => new Vector2Int(-v.x, -v.y);
+    public static Vector2Int operator +(Vector2Int a, Vector2Int b) => new Vector2Int(a.x + b.x, a.y + b.y);
+    public static Vector2Int operator -(Vector2Int a, Vector2Int b) => new Vector2Int(a.x - b.x, a.y - b.y);
+    public static Vector2Int operator *(Vector2Int a, Vector2Int b) => new Vector2Int(a.x * b.x, a.y * b.y);
+    public static Vector2Int operator *(int a, Vector2Int b) => new Vector2Int(a * b.x, a * b.y);
+    public static Vector2Int operator *(Vector2Int a, int b) => new Vector2Int(a.x * b, a.y * b);
+    public static Vector2Int operator /(Vector2Int a, int b) => new Vector2Int(a.x / b, a.y / b);
+    public static bool operator ==(Vector2Int lhs, Vector2Int rhs) => lhs.x == rhs.x && lhs.y == rhs.y;
+    public static bool operator !=(Vector2Int lhs, Vector2Int rhs) => !(lhs == rhs);
+
+    public override bool Equals(object other) => other is Vector2Int v && Equals(v);
+    public bool Equals(Vector2Int other) => x == other.x && y == other.y;
+    public override int GetHashCode() => x.GetHashCode() ^ (y.GetHashCode() << 2);
+
+    public override string ToString() =>
+        string.Format(CultureInfo.InvariantCulture, "({0}, {1})", x, y);
+}
