@@ -146,7 +146,7 @@ public struct Quaternion : IEquatable<Quaternion>
         deg %= 360.0;
         if (deg < 0) deg += 360.0;
         float f = (float)deg;
-        return f >= 360f ? 0f : f;
+        return f >= 360f || f == 0f ? 0f : f;
     }
 
     public static Quaternion FromToRotation(Vector3 fromDirection, Vector3 toDirection)
