@@ -141,7 +141,6 @@ namespace UnityEngine
 
         internal void PropagateActivation(bool active)
         {
-            if (!m_activeSelf) return;
             foreach (Component c in m_components.ToArray())
             {
                 if (!(c is MonoBehaviour mb) || !c) continue;
@@ -149,7 +148,7 @@ namespace UnityEngine
                 else mb.DoDisable(true);
             }
             foreach (Transform child in m_transform.m_children.ToArray())
-                if (child) child.gameObject.PropagateActivation(active);
+                if (child && child.gameObject.m_activeSelf) child.gameObject.PropagateActivation(active);
         }
 
         // ---- cloning ----
