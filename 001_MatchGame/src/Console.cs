@@ -593,7 +593,7 @@ public class Console : Singleton<Console>
         versionData.text = string.Format("Game State ID: {0}", Game.State.player.gameId);
 
         Text serverUrl = Instantiate(_textInfoPrefab, _rootForTextInfo);
-        serverUrl.text = string.Format("Server URL: {0}", "http://game-server.example:2017/");
+        serverUrl.text = string.Format("Server URL: {0}", Server.ServerConfig.Address("http://game-server.example:2017/"));
 
         Text serverAccessKey = Instantiate(_textInfoPrefab, _rootForTextInfo);
         serverAccessKey.text = string.Format("Server Access Key: {0}", "YOUR_SERVER_ACCESS_KEY");

@@ -49,7 +49,7 @@ public class RenvevoAdapter : MonoBehaviour
     public bool autoPopupIAP;
     public bool winCounterEventActive;
 
-    string biURL = "http://stats.example/alonedudailog";
+    string biURL = Server.ServerConfig.Address("http://stats.example/alonedudailog");
 
     /// <summary>
     /// 初始化
@@ -961,7 +961,7 @@ public class RenvevoAdapter : MonoBehaviour
         renvevoAnalysisData.game = "SecretsOfPandoria";
         renvevoAnalysisData.ver = Application.version;
         renvevoAnalysisData.server = "CN";
-        renvevoAnalysisData.serverip = "http://game-server.example:2017/";
+        renvevoAnalysisData.serverip = Server.ServerConfig.Address("http://game-server.example:2017/");
         renvevoAnalysisData.deviceid = SystemInfo.deviceUniqueIdentifier;
         renvevoAnalysisData.uid = SystemInfo.deviceUniqueIdentifier;
         if (Application.platform == RuntimePlatform.IPhonePlayer)

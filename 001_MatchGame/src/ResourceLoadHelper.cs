@@ -55,7 +55,7 @@ public class ResourceLoadHelper : MonoBehaviour
 
 		GetWebStandardTime();
 		string platform = (Application.platform == RuntimePlatform.Android || Application.platform == RuntimePlatform.OSXEditor) ? "Android" : "iOS";
-		url = string.Format("{0}{1}/", "http://downloads.example/ResHotfix/",platform);
+		url = string.Format("{0}{1}/", Server.ServerConfig.Address("http://downloads.example/ResHotfix/"),platform);
 	}
 
 	void GetWebStandardTime()
@@ -77,7 +77,7 @@ public class ResourceLoadHelper : MonoBehaviour
 
 	IEnumerator GetWebStandardTimeAction()
 	{
-		UnityWebRequest request = UnityWebRequest.Head("https://www.taobao.com");
+		UnityWebRequest request = UnityWebRequest.Head(Server.ServerConfig.Address("https://www.taobao.com"));
 		request.timeout  = 5;
 		yield return request.SendWebRequest();
 		if(string.IsNullOrEmpty(request.error))

@@ -14,6 +14,19 @@ namespace Server
 
 		public const string server = prodServerAddress;
 
+		/// <summary>
+		/// Where every server address named in the code points: empty keeps the code's own address;
+		/// a base such as "http://127.0.0.1:2017/" sends each one, with its path, to that host.
+		/// </summary>
+		public static string addressOverride = "";
+
+		public static string Address(string codeAddress)
+		{
+			if (string.IsNullOrEmpty(addressOverride)) return codeAddress;
+			var uri = new System.Uri(codeAddress);
+			return addressOverride.TrimEnd('/') + uri.PathAndQuery;
+		}
+
 		public const string accessKey = "ACCESS_KEY_PLACEHOLDER";
 		public const float timeWait = 5.0f;
 

@@ -40,7 +40,7 @@ namespace Server
 		{
 			// A config is stored only when its zipped payload unzips to a non-empty string, but
 			// amountToLoad is counted even when the unzip fails.
-			var url = string.Format ("{0}/loadConfig?name={1}&key={2}", "http://game-server.example:2017/", name, "YOUR_API_KEY");
+			var url = string.Format ("{0}/loadConfig?name={1}&key={2}", ServerConfig.Address("http://game-server.example:2017/"), name, "YOUR_API_KEY");
 			var www = UnityWebRequest.Get (url);
 			www.Send ();
 			www = ServerUtils.WaitingResponseFromServer (www);

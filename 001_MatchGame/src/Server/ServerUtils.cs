@@ -32,7 +32,7 @@ namespace Server
         public static string GetUrl(string method, Hashtable parameters)
         {
             parameters["key"] = "YOUR_API_KEY";
-            string url = "http://game-api.example:2017/" + method + "?" + BuildQueryString(parameters);
+            string url = ServerConfig.Address("http://game-api.example:2017/") + method + "?" + BuildQueryString(parameters);
             return url;
         }
         public static string BuildQueryString(Hashtable parameters)

@@ -30,7 +30,7 @@ namespace Server
             byte[] compresssData = CompressData.Zip(data);
 
             UnityWebRequest uwr = UnityWebRequest.Put( string.Format("{0}/saveConfig?name={1}&secretkey={2}&key={3}",
-                                                                      "http://game-api.example:2017/",
+                                                                      ServerConfig.Address("http://game-api.example:2017/"),
                                                                       name,
                                                                       secret_key,
                                                                       "YOUR_API_KEY"), compresssData);
