@@ -18,6 +18,28 @@ namespace UnityEngine
 
         class InvokeEntry { public MonoBehaviour owner; public string method; public float at; public float repeat; }
 
+        internal static bool s_loadingScene;
+        internal static readonly List<MonoBehaviour> s_deferredAwake = new List<MonoBehaviour>();
+
+        /// <summary>Makes a scene's objects as Unity loads one: every object first, then Awake/OnEnable in order.</summary>
+        public static void LoadObjects(Action build)
+        {
+            bool outer = !s_loadingScene;
+            s_loadingScene = true;
+            try { build(); }
+            finally
+            {
+                if (outer)
+                {
+                    s_loadingScene = false;
+                    MonoBehaviour[] pending = s_deferredAwake.ToArray();
+                    s_deferredAwake.Clear();
+                    foreach (MonoBehaviour mb in pending)
+                        if (mb && mb.gameObject.activeInHierarchy) Safe(mb.DoAwakeAndEnable);
+                }
+            }
+        }
+
         public static bool InFrame { get; private set; }
         public static bool QuitRequested { get; private set; }
         public static int TargetFrameRate = 60;
@@ -161,7 +183,7 @@ namespace UnityEngine
         {
             foreach (GameObject go in GameObject.s_all.ToArray()) if (go && go.transform.parent == null) Safe(() => Object.DestroyNow(go));
             GameObject.s_all.Clear();
-            s_behaviours.Clear(); s_startQueue.Clear(); s_destroyQueue.Clear(); s_scheduled.Clear(); s_invokes.Clear();
+            s_behaviours.Clear(); s_startQueue.Clear(); s_deferredAwake.Clear(); s_loadingScene = false; s_destroyQueue.Clear(); s_scheduled.Clear(); s_invokes.Clear();
             lock (s_mainThread) s_mainThread.Clear();
             QuitRequested = false;
             Time.Reset();

@@ -52,6 +52,7 @@ namespace UnityEngine
         internal void DoAwakeAndEnable()
         {
             if (m_destroyed) return;
+            if (EngineLoop.s_loadingScene) { EngineLoop.s_deferredAwake.Add(this); return; }
             if (!m_awoken)
             {
                 m_awoken = true;

@@ -71,7 +71,7 @@ namespace UnityEngine
                 }
                 var scene = new Scene { m_name = s_scenes[index].name, m_index = index };
                 s_active = scene;
-                s_scenes[index].build();
+                EngineLoop.LoadObjects(s_scenes[index].build);
                 if (mode == LoadSceneMode.Single) activeSceneChanged?.Invoke(old, scene);
                 sceneLoaded?.Invoke(scene, mode);
             }

@@ -1,0 +1,49 @@
+// The host program: does the Unity player's part and no more. It sets where the game keeps its data,
+// points the server addresses at this machine, registers the scenes, loads the first one and runs the
+// frame loop until Ctrl+C or Application.Quit.
+using System;
+using System.IO;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+namespace MatchGameHost
+{
+    public static class Program
+    {
+        public static int Main(string[] args)
+        {
+            string data = "save", server = "http://127.0.0.1:2017/";
+            int frames = 0;
+            for (int i = 0; i + 1 < args.Length; i += 2)
+            {
+                if (args[i] == "--data") data = args[i + 1];
+                else if (args[i] == "--server") server = args[i + 1];
+                else if (args[i] == "--frames") frames = int.Parse(args[i + 1]);
+                else { Console.Error.WriteLine("usage: MatchGameHost [--data DIR] [--server URL] [--frames N]"); return 2; }
+            }
+            Start(data, server);
+            Console.CancelKeyPress += (s, e) => { e.Cancel = true; EngineLoop.Post(Application.Quit); };
+            int frame = 0;
+            EngineLoop.Run(() => frames > 0 && ++frame > frames);
+            if (!EngineLoop.QuitRequested) Application.Quit();
+            return 0;
+        }
+
+        /// <summary>Everything but the loop: data folder, server setting, player log, scenes, the first scene.</summary>
+        public static void Start(string dataRoot, string server)
+        {
+            Application.DataRoot = dataRoot;
+            Server.ServerConfig.addressOverride = server;
+            Application.logMessageReceived += WriteLog;
+            Scenes.Register();
+            SceneManager.LoadScene(0);
+        }
+
+        static void WriteLog(string message, string stackTrace, LogType type)
+        {
+            if (type == LogType.Log) { Console.WriteLine(message); return; }
+            Console.WriteLine(type + ": " + message);
+            if (type == LogType.Exception) Console.WriteLine(stackTrace);
+        }
+    }
+}
