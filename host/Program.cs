@@ -21,12 +21,21 @@ namespace MatchGameHost
                 else if (args[i] == "--frames") frames = int.Parse(args[i + 1]);
                 else { Console.Error.WriteLine("usage: MatchGameHost [--data DIR] [--server URL] [--frames N]"); return 2; }
             }
+            using var gameServer = StartServer(server, data);
             Start(data, server);
             Console.CancelKeyPress += (s, e) => { e.Cancel = true; EngineLoop.Post(Application.Quit); };
             int frame = 0;
             EngineLoop.Run(() => frames > 0 && ++frame > frames);
             if (!EngineLoop.QuitRequested) Application.Quit();
             return 0;
+        }
+
+        /// <summary>The game server's stand-in, in-process, when the server setting names this machine.</summary>
+        public static GameServerStandIn.GameServer StartServer(string server, string dataRoot)
+        {
+            var uri = new Uri(server);
+            if (!System.Net.IPAddress.TryParse(uri.Host, out var ip) || !System.Net.IPAddress.IsLoopback(ip)) return null;
+            return new GameServerStandIn.GameServer(server, Path.Combine(dataRoot, "server"));
         }
 
         /// <summary>Everything but the loop: data folder, server setting, player log, scenes, the first scene.</summary>
