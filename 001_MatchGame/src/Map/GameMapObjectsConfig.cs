@@ -86,6 +86,8 @@ namespace Map
 			}
 		}
 
+		public Cost GetCost(string name, int level) { return GetCost(name, level, false); }
+
 		/// <summary>
 		/// Returns null for an unknown name or a level past the end of the cost list; index values
 		/// are positions in Costs.

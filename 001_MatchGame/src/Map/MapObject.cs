@@ -1018,6 +1018,8 @@ namespace Map
             }
         }
 
+        public bool IsGround() { return isGroundObject; }
+
         /// <summary>
         /// Leaves m_IsDark set, so DarkenFromTemporaryLighten can restore the dark state and
         /// Lighten still works afterwards.

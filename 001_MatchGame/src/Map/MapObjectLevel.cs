@@ -195,6 +195,8 @@ namespace Map
             }
         }
 
+        public void TemporaryLighten() { TemporaryLighten(1f); }
+
         /// <summary>
         /// Tweens to the given grey over 0.7 seconds without touching colliders, so
         /// DarkenFromTemporaryLighten can return it.

@@ -191,6 +191,7 @@ namespace Map
 				}
 			}
 		}
+		public void TemporaryLighten() { TemporaryLighten(1f); }
 		public void TemporaryLighten(float colorComponentValue)
 		{
 			if (sprite != null)

@@ -53,6 +53,7 @@ namespace Map
 				}
 			}
 		}
+		public void TemporaryLighten() { TemporaryLighten(1f); }
 		public void TemporaryLighten(float colorComponentValue)
 		{
 			foreach (var sprite in sprites)

@@ -25,6 +25,9 @@ namespace Map.MapObjectHUD
 		public SpriteRenderer[] spriteSetAlphaAnim;
 		Tween.Base spritesTweenAlpha;
 
+		// The hopping tween is the one Base stops on destroy.
+		Tween.Base tween { get { return akz; } set { akz = value; } }
+
 		protected override void Start()
 		{
 			UpdateLanguage();
