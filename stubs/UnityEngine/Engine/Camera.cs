@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: Camera (screen/viewport/world mapping from its transform), Screen, Canvas, CanvasGroup, RectTransformUtility.
+// Stand-in for the Unity engine: Camera (screen/viewport/world mapping from its transform), Screen, RectTransformUtility.
 using System;
 using System.Linq;
 
@@ -77,37 +77,6 @@ namespace UnityEngine
             origin = ScreenToWorldPoint(new Vector3(s.x, s.y, nearClipPlane));
             direction = orthographic ? transform.rotation * Vector3.forward : (ScreenToWorldPoint(new Vector3(s.x, s.y, nearClipPlane + 1f)) - origin).normalized;
         }
-    }
-
-    public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
-
-    public sealed class Canvas : Behaviour
-    {
-        public RenderMode renderMode { get; set; }
-        public Camera worldCamera { get; set; }
-        public float scaleFactor { get; set; } = 1f;
-        public bool overrideSorting { get; set; }
-        public int sortingOrder { get; set; }
-        public int sortingLayerID { get; set; }
-        public string sortingLayerName { get { return SortingLayer.IDToName(sortingLayerID); } set { sortingLayerID = SortingLayer.NameToID(value); } }
-        public bool isRootCanvas { get { return transform.parent == null || transform.parent.GetComponentInParent<Canvas>() == null; } }
-        public Canvas rootCanvas
-        {
-            get { Canvas[] all = GetComponentsInParent<Canvas>(true); return all.Length == 0 ? this : all[all.Length - 1]; }
-        }
-    }
-
-    public sealed class CanvasGroup : Behaviour
-    {
-        public float alpha { get; set; } = 1f;
-        public bool interactable { get; set; } = true;
-        public bool blocksRaycasts { get; set; } = true;
-        public bool ignoreParentGroups { get; set; }
-    }
-
-    public interface ICanvasRaycastFilter
-    {
-        bool IsRaycastLocationValid(Vector2 sp, Camera eventCamera);
     }
 
     public static class RectTransformUtility

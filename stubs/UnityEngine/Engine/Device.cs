@@ -77,6 +77,7 @@ namespace UnityEngine
 
     public static class SystemInfo
     {
+        static readonly object s_lock = new object();
         static string s_idPath, s_id;
 
         // One GUID per data folder, kept in a file beside the saves.
@@ -85,7 +86,7 @@ namespace UnityEngine
             get
             {
                 string path = Path.Combine(Application.persistentDataPath, "device_id");
-                lock (typeof(SystemInfo))
+                lock (s_lock)
                 {
                     if (path == s_idPath) return s_id;
                     string id = File.Exists(path) ? File.ReadAllText(path).Trim() : "";

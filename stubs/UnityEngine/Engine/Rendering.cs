@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: renderers, sprites, textures, materials and shaders; they keep what is set and draw nothing.
+// Stand-in for the Unity engine: renderers, sprites, textures, materials, shaders and fonts; they keep what is set and draw nothing.
 using System;
 using System.Collections.Generic;
 
@@ -169,6 +169,8 @@ namespace UnityEngine
             }
         }
     }
+
+    public sealed class Font : Object { }
 
     public sealed class Shader : Object
     {

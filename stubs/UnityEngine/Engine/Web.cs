@@ -1,7 +1,6 @@
 // Stand-in for the Unity engine: UnityWebRequest and its handlers, WWW and WWWForm, doing real HTTP on a background task (isDone flips when the answer arrives).
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
