@@ -54,7 +54,7 @@ namespace Quests
 
       // An untaken quest opens its start dialog at once instead of waiting for a tap on the quest
       // object.
-      if (q.State == QuestState.NotTake)
+      if (q.State == QuestState.WaitingDialog)
       {
         m_Map.m_HUD.StopMapInteractions();
         m_Map.StartCoroutine(OnQuestObjectClicked(q, a));
@@ -145,7 +145,7 @@ namespace Quests
 
       Analytics.SendCityAnalytic(Analytics.CityEventCategory.Button, questButtonClickData);
 
-      if (quest.State == QuestState.NotTake)
+      if (quest.State == QuestState.WaitingDialog)
       {
         Tutorial.Trigger(Tutorial.Signal.QuestStartDialogStarted);
         yield return m_SpecialCitizensController.StartCoroutine(m_SpecialCitizensController.PlayStartDialog(quest, action));

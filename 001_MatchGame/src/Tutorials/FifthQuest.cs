@@ -143,7 +143,7 @@ namespace Tutorials
                 Button questsButtonImage = map.m_HUD.m_QuestsButton.AttachedButton;
 
                 //if quest not taken
-                if (Quests.GameQuestsSingleton.Instance.QuestsManager.CurrentQuest.State == Quests.QuestState.Idle)
+                if (Quests.GameQuestsSingleton.Instance.QuestsManager.CurrentQuest.State == Quests.QuestState.WaitingDialog)
                 {
                     // While the HUD is hidden or moving, poll every 0.1 s and try again rather
                     // than pointing at a button that is moving.

@@ -124,7 +124,7 @@ namespace Tutorials
                 Button questsButton = map.m_HUD.m_QuestsButton.AttachedButton;
 
                 //if quest not taken
-                if (GameQuestsSingleton.Instance.QuestsManager.CurrentQuest.State == QuestState.Idle)
+                if (GameQuestsSingleton.Instance.QuestsManager.CurrentQuest.State == QuestState.WaitingDialog)
                 {
                     if (map.m_HUD.IsHudShown == false || map.m_HUD.IsHudMoving == true)
                     {

@@ -375,7 +375,7 @@ namespace Tutorials
 				Image questsButtonImage = map.m_HUD.m_QuestsButton.AttachedButton.GetComponent<Image>();
 				// Quest not yet taken: point at the quests button until the start dialog opens,
 				// then wait until the quest is taken.
-				if (GameQuestsSingleton.Instance.QuestsManager.CurrentQuest.State == QuestState.Unknown)
+				if (GameQuestsSingleton.Instance.QuestsManager.CurrentQuest.State == QuestState.WaitingDialog)
 				{
 					if (!map.m_HUD.IsHudShown || map.m_HUD.IsHudMoving)
 					{

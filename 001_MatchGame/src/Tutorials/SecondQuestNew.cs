@@ -157,7 +157,7 @@ namespace Tutorials
 			}
 			// The finish dialog signal is awaited only if the quest has not yet reached that
 			// state, otherwise it would never arrive.
-			if (currentQuest.State < QuestState.FinishedDialogStarted)
+			if (currentQuest.State < QuestState.FinalDialog)
 			{
 				yield return WaitForSignal(Tutorial.Signal.QuestFinishDialogStarted);
 			}

@@ -65,7 +65,7 @@ namespace Tutorials
                 }
                 else if (!Tutorial.IsTutorialPlayed(Tutorial.Type.EnterName)
                          && qm.CurrentQuest != null
-                         && qm.CurrentQuest.ID == "loc00q04" && qm.CurrentQuest.State > QuestState.Processing)
+                         && qm.CurrentQuest.ID == "loc00q04" && qm.CurrentQuest.State > QuestState.Started)
                 {
                     Tutorial.StartTutorial(Tutorial.Type.EnterName);
                 }
