@@ -316,7 +316,7 @@ namespace Quests
             var chestReward = DialogsManager.GetWindowReference<Game.Windows.UnityGui.ChestRewardWindow>("ChestReward");
             // The state changes to Rewarded only when the chest callback fires. If the window
             // closes without it, the desire stays in its previous state.
-            chestReward.Init(desire.m_Description.m_Reward, Standard_Assets.Utils.ChestController.ChestColor.LOCATION_DESIRE, () =>
+            chestReward.Init(desire.m_Description.m_Reward, Standard_Assets.Utils.ChestController.ChestColor.Blue, () =>
             {
                 desire.m_Description.m_State = CharacterDesire.CharacterDesireState.Rewarded;
                 this.SaveDesire(desire);

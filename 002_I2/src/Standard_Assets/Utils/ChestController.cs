@@ -35,7 +35,9 @@ namespace Standard_Assets.Utils
             Red     = 1,
             Blue    = 2,
             Green   = 3,
-            Bronze  = 4
+            Bronze  = 4,
+            Gold    = 5,
+            Birch   = 6
         }
 
         /// <summary>
