@@ -31,7 +31,7 @@ namespace Map.Minions
             if (Singleton<SpecialCitizensController>.Instance.IsPlaying || !Singleton<Map>.Instance.m_HUD.m_QuestsButton.AttachedButton.enabled)
                 return;
             Singleton<CharacterPhrasesManager>.Instance.ForceShutUp();
-            SoundManager.PlaySFX("click", false, 0f, float.MaxValue, float.MaxValue, default, null, SoundDuckingSetting.None, 0f, 1f);
+            SoundManager.PlaySFX("click", false, 0f, float.MaxValue, float.MaxValue, default, null, SoundDuckingSetting.DoNotDuck, 0f, 1f);
             SetScaleTrigger("pop_touch");
             if (clickCallback != null)
                 clickCallback();

@@ -91,7 +91,7 @@ namespace Game.Windows.UnityGui
 		{
 			if (!string.IsNullOrEmpty(this.SoundOnClick))
 			{
-				SoundManager.PlaySFX(this.SoundOnClick, false, 0f, 3.40282347E+38f, 3.40282347E+38f, default(Vector3), null, SoundDuckingSetting.NoDucking, 0f, 1f);
+				SoundManager.PlaySFX(this.SoundOnClick, false, 0f, 3.40282347E+38f, 3.40282347E+38f, default(Vector3), null, SoundDuckingSetting.DoNotDuck, 0f, 1f);
 			}
 			// The sound has already played at this point. Warn and stop only when there is neither
 			// an FSM event name nor an extra action.
