@@ -62,7 +62,7 @@ namespace MatchGame
             EffectView effectView = GameControllerBase.EffectController.CreateEffect(m_iceLevel, m_iceView.transform.position);
 
             // ICE8CELLS ice is destroyed outright; any other level switches to its lower visual.
-            if (m_iceLevel == IceModel.IceLevels.ICE8CELLS)
+            if (m_iceLevel == IceModel.IceLevels.Kill)
             {
                 UnityEngine.Object.Destroy(m_iceView.gameObject);
             }

@@ -70,7 +70,7 @@ namespace MatchGame
             IceModel.IceLevels lastLevel = ice.Level;
 
             //Добавить в статистику для длинных баннеров
-            if (lastLevel != IceModel.IceLevels.None)
+            if (lastLevel != IceModel.IceLevels.Kill)
             {
                 // The statistic moves from the old level's key to the new one. The key is taken
                 // from the level before the drop.
@@ -88,7 +88,7 @@ namespace MatchGame
             }
 
             //Добавить в статистику для длинных баннеров
-            if (lastLevel != IceModel.IceLevels.None)
+            if (lastLevel != IceModel.IceLevels.Kill)
             {
                 string key = GameFieldControllerStatsKeyGenerator.GenerateKey(ice.Level);
                 GameControllerBase.GameFieldController.Stats.AddToStatistic(key);
@@ -108,7 +108,7 @@ namespace MatchGame
 
             // With no layers left, the piece is released into the cell. A copy stays under the ice
             // view, and the real piece stays hidden until the task starts.
-            if (ice.Level == IceModel.IceLevels.None)
+            if (ice.Level == IceModel.IceLevels.Kill)
             {
                 //Запоминаем какой объект мы контролируем и удаляем у него view
                 m_spawnedElement = ReleaseObject(killEnemyParams);

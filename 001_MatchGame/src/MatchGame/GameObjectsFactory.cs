@@ -1334,7 +1334,7 @@ public class GameObjectsFactory : MonoBehaviour
     public virtual GameElementBaseView CreateIceElement(IceDescription iceDescr)
     {
       	// Ice at level None makes nothing and is not counted.
-      	if (iceDescr.m_Level == IceModel.IceLevels.None)
+      	if (iceDescr.m_Level == IceModel.IceLevels.Kill)
       		return null;
 
 	    GameObject newGo = Instantiate(m_IcePrefab, UiController.Instance.m_staticGameObjects.transform);
