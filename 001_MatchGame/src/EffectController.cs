@@ -429,7 +429,7 @@ public class EffectController : MonoBehaviour
     public GameObject CreateEffect(GameElementGraniteView graniteView, GraniteModel.GraniteLevels level)
     {
       GameObject effectPrefab = this.m_granite2;
-      if (level == GraniteModel.GraniteLevels.Kill)
+      if (level == GraniteModel.GraniteLevels.Level_Kill)
         effectPrefab = this.m_graniteKill;
       this.CreateEffect(effectPrefab, (Transform) GameControllerBase.EffectManager.m_effectsTopRoot, (Vector2) graniteView.transform.position, false);
       return effectPrefab;
