@@ -965,7 +965,7 @@ public class GameObjectsFactory : MonoBehaviour
 		GameElementDiamondView gameElement = newGo.GetComponent<GameElementDiamondView>();
 		// A zero diamond level is read as level One, so a description that never set
 		// m_diamondLevel still builds a one-level diamond.
-		GameElementDiamond.DiamondLevels level = descr.m_diamondLevel == 0 ? GameElementDiamond.DiamondLevels.One : descr.m_diamondLevel;
+		GameElementDiamond.DiamondLevels level = descr.m_diamondLevel == 0 ? GameElementDiamond.DiamondLevels.Level1 : descr.m_diamondLevel;
 		GameElementDiamond model = new GameElementDiamond(level);
 		gameElement.ElementModel = model;
 		gameElement.Init();
