@@ -212,7 +212,7 @@ namespace MatchGame
             m_LampModel.Upgrade();
 
             // Each real upgrade above zero grade uses one pending overflow.
-            if (m_LampModel.CurrentGrade != LampGrades.ZeroGrade && m_overflowLampUpgrades > 0)
+            if (m_LampModel.CurrentGrade != LampGrades.StartGrade && m_overflowLampUpgrades > 0)
             {
                 m_overflowLampUpgrades = (short)(m_overflowLampUpgrades - 1);
             }
