@@ -39,7 +39,8 @@ namespace MatchGame
             SandBank,
             SecretsBox,
             Crowd,
-            RandomElement
+            RandomElement,
+            Generator
         }
 
         public abstract ElementType GetElementType();

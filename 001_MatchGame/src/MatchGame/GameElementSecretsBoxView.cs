@@ -115,7 +115,7 @@ namespace MatchGame
 
             // A stored type of None means an empty box: the cell is set to null and nothing
             // appears when it opens.
-            if (GetElementFromBox().m_type != GameElementBase.ElementType.None)
+            if (GetElementFromBox().m_type != GameElementBase.ElementType.Empty)
             {
                 // Spawn gameElement from box, hidden until the box opens
                 spawnedElement = GameControllerBase.GameObjectsFactory.CreateGameElement(GetElementFromBox());
