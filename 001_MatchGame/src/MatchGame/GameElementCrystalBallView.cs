@@ -46,7 +46,7 @@ namespace MatchGame
 
             // Requires a color touch with an actual color; None would make GetSpriteByColor throw
             // when the effect completes.
-            if(touchParams.Type != TouchController.TouchType.TouchByColor || touchParams.Color == GameElementColor.Color.None) {
+            if(touchParams.Type != TouchController.TouchType.TouchByColor6 || touchParams.Color == GameElementColor.Color.None) {
                 return;
             }
 

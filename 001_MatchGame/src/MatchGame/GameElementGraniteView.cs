@@ -86,7 +86,7 @@ namespace MatchGame
         /// </summary>
         public override void Touch(TouchController.TouchParams touchParams)
         {
-            if(touchParams.Type != TouchController.TouchType.TouchByColor
+            if(touchParams.Type != TouchController.TouchType.TouchByColor6
                 && touchParams.Type != TouchController.TouchType.TouchBySmallStar
                 && touchParams.Type != TouchController.TouchType.TouchByBombBonus
                 && touchParams.Type != TouchController.TouchType.TouchBySuperStar) {
