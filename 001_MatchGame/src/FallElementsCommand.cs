@@ -58,7 +58,7 @@ public class FallElementsCommand : BaseCommand
           GameElementMove.FindCandidateResult.CandidateType.Down_Left);
       // Cant_Found_Any restarts the loop, so the straight fall is redone before the next diagonal
       // attempt.
-      if(currentResult == GameElementMove.DropLeftRightStates.Cant_Found_Any)
+      if(currentResult == GameElementMove.DropLeftRightStates.NeedDropDown)
       {
         continue;
       }
@@ -74,7 +74,7 @@ public class FallElementsCommand : BaseCommand
           ref excludeDroppedDownElements,
           ref addedDroppedDownElements,
           GameElementMove.FindCandidateResult.CandidateType.Down_Right);
-      if(currentResult == GameElementMove.DropLeftRightStates.Cant_Found_Any)
+      if(currentResult == GameElementMove.DropLeftRightStates.NeedDropDown)
       {
         continue;
       }
