@@ -48,7 +48,7 @@ namespace MatchGame
         {
             // FromNearToOut starts under the target portal and finishes under the source portal.
             // Any other direction uses the reverse.
-            if (m_teleportDirection == PortalsController.TeleportDirection.FromNearToOut)
+            if (m_teleportDirection == PortalsController.TeleportDirection.FromInToOut)
             {
                 m_from.transform.SetParent(m_toPortalView.m_gameObjectRoot.transform);
             }
@@ -64,7 +64,7 @@ namespace MatchGame
             Vector3 start = m_from.gameObject.transform.localPosition;
             Vector3 end = m_from.gameObject.transform.localPosition;
 
-            if (m_teleportDirection == PortalsController.TeleportDirection.FromNearToOut)
+            if (m_teleportDirection == PortalsController.TeleportDirection.FromInToOut)
             {
                 // Each leg moves 76 units over 0.029 seconds. Any other direction moves nothing.
                 end.y -= 76f;
@@ -101,7 +101,7 @@ namespace MatchGame
         {
             m_from.StopElasticMove(true);
             
-            if (m_teleportDirection == PortalsController.TeleportDirection.FromNearToOut)
+            if (m_teleportDirection == PortalsController.TeleportDirection.FromInToOut)
             {
                 m_from.transform.SetParent(m_fromPortalView.m_gameObjectRoot.transform);
             }
@@ -117,7 +117,7 @@ namespace MatchGame
             Vector3 start = Vector2.zero;
             Vector3 end = start;
 
-            if (m_teleportDirection == PortalsController.TeleportDirection.FromNearToOut)
+            if (m_teleportDirection == PortalsController.TeleportDirection.FromInToOut)
             {
                 start.y += 76f;
             }
