@@ -306,7 +306,7 @@ namespace MatchGame
         {
             // Counts change only while playing or showing the result; deletions in any other state
             // are ignored.
-            if (GameControllerBase.Instance.State == GameController.GameState.Playing || GameControllerBase.Instance.State == GameController.GameState.DisplayingResult)
+            if (GameControllerBase.Instance.State == GameController.GameState.Playing || GameControllerBase.Instance.State == GameController.GameState.FinishGame)
             {
 
 
@@ -323,7 +323,7 @@ namespace MatchGame
 
         public void UpdateViewStateTargets(string key)
         {
-            if (GameControllerBase.Instance.State == GameController.GameState.Playing || GameControllerBase.Instance.State == GameController.GameState.DisplayingResult)
+            if (GameControllerBase.Instance.State == GameController.GameState.Playing || GameControllerBase.Instance.State == GameController.GameState.FinishGame)
             {
 
 
