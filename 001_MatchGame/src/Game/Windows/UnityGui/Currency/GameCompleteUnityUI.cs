@@ -154,7 +154,7 @@ namespace Game.Windows.UnityGui.Currency
 				for (int i = 0; i < bonuses.Length; i++)
 				{
 					int bonuscount = 0;
-					if (bonuses[i].type == IntroductoryBonusesController.Match3StartingBonusType.RocketVertical)
+					if (bonuses[i].type == IntroductoryBonusesController.Match3StartingBonusType.Lightnings)
 					{
 						bonuscount = bonuses[i].m_bonusQuantity + _reward.Bonus_001;
 					}
