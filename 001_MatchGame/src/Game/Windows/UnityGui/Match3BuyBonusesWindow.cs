@@ -105,7 +105,7 @@ namespace Game.Windows.UnityGui
 		{
 			switch (gameBonus)
 			{
-				case BonusController.BonusType.Bomb:
+				case BonusController.BonusType.BombBonus:
 					return Match3PurchaseableBonusItem.Match3PurchaseableBonusType.Bomb;
 			}
 			Debug.LogError("Tried to buy an unknown bonus");
