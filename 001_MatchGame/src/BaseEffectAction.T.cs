@@ -68,7 +68,7 @@ public class BaseEffectAction<T> : BaseEffectAction where T : BaseEffectActionSe
 		do
 		{
 			bool isPinPong = (settings.m_runDirection == ERunDirection.PinPong || settings.m_runDirection == ERunDirection.ReversePinPong);
-			bool fromStart = (settings.m_runDirection == ERunDirection.Normal || settings.m_runDirection == ERunDirection.PinPong);
+			bool fromStart = (settings.m_runDirection == ERunDirection.Positive || settings.m_runDirection == ERunDirection.PinPong);
 
 			// Ping-pong flips direction on every odd loop: loop 0 goes 0 to 1, loop 1 goes 1 to 0.
 			if (isPinPong && (loopCount % 2 > 0))
