@@ -135,7 +135,7 @@ public class FlyEffect : BaseEffect
 
         // Time mode runs one shared tween over all shadows and frees them together; speed mode
         // runs one copied tween per shadow so each ends with its own item's duration.
-        if (m_flyType == FlyType.Time)
+        if (m_flyType == FlyType.Duration)
         {
             m_moveShadowSettings.Items = shadowRects;
             m_moveShadowSettings.TargetPosition = m_Target;
@@ -267,7 +267,7 @@ public class FlyEffect : BaseEffect
     m_durations = new float[m_Items.Length];
 
 
-    if ( m_flyType == FlyType.Time )
+    if ( m_flyType == FlyType.Duration )
     {
       for (int i = 0; i < m_Items.Length; i++)
       {
