@@ -34,7 +34,7 @@ namespace Map.MapObjectHUD
             float backgroundWidth = backgroundSprite.size.x;
             // Short jobs, whose total seconds are fewer than the bar's usable width, redraw every
             // frame; longer ones redraw once a second.
-            updateInterval = totalTime < backgroundWidth - 0.4f ? UpdateInterval.Frame : UpdateInterval.Second;
+            updateInterval = totalTime < backgroundWidth - 0.4f ? UpdateInterval.EveryFrame : UpdateInterval.OncePerSecond;
 
             // The left edge is saved before resizing so the bar can be shifted back and stay
             // anchored on the left.
