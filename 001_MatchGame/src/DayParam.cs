@@ -91,7 +91,7 @@ public class DayParam : MonoBehaviour
         for (int i = 0; i < model._DailyReward.Count; i++)
         {
             GameObject _param = Instantiate(_dayReward.gameObject, _rewardPosition.position, Quaternion.identity, _horizontalRoot.transform);
-            TypeAmount _type = (model._DailyReward[i].Reward == RewardBase.StoreReward.heart_infinite ? TypeAmount.Time : TypeAmount.Amount);
+            TypeAmount _type = (model._DailyReward[i].Reward == RewardBase.StoreReward.heart_infinite ? TypeAmount.LocalizeAmount : TypeAmount.OneValue);
             var _rewardParam = _param.GetComponent<DailyBonusRewardParams>();
             _rewardParam.SetParam(model._DailyReward[i].SpriteID, model._DailyReward[i].countS.Val.ToString(), _type);
             var _rewardChest = _param.GetComponent<ChestReward>();

@@ -52,7 +52,7 @@ public class RewardParams : MonoBehaviour
 			case TypeAmount.OneValue:
 				// Depends on the RewardName order: only values up to GameMoney get the "x" prefix,
 				// e.g. 5 becomes "x5".
-				if (Icon <= RewardName.GameMoney)
+				if (Icon <= RewardName.dust)
 				{
 					sb.Append("x");
 				}

@@ -197,7 +197,7 @@ namespace Game.Windows.UnityGui
                     kvp.Value.transform.localScale = Vector3.one * 0.2f;
                     kvp.Value.transform.localPosition = Vector3.zero;
                     // Infinite hearts are shown as time; every other reward is shown as a count.
-                    kvp.Value.SetParam(kvp.Key, kvp.Key.Equals(RewardName.heart_infinite) ? TypeAmount.Time : TypeAmount.Amount, amount);
+                    kvp.Value.SetParam(kvp.Key, kvp.Key.Equals(RewardName.heart_infinite) ? TypeAmount.LocalizeAmount : TypeAmount.OneValue, amount);
                     flyAmount++;
                 }
                 else
