@@ -77,7 +77,7 @@ public class PuzzleWindowUGUI : MonoBehaviour, IHelpTitleParams
 
         // With no open quest and an unclaimed "puzzlereward" prize, the counter shows one piece
         // fewer. For example, 5 of 5 collected shows as "4" and "/5" until the reward is taken.
-        if ((_questsManager.CurrentQuest == null) || (_questsManager.CurrentQuest != null && _questsManager.CurrentQuest.State == PuzzleState.Closed))
+        if ((_questsManager.CurrentQuest == null) || (_questsManager.CurrentQuest != null && _questsManager.CurrentQuest.State == QuestState.Finished))
         {
             if (Map.Map.Instance.prizes.prizes.Find(p => p.identifier == "puzzlereward"))
             {

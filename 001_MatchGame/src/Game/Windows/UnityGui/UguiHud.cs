@@ -742,7 +742,7 @@ namespace Game.Windows.UnityGui
 				
 				// Если пазл не собран, то вычитаем одного, так как вместо фигуры в квесте лежит кнопка перехода к сбору паззла
                 if (questManager.CurrentQuest == null || 
-                    (questManager.CurrentQuest != null && questManager.CurrentQuest.State == QuestState.WaitingDialog))
+                    (questManager.CurrentQuest != null && questManager.CurrentQuest.State == QuestState.Finished))
                 {
                     if (m_Map.prizes.prizes.Find(p=>p.identifier=="puzzlereward"))
                             completedCount--;
