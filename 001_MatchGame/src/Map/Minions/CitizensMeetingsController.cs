@@ -261,7 +261,7 @@ namespace Map.Minions
         private List<CoroutineWrapper> InitiateMeetingActions(CitizensMeetingDescription meeting) {
             List<CoroutineWrapper> actions = new List<CoroutineWrapper>();
             foreach (CitizensMeetingDescription.CitizenMeetingActionDescription actionDescription in meeting.m_Actions) {
-                if (actionDescription.m_Action == CitizensMeetingDescription.CitizenMeetingActionDescription.CitizenMeetingActionType.Walk) {
+                if (actionDescription.m_Action == CitizensMeetingDescription.CitizenMeetingActionDescription.CitizenMeetingActionType.TeleportOnPrefab) {
                     IEnumerator infoMoveCoroutine = this.ProcessWalkAction(actionDescription);
                     CoroutineWrapper meetingWalkCoroutine = new CoroutineWrapper(this.m_Map, infoMoveCoroutine);
                     meetingWalkCoroutine.Execute();
