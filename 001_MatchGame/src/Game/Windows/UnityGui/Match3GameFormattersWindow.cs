@@ -34,7 +34,7 @@ namespace Game.Windows.UnityGui
 				return result;
 			}
 
-			if ((target != null) && (target.TargetType != TargetType.None))
+			if ((target != null) && (target.TargetType != TargetBase.Type.None))
 			{
 				result = true;
 				formatter.Init(target);
