@@ -215,7 +215,7 @@ public class FlyEffect : BaseEffect
         }
       m_MainAlpha.Items = shadowItems;
 
-    if( m_MainAlpha.m_alphaType == AlphaType.Base )
+    if( m_MainAlpha.m_alphaType == CurveAlphaEffectActionSettings.AlphaType.Curve )
     { 
       m_MainAlpha.m_Duration = Duration[0];
     }
