@@ -161,9 +161,9 @@ public abstract class BasePartLogic
     /// </summary>
     public static List<MatchGame.CellView> GetCellsToPlaceSuperCell(List<MatchGame.CellView> execCells)
     {
-        int width;
-        int heigh;
-        MatchGame.GameControllerBase.GameFieldController.GetLevelDimensions(out width, out heigh);
+        int width = 0;
+        int heigh = 0;
+        MatchGame.GameControllerBase.GameFieldController.GetLevelDimensions(ref width, ref heigh);
         List<MatchGame.CellView> cellsCanUse = new List<MatchGame.CellView>(0);
         // Row runs over width and column over heigh; GetCellView is indexed in that same order.
         for (int row = 0; row < width; row++)
@@ -203,9 +203,9 @@ public abstract class BasePartLogic
     public static List<MatchGame.CellView> CalculateSuperCells()
     {
         List<MatchGame.CellView> superCells = new List<MatchGame.CellView>();
-        int width;
-        int heigh;
-        MatchGame.GameControllerBase.GameFieldController.GetLevelDimensions(out width, out heigh);
+        int width = 0;
+        int heigh = 0;
+        MatchGame.GameControllerBase.GameFieldController.GetLevelDimensions(ref width, ref heigh);
 
         for (int row = 0; row < width; row++)
         {

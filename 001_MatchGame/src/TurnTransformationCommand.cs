@@ -81,9 +81,9 @@ public class TurnTransformationCommand : MatchGame.BaseCommand
     /// </summary>
     public MatchGame.CellView FindCellToPlaceSuperCell()
     {
-        int width;
-        int heigh;
-        MatchGame.GameControllerBase.GameFieldController.GetLevelDimensions(out width, out heigh);
+        int width = 0;
+        int heigh = 0;
+        MatchGame.GameControllerBase.GameFieldController.GetLevelDimensions(ref width, ref heigh);
         int row = 0;
         int column = 0;
         int index = 0;

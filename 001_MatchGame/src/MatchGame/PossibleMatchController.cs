@@ -70,11 +70,11 @@ namespace MatchGame
         {
             InitDictionary();
             
-            int rows;
-            int cols;
+            int rows = 0;
+            int cols = 0;
 
             GameFieldController fieldController = GameControllerBase.GameFieldController;
-            fieldController.GetLevelDimensions(out rows, out cols);
+            fieldController.GetLevelDimensions(ref rows, ref cols);
 
             for (int row = 0; row < rows; row++)
             {
@@ -200,11 +200,11 @@ namespace MatchGame
             PossibleMatch match = null;
             PossibleMatch returnMatch = null;
 
-            int rows;
-            int cols;
+            int rows = 0;
+            int cols = 0;
 
             GameFieldController fieldController = GameControllerBase.GameFieldController;
-            fieldController.GetLevelDimensions(out rows, out cols);
+            fieldController.GetLevelDimensions(ref rows, ref cols);
 
             var count = 0;
 
