@@ -17,7 +17,7 @@ public class ActivateStartBonusLogic : BasePartLogic
     protected override void OnPlay(System.Action onPlayCompleted = null)
     {
         // The flags are read when the phase plays, not when the object is constructed.
-        MatchGame.GameControllerBase.IntroductoryBonusesController.GetBonusses(out m_firstBonusActive, out m_secondBonusActive, out m_thirdBonusActive);
+        MatchGame.GameControllerBase.IntroductoryBonusesController.GetBonusses(ref m_firstBonusActive, ref m_secondBonusActive, ref m_thirdBonusActive);
 
         List<SuperCellParams> superCellsToCreate = new List<SuperCellParams>();
         List<MatchGame.CellView> execCells = new List<MatchGame.CellView>();
