@@ -966,7 +966,7 @@ namespace Game.Windows.UnityGui
 			}
 		}
 
-		public float GetHUDPosition(GameObject hud, bool hidePos)
+		public float GetHUDPosition(GameObject hud, bool hidePos = false)
 		{
 			// Elements never registered return 0 for both positions.
 			if (!_hudPos.ContainsKey(hud.name))
