@@ -90,7 +90,7 @@ namespace Map
 		/// Returns null for an unknown name or a level past the end of the cost list; index values
 		/// are positions in Costs.
 		/// </summary>
-		public Cost GetCost(string name, int level, bool isDestr)
+		public Cost GetCost(string name, int level, bool isDestr = false)
 		{
 			Description description;
 			if (!Descrs.TryGetValue(name, out description))
