@@ -199,7 +199,7 @@ namespace Map
         /// Tweens to the given grey over 0.7 seconds without touching colliders, so
         /// DarkenFromTemporaryLighten can return it.
         /// </summary>
-        public void TemporaryLighten(float colorComponentValue)
+        public void TemporaryLighten(float colorComponentValue = 1f)
         {
             foreach (tk2dBaseSprite sprite in sprites)
             {

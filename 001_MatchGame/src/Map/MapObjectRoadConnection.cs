@@ -191,7 +191,7 @@ namespace Map
 				}
 			}
 		}
-		public void TemporaryLighten(float colorComponentValue)
+		public void TemporaryLighten(float colorComponentValue = 1f)
 		{
 			if (sprite != null)
 			{

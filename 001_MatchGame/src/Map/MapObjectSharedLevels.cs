@@ -53,7 +53,7 @@ namespace Map
 				}
 			}
 		}
-		public void TemporaryLighten(float colorComponentValue)
+		public void TemporaryLighten(float colorComponentValue = 1f)
 		{
 			foreach (var sprite in sprites)
 			{
