@@ -110,7 +110,7 @@ namespace Quests
             return GetValue("built");
         }
 
-        public void AddBuiltCount(int count)
+        public void AddBuiltCount(int count = 1)
         {
             UnityEngine.Debug.Log("AddBuiltCount");
 
@@ -139,7 +139,7 @@ namespace Quests
             return GetValue("buildingsUpgrate");
         }
 
-        public void AddBuildingsUpgradedCount(int count)
+        public void AddBuildingsUpgradedCount(int count = 1)
         {
             AddValue("buildingsUpgrate", count);
 
