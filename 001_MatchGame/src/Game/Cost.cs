@@ -132,7 +132,7 @@ namespace Game
         /// The base price plus the bonus from the first entry whose countBuildings equals
         /// buildingsCount exactly; with no match the base price is returned.
         /// </summary>
-        public int GetCoinsCost(int buildingsCount)
+        public int GetCoinsCost(int buildingsCount = 1)
         {
             int coins = Currency.Cost.Val;
 
