@@ -60,7 +60,7 @@ namespace Map.Store
 		/// Blocks the HUD until the trade finishes or the window is closed; the ads panel shows
 		/// only if an ad is ready now.
 		/// </summary>
-		public void SetUpNoGameCurrencyEvent(int dustAmount, int coinsAmount, WindowAnimationController windowToReturn)
+		public void SetUpNoGameCurrencyEvent(int dustAmount, int coinsAmount, WindowAnimationController windowToReturn = null)
 		{
 			AdsRewardsSettings();
 			AdsController.Instance.SetAnalyticsStart(Analytics.CityEventCategory.BuyNoDustWindow.ToString(), AdsController.Instance.IsReady());
