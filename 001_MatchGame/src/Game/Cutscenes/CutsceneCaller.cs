@@ -10,7 +10,7 @@ namespace Game.Cutscenes
 		/// </summary>
 		public static Action Prizecomplete;
 
-		public static void Run(string id, Action callback)
+		public static void Run(string id, Action callback = null)
 		{
 			// Only "s01", "s02" and "s03" pick a fixed cutscene. Any other id, including null, is
 			// treated as a building id.
