@@ -5,7 +5,7 @@ using MatchGame;
 
 public class FallElementsCommand : BaseCommand
 {
-  public FallElementsCommand(bool isNeedRunTasks) : base(isNeedRunTasks) {}
+  public FallElementsCommand(bool isNeedRunTasks = true) : base(isNeedRunTasks) {}
 
   public override void Play(Action onComplete = null)
   {

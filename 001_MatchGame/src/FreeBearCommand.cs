@@ -5,7 +5,7 @@ using MatchGame;
 public class FreeBearCommand : BaseCommand
 {
   private Action m_onActionIsHaveFreeBears;
-  public FreeBearCommand(bool isNeedRunTasks):base(isNeedRunTasks){}
+  public FreeBearCommand(bool isNeedRunTasks = true):base(isNeedRunTasks){}
 
   /// <summary>
   /// If bears were freed, their tasks play before the command finishes.

@@ -6,7 +6,7 @@ public class SwapStarWithColorCommand : BaseCommand
   private readonly CellView            m_starCellView;
   private readonly GameElementColor.Color m_color;
 
-  public SwapStarWithColorCommand(CellView starCellView, GameElementColor.Color color, bool isNeedRunTasks):
+  public SwapStarWithColorCommand(CellView starCellView, GameElementColor.Color color, bool isNeedRunTasks = true):
       base(isNeedRunTasks)
   {
     if(starCellView == null)

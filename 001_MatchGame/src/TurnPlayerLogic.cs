@@ -122,8 +122,8 @@ public class TurnPlayerLogic : BasePartLogic
         if (foundMatch != null)
         {
             TurnState = State.DeleteElements;
-            GameControllerBase.TouchController.CreateWaitTouchesAroundCells(foundMatch.PattenrMatchResult.MatchedCells);
-            LogicCommands.Enqueue(new DeleteElementsCommand(foundMatch.PattenrMatchResult.MatchedCells));
+            GameControllerBase.TouchController.CreateWaitTouchesAroundCells(foundMatch.PattenrMatchResult.MatchedCells, TouchController.TouchType.TouchByColor6);
+            LogicCommands.Enqueue(new DeleteElementsCommand(foundMatch.PattenrMatchResult.MatchedCells, false, false));
             // Passes false so the super activation does not run tasks while the delete commands
             // are still queued.
             ActivateSuperCellInSwap(false);

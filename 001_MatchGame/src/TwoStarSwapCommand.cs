@@ -6,7 +6,7 @@ public class TwoStarSwapCommand : MatchGame.BaseCommand
     private MatchGame.CellView m_from;
     private MatchGame.CellView m_to;
 
-	public TwoStarSwapCommand(MatchGame.CellView from, MatchGame.CellView to,bool isNeedRunTasks) : base(isNeedRunTasks)
+	public TwoStarSwapCommand(MatchGame.CellView from, MatchGame.CellView to,bool isNeedRunTasks = true) : base(isNeedRunTasks)
 	{
         m_from = from;
         m_to = to;
