@@ -81,7 +81,7 @@ public class TestAdapter
             OnActivateAdditionalStepsBonusAction(firstBonusActive, secondBonusActive);
     }
 
-    public static void OnActivateStartBonus(bool[] bonuses)
+    public static void OnActivateStartBonus(params bool[] bonuses)
     {
         if(OnActivateStartBonusAction != null)
             OnActivateStartBonusAction(bonuses);

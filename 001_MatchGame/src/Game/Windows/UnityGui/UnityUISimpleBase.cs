@@ -137,7 +137,7 @@ namespace Game.Windows.UnityGui
 			}
 		}
 
-		public static void SetActiveButtons(bool isActive, UnityUISimpleBase[] unityUiSimple)
+		public static void SetActiveButtons(bool isActive, params UnityUISimpleBase[] unityUiSimple)
 		{
 			UnityUISimpleBase[] array = unityUiSimple;
 			foreach (UnityUISimpleBase unityUISimpleBase in array)
