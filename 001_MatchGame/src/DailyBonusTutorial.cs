@@ -7,7 +7,7 @@ public class DailyBonusTutorial: Tutorials.Base
 
     protected override IEnumerator Run()
     {
-        DailyController.Instance.Init(preload: true);
+        DailyController.Instance.Init(isTutorial: true);
 
         // The dialog is shown only while the reward cannot be taken, as the condition reads; when
         // CanToTakeReward is true the tutorial ends without any step.

@@ -131,7 +131,7 @@ public class PuzzleWindowUGUI : MonoBehaviour, IHelpTitleParams
 		// The HUD is blocked and this window hidden before the camera starts moving toward the dig
 		// site.
 		Map.Map.Instance.m_HUD.ForceBlockHud = true;
-		DialogsManager.GetWindowFSMUnityUI("PuzzleWindow").Hide(throwTask: true);
+		DialogsManager.GetWindowFSMUnityUI("PuzzleWindow").Hide();
 		Load(CompleteDig);
 	}
 

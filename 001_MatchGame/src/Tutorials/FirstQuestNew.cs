@@ -83,7 +83,7 @@ namespace Tutorials
 				if (questBuilding != null)
 				{
 					questBuilding.SetPopupQuestLayer(Map.Minions.SpecialCitizensController.Instance.LayersController.GetLayerForQuestPopup());
-					questBuilding.PrepareQuestTouchActivation(() => { }, skipAnimation: false, doneLevelsCount: currentQuest.DoneLevelsCount, questLevelsCount: currentQuest.Levels.Count);
+					questBuilding.PrepareQuestTouchActivation(() => { }, isQuestComplete: false, doneLevels: currentQuest.DoneLevelsCount, totalLevels: currentQuest.Levels.Count);
 				}
 			}
 

@@ -169,7 +169,7 @@ namespace Map.UnityGui
 			var map = Singleton<Map>.Instance;
 			// The pan runs from OnEndHideWindow, so the window's hide animation must finish before
 			// the camera moves.
-			m_CharacterLocationDesireInfoWindowAC.Hide(dimBackground: false, destroy: true);
+			m_CharacterLocationDesireInfoWindowAC.Hide();
 
 			// Lock screen. mapPanZoom.ZoomTo() will unlock it at the end.
 			TouchLocker.Lock();
