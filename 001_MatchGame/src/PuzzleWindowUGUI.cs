@@ -161,7 +161,7 @@ public class PuzzleWindowUGUI : MonoBehaviour, IHelpTitleParams
             .Init(puzzle.Reward,
                 ChestController.ChestColor.Gold,
                 PuzzleReward,
-                showCloseButtonOnly: true);
+                isDig: true);
 
 
         DialogsManager.GetWindowFSMUnityUI("ChestReward").Show();
