@@ -56,6 +56,8 @@ public class GameElementSand : GameElementBase
     {
         return ElementType.Sand;
     }
+    // The view decides and carries out the kill (see its TryKill).
+    public override bool TryKill() => false;
 
     public override bool CanDropDown()
     {

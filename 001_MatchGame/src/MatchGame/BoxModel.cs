@@ -149,6 +149,8 @@ namespace MatchGame
         {
             return ElementType.Box;
         }
+        // The view decides and carries out the kill (see its TryKill).
+        public override bool TryKill() => false;
 
         /// <summary>
         /// Возможность выполнения действия с движением вниз

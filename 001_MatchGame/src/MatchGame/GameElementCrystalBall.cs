@@ -29,6 +29,8 @@ namespace MatchGame
         {
             return ElementType.CrystalBall;
         }
+        // The view decides and carries out the kill (see its TryKill).
+        public override bool TryKill() => false;
         public override bool CanDropDown()
         {
             return true;

@@ -48,6 +48,8 @@ namespace MatchGame
         {
             return ElementType.Diamond;
         }
+        // The view decides and carries out the kill (see its TryKill).
+        public override bool TryKill() => false;
         public override bool CanDropDown()
         {
             return false;

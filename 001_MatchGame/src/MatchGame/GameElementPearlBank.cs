@@ -33,6 +33,8 @@ namespace MatchGame
         {
             return ElementType.PearlBank;
         }
+        // The view decides and carries out the kill (see its TryKill).
+        public override bool TryKill() => false;
 
         public override bool CanDropDown()
         {
