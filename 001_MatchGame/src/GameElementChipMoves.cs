@@ -103,6 +103,14 @@ public class GameElementChipMoves : GameElementBase
         return result;
     }
 
+    // Swaps via a bonus like an ordinary colour piece (GameElementColor.CanSwapWithViaBonus).
+    public override bool CanSwapWithViaBonus(GameElementBase other)
+    {
+        ElementType type = other.GetElementType();
+        return type == ElementType.Color6 || type == ElementType.Stone || type == ElementType.MultilevelStone || type == ElementType.Super ||
+               type == ElementType.StarBonus || type == ElementType.ChipMoves || type == ElementType.Flower || type == ElementType.Box;
+    }
+
     public override bool CanUseInTeleport()
     {
         return true;
