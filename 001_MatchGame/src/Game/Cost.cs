@@ -186,7 +186,7 @@ namespace Game
         /// </summary>
         public bool TryBuy()
         {
-            return (Currency.Cost.Val <= (Currency.Type == CurrencyType.Regular ? State.current.GameCurrency.Val : State.current.PremiumCurrency.Val));
+            return (Currency.Cost.Val <= (Currency.Type == CurrencyType.Game ? State.current.GameCurrency.Val : State.current.PremiumCurrency.Val));
         }
 
         /// <summary>
@@ -195,7 +195,7 @@ namespace Game
         /// </summary>
         public int GetDeficit()
         {
-            int balance = (Currency.Type == CurrencyType.Regular ? State.current.GameCurrency.Val : State.current.PremiumCurrency.Val);
+            int balance = (Currency.Type == CurrencyType.Game ? State.current.GameCurrency.Val : State.current.PremiumCurrency.Val);
             return Currency.Cost.Val - balance;
         }
 
@@ -252,7 +252,7 @@ namespace Game
 
             if (price > 0)
             {
-                if (Currency.Type == CurrencyType.Regular)
+                if (Currency.Type == CurrencyType.Game)
                 {
                     if (State.current.GameCurrency.Val >= price)
                     {
