@@ -141,7 +141,7 @@ namespace Game.Windows.UnityGui
             Show(title, description, "okey", callback, false, null, true);
         }
 
-        public static void Show(string titleTerm, string descriptionTerm, string buttonTerm, Action callback, bool showExitButton, Action closeCallback, bool showFade)
+        public static void Show(string titleTerm, string descriptionTerm, string buttonTerm, Action callback, bool showExitButton, Action closeCallback, bool showFade = true)
         {
             if (m_window == null)
             {
