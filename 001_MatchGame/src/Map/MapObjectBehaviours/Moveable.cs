@@ -149,7 +149,7 @@ namespace Map.MapObjectBehaviours
             {
                 Tween.Move(t, .1f, 0).ToY(0).Start();
                 t.localPosition = new Vector3(t.localPosition.x, t.localPosition.y,
-                    mapObject.IsGround() ? 0 : 0);
+                    mapObject.isGroundObject ? 0 : 0);
             });
 
             var dropScaleUpPar = 0.05f;
@@ -301,7 +301,7 @@ namespace Map.MapObjectBehaviours
                     {
                         Tween.Move(t, .1f, 0).ToY(0).Start();
                         t.localPosition = new Vector3(t.localPosition.x, t.localPosition.y,
-                            mapObject.IsGround() ? 0 : 0);
+                            mapObject.isGroundObject ? 0 : 0);
                     });
                 })
                 .Start();
