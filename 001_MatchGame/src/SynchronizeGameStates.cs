@@ -19,7 +19,7 @@ public class SynchronizeGameStates
   {
     Map.Map.Instance.m_HUD.StartCoroutine(SynchronizeGameStates.WaitCloseAllDialogsAndWindows((Action) (() =>
     {
-      Map.Map.Instance.m_HUD.SwitchHUDButtons(false, (Action) null);
+      Map.Map.Instance.m_HUD.SwitchHUDButtons(false, null);
       ReplaceProfileWindow.ShowWindow(State.current.Level, socialGameState.level, (Action) (() =>
       {
         Map.Map.Instance.m_HUD.ForceBlockHud = false;

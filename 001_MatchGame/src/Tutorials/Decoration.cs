@@ -96,7 +96,7 @@ namespace Tutorials
 
 
                     tutorial.arrow.Highlight(decorationsButtonImage, TutorialArrow.Side.Top, 0, 30);
-                    map.m_HUD.SwitchHUDButtons(false, decorationsButtonImage);
+                    map.m_HUD.SwitchHUDButtons(false, new[] { decorationsButtonImage });
 
                     decorationsWindow = DialogsManager.GetWindowReference<DecorationsWindow>("DecorShopWindow");
                     // Item 0 is hidden so that item 1 is the only choice; Complete shows item 0
