@@ -521,7 +521,7 @@ namespace Game.Social
                 // and no choice is shown.
                 if (socialState == null)
                 {
-                    Singleton<ServerIO>.Instance.ServerSocialController.TryConnectToSocial(SocialService.CurrentSocial.SocialType, SocialService.CurrentSocial.UserId, (Action)null);
+                    Singleton<ServerIO>.Instance.ServerSocialController.TryConnectToSocial(SocialService.CurrentSocial.SocialType, SocialService.CurrentSocial.UserId, null);
                     SynchronizeGameStates.SetUserName(SocialService.CurrentSocial.SocialType);
                     Tutorial.Trigger(Tutorial.Signal.NameEntered);
                     if (OnShowWindow != null)
