@@ -122,7 +122,7 @@ namespace Map.UnityGui
                 // one.
                 int mapObjectLevel = _building.upgrade.Upgrading() ? _building.GetNextLevel().level : _building.currentLevel.level;
                 m_mapObjectIcon = MapObjectIcon.CreateIconDublicate(_building, mapObjectLevel, Icon);
-                MapObjectIcon.Resize(m_mapObjectIcon, _background, 2.0f);
+                MapObjectIcon.Resize(m_mapObjectIcon, _background, 2.0f, 0f);
 
                 ShowSpeedUpStuff(_building.upgrade.Upgrading());
             }
