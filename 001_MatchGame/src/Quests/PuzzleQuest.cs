@@ -374,19 +374,19 @@ namespace Quests
 
             // Get returns the default when the key is missing, so older data without camera or
             // dialog entries loads without error.
-            var startCamHt = (Hashtable) ht.Get("startCamPos", null);
+            var startCamHt = (Hashtable) ht.Get<Hashtable>("startCamPos", null);
             if (startCamHt != null)
             {
                 m_DialogStartCameraPosition.FromHashtable(startCamHt);
             }
 
-            var dialogHt = (Hashtable) ht.Get("startDialog", null);
+            var dialogHt = (Hashtable) ht.Get<Hashtable>("startDialog", null);
             if (dialogHt != null)
             {
                 m_startDialog.FromHashtable(dialogHt);
             }
 
-            var finishHt = (Hashtable) ht.Get("finishDialog", null);
+            var finishHt = (Hashtable) ht.Get<Hashtable>("finishDialog", null);
             if (finishHt != null)
             {
                 m_finishDialog.FromHashtable(finishHt);
