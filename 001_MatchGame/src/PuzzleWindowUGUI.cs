@@ -77,7 +77,7 @@ public class PuzzleWindowUGUI : MonoBehaviour, IHelpTitleParams
 
         // With no open quest and an unclaimed "puzzlereward" prize, the counter shows one piece
         // fewer. For example, 5 of 5 collected shows as "4" and "/5" until the reward is taken.
-        if ((_questsManager.CurrentQuest == null) || (_questsManager.CurrentQuest != null && _questsManager.CurrentQuest.State == PuzzleState.Closed))
+        if ((_questsManager.CurrentQuest == null) || (_questsManager.CurrentQuest != null && _questsManager.CurrentQuest.State == QuestState.Finished))
         {
             if (Map.Map.Instance.prizes.prizes.Find(p => p.identifier == "puzzlereward"))
             {
@@ -131,7 +131,7 @@ public class PuzzleWindowUGUI : MonoBehaviour, IHelpTitleParams
 		// The HUD is blocked and this window hidden before the camera starts moving toward the dig
 		// site.
 		Map.Map.Instance.m_HUD.ForceBlockHud = true;
-		DialogsManager.GetWindowFSMUnityUI("PuzzleWindow").Hide(throwTask: true);
+		DialogsManager.GetWindowFSMUnityUI("PuzzleWindow").Hide();
 		Load(CompleteDig);
 	}
 
@@ -161,7 +161,7 @@ public class PuzzleWindowUGUI : MonoBehaviour, IHelpTitleParams
             .Init(puzzle.Reward,
                 ChestController.ChestColor.Gold,
                 PuzzleReward,
-                showCloseButtonOnly: true);
+                isDig: true);
 
 
         DialogsManager.GetWindowFSMUnityUI("ChestReward").Show();

@@ -1018,8 +1018,6 @@ namespace Map
             }
         }
 
-        public bool IsGround() { return isGroundObject; }
-
         /// <summary>
         /// Leaves m_IsDark set, so DarkenFromTemporaryLighten can restore the dark state and
         /// Lighten still works afterwards.

@@ -195,13 +195,11 @@ namespace Map
             }
         }
 
-        public void TemporaryLighten() { TemporaryLighten(1f); }
-
         /// <summary>
         /// Tweens to the given grey over 0.7 seconds without touching colliders, so
         /// DarkenFromTemporaryLighten can return it.
         /// </summary>
-        public void TemporaryLighten(float colorComponentValue)
+        public void TemporaryLighten(float colorComponentValue = 1f)
         {
             foreach (tk2dBaseSprite sprite in sprites)
             {
