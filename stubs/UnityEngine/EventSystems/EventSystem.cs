@@ -66,28 +66,22 @@ namespace UnityEngine.EventSystems
             set { m_pointerEnter = value; if (eventSystem != null) eventSystem.SetHovered(pointerId, value); }
         }
         public GameObject pointerPress { get; set; }
-        public GameObject rawPointerPress { get; set; }
         public GameObject pointerDrag { get; set; }
         public int pointerId { get; set; }
         public Vector2 position { get; set; }
         public Vector2 delta { get; set; }
         public Vector2 pressPosition { get; set; }
         public Vector2 scrollDelta { get; set; }
-        public float clickTime { get; set; }
         public int clickCount { get; set; }
-        public bool eligibleForClick { get; set; }
         public bool dragging { get; set; }
         public bool useDragThreshold { get; set; } = true;
         public InputButton button { get; set; }
-        public bool IsPointerMoving() { return delta.sqrMagnitude > 0f; }
     }
 
     public class EventSystem : UIBehaviour
     {
         static readonly List<EventSystem> s_systems = new List<EventSystem>();
         [SerializeField] GameObject m_serializedFirstSelected;
-        [SerializeField] bool m_serializedSendNavigationEvents = true;
-        [SerializeField] int m_serializedDragThreshold = 10;
         GameObject m_selected;
         bool m_selecting;
         readonly Dictionary<int, GameObject> m_hovered = new Dictionary<int, GameObject>();
@@ -102,8 +96,6 @@ namespace UnityEngine.EventSystems
         public GameObject firstSelectedGameObject { get { return m_serializedFirstSelected; } set { m_serializedFirstSelected = value; } }
         public GameObject currentSelectedGameObject { get { return m_selected; } }
         public bool alreadySelecting { get { return m_selecting; } }
-        public bool sendNavigationEvents { get { return m_serializedSendNavigationEvents; } set { m_serializedSendNavigationEvents = value; } }
-        public int pixelDragThreshold { get { return m_serializedDragThreshold; } set { m_serializedDragThreshold = value; } }
 
         public void SetSelectedGameObject(GameObject selected) { SetSelectedGameObject(selected, new BaseEventData(this)); }
         public void SetSelectedGameObject(GameObject selected, BaseEventData pointer)
@@ -134,14 +126,9 @@ namespace UnityEngine.EventSystems
 
         protected override void OnEnable() { if (!s_systems.Contains(this)) s_systems.Add(this); }
         protected override void OnDisable() { s_systems.Remove(this); }
-        public override string ToString() { return "<b>Selected:</b>" + currentSelectedGameObject; }
     }
 
-    public abstract class BaseRaycaster : UIBehaviour
-    {
-        public virtual int sortOrderPriority { get { return int.MinValue; } }
-        public virtual int renderOrderPriority { get { return int.MinValue; } }
-    }
+    public abstract class BaseRaycaster : UIBehaviour { }
 
     public static class ExecuteEvents
     {

@@ -38,9 +38,6 @@ namespace UnityEngine.UI
         public Canvas canvas { get { return GetComponentInParent<Canvas>(); } }
 
         public virtual void SetNativeSize() { }
-        public virtual void SetAllDirty() { }
-        public virtual void SetVerticesDirty() { }
-        public virtual void SetLayoutDirty() { }
 
         public virtual void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale)
         {
@@ -84,30 +81,17 @@ namespace UnityEngine.UI
     public class Image : MaskableGraphic, ICanvasRaycastFilter
     {
         public enum Type { Simple, Sliced, Tiled, Filled }
-        public enum FillMethod { Horizontal, Vertical, Radial90, Radial180, Radial360 }
 
         [SerializeField] Sprite m_serializedSprite;
         [SerializeField] Type m_serializedType = Type.Simple;
-        [SerializeField] bool m_serializedPreserveAspect;
-        [SerializeField] bool m_serializedFillCenter = true;
-        [SerializeField] FillMethod m_serializedFillMethod = FillMethod.Radial360;
         [SerializeField] float m_serializedFillAmount = 1f;
-        [SerializeField] bool m_serializedFillClockwise = true;
-        [SerializeField] int m_serializedFillOrigin;
-        [SerializeField] float m_serializedAlphaHitTestMinimumThreshold;
         Sprite m_overrideSprite;
 
         public Sprite sprite { get { return m_serializedSprite; } set { m_serializedSprite = value; } }
         // Reads back the sprite in use: the override when one is set, else the sprite.
         public Sprite overrideSprite { get { return m_overrideSprite != null ? m_overrideSprite : m_serializedSprite; } set { m_overrideSprite = value; } }
         public Type type { get { return m_serializedType; } set { m_serializedType = value; } }
-        public bool preserveAspect { get { return m_serializedPreserveAspect; } set { m_serializedPreserveAspect = value; } }
-        public bool fillCenter { get { return m_serializedFillCenter; } set { m_serializedFillCenter = value; } }
-        public FillMethod fillMethod { get { return m_serializedFillMethod; } set { m_serializedFillMethod = value; } }
         public float fillAmount { get { return m_serializedFillAmount; } set { m_serializedFillAmount = Mathf.Clamp01(value); } }
-        public bool fillClockwise { get { return m_serializedFillClockwise; } set { m_serializedFillClockwise = value; } }
-        public int fillOrigin { get { return m_serializedFillOrigin; } set { m_serializedFillOrigin = value; } }
-        public float alphaHitTestMinimumThreshold { get { return m_serializedAlphaHitTestMinimumThreshold; } set { m_serializedAlphaHitTestMinimumThreshold = value; } }
         public override Texture mainTexture { get { Sprite s = overrideSprite; return s != null ? s.texture : null; } }
 
         // Canvas units per sprite pixel, from the sprite's and the canvas's pixels-per-unit.
@@ -155,19 +139,12 @@ namespace UnityEngine.UI
     public class Text : MaskableGraphic
     {
         [SerializeField] string m_serializedText = "";
-        [SerializeField] Font m_serializedFont;
         [SerializeField] int m_serializedFontSize = 14;
         [SerializeField] bool m_serializedRichText = true;
-        [SerializeField] float m_serializedLineSpacing = 1f;
-        [SerializeField] bool m_serializedBestFit;
 
         // Null is kept as the empty string.
         public virtual string text { get { return m_serializedText; } set { m_serializedText = value ?? ""; } }
-        public Font font { get { return m_serializedFont; } set { m_serializedFont = value; } }
         public int fontSize { get { return m_serializedFontSize; } set { m_serializedFontSize = value; } }
         public bool supportRichText { get { return m_serializedRichText; } set { m_serializedRichText = value; } }
-        public float lineSpacing { get { return m_serializedLineSpacing; } set { m_serializedLineSpacing = value; } }
-        public bool resizeTextForBestFit { get { return m_serializedBestFit; } set { m_serializedBestFit = value; } }
-        public override Texture mainTexture { get { return null; } }
     }
 }

@@ -12,7 +12,6 @@ namespace UnityEngine.UI
         [SerializeField] float m_serializedMinWidth = -1f, m_serializedMinHeight = -1f;
         [SerializeField] float m_serializedPreferredWidth = -1f, m_serializedPreferredHeight = -1f;
         [SerializeField] float m_serializedFlexibleWidth = -1f, m_serializedFlexibleHeight = -1f;
-        [SerializeField] int m_serializedLayoutPriority = 1;
 
         public virtual bool ignoreLayout { get { return m_serializedIgnoreLayout; } set { m_serializedIgnoreLayout = value; } }
         public virtual float minWidth { get { return m_serializedMinWidth; } set { m_serializedMinWidth = value; } }
@@ -21,27 +20,19 @@ namespace UnityEngine.UI
         public virtual float preferredHeight { get { return m_serializedPreferredHeight; } set { m_serializedPreferredHeight = value; } }
         public virtual float flexibleWidth { get { return m_serializedFlexibleWidth; } set { m_serializedFlexibleWidth = value; } }
         public virtual float flexibleHeight { get { return m_serializedFlexibleHeight; } set { m_serializedFlexibleHeight = value; } }
-        public virtual int layoutPriority { get { return m_serializedLayoutPriority; } set { m_serializedLayoutPriority = value; } }
     }
 
     [RequireComponent(typeof(RectTransform))]
-    public abstract class LayoutGroup : UIBehaviour
-    {
-        [SerializeField] TextAnchor m_serializedChildAlignment = TextAnchor.UpperLeft;
-        public TextAnchor childAlignment { get { return m_serializedChildAlignment; } set { m_serializedChildAlignment = value; } }
-    }
+    public abstract class LayoutGroup : UIBehaviour { }
 
     public abstract class HorizontalOrVerticalLayoutGroup : LayoutGroup
     {
         [SerializeField] float m_serializedSpacing;
         [SerializeField] bool m_serializedChildForceExpandWidth = true, m_serializedChildForceExpandHeight = true;
-        [SerializeField] bool m_serializedChildControlWidth = true, m_serializedChildControlHeight = true;
 
         public float spacing { get { return m_serializedSpacing; } set { m_serializedSpacing = value; } }
         public bool childForceExpandWidth { get { return m_serializedChildForceExpandWidth; } set { m_serializedChildForceExpandWidth = value; } }
         public bool childForceExpandHeight { get { return m_serializedChildForceExpandHeight; } set { m_serializedChildForceExpandHeight = value; } }
-        public bool childControlWidth { get { return m_serializedChildControlWidth; } set { m_serializedChildControlWidth = value; } }
-        public bool childControlHeight { get { return m_serializedChildControlHeight; } set { m_serializedChildControlHeight = value; } }
     }
 
     public class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
@@ -49,19 +40,13 @@ namespace UnityEngine.UI
 
     public class GridLayoutGroup : LayoutGroup
     {
-        public enum Corner { UpperLeft = 0, UpperRight = 1, LowerLeft = 2, LowerRight = 3 }
-        public enum Axis { Horizontal = 0, Vertical = 1 }
         public enum Constraint { Flexible = 0, FixedColumnCount = 1, FixedRowCount = 2 }
 
-        [SerializeField] Corner m_serializedStartCorner = Corner.UpperLeft;
-        [SerializeField] Axis m_serializedStartAxis = Axis.Horizontal;
         [SerializeField] Vector2 m_serializedCellSize = new Vector2(100f, 100f);
         [SerializeField] Vector2 m_serializedSpacing = Vector2.zero;
         [SerializeField] Constraint m_serializedConstraint = Constraint.Flexible;
         [SerializeField] int m_serializedConstraintCount = 2;
 
-        public Corner startCorner { get { return m_serializedStartCorner; } set { m_serializedStartCorner = value; } }
-        public Axis startAxis { get { return m_serializedStartAxis; } set { m_serializedStartAxis = value; } }
         public Vector2 cellSize { get { return m_serializedCellSize; } set { m_serializedCellSize = value; } }
         public Vector2 spacing { get { return m_serializedSpacing; } set { m_serializedSpacing = value; } }
         public Constraint constraint { get { return m_serializedConstraint; } set { m_serializedConstraint = value; } }
@@ -241,7 +226,6 @@ namespace UnityEngine.UI
     {
         [SerializeField] bool m_serializedShowMaskGraphic = true;
         public bool showMaskGraphic { get { return m_serializedShowMaskGraphic; } set { m_serializedShowMaskGraphic = value; } }
-        public virtual bool MaskEnabled() { return IsActive() && GetComponent<Graphic>() != null; }
     }
 
     public abstract class BaseMeshEffect : UIBehaviour
@@ -253,17 +237,10 @@ namespace UnityEngine.UI
     {
         [SerializeField] Color m_serializedEffectColor = new Color(0f, 0f, 0f, 0.5f);
         [SerializeField] Vector2 m_serializedEffectDistance = new Vector2(1f, -1f);
-        [SerializeField] bool m_serializedUseGraphicAlpha = true;
 
         public Color effectColor { get { return m_serializedEffectColor; } set { m_serializedEffectColor = value; } }
         public Vector2 effectDistance { get { return m_serializedEffectDistance; } set { m_serializedEffectDistance = value; } }
-        public bool useGraphicAlpha { get { return m_serializedUseGraphicAlpha; } set { m_serializedUseGraphicAlpha = value; } }
     }
 
     public class Outline : Shadow { }
-}
-
-namespace UnityEngine
-{
-    public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
 }

@@ -44,9 +44,6 @@ namespace UnityEngine.UI
         [SerializeField] Graphic m_serializedTargetGraphic;
         bool m_pointerInside, m_pointerDown, m_selected;
 
-        public static Selectable[] allSelectablesArray { get { return s_selectables.ToArray(); } }
-        public static int allSelectableCount { get { return s_selectables.Count; } }
-
         public bool interactable
         {
             get { return m_serializedInteractable; }
@@ -274,15 +271,7 @@ namespace UnityEngine.UI
             }
         }
 
-        public bool AnyTogglesOn() { return m_toggles.Any(t => t.isOn); }
         public IEnumerable<Toggle> ActiveToggles() { return m_toggles.Where(t => t.isOn).ToArray(); }
-        public void SetAllTogglesOff(bool sendCallback = true)
-        {
-            bool keep = m_serializedAllowSwitchOff;
-            m_serializedAllowSwitchOff = true;
-            try { foreach (Toggle t in m_toggles.ToArray()) { if (sendCallback) t.isOn = false; else t.SetIsOnWithoutNotify(false); } }
-            finally { m_serializedAllowSwitchOff = keep; }
-        }
     }
 
     [RequireComponent(typeof(RectTransform))]
@@ -415,15 +404,12 @@ namespace UnityEngine.UI
 
     public class InputField : Selectable, IPointerClickHandler, ISubmitHandler
     {
-        public enum ContentType { Standard, Autocorrected, IntegerNumber, DecimalNumber, Alphanumeric, Name, EmailAddress, Password, Pin, Custom }
         [Serializable] public class SubmitEvent : UnityEvent<string> { }
         [Serializable] public class OnChangeEvent : UnityEvent<string> { }
 
         [SerializeField] Text m_serializedTextComponent;
         [SerializeField] Graphic m_serializedPlaceholder;
-        [SerializeField] ContentType m_serializedContentType = ContentType.Standard;
         [SerializeField] int m_serializedCharacterLimit;
-        [SerializeField] bool m_serializedReadOnly;
         [SerializeField] string m_serializedText = "";
         [SerializeField] SubmitEvent m_serializedOnEndEdit = new SubmitEvent();
         [SerializeField] OnChangeEvent m_serializedOnValueChanged = new OnChangeEvent();
@@ -431,8 +417,6 @@ namespace UnityEngine.UI
 
         public Text textComponent { get { return m_serializedTextComponent; } set { m_serializedTextComponent = value; ShowText(); } }
         public Graphic placeholder { get { return m_serializedPlaceholder; } set { m_serializedPlaceholder = value; ShowText(); } }
-        public ContentType contentType { get { return m_serializedContentType; } set { m_serializedContentType = value; } }
-        public bool readOnly { get { return m_serializedReadOnly; } set { m_serializedReadOnly = value; } }
         public bool isFocused { get { return m_focused; } }
         public SubmitEvent onEndEdit { get { return m_serializedOnEndEdit; } set { m_serializedOnEndEdit = value; } }
         public OnChangeEvent onValueChanged { get { return m_serializedOnValueChanged; } set { m_serializedOnValueChanged = value; } }
@@ -459,7 +443,7 @@ namespace UnityEngine.UI
 
         void ShowText()
         {
-            if (m_serializedTextComponent != null) m_serializedTextComponent.text = m_serializedContentType == ContentType.Password || m_serializedContentType == ContentType.Pin ? new string('*', m_serializedText.Length) : m_serializedText;
+            if (m_serializedTextComponent != null) m_serializedTextComponent.text = m_serializedText;
             if (m_serializedPlaceholder != null) m_serializedPlaceholder.enabled = m_serializedText.Length == 0;
         }
 
