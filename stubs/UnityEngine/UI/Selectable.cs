@@ -364,18 +364,13 @@ namespace UnityEngine.UI
     [RequireComponent(typeof(RectTransform))]
     public class Scrollbar : Selectable
     {
-        public enum Direction { LeftToRight, RightToLeft, BottomToTop, TopToBottom }
         [Serializable] public class ScrollEvent : UnityEvent<float> { }
 
-        [SerializeField] RectTransform m_serializedHandleRect;
-        [SerializeField] Direction m_serializedDirection = Direction.LeftToRight;
         [SerializeField] float m_serializedValue;
         [SerializeField] float m_serializedSize = 0.2f;
         [SerializeField] int m_serializedNumberOfSteps;
         [SerializeField] ScrollEvent m_serializedOnValueChanged = new ScrollEvent();
 
-        public RectTransform handleRect { get { return m_serializedHandleRect; } set { m_serializedHandleRect = value; } }
-        public Direction direction { get { return m_serializedDirection; } set { m_serializedDirection = value; } }
         public float size { get { return m_serializedSize; } set { m_serializedSize = Mathf.Clamp01(value); } }
         public int numberOfSteps { get { return m_serializedNumberOfSteps; } set { m_serializedNumberOfSteps = value; Set(m_serializedValue, true); } }
         public ScrollEvent onValueChanged { get { return m_serializedOnValueChanged; } set { m_serializedOnValueChanged = value; } }
