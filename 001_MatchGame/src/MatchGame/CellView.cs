@@ -4,8 +4,6 @@ using DG.Tweening;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using static MatchGame.CarpetViewCutPositionMaker;
-using static Source.Scripts.GameFieldSupportSystem.GameFieldCatcherSupportSystem;
 
 namespace MatchGame
 {
