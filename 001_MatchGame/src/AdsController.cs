@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using Stores;
 
 /// <summary>
 /// Rewarded-ad bonus whose progress counter lives in PlayerPrefs under "currentAds"; the time

@@ -10,8 +10,6 @@ using I2.Loc;
 using MatchGame;
 using Quests;
 using Tutorials;
-using Tutorials.Types;
-using uGui.Localization;
 using Object = UnityEngine.Object;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,6 +1,4 @@
-using object_pooling;
 using UnityEngine;
-using UnityEngine.Analytics;
 using UnityEngine.UI;
 
 public class DailyBonusItem : MonoBehaviour

@@ -2,15 +2,12 @@ using UnityEngine;
 using System.Collections;
 using System;
 using System.Collections.Generic;
-using Map.MissionsDialog;
 using Map.Daily;
 using Map.Minions;
 using Game;
 using Quests;
 using Game.Windows.UnityGui;
 using Map;
-using Map._Campaign;
-using Map.Config;
 
 /// <summary>
 /// Daily login bonus. The stored state is the day index, a taken flag and the last-visit time as

@@ -1,7 +1,7 @@
 using Game.Windows.UnityGui;
 using Map.Daily;
 using Map.Prizes;
-using Map.Store.Coins;
+using static Map.Store.Coins;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

@@ -1,4 +1,4 @@
-using MatchGame.GameObjectsFactory;
+using static MatchGame.GameObjectsFactory;
 
 public class FenceModel
 {

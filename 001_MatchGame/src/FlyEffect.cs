@@ -1,6 +1,5 @@
 using DG.Tweening;
 using GameServices;
-using LazyTweening;
 using System;
 using System.CodeDom;
 using System.Linq;

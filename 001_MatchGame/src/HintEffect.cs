@@ -1,5 +1,4 @@
 using DG.Tweening;
-using LazyTweening;
 using System;
 using System.Linq;
 using UnityEngine;

@@ -1,11 +1,10 @@
 using Game.Windows.UnityGui;
 using Map.Store;
-using Map.Store.Coins;
+using static Map.Store.Coins;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Purchasing;
-using UnityEngine.Purchasing.Extension;
 using UnityEngine.Purchasing.Security;
 
 /// <summary>

@@ -1,7 +1,7 @@
 using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;
-using Map.Store.Coins;
+using static Map.Store.Coins;
 using Map.Store;
 
 public class IAPSideInfoUnityUI : MonoBehaviour

@@ -3,7 +3,7 @@ using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;
 using Server;
-using Server.ServerModels;
+using static Server.ServerModels;
 using I2.Loc;
 using Quests;
 using Game.Windows.UnityGui;

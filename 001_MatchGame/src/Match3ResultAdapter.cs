@@ -1,12 +1,7 @@
 using System;
-using Game.Core;
 using MatchGame;
 using System.Collections.Generic;
 using System.Linq;
-using Game.Core.Services;
-using Game.Services;
-using Game.Services.BalanceAB;
-using Game.Services.Stat;
 using Quests;
 using UnityEngine;
 

@@ -5,7 +5,7 @@ using DG.Tweening;
 using Game;
 using Map;
 using Quests;
-using Map.MapPanZoom;
+using static Map.MapPanZoom;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.SceneManagement;

@@ -1,7 +1,5 @@
 using Map;
-using Modules.General;
 using Quests;
-using Stores;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -2,7 +2,6 @@ using System.Collections;
 using JetBrains.Annotations;
 using Map;
 using Quests;
-using Rewards;
 using Standard_Assets.Utils;
 using UnityEngine;
 using UnityEngine.UI;

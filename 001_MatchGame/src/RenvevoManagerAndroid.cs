@@ -1,4 +1,4 @@
-using Map.Store.Coins;
+using static Map.Store.Coins;
 using System;
 using System.Collections;
 using System.Collections.Generic;

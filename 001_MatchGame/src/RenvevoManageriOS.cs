@@ -6,7 +6,7 @@ using AOT;
 using Newtonsoft.Json.Linq;
 using UnityEngine.Purchasing;
 using Map.Store;
-using Map.Store.Coins;
+using static Map.Store.Coins;
 using LitJson;
 
 public class RenvevoManageriOS : MonoBehaviour

@@ -7,13 +7,13 @@ using System.Collections.Generic;
 using UnityEngine.Networking;
 using Game.Windows.UnityGui.Currency;
 using Game.Windows.UnityGui;
-using Map.Store.Coins;
+using static Map.Store.Coins;
 using LitJson;
 using System.Security.Cryptography;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Server;
-using Server.ServerModels;
+using static Server.ServerModels;
 public class ResourceLoadHelper : MonoBehaviour
 {
 	static ResourceLoadHelper instance = null;

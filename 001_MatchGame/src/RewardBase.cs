@@ -1,9 +1,5 @@
 using Adapters;
-using Boosters;
-using Extensions;
 using Game;
-using Game.Debug;
-using Game.Helpers;
 using Game.Windows.UnityGui;
 using Map;
 using Map.Store;
@@ -13,7 +9,6 @@ using Server;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using TutorialSystem;
 using UnityEngine;
 
 /// <summary>

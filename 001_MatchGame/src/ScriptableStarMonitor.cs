@@ -1,6 +1,6 @@
 using MatchGame;
 using System.Collections.Generic;
-using MatchGame.GameObjectsFactory;
+using static MatchGame.GameObjectsFactory;
 
 /// <summary>
 /// Builds a tutorial step that points from a free star bonus to an adjacent color6 tile, using

@@ -1,5 +1,4 @@
 using I2.Loc;
-using Modules.Extensions;
 using UnityEngine;
 using UnityEngine.UI;
 

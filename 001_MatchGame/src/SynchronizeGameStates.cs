@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using Game;
 using Game.Social;
-using Game.UI;
 using Game.Windows;
 using Game.Windows.UnityGui;
 using Map;

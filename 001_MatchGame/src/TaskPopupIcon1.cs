@@ -1,7 +1,7 @@
 using System;
 using Game.Windows.UnityGui;
 using Map.Store;
-using Map.Store.Coins;
+using static Map.Store.Coins;
 using UnityEngine;
 
 /// <summary>

@@ -2,7 +2,7 @@ using System.Collections;
 using Game;
 using Game.Windows.UnityGui;
 using Map.Store;
-using Map.Store.Coins;
+using static Map.Store.Coins;
 using Quests;
 using UnityEngine;
 using UnityEngine.Purchasing;

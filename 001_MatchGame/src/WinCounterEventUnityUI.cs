@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Game.Windows.UnityGui;
-using Map.Store.Coins;
+using static Map.Store.Coins;
 using UnityEngine;
 using UnityEngine.UI;
 

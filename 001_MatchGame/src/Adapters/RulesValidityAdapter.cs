@@ -1,12 +1,9 @@
 using System;
 
-using Constructor.Generators;
 
-using Game.Consolidation;
-using Game.Consolidation.Versions;
 
 using MatchGame;
-using MatchGame.GameObjectsFactory;
+using static MatchGame.GameObjectsFactory;
 
 using UnityEngine;
 

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Adapters;
 using Game;
 using MatchGame;
-using MatchGame.Music;
 using UnityEngine;
 
 namespace Adapters

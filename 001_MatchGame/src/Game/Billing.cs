@@ -1,6 +1,5 @@
 using System;
 using SimpleJSON;
-using Stores;
 using UnityEngine;
 
 namespace Game

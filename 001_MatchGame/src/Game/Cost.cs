@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using Map;
 using Game;
-using Common;
 using Quests;
 
 namespace Game

@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.Experimental.UIElements;
 
 namespace Game {
     /// <summary>

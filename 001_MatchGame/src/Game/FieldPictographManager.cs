@@ -1,6 +1,6 @@
 using System.IO;
 using MatchGame;
-using MatchGame.GameObjectsFactory;
+using static MatchGame.GameObjectsFactory;
 using UnityEngine;
 
 namespace Game

@@ -1,6 +1,4 @@
 using System.Collections;
-using Common.Struct;
-using Game.Map.Buildings.TreeOfLife;
 using UnityEngine;
 
 namespace Game
@@ -8,7 +6,6 @@ namespace Game
 	using System;
 	using System.Collections.Generic;
 
-	using Game.Singleton;
 
 	using InternalMessages;
 
@@ -16,7 +13,7 @@ namespace Game
 	using Map.Buildings;
 
 	using Server;
-	using Server.ServerModels;
+	using static Server.ServerModels;
 
 	using Social;
 

@@ -1,8 +1,5 @@
-using Boosters.InstantBooster;
-using DevelopMenu;
 using Map;
 using UnityEngine;
-using UnityEngine.Experimental.UIElements;
 
 namespace Game
 {

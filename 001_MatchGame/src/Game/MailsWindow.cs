@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using I2.Loc;
 using System.Collections.Generic;
-using GameMails;
+using static GameMails;
 
 namespace Game
 {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using Adapters;
-using Common;
 
 namespace Game
 {

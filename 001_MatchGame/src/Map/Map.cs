@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using Game;
-using Game.Analytics;
 using Map.Buildings;
 using Map.Minions;
 using UnityEngine;

@@ -1,6 +1,4 @@
 using System;
-using Holders;
-using LocalizationSystem;
 using UnityEngine;
 
 namespace Map

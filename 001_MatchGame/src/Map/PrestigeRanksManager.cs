@@ -1,5 +1,4 @@
 using Game;
-using Game.LesserServerTime;
 
 using System;
 using System.Collections;
@@ -8,7 +7,6 @@ using System.Linq;
 
 using UnityEngine;
 
-using Utility;
 
 namespace Map
 {

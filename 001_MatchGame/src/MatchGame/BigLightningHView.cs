@@ -1,4 +1,3 @@
-using HoudiniEngine.Match3;
 
 
 namespace MatchGame

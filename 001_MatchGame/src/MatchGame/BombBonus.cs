@@ -1,5 +1,4 @@
 using GameObjectsFactory;
-using HoudiniEngine.Match3;
 using UnityEngine;
 
 

@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
-using TutorialActivityModel = BonusActivityModel;
-using BonusType = BonusController.BonusType;
+using TutorialActivityModel = MatchGame.BonusActivityModel;
+using BonusType = MatchGame.BonusController.BonusType;
 using DG.Tweening;
 
 namespace MatchGame

@@ -1,7 +1,5 @@
 using System;
 using DG.Tweening;
-using Events;
-using Game.Common;
 
 namespace MatchGame
 {

@@ -1,5 +1,4 @@
 using DG.Tweening;
-using Modules.General;
 using UnityEngine;
 
 namespace MatchGame

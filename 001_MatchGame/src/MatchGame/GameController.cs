@@ -1,12 +1,8 @@
 using System;
 using System.Collections;
 using Adapters;
-using CatCore;
 using DG.Tweening;
-using Game.Skin;
 using MatchGame;
-using RateRequest;
-using RotaryHeart.Lib.SerializableDictionary;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Object = UnityEngine.Object;

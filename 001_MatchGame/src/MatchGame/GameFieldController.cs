@@ -4,7 +4,7 @@ namespace MatchGame
     using System.Collections.Generic;
     using System.IO;
     using Adapters;
-    using Rand;
+    using static Rand;
     using UnityEngine;
 
     /// <summary>

@@ -1,6 +1,6 @@
 using System;
 using System.IO;
-using MatchGame.Adapters;
+using Adapters;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;

@@ -1,4 +1,3 @@
-using Match3.Model.Utility;
 using UnityEngine;
 
 namespace MatchGame

@@ -1,4 +1,3 @@
-using MatchGame.ResultPanel;
 
 namespace MatchGame
 {

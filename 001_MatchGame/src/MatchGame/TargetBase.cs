@@ -1,5 +1,5 @@
 using System;
-using MatchGame.Adapters;
+using Adapters;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,4 +1,3 @@
-using ConstValues;
 using System;
 using System.Collections;
 using UnityEngine;

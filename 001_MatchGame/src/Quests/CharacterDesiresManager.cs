@@ -1,10 +1,8 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using DialogueLines;
 using Map.Minions;
 using Game.Windows.UnityGui;
-using Game.Decorations;
 using Map;
 
 namespace Quests

@@ -6,7 +6,6 @@ using UnityEngine;
 using System.Collections;
 using Map.Minions;
 using Map.Prizes;
-using UnityEngine.Assertions;
 
 namespace Quests
 {

@@ -2,7 +2,6 @@ namespace Quests
 {
     using System;
     using System.Collections.Generic;
-    using App.Tutorials;
 
     /// <summary>
     /// Moves desires through their states: OnTimer (waiting), Queued, Active, Satisfied, Rewarded.

@@ -1,6 +1,5 @@
 using System.Collections;
 using Game.Windows;
-using Game.Windows.Windows;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using System.IO.Compression;
-using Boomlagoon.JSON;
 using UnityEngine.Networking;
 
 namespace Server

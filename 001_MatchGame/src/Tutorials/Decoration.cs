@@ -6,7 +6,6 @@ using Map.Minions;
 using Quests;
 using Map;
 using DG.Tweening;
-using Metrica;
 
 namespace Tutorials
 {

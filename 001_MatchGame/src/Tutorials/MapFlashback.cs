@@ -1,7 +1,7 @@
 using Game;
 using Game.Windows.UnityGui;
 using Map;
-using Map.MapPanZoom;
+using static Map.MapPanZoom;
 using Map.Minions;
 using Quests;
 using System.Collections;

@@ -2,7 +2,7 @@ using System.Collections;
 using Game;
 using Game.Windows.UnityGui;
 using Quests;
-using Map.MapPanZoom;
+using static Map.MapPanZoom;
 using UnityEngine;
 
 namespace Tutorials

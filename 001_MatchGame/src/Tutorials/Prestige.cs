@@ -1,4 +1,3 @@
-using DarkTonic.MasterAudio;
 using Map;
 using Map.Minions;
 using UnityEngine;
@@ -6,15 +5,12 @@ using System.Collections;
 using System;
 using Game.Windows.UnityGui;
 using TMPro;
-using Tween;
+using static Tween;
 using UnityEngine.Purchasing;
 using UnityEngine.UI;
 using Game;
-using Game.Quests;
 using Quests;
 using Map.Prizes;
-using Map.Prizes.Windows;
-using Sounds;
 
 
 

@@ -1,7 +1,7 @@
 using Game;
 using Game.Windows.UnityGui;
 using Map;
-using Map.MapPanZoom;
+using static Map.MapPanZoom;
 using Quests;
 using System.Collections;
 using UnityEngine;

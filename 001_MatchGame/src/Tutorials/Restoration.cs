@@ -1,16 +1,11 @@
-using DarkTonic.MasterAudio;
 using Game;
-using Game.Quests;
 using Game.Windows.UnityGui;
 using Map;
-using Stores;
-using Tween;
+using static Tween;
 using UnityEngine;
-using Sounds;
 using Tutorials;
 using System.Collections;
 using UnityEngine.UI;
-using Sounds.SoundTracks;
 using Map.Minions;
 using Quests;
 

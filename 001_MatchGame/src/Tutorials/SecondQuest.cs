@@ -1,5 +1,5 @@
 using Map;
-using Map.MapPanZoom;
+using static Map.MapPanZoom;
 using Map.Minions;
 using Quests;
 using System;

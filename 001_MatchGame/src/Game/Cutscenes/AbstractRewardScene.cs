@@ -3,7 +3,6 @@ using System.Collections;
 using DG.Tweening;
 using Map;
 using Quests;
-using Minetor.Animations.FSM;
 using UnityEngine;
 
 namespace Game.Cutscenes

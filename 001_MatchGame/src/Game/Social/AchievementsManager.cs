@@ -1,7 +1,5 @@
-using Game.Managers;
 using UnityEngine;
 using UnityEngine.UI;
-using Stores;
 using Game.Windows.UnityGui.Achievements;
 
 namespace Game.Social

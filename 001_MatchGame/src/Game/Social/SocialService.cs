@@ -1,5 +1,5 @@
 using Server;
-using Server.ServerModels;
+using static Server.ServerModels;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -2,7 +2,6 @@ using UnityEngine;
 
 
 using Game;
-using Game.Connection;
 
 namespace Map.Buildings
 {

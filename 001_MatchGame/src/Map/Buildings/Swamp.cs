@@ -2,7 +2,6 @@ using UnityEngine;
 using Map.Buildings;
 using Map;
 using Game;
-using Persons;
 
 namespace Map.Buildings
 {

@@ -4,7 +4,6 @@ using System.Collections;
 
 using System;
 
-using ConstValues;
 using Map;
 
 namespace Map.Buildings

@@ -1,7 +1,6 @@
 using UnityEngine;
 
 using Game;
-using Persons;
 
 namespace Map.Buildings
 {

@@ -3,7 +3,6 @@ using Game;
 using Map.Buildings;
 using Map.Prizes;
 using Quests;
-using Quests.Tasks;
 using UnityEngine;
 
 namespace Map.MapObjectBehaviours

@@ -5,7 +5,7 @@ using Map;
 using Map.Minions;
 using Map.Prizes;
 using Quests;
-using Tween;
+using static Tween;
 using UnityEngine;
 using Object = UnityEngine.Object;
 

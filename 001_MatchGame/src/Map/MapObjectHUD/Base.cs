@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using Core;
 using Game.Windows.UnityGui;
-using Tween;
+using static Tween;
 using UnityEngine;
 using Time = UnityEngine.Time;
 

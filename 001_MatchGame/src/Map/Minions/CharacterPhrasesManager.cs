@@ -2,9 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using I2.Loc;
-using Map.Buildings.Productional;
 using Quests;
-using Minetor.UIEngine;
 
 namespace Map.Minions
 {

@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using Quests;
 using UnityEngine;
-using FarmCore;
 using Game;
 using Game.Windows.UnityGui;
 using I2.Loc;

@@ -1,10 +1,7 @@
 using UnityEngine;
 using System;
 using Quests;
-using Store.Purchase;
 using I2.Loc;
-using tk2dRuntime.TileMap;
-using Map.Levels;
 using Map.Minions;
 
 namespace Map.Minions

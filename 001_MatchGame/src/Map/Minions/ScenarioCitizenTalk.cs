@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using I2.Loc;
 using Game;
-using Map.Levels;
 
 namespace Map.Minions
 {

@@ -10,8 +10,6 @@ using TMPro;
 using UnityEngine;
 using Debug = UnityEngine.Debug;
 using Game.Windows.UnityGui;
-using Game.UnityGui;
-using Game.UnityGui.DecorationWindows;
 
 namespace Map.Minions
 {

@@ -1,10 +1,8 @@
 using Game.Windows.UnityGui;
 using Game.Windows.UnityGui.Currency;
 using Map.Store;
-using Map.Store.Coins;
+using static Map.Store.Coins;
 using Polymer;
-using Props;
-using Store;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections;
-using Game.Debug;
 using Game;
-using Store;
 using Adapters;
 using UnityEngine;
 using UnityEngine.Purchasing;

@@ -7,17 +7,10 @@ using UnityEngine.Purchasing;
 using MatchGame;
 using Quests;
 using Server;
-using Store;
-using Game.States;
 using Map.Store;
 using Adapters;
 using Game;
-using Windows.Tutorials;
-using Game.FSM;
-using TutorialSystem;
-using Debug = Game.Debug;
 using System.Linq;
-using Game.Debug;
 
 namespace Map.Store
 {

@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using Game.Debug;
 using UnityEngine;
 
 namespace Map.Store

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Quests;
-using Tutorial;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -2,7 +2,6 @@ using I2.Loc;
 using Map;
 using UnityEngine;
 using UnityEngine.UI;
-using Utility;
 
 namespace Map.UnityGui
 {

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Game.Currency;
+using static Game.Currency;
 using Game.Cutscenes;
 using Game.Social;
 using I2.Loc;

@@ -1,5 +1,5 @@
 using DG.Tweening;
-using Map.Store.Coins;
+using static Map.Store.Coins;
 using Standard_Assets.Utils;
 using System;
 using System.Collections;

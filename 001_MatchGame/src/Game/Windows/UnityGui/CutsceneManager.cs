@@ -5,7 +5,7 @@ using JetBrains.Annotations;
 using Map;
 using Map.Minions;
 using Quests;
-using Tween;
+using static Tween;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;

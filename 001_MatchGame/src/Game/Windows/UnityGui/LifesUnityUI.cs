@@ -1,6 +1,6 @@
 using System.Collections;
 using Game;
-using Game.Currency;
+using static Game.Currency;
 using Game.Windows;
 using Game.Windows.UnityGui;
 using I2.Loc;

@@ -1,13 +1,10 @@
 using System.Collections.Generic;
-using Analytics;
-using Game.Map;
-using Game.Map.Store;
+using static Analytics;
 using Game.Social;
 using JetBrains.Annotations;
 using MatchGame;
 using Newtonsoft.Json;
-using stats;
-using Tween;
+using static Tween;
 using UnityEngine;
 using UnityEngine.SocialPlatforms;
 using UnityEngine.UI;

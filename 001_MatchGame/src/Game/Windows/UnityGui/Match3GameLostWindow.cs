@@ -2,12 +2,9 @@ using System;
 using Adapters;
 using Game;
 using Game.Social;
-using Helpers;
 using MatchGame;
-using Prime31;
 using UnityEngine;
 using UnityEngine.UI;
-using Utils.MiscHelpers;
 using Object = UnityEngine.Object;
 
 namespace Game.Windows.UnityGui

@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Game;
-using Game.Wallet;
 using MatchGame;
-using Sounds;
 using UnityEngine;
 using UnityEngine.UI;
 using Object = UnityEngine.Object;

@@ -4,7 +4,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using System;
 using Game.Social;
-using Scripts;
 
 namespace Game.Windows.UnityGui
 {

@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using System;
 using I2.Loc;
-using Scripts;
 
 namespace Game.Windows.UnityGui
 {

@@ -3,7 +3,7 @@ using System;
 using UnityEngine;
 using UnityEngine.UI;
 using Map;
-using Game.Currency;
+using static Game.Currency;
 
 namespace Game.Windows.UnityGui
 {

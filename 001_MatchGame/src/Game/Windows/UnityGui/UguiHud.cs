@@ -1,13 +1,9 @@
-using Game.Tutorial;
-using Game1.Sound;
 using GameServices;
 using Map;
 using Map.Prizes;
-using Map.Settings;
 using Map.Store;
-using Map.Store.Coins;
+using static Map.Store.Coins;
 using Quests;
-using Quests.Puzzle2;
 using System;
 using System.Collections;
 using System.Collections.Generic;

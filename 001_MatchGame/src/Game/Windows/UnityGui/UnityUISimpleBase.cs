@@ -3,7 +3,6 @@ namespace Game.Windows.UnityGui
 	using I2.Loc;
 	using Map;
 	using Map.Minions;
-	using Map.Windows;
 	using System;
 	using System.Collections;
 	using UnityEngine;

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Map.Store.Coins;
+using static Map.Store.Coins;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Purchasing;

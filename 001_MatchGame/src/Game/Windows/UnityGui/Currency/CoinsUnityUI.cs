@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using UnityEngine;
 using Quests;
-using Analytics = Adapters.AnalyticsAdapter;
 
 namespace Game.Windows.UnityGui.Currency
 {

@@ -1,8 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
-using Map.Store.Coins;
+using static Map.Store.Coins;
 using Newtonsoft.Json;
-using Store;
 using UnityEngine;
 using UnityEngine.UI;
 

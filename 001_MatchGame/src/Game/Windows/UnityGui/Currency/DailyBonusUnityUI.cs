@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using Map.Store.Coins;
+using static Map.Store.Coins;
 using Newtonsoft.Json;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,4 +1,4 @@
-using Map.Store.Coins;
+using static Map.Store.Coins;
 using MatchGame;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,5 +1,4 @@
-using Map.Hud;
-using Map.Store.GameCurrency;
+using static Map.Store.GameCurrency;
 using UnityEngine;
 using System.Collections;
 using Quests;
