@@ -93,7 +93,7 @@ public class Console : Singleton<Console>
         // The commands object is recreated along with the console, so command state is kept only
         // until the next reload.
         m_Commands = new ConsoleCommands();
-        GameObject console = Instantiate(Resources.Load<GameObject>("Prefabs/Console"));
+        GameObject console = Instantiate(UnityEngine.Resources.Load<GameObject>("Prefabs/Console"));
         RectTransform newConsole = console.GetComponent<RectTransform>();
         newConsole.SetParent(parent);
         newConsole.localScale = Vector3.one;

@@ -30,7 +30,7 @@ public class ConsoleCommands {
 		// Player must be synchronized and not an alien for energy to refill; infinite energy is
 		// switched off on every call regardless.
 		if (State.current != null && State.current.Synchronized && !State.player.isAlien) {
-			State.current.energyState.ChangeEnergy(GameConfig.MaxLifeCount, false);
+			State.current.energyState.ChangeEnergy(Game.GameConfig.MaxLifeCount, false);
 		}
 		// Runs even when the check above fails, so State.current must already be non-null here.
 		State.current.energyState.OffEnergyInfinity();

@@ -7,7 +7,7 @@ using static Server.ServerModels;
 
 public class LeaderboardFriendsTab : MonoBehaviour
 {
-    public TimeInterval timeInterval;
+    public Server.ServerModels.TimeInterval timeInterval;
     public bool friendsOnly;
     [SerializeField]
     private GameObject m_Splitter;

@@ -28,7 +28,7 @@ public class LeaderboardPrestigeTab : MonoBehaviour
 
     public const int m_PlayerPositionContext = 2;
 
-    public TimeInterval timeInterval;
+    public Server.ServerModels.TimeInterval timeInterval;
 
     private bool loading = false;
     private bool _isBoardLoaded;

@@ -68,7 +68,7 @@ namespace Game
 
         protected virtual string TryGetFromResources()
         {
-            TextAsset asset = Resources.Load<TextAsset>(GetName());
+            TextAsset asset = UnityEngine.Resources.Load<TextAsset>(GetName());
             if (asset == null)
                 return string.Empty;
 

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using Map;
 using Game;
 using Quests;
+using static Game.Currency;
 
 namespace Game
 {

@@ -117,14 +117,14 @@ namespace Game
             var spriteEventCharacterIcon = ResourceLoadHelper.GetInstance().GetRenvevoRes("event_decorate_" + _showEventModel.EventId);
             if (spriteEventCharacterIcon == null)
             {
-                spriteEventCharacterIcon = Resources.Load<Sprite>("RenvevoRes/event_decorate_default");
+                spriteEventCharacterIcon = UnityEngine.Resources.Load<Sprite>("RenvevoRes/event_decorate_default");
             }
             _characterImage.sprite = spriteEventCharacterIcon;
 
             var eventCharacterIcon = ResourceLoadHelper.GetInstance().GetRenvevoRes("event_bg_" + _showEventModel.EventId);
             if (eventCharacterIcon == null)
             {
-                eventCharacterIcon = Resources.Load<Sprite>("RenvevoRes/event_bg_default");
+                eventCharacterIcon = UnityEngine.Resources.Load<Sprite>("RenvevoRes/event_bg_default");
             }
             _bgImage.sprite = eventCharacterIcon;
 

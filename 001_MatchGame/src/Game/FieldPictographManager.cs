@@ -96,7 +96,7 @@ namespace Game
 				return File.ReadAllText(persistentLevelPath);
 			}
 			var resourceLevelPath = string.Format("Match3Levels/{0}", levelName);
-			var textAsset = Resources.Load(resourceLevelPath) as TextAsset;
+			var textAsset = UnityEngine.Resources.Load(resourceLevelPath) as TextAsset;
 			return textAsset != null ? textAsset.text : string.Empty;
 		}
 

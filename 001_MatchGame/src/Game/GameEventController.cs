@@ -192,7 +192,7 @@ namespace Game
 				var spr = ResourceLoadHelper.GetInstance().GetRenvevoRes("event_icon_" + currEvent.EventId);
 				if (spr == null)
 				{
-					spr = Resources.Load<Sprite>("RenvevoRes/event_icon_default");
+					spr = UnityEngine.Resources.Load<Sprite>("RenvevoRes/event_icon_default");
 				}
 
 				// Needs an EventCounter on the prefab; eventTimer is used here even if the null

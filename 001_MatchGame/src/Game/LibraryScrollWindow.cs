@@ -60,12 +60,12 @@ namespace Game
 					item = Instantiate(m_LeftCharacterItemPrefab, m_Content);
 					// The sprite is looked up by the character name under a Resources "Characters"
 					// folder; a missing file gives a null sprite, not an error.
-					Sprite itemCharacterImage = Resources.Load<Sprite>("Characters/" + description.m_CharacterName.ToString());
+					Sprite itemCharacterImage = UnityEngine.Resources.Load<Sprite>("Characters/" + description.m_CharacterName.ToString());
 					item.SetItem(itemCharacterImage, description.m_StoryText);
 					break;
 				case LibraryStoriesManager.LibraryStoryCharacterSide.Right:
 					item = Instantiate(m_RightCharacterItemPrefab, m_Content);
-					Sprite itemCharacterImage2 = Resources.Load<Sprite>("Characters/" + description.m_CharacterName.ToString());
+					Sprite itemCharacterImage2 = UnityEngine.Resources.Load<Sprite>("Characters/" + description.m_CharacterName.ToString());
 					item.SetItem(itemCharacterImage2, description.m_StoryText);
 					break;
 				default:

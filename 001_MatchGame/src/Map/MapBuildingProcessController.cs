@@ -78,7 +78,7 @@ namespace Map
                 int cost = level.cost.GetCoinsCost(Mathf.Max(0, count - 1));
                 if (cost > 0)
                 {
-                    if (level.cost.Currency.Type == CurrencyType.Game)
+                    if (level.cost.Currency.Type == Game.Currency.CurrencyType.Game)
                     {
                         Game.State.current.GameCurrency -= cost;
                     }

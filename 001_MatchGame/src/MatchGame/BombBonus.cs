@@ -1,4 +1,4 @@
-using GameObjectsFactory;
+using static MatchGame.GameObjectsFactory;
 using UnityEngine;
 
 

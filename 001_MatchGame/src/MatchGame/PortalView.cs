@@ -1,5 +1,5 @@
 using System;
-using GameObjectsFactory;
+using static MatchGame.GameObjectsFactory;
 
 using UnityEngine;
 using UnityEngine.UI;

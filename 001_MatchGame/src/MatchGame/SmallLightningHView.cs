@@ -1,7 +1,7 @@
 using DG.Tweening;
 using UnityEngine;
 using UnityEngine.UI;
-using GameObjectsFactory;
+using static MatchGame.GameObjectsFactory;
 
 namespace MatchGame
 {

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Adapters;
 using DG.Tweening;
-using GameObjectsFactory;
+using static MatchGame.GameObjectsFactory;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.Playables;

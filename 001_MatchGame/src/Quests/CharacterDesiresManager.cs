@@ -298,7 +298,7 @@ namespace Quests
 					m_WaitingDesires.Add(desire);
 					desire.ProceedTimer();
 				}
-				else if (usedDesire.m_State == CharacterDesire.CharacterDesireState.Rewarded && !Game.State.current.isAlien && usedDesire.m_RewardType == CharacterDesire.Reward.Prestige)
+				else if (usedDesire.m_State == CharacterDesire.CharacterDesireState.Rewarded && !Game.State.current.isAlien && usedDesire.m_RewardType == CharacterDesireDescription.DesireRewardType.Prestige)
 				{
 					Game.State.current.Prestige += usedDesire.m_RewardAmount;
 				}

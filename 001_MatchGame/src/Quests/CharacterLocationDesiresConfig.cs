@@ -140,7 +140,7 @@ namespace Quests
 
             if(string.IsNullOrEmpty(json))
             {
-                TextAsset text = Resources.Load<TextAsset>(m_Path);
+                TextAsset text = UnityEngine.Resources.Load<TextAsset>(m_Path);
                 // When every source is empty, the old list stays as it is, because LoadString is
                 // never called.
                 if(text == null)

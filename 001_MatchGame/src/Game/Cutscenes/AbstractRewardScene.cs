@@ -69,28 +69,28 @@ namespace Game.Cutscenes
                 // Each prefab is loaded once and cached in a static field, so later upgrades skip
                 // Resources.Load.
                 if (_effectOneToOne == null) {
-                    _effectOneToOne = Resources.Load<GameObject>("decoration_upgrade_effect_1x1");
+                    _effectOneToOne = UnityEngine.Resources.Load<GameObject>("decoration_upgrade_effect_1x1");
                 }
 
                 var effect = UnityEngine.Object.Instantiate(_effectOneToOne, targetCellWorldPosition, Quaternion.identity);
                 effect.SetActive(true);
             } else if (size <= 4) {
                 if (_effectTwoToTwo == null) {
-                    _effectTwoToTwo = Resources.Load<GameObject>("decoration_upgrade_effect_2x2");
+                    _effectTwoToTwo = UnityEngine.Resources.Load<GameObject>("decoration_upgrade_effect_2x2");
                 }
 
                 var effect = UnityEngine.Object.Instantiate(_effectTwoToTwo, targetCellWorldPosition, Quaternion.identity);
                 effect.SetActive(true);
             } else if (size <= 9) {
                 if (_effectThreeToThree == null) {
-                    _effectThreeToThree = Resources.Load<GameObject>("decoration_upgrade_effect_3x3");
+                    _effectThreeToThree = UnityEngine.Resources.Load<GameObject>("decoration_upgrade_effect_3x3");
                 }
 
                 var effect = UnityEngine.Object.Instantiate(_effectThreeToThree, targetCellWorldPosition, Quaternion.identity);
                 effect.SetActive(true);
             } else {
                 if (_effectFourToFour == null) {
-                    _effectFourToFour = Resources.Load<GameObject>("decoration_upgrade_effect_4x4");
+                    _effectFourToFour = UnityEngine.Resources.Load<GameObject>("decoration_upgrade_effect_4x4");
                 }
 
                 var effect = UnityEngine.Object.Instantiate(_effectFourToFour, targetCellWorldPosition, Quaternion.identity);

@@ -63,7 +63,7 @@ namespace Game.Cutscenes
 			// the uGUI canvas.
 			if (_effect == null)
 			{
-				Animator buildupgradeEffectPrefab = Resources.Load<Animator>("build_upgrade_effect");
+				Animator buildupgradeEffectPrefab = UnityEngine.Resources.Load<Animator>("build_upgrade_effect");
 				_effect = UnityEngine.Object.Instantiate((UnityEngine.Object)buildupgradeEffectPrefab, map.m_uGuiCanvas.transform) as Animator;
 			}
 			_effect.gameObject.SetActive(true);
@@ -97,7 +97,7 @@ namespace Game.Cutscenes
 			// building.
 			if (_decorBuildPopup == null)
 			{
-				PopupBuildDecoration decorBuildPopupPrefab = Resources.Load<PopupBuildDecoration>("Decoration_grab");
+				PopupBuildDecoration decorBuildPopupPrefab = UnityEngine.Resources.Load<PopupBuildDecoration>("Decoration_grab");
 				_decorBuildPopup = (UnityEngine.Object.Instantiate((UnityEngine.Object)decorBuildPopupPrefab) as PopupBuildDecoration);
 			}
 			Transform targetParent = _decorBuildPopup.transform;
@@ -137,7 +137,7 @@ namespace Game.Cutscenes
 			Map.Map map = Singleton<Map.Map>.Instance;
 			if (_effect == null)
 			{
-				Animator buildupgradeEffectPrefab = Resources.Load<Animator>("build_upgrade_effect");
+				Animator buildupgradeEffectPrefab = UnityEngine.Resources.Load<Animator>("build_upgrade_effect");
 				_effect = UnityEngine.Object.Instantiate((UnityEngine.Object)buildupgradeEffectPrefab, map.m_uGuiCanvas.transform) as Animator;
 			}
 			_effect.gameObject.SetActive(true);
@@ -493,7 +493,7 @@ namespace Game.Cutscenes
 		private static IEnumerator FadeOldAndPlaceNewDecoration(List<MapObject> buildingPrefab, List<MapObject> buildingToReplace)
 		{
 			Map.Map map = Singleton<Map.Map>.Instance;
-			GameObject _prefab = Resources.Load<GameObject>("decoration_upgrade_effect_2x2_mass");
+			GameObject _prefab = UnityEngine.Resources.Load<GameObject>("decoration_upgrade_effect_2x2_mass");
 			TouchLocker.Lock(-1f);
 			// Works from the last pair down to the first, so the per-item delay shrinks toward
 			// zero, e.g. index 10 waits 0.1 seconds. Both lists are indexed together and must be

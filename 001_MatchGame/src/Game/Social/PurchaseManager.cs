@@ -93,9 +93,9 @@ namespace Game.Social
         /// Only premium currency is handled; other types throw. Example: balance 30, cost 50 gives
         /// false, wantage 20, and the balance is unchanged.
         /// </summary>
-        public bool TryBuy(CurrencyType currencyType, int cost, out int wantage)
+        public bool TryBuy(Currency.CurrencyType currencyType, int cost, out int wantage)
         {
-            if (currencyType == CurrencyType.Premium)
+            if (currencyType == Currency.CurrencyType.Premium)
             {
                 var newPlayerPremiumCurrencyAmount = State.player.PremiumCurrency.Val - cost;
 

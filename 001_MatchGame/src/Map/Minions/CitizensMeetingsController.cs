@@ -205,7 +205,7 @@ namespace Map.Minions
                 yield return this.ProcessMeetingActions(dialog.m_StartMeetingDescription);
             }
 
-            Puzzle puzzle = Singleton<GameQuestsSingleton>.Instance.QuestsManager.CurrentPuzzle;
+            Quests.Puzzle puzzle = Singleton<GameQuestsSingleton>.Instance.QuestsManager.CurrentPuzzle;
             // Skipping is never offered when there is no current puzzle or the puzzle is loc00.
             bool canSkipDialog = puzzle != null && puzzle.ID != "loc00";
             CutSceneManager cutSceneManager = Singleton<CutSceneManager>.Instance;

@@ -102,7 +102,7 @@ namespace Map.UnityGui
                 m_CoinsPrizeVariant.gameObject.SetActive(true);
                 m_CoinsAmount.text = m_Desire.m_Description.m_RewardAmount.Val.ToString();
             }
-            m_CharacterIcon.sprite = Resources.Load<Sprite>(string.Format("Characters/{0}", m_Desire.m_Description.m_Character.ToString()));
+            m_CharacterIcon.sprite = UnityEngine.Resources.Load<Sprite>(string.Format("Characters/{0}", m_Desire.m_Description.m_Character.ToString()));
             var text = "";
             // A missing phrase translation falls back to the generic "no description" text.
             if (LocalizationManager.TryGetTranslation(m_Desire.m_Description.m_CharacterPhrase, out text))

@@ -297,7 +297,7 @@ namespace uGui.M3
             string image = AdsController.Instance.GetRewardSetting(out count);
 
             // Loads Resources/Prizes/<image>. If the name is not found, the sprite becomes null.
-            _adsRewardIcon.sprite = Resources.Load<Sprite>(string.Format("Prizes/{0}", image));
+            _adsRewardIcon.sprite = UnityEngine.Resources.Load<Sprite>(string.Format("Prizes/{0}", image));
             _adsCount.text = count;
         }
 

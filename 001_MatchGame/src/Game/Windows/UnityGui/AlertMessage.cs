@@ -27,7 +27,7 @@ namespace Game.Windows.UnityGui
 			// The prefab is loaded on first use and cached for later calls.
 			if (m_alertPredab == null)
 			{
-				GameObject pr = Resources.Load<GameObject>("Prefabs/AlertPrefab");
+				GameObject pr = UnityEngine.Resources.Load<GameObject>("Prefabs/AlertPrefab");
 				m_alertPredab = pr.GetComponent<AlertMessage>();
 			}
 			// Если требуется скрыть старые алерты

@@ -50,7 +50,7 @@ namespace Game.Windows.UnityGui
         RewardParams[] rewardParams;
         Dictionary<RewardName, RewardParams> rewardsDict;
 
-        Reward rewards;
+        Map.Store.Coins.Item.Reward rewards;
         bool m_ApplicattionIsQuitting = false;
 
         /// <summary>
@@ -110,7 +110,7 @@ namespace Game.Windows.UnityGui
             SetRewardsStats();
 
             // Show new window
-            WindowFSMUnityUI _window = DialogsManager.GetWindowFSMUnityUI("CommonRewardWindow");
+            WindowAnimationController _window = DialogsManager.GetWindowFSMUnityUI("CommonRewardWindow");
             _window.Show(0.43f);
 
             _animTrigger = AnimTrigger.openChest_prizes_1;

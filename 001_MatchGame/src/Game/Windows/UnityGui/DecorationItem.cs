@@ -256,7 +256,7 @@ namespace Game.Windows.UnityGui {
 
             // Only the icon of the other currency is switched off, and nothing here switches the
             // matching icon back on. buildingLocked means the player cannot afford the item.
-            if (m_descr.Cost.Currency.Type == MoneyType.Game) {
+            if (m_descr.Cost.Currency.Type == Game.Currency.CurrencyType.Game) {
                 m_premiumCurrency.SetActive(false);
                 buildingLocked = (State.player.GameCurrency.Val) < m_descr.Cost.Currency.Cost.Val;
             }

@@ -113,7 +113,7 @@ namespace Game.Windows.UnityGui
             DisabledLoginNicknameButton.SetActive(true);
             AlertSubwindow.SetActive(false);
 
-            sensitiveWords = Resources.Load<TextAsset>("SensitiveWord").text.Split('、');
+            sensitiveWords = UnityEngine.Resources.Load<TextAsset>("SensitiveWord").text.Split('、');
             alertText = _alertWindowCaptionLocalaze.GetComponent<Text>();
         }
 

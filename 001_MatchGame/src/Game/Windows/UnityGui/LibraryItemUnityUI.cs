@@ -111,7 +111,7 @@ namespace Game.Windows.UnityGui
                     throw new System.NullReferenceException("Wrong icon name.");
             }
 
-            m_icon.sprite = Resources.Load<Sprite>(iconPath);
+            m_icon.sprite = UnityEngine.Resources.Load<Sprite>(iconPath);
         }
 
         private void SetupButton(LibraryItem libraryItem)

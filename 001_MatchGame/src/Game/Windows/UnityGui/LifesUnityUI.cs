@@ -74,7 +74,7 @@ namespace Game.Windows.UnityGui
             // on a reused root does not stack copies.
             if (iapSideInfoRoot.transform.childCount == 0)
             {
-                var iapSideInfoUnityUI = (GameObject)Instantiate(Resources.Load("Windows/UUI/IAPSideInfo"));
+                var iapSideInfoUnityUI = (GameObject)Instantiate(UnityEngine.Resources.Load("Windows/UUI/IAPSideInfo"));
                 iapSideInfoUnityUI.transform.parent = iapSideInfoRoot.transform;
                 iapSideInfoUnityUI.transform.localPosition = Vector3.zero;
                 iapSideInfoUnityUI.transform.localScale = Vector3.one;

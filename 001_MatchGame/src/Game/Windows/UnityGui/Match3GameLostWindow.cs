@@ -252,7 +252,7 @@ namespace Game.Windows.UnityGui
         private void BuySteps(bool isRepeating)
         {
             int notEnoughSum;
-            bool canBuy = PurchaseManager.Instance.TryBuy(Currency.CurrencyType.Premium,
+            bool canBuy = PurchaseManager.Instance.TryBuy(Game.Currency.CurrencyType.Premium,
                     m_CurrentAdditionalStepCost * GameConfig.m_additionStepsAmount, out notEnoughSum);
 
             if (!canBuy)
@@ -388,7 +388,7 @@ namespace Game.Windows.UnityGui
             // Instantiates the side-info prefab only if the root is empty, so re-running Awake
             // does not add copies. When the root already has children, iapSidInfo stays unset.
             if(iapSideInfoRoot.transform.childCount == 0) {
-                GameObject go = Object.Instantiate(Resources.Load<GameObject>("Windows/UUI/IAPSideInfo")) as GameObject;
+                GameObject go = Object.Instantiate(UnityEngine.Resources.Load<GameObject>("Windows/UUI/IAPSideInfo")) as GameObject;
                 go.transform.parent = iapSideInfoRoot.transform;
                 go.transform.localPosition = Vector3.zero;
                 go.transform.localScale = Vector3.one;

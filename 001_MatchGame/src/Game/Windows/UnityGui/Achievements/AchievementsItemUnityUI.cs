@@ -42,7 +42,7 @@ namespace Game.Windows.UnityGui.Achievements
 
                 if (intLevelValue >= (int) MinLevel && intLevelValue <= (int) MaxLevel)
                 {
-                    var levelUIIcon = Resources.Load<Sprite>(string.Format("{0}/star_color_achiv", AchievemntsResourcesPath));
+                    var levelUIIcon = UnityEngine.Resources.Load<Sprite>(string.Format("{0}/star_color_achiv", AchievemntsResourcesPath));
                     if (levelUIIcon != null)
                     {
                         // Level value n colours stars 0 to n-1, so Levels needs at least the
@@ -59,7 +59,7 @@ namespace Game.Windows.UnityGui.Achievements
 
                     // Value 2 loads win_achiv_002. Only single-digit values give this three-digit
                     // name.
-                    var achievementIcon = Resources.Load<Sprite>(string.Format("{0}/win_achiv_00{1}", AchievemntsResourcesPath, intLevelValue));
+                    var achievementIcon = UnityEngine.Resources.Load<Sprite>(string.Format("{0}/win_achiv_00{1}", AchievemntsResourcesPath, intLevelValue));
                     if (achievementIcon != null)
                     {
                         Icon.sprite = achievementIcon;

@@ -312,13 +312,13 @@ namespace Game.Windows.UnityGui.Currency
                 {
                     case SocialType.Facebook:
                         Title.text = LocalizationManager.GetTermTranslation("crystal_pack_fb");
-                        Icon.sprite = Resources.Load<Sprite>("WindowsUnityGUI/Sprites/ContentItems/Store/store_coins_fb");
-                        LikeIcon.sprite = Resources.Load<Sprite>("WindowsUnityGUI/Sprites/ContentItems/Store/store_like_fb");
+                        Icon.sprite = UnityEngine.Resources.Load<Sprite>("WindowsUnityGUI/Sprites/ContentItems/Store/store_coins_fb");
+                        LikeIcon.sprite = UnityEngine.Resources.Load<Sprite>("WindowsUnityGUI/Sprites/ContentItems/Store/store_like_fb");
                         break;
                     case SocialType.OkSocial:
                         Title.text = LocalizationManager.GetTermTranslation("crystal_pack_ok");
-                        Icon.sprite = Resources.Load<Sprite>("WindowsUnityGUI/Sprites/ContentItems/Store/store_coins_ok");
-                        LikeIcon.sprite = Resources.Load<Sprite>("WindowsUnityGUI/Sprites/ContentItems/Store/store_like_ok");
+                        Icon.sprite = UnityEngine.Resources.Load<Sprite>("WindowsUnityGUI/Sprites/ContentItems/Store/store_coins_ok");
+                        LikeIcon.sprite = UnityEngine.Resources.Load<Sprite>("WindowsUnityGUI/Sprites/ContentItems/Store/store_like_ok");
                         break;
                 }
             }

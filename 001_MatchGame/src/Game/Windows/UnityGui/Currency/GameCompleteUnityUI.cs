@@ -62,7 +62,7 @@ namespace Game.Windows.UnityGui.Currency
 
 			if (winCounterEventRoot.transform.childCount == 0)
 			{
-				GameObject winEventPre = GameObject.Instantiate<GameObject>(Resources.Load<GameObject>("Windows/UUI/WinCounterEvent"));
+				GameObject winEventPre = GameObject.Instantiate<GameObject>(UnityEngine.Resources.Load<GameObject>("Windows/UUI/WinCounterEvent"));
 				winEventPre.transform.parent = winCounterEventRoot.transform;
 				winEventPre.transform.localPosition = Vector3.zero;
 				winEventPre.transform.localScale = Vector3.one;

@@ -54,7 +54,7 @@ namespace Game.Windows.UnityGui.Currency
                 UpdateTitleLanguage();
                 // The sprite is loaded from Resources by the item's spriteName, so an asset with
                 // that name must exist under this folder.
-                Icon.sprite = Resources.Load<Sprite>("WindowsUnityGUI/Sprites/ContentItems/MagicDust/" + value.spriteName);            
+                Icon.sprite = UnityEngine.Resources.Load<Sprite>("WindowsUnityGUI/Sprites/ContentItems/MagicDust/" + value.spriteName);            
                 Amount.text = value.amount.ToString();
                 Cost.text = value.cost.ToString();
             }
