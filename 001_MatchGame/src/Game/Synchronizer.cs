@@ -206,7 +206,7 @@ public class Synchronizer : MonoBehaviour
                 if (this.cloudsTransition == null)
                 {
                     StartCoroutine(WarmUp());
-                    Game.Analytics.SendUserResources(Game.Analytics.CityEventCategory.InitGameState,
+                    Analytics.SendUserResources(Analytics.CityEventCategory.InitGameState,
                                                     State.player.PremiumCurrency.Val,
                                                     State.player.GameCurrency.Val,
                                                     State.player.QuestStars.Val);

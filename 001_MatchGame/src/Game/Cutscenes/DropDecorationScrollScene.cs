@@ -12,13 +12,13 @@ namespace Game.Cutscenes
         /// </summary>
         public static void Run(Quests.BuildingDescription buildingDescription, int scrollAmount, int scrollPositionX, int scrollPositionY, Action callback, Action Prizecomplete)
         {
-            Map.Map instance = Singleton<Map.Map>.Instance;
+            global::Map.Map instance = Singleton<global::Map.Map>.Instance;
             instance.StartCoroutine(SqueezeRewardWindowAndDoMagic(buildingDescription, scrollAmount, scrollPositionX, scrollPositionY, callback, Prizecomplete));
         }
 
         private static IEnumerator SqueezeRewardWindowAndDoMagic(Quests.BuildingDescription buildingDescription, int scrollAmount, int scrollPositionX, int scrollPositionY, Action callback, Action Prizecomplete)
         {
-            var map = Singleton<Map.Map>.Instance;
+            var map = Singleton<global::Map.Map>.Instance;
             UnityEngine.Vector3 vector = map.Cell2WorldPosition(scrollPositionX, scrollPositionY);
             // Z of -2 puts the squeeze target and the dropped prize in front of the map layers at
             // z 0.

@@ -12,13 +12,13 @@ namespace Game.Cutscenes
 		/// </summary>
 		public static void Run(GameLocationsManager.LocationNumber locationId, Action callback, Action Prizecomplete)
 		{
-			Map.Map instance = Singleton<Map.Map>.Instance;
+			global::Map.Map instance = Singleton<global::Map.Map>.Instance;
             instance.StartCoroutine(SqueezeRewardWindowAndDoMagic(locationId, callback, Prizecomplete));
 		}
 
 		private static IEnumerator SqueezeRewardWindowAndDoMagic(GameLocationsManager.LocationNumber locationId, Action callback, Action Prizecomplete)
 		{
-            var map = Singleton<Map.Map>.Instance;
+            var map = Singleton<global::Map.Map>.Instance;
             var locationsManager = GameQuestsSingleton.Instance.GameLocationsManager;
             // The location number is narrowed to a byte, so it must fit in 0..255 to find its
             // darkness part.

@@ -7,7 +7,7 @@ using UnityEngine;
 
 namespace Map.MapObjectBehaviours
 {
-    public class Moveable : Map.MapObjectBehaviours.Base
+    public class Moveable : global::Map.MapObjectBehaviours.Base
     {
         private MapObject _currentObjectPlace;
 

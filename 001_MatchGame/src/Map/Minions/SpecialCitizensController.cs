@@ -215,7 +215,7 @@ namespace Map.Minions
 			MessageBox.Show("attention_title", "location_desire_todo_list_not_completed_text", "all_right", () =>
 			{
 				var window = DialogsManager.GetWindowFSMUnityUI("CharacterLocationDesireInfoWindow");
-				var win = window.GetComponentInChildren<Map.UnityGui.CharacterLocationDesireInformationWindow>(true);
+				var win = window.GetComponentInChildren<global::Map.UnityGui.CharacterLocationDesireInformationWindow>(true);
 				win.SetDesire(m_CharacterLocationDesiresManager.ActiveDesire);
 				window.Show(0.43f);
 				WindowsLocker.Lock(0);
@@ -241,7 +241,7 @@ namespace Map.Minions
 				if (desire.m_Description.m_State == CharacterDesire.CharacterDesireState.Active)
 				{
 					var window = DialogsManager.GetWindowFSMUnityUI("CharacterDesireInfoWindow");
-					var win    = window.GetComponentInChildren<Map.UnityGui.CharacterDesireInformationWindow>(true);
+					var win    = window.GetComponentInChildren<global::Map.UnityGui.CharacterDesireInformationWindow>(true);
 					win.SetDesire(desire);
 					window.Show(0.43f);
 				}

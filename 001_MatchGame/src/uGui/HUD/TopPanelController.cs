@@ -33,13 +33,13 @@ namespace uGui.HUD
 			State = UIPanelSate.Hiding;
 			// Show and Hide make the same call with TopRoot. The target position comes from the
 			// hud's stored positions and IsHudShown.
-			m_Hud.StartCoroutine(m_HudElementSmoothSwitcher.SmoothlySwitchHudElement(this.gameObject, Game.Windows.UnityGui.TutorialArrow.Side.TopRoot, null, () => { State = UIPanelSate.Hide; }));
+			m_Hud.StartCoroutine(m_HudElementSmoothSwitcher.SmoothlySwitchHudElement(this.gameObject, TutorialArrow.Side.TopRoot, null, () => { State = UIPanelSate.Hide; }));
 		}
 
 		public void Show()
         {
 			State = UIPanelSate.Showing;
-			m_Hud.StartCoroutine(m_HudElementSmoothSwitcher.SmoothlySwitchHudElement(this.gameObject, Game.Windows.UnityGui.TutorialArrow.Side.TopRoot, null, () => { State = UIPanelSate.Show; }));
+			m_Hud.StartCoroutine(m_HudElementSmoothSwitcher.SmoothlySwitchHudElement(this.gameObject, TutorialArrow.Side.TopRoot, null, () => { State = UIPanelSate.Show; }));
 		}
 
 		/// <summary>

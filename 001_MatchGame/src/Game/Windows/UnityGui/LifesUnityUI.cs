@@ -243,7 +243,7 @@ namespace Game.Windows.UnityGui
 
         private void InitIAPInfo()
         {
-            iapSidInfo.Init(Game.IAPLinkFileType.HealthWin);
+            iapSidInfo.Init(IAPLinkFileType.HealthWin);
         }
     }
 }

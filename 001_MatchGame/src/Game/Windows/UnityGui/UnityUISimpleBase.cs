@@ -65,9 +65,9 @@ namespace Game.Windows.UnityGui
 			}
 			// A visible tooltip means the delay has already finished, so hide it. Otherwise the
 			// delay is still pending and is stopped before it can show.
-			if (Singleton<Map.Map>.Instance.m_HUD.m_ToolTip.IsVisiable)
+			if (Singleton<global::Map.Map>.Instance.m_HUD.m_ToolTip.IsVisiable)
 			{
-				Singleton<Map.Map>.Instance.m_HUD.m_ToolTip.Hide();
+				Singleton<global::Map.Map>.Instance.m_HUD.m_ToolTip.Hide();
 			}
 			else
 			{
@@ -149,13 +149,13 @@ namespace Game.Windows.UnityGui
 		{
 			// The delay is in whole seconds; the default of 2 waits 2 s.
 			yield return new WaitForSeconds((float)delay);
-			ToolTip toolTip = Singleton<Map.Map>.Instance.m_HUD.m_ToolTip;
+			ToolTip toolTip = Singleton<global::Map.Map>.Instance.m_HUD.m_ToolTip;
 			// The tooltip is parented to this object and shown at local
 			// (m_ToolTipOffsetFromButton, 0, 0).
 			toolTip.transform.SetParent(base.transform);
 			Vector3 toolTipPosition = toolTip.transform.position;
 			toolTipPosition = Vector3.zero;
-			Singleton<Map.Map>.Instance.m_HUD.m_ToolTip.Show(new Vector3(toolTipPosition.x + this.m_ToolTipOffsetFromButton, toolTipPosition.y, toolTipPosition.z), LocalizationManager.GetTermTranslation(this.m_toolTipLocalizationText, true, 0, true, false, null, null));
+			Singleton<global::Map.Map>.Instance.m_HUD.m_ToolTip.Show(new Vector3(toolTipPosition.x + this.m_ToolTipOffsetFromButton, toolTipPosition.y, toolTipPosition.z), LocalizationManager.GetTermTranslation(this.m_toolTipLocalizationText, true, 0, true, false, null, null));
 			yield break;
 		}
 

@@ -83,7 +83,7 @@ namespace Game.Windows.UnityGui.Currency
                 int index = 0;
                 foreach (KeyValuePair<PropType, int> kv in props)
                 {
-                    if(kv.Key == global::PropType.coin)
+                    if(kv.Key == PropType.coin)
                         continue;
 
                     if (index == 0)
@@ -147,17 +147,17 @@ namespace Game.Windows.UnityGui.Currency
                 Dictionary<PropType,int> props = _data.GetAllRewards();
                 propCoin.root.SetActive(false);
                 propDust.root.SetActive(false);
-                if (props.ContainsKey(global::PropType.coin))
+                if (props.ContainsKey(PropType.coin))
                 {
                     propCoin.root.SetActive(true);
-                    propCoin.text.text = props[global::PropType.coin].ToString();
-                    props.Remove(global::PropType.coin);
+                    propCoin.text.text = props[PropType.coin].ToString();
+                    props.Remove(PropType.coin);
                 }
-                if (props.ContainsKey(global::PropType.dust))
+                if (props.ContainsKey(PropType.dust))
                 {
                     propDust.root.SetActive(true);
-                    propDust.text.text = props[global::PropType.dust].ToString();
-                    props.Remove(global::PropType.dust);
+                    propDust.text.text = props[PropType.dust].ToString();
+                    props.Remove(PropType.dust);
                 }
 
                 prop0.root.SetActive(false);
