@@ -240,7 +240,7 @@ public class Synchronizer : MonoBehaviour
         SoundController.Instance.SwitchSoundEnvirounmentToTown();
         if (!State.current.isAlien)
         {
-            Game.Tutorial.Init();
+            Tutorial.Init();
         }
         SocialService.CurrentSocial.Init();
 
@@ -266,7 +266,7 @@ public class Synchronizer : MonoBehaviour
             else if (!State.current.isAlien)
             {
                 RenvevoAdapter.instance.RefreshIAPButtonData();
-                if(!Game.Tutorial.IsTutorialActive())
+                if(!Tutorial.IsTutorialActive())
                 {
                     GameEventController.Instance.Init();
                     RenvevoAdapter.instance.HandlePopupTask();
@@ -401,7 +401,7 @@ public class Synchronizer : MonoBehaviour
     {
         m_startedSynch = true;
         RenvevoAdapter.instance.RefreshIAPButtonData();
-        if (!Game.Tutorial.IsTutorialActive())
+        if (!Tutorial.IsTutorialActive())
         {
             GameEventController.Instance.Init();
             IAPHudButtonController.Instance.Init();

@@ -65,7 +65,7 @@ namespace Quests
       }
       else if (q.State == QuestState.FinalDialog && a != null)
       {
-        Tutorials.Tutorial.Trigger(Tutorials.Tutorial.Signal.QuestFinishDialogStarted);
+        Tutorial.Trigger(Tutorial.Signal.QuestFinishDialogStarted);
         m_SpecialCitizensController.PlayFinishDialog(q, HidePopupQuest, a);
       }
     }

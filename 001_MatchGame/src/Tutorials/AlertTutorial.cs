@@ -42,7 +42,7 @@ namespace Tutorials
 
         IEnumerator WaitForPlayButtonClick()
         {
-            yield return WaitForSignal(Signal.QuestMatchGame);
+            yield return WaitForSignal(Tutorial.Signal.QuestMatchGame);
             tutorial.message.Hide();
             tutorial.arrow.Hide();
             forceHide = true;

@@ -11,6 +11,7 @@ using Map.Prizes;
 
 using Coins = Map.Prizes.Coins;
 using Main = Game.Main;
+using static Tutorial;
 
 namespace Tutorials
 {

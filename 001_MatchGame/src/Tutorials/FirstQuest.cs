@@ -5,6 +5,7 @@ using Quests;
 using Map.Minions;
 using Game.Windows.UnityGui;
 using UnityEngine;
+using static Tutorial;
 
 
 namespace Tutorials

@@ -8,6 +8,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 using Main = Game.Main;
+using static Tutorial;
 
 namespace Tutorials
 {

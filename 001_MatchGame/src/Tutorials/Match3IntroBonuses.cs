@@ -9,6 +9,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 using Loc = I2.Loc.LocalizationManager;
+using static Tutorial;
 
 namespace Tutorials
 {

@@ -94,7 +94,7 @@ namespace Tutorials
                     tutorial.arrow.Highlight(map.m_HUD.m_LeaderboardsButton.AttachedButton.image, TutorialArrow.Side.Right,
                         50, 0, 1f);
                     map.m_HUD.m_LeaderboardsButton.AttachedButton.enabled = true;
-                    yield return StartCoroutine(WaitForSignal(Signal.LeaderboardsWindowOpened));
+                    yield return StartCoroutine(WaitForSignal(Tutorial.Signal.LeaderboardsWindowOpened));
 
                     // The windows lock is taken while the HUD element hides and the next message
                     // appears, then released so the message can be tapped.
@@ -131,7 +131,7 @@ namespace Tutorials
                     GameQuestsSingleton.Instance.CharacterDesiresManager.UnmuteDesires();
                     // The step only finishes when the player closes the leaderboard window, so
                     // Complete runs after the window is gone.
-                    yield return WaitForSignal(Signal.LeaderboardsWindowClosed);
+                    yield return WaitForSignal(Tutorial.Signal.LeaderboardsWindowClosed);
                 }
                 else
                 {
@@ -170,7 +170,7 @@ namespace Tutorials
             CharacterPhrasesManager.Instance.DontShowTalks = false;
             DarknessPartTouch.CanActivate = true;
 
-            Tutorial.StartTutorial(Type.FourthQuest);
+            Tutorial.StartTutorial(Tutorial.Type.FourthQuest);
         }
 
         #endregion Methods 

@@ -8,6 +8,7 @@ using System.Collections;
 using UnityEngine.UI;
 using Map.Minions;
 using Quests;
+using static Tutorial;
 
 namespace Tutorials
 {

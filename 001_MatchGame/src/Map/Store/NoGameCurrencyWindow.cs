@@ -45,9 +45,9 @@ namespace Map.Store
 			// cannot unblock it mid-tutorial.
 			m_closeButton.NotFsmAction += () =>
 			{
-				if (!Game.Tutorial.Tutorial.IsTutorialActive(Game.Tutorial.Type.Puzzle)
-				    && !Game.Tutorial.Tutorial.IsTutorialActive(Game.Tutorial.Type.Dust)
-				    && !Game.Tutorial.Tutorial.IsTutorialActive(Game.Tutorial.Type.Decoration))
+				if (!Tutorial.IsTutorialActive(Tutorial.Type.Puzzle)
+				    && !Tutorial.IsTutorialActive(Tutorial.Type.Dust)
+				    && !Tutorial.IsTutorialActive(Tutorial.Type.Decoration))
 				{
 					Singleton<Map>.Instance.m_HUD.ForceBlockHud = false;
 				}

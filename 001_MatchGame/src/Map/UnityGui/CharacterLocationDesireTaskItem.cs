@@ -126,7 +126,7 @@ namespace Map.UnityGui
 
 			m_ShowDecorationButton.NotFsmAction = () => {
 				if (decorationToDestroy != null) {
-					Tutorial.Tutorial.Trigger(Tutorial.Tutorial.Signal.TODOWindowClosed);
+					Tutorial.Trigger(Tutorial.Signal.TODOWindowClosed);
 					ShowDecoration(decorationToDestroy);
 				}
 			};
