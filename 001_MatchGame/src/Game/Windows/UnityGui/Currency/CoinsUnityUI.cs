@@ -150,8 +150,8 @@ namespace Game.Windows.UnityGui.Currency
             Map.Store.Coins.Item.Reward xReward = new global::Map.Store.Coins.Item.Reward();
             xReward.coin_icon = 20;
 
-            Game.Windows.UnityGui.Rewards.CommonRewardWindow commonRewardWindow =
-                DialogsManager.GetWindowReference<Game.Windows.UnityGui.Rewards.CommonRewardWindow>("CommonRewardWindow");
+            Game.Windows.UnityGui.CommonRewardWindow commonRewardWindow =
+                DialogsManager.GetWindowReference<Game.Windows.UnityGui.CommonRewardWindow>("CommonRewardWindow");
             #region ADS
             RenvevoAdapter.instance.PlayRewardAdExitShopSuccess();
             #endregion
