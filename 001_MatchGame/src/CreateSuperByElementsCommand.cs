@@ -25,7 +25,7 @@ public class CreateSuperByElementsCommand : BaseCommand
   {
     m_onComplite = onComplete;
 
-    if (m_matchResult.PatternDescription.m_SuperSellReward == GameElementBase.ElementType.Empty)
+    if (m_matchResult.PatternDescription.m_SuperSellReward == GameElementSuper.SuperElementType.None)
     {
       FinishCommand(onComplete);
       return;

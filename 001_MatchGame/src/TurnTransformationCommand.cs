@@ -12,7 +12,7 @@ public class TurnTransformationCommand : MatchGame.BaseCommand
 
     public override void Play(System.Action onComplete = null)
     {
-        if (MatchGame.GameControllerBase.Instance.Type == MatchGame.GameControllerBase.GameType.Sand)
+        if (MatchGame.GameControllerBase.Instance.Type == MatchGame.GameObjectsFactory.LevelSettingsDescription.LevelType.Sand)
         {
             // Only a positive count produces super cells; zero or negative skips generation and
             // the command still finishes.

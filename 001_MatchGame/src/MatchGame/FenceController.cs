@@ -323,7 +323,7 @@ namespace MatchGame
 
                 var rect = elem.GetComponent<RectTransform>();
                 var ElemPos = elem.transform.localPosition;
-                if (elem.FenceModel.GetOrientation() == FenceModel.FenceOrientation.Top)
+                if (elem.FenceModel.GetOrientation() == FenceModel.Orientation.Vertical)
                 {
                     // A top fence gets a connector at its top edge, half its height above centre;
                     // for height 100 at y 0, the ends are at y 50 and y -50.

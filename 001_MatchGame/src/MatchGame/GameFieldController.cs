@@ -640,7 +640,7 @@ namespace MatchGame
                 {
                     // The turn limit is set only for turn-based levels with a positive number of
                     // turns.
-                    if (descr.m_levelSettings.m_Type == LevelType.Turn && descr.m_levelSettings.m_Turns > 0)
+                    if (descr.m_levelSettings.m_Type == GameObjectsFactory.LevelSettingsDescription.LevelType.TurnsLimit && descr.m_levelSettings.m_Turns > 0)
                     {
                         GameControllerBase.Instance.SetupLevelTurns(descr.m_levelSettings.m_Turns);
                     }
