@@ -28,7 +28,7 @@ namespace MatchGame
 			m_TimerGO.SetActive(false);
 
 
-			if(GameControllerBase.Instance.Type == EDifficultyType.TURN)
+			if(GameControllerBase.Instance.Type == GameObjectsFactory.LevelSettingsDescription.LevelType.TurnsLimit)
             {
 				if(m_TurnsGO!=null)
 				{
@@ -94,7 +94,7 @@ namespace MatchGame
 		
 		void OnChange(int newValue)
 		{
-			if(GameControllerBase.Instance.Type == EDifficultyType.TURN)
+			if(GameControllerBase.Instance.Type == GameObjectsFactory.LevelSettingsDescription.LevelType.TurnsLimit)
             {
 	            // Only an increase (turns gained) gets the animated effect; a decrease or zero is
 	            // written straight away.
