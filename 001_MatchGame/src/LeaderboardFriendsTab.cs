@@ -3,11 +3,11 @@ using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;
 using Server;
-using Server.ServerModels;
+using static Server.ServerModels;
 
 public class LeaderboardFriendsTab : MonoBehaviour
 {
-    public TimeInterval timeInterval;
+    public Server.ServerModels.TimeInterval timeInterval;
     public bool friendsOnly;
     [SerializeField]
     private GameObject m_Splitter;

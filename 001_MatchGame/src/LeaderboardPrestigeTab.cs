@@ -3,7 +3,7 @@ using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;
 using Server;
-using Server.ServerModels;
+using static Server.ServerModels;
 using I2.Loc;
 using Quests;
 using Game.Windows.UnityGui;
@@ -28,7 +28,7 @@ public class LeaderboardPrestigeTab : MonoBehaviour
 
     public const int m_PlayerPositionContext = 2;
 
-    public TimeInterval timeInterval;
+    public Server.ServerModels.TimeInterval timeInterval;
 
     private bool loading = false;
     private bool _isBoardLoaded;

@@ -3,8 +3,8 @@ using System.Collections;
 using System.Collections.Generic;
 using Map;
 using Game;
-using Common;
 using Quests;
+using static Game.Currency;
 
 namespace Game
 {

@@ -3,12 +3,11 @@ using Game;
 using Map.Buildings;
 using Map.Prizes;
 using Quests;
-using Quests.Tasks;
 using UnityEngine;
 
 namespace Map.MapObjectBehaviours
 {
-    public class Moveable : Map.MapObjectBehaviours.Base
+    public class Moveable : global::Map.MapObjectBehaviours.Base
     {
         private MapObject _currentObjectPlace;
 

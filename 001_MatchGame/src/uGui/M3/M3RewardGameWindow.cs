@@ -1,18 +1,13 @@
 using System;
-using Analytics;
-using TelteVex.Ads;
+using static Analytics;
 using Game;
-using Game.Map;
-using Game.Map.Currency;
-using Game.Map.Map3Objest;
 using Game.Social;
 using Game.Windows.UnityGui;
 using JetBrains.Annotations;
 using MatchGame;
 using Newtonsoft.Json;
 using Quests;
-using Stores;
-using Tween;
+using static Tween;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
@@ -302,7 +297,7 @@ namespace uGui.M3
             string image = AdsController.Instance.GetRewardSetting(out count);
 
             // Loads Resources/Prizes/<image>. If the name is not found, the sprite becomes null.
-            _adsRewardIcon.sprite = Resources.Load<Sprite>(string.Format("Prizes/{0}", image));
+            _adsRewardIcon.sprite = UnityEngine.Resources.Load<Sprite>(string.Format("Prizes/{0}", image));
             _adsCount.text = count;
         }
 
