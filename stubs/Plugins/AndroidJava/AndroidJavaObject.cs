@@ -1,0 +1,47 @@
+// Stand-in for the engine's Java bridge (UnityEngine.AndroidJavaObject, AndroidJavaClass): there is no Java here, so each call
+// is only recorded (class, member, arguments) and answers the default value of its type (null objects, empty results, false).
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public class AndroidJavaObject : IDisposable
+    {
+        public struct JavaCall
+        {
+            public string ClassName, Member;
+            public object[] Args;
+            public override string ToString() { return ClassName + "." + Member + "(" + string.Join(", ", Args) + ")"; }
+        }
+
+        static readonly List<JavaCall> s_calls = new List<JavaCall>();
+        // The latest calls made across the bridge, oldest first (at most 500).
+        public static IReadOnlyList<JavaCall> Calls { get { return s_calls; } }
+
+        readonly string m_className;
+
+        public AndroidJavaObject(string className, params object[] args) { m_className = className; Record("<new>", args); }
+
+        protected void Record(string member, object[] args)
+        {
+            lock (s_calls)
+            {
+                if (s_calls.Count >= 500) s_calls.RemoveAt(0);
+                s_calls.Add(new JavaCall { ClassName = m_className, Member = member, Args = args ?? new object[0] });
+            }
+        }
+
+        public void Call(string methodName, params object[] args) { Record(methodName, args); }
+        public T Call<T>(string methodName, params object[] args) { Record(methodName, args); return default(T); }
+        public T Get<T>(string fieldName) { Record(fieldName, null); return default(T); }
+        public void CallStatic(string methodName, params object[] args) { Record(methodName, args); }
+        public T CallStatic<T>(string methodName, params object[] args) { Record(methodName, args); return default(T); }
+        public T GetStatic<T>(string fieldName) { Record(fieldName, null); return default(T); }
+        public void Dispose() { }
+    }
+
+    public class AndroidJavaClass : AndroidJavaObject
+    {
+        public AndroidJavaClass(string className) : base(className) { }
+    }
+}
