@@ -8,7 +8,9 @@ namespace DG.Tweening
     public enum Ease { Unset, Linear, InQuad, OutQuad, InOutQuad }
     public enum RotateMode { Fast, FastBeyond360 }
 
-    public abstract class Tween
+    // DOTween names this base Tween; here it is TweenBase, so that it never hides the game's own global Tween class
+    // in the files that import DG.Tweening.
+    public abstract class TweenBase
     {
         internal object target;
         internal float duration;
@@ -55,7 +57,7 @@ namespace DG.Tweening
         internal bool TargetGone { get { return target is UnityEngine.Object o && !o; } }
     }
 
-    public sealed class Tweener : Tween
+    public sealed class Tweener : TweenBase
     {
         readonly Func<Action<float>> m_startup;
         Action<float> m_apply;
@@ -75,23 +77,23 @@ namespace DG.Tweening
         internal override void Rewind() { if (m_apply != null) m_apply(DOTween.Evaluate(ease, 0f)); }
     }
 
-    public sealed class Sequence : Tween
+    public sealed class Sequence : TweenBase
     {
-        readonly List<KeyValuePair<float, Tween>> m_items = new List<KeyValuePair<float, Tween>>();
+        readonly List<KeyValuePair<float, TweenBase>> m_items = new List<KeyValuePair<float, TweenBase>>();
         readonly List<KeyValuePair<float, Action>> m_callbacks = new List<KeyValuePair<float, Action>>();
         float m_appendAt, m_last = -1f;
 
         internal Sequence() { ease = Ease.Linear; }
 
-        internal void AddTween(float at, Tween t)
+        internal void AddTween(float at, TweenBase t)
         {
             DOTween.Detach(t);
             t.inSequence = true;
-            m_items.Add(new KeyValuePair<float, Tween>(at, t));
+            m_items.Add(new KeyValuePair<float, TweenBase>(at, t));
             duration = Mathf.Max(duration, at + t.duration);
         }
 
-        internal void Append(Tween t) { float at = m_appendAt; AddTween(at, t); m_appendAt = at + t.duration; }
+        internal void Append(TweenBase t) { float at = m_appendAt; AddTween(at, t); m_appendAt = at + t.duration; }
 
         internal void AddCallback(float at, Action callback)
         {
@@ -117,7 +119,7 @@ namespace DG.Tweening
 
     public static class DOTween
     {
-        static readonly List<Tween> s_tweens = new List<Tween>();
+        static readonly List<TweenBase> s_tweens = new List<TweenBase>();
         static GameObject s_driver;
 
         sealed class Driver : MonoBehaviour
@@ -125,7 +127,7 @@ namespace DG.Tweening
             void Update() { DOTween.Update(Time.deltaTime); }
         }
 
-        internal static T Add<T>(T t) where T : Tween
+        internal static T Add<T>(T t) where T : TweenBase
         {
             if (!s_driver)
             {
@@ -138,11 +140,11 @@ namespace DG.Tweening
             return t;
         }
 
-        internal static void Detach(Tween t) { s_tweens.Remove(t); }
+        internal static void Detach(TweenBase t) { s_tweens.Remove(t); }
 
         internal static void Update(float dt)
         {
-            foreach (Tween t in s_tweens.ToArray())
+            foreach (TweenBase t in s_tweens.ToArray())
             {
                 if (t.createdFrame >= Time.frameCount) continue;
                 bool done;
@@ -158,7 +160,7 @@ namespace DG.Tweening
         public static int Play(object targetOrId)
         {
             int n = 0;
-            foreach (Tween t in s_tweens)
+            foreach (TweenBase t in s_tweens)
                 if (!t.killed && (ReferenceEquals(t, targetOrId) || Equals(t.target, targetOrId))) { t.isPlaying = true; n++; }
             return n;
         }
@@ -166,7 +168,7 @@ namespace DG.Tweening
         internal static int Kill(object target, bool complete)
         {
             int n = 0;
-            foreach (Tween t in s_tweens.ToArray())
+            foreach (TweenBase t in s_tweens.ToArray())
             {
                 if (t.killed || !ReferenceEquals(t.target, target)) continue;
                 s_tweens.Remove(t);
@@ -278,14 +280,14 @@ namespace DG.Tweening
 
     public static class TweenSettingsExtensions
     {
-        public static T SetEase<T>(this T t, Ease ease) where T : Tween { t.ease = ease == Ease.Unset ? Ease.OutQuad : ease; return t; }
-        public static T SetLoops<T>(this T t, int loops) where T : Tween { t.loops = loops == 0 ? 1 : loops; return t; }
-        public static Sequence Append(this Sequence s, Tween t) { s.Append(t); return s; }
+        public static T SetEase<T>(this T t, Ease ease) where T : TweenBase { t.ease = ease == Ease.Unset ? Ease.OutQuad : ease; return t; }
+        public static T SetLoops<T>(this T t, int loops) where T : TweenBase { t.loops = loops == 0 ? 1 : loops; return t; }
+        public static Sequence Append(this Sequence s, TweenBase t) { s.Append(t); return s; }
         public static Sequence InsertCallback(this Sequence s, float atPosition, Action callback) { s.AddCallback(atPosition, callback); return s; }
     }
 
     public static class TweenExtensions
     {
-        public static T Play<T>(this T t) where T : Tween { if (!t.killed) t.isPlaying = true; return t; }
+        public static T Play<T>(this T t) where T : TweenBase { if (!t.killed) t.isPlaying = true; return t; }
     }
 }
