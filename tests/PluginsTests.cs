@@ -20,12 +20,12 @@ public class PluginsTests
         Application.DataRoot = Path.Combine(Path.GetTempPath(), "plugins-tests-" + Guid.NewGuid().ToString("N"));
     }
 
-    // Config files save with JSON.JsonEncode and load with JSON.JsonDecode, reading numbers through ToString and
+    // The game's own JSON codec: config files save with JSON.JsonEncode and load with JSON.JsonDecode, reading numbers through ToString and
     // nested tables through the game's HashtableExtensions.Get (as Coins.Item.ToHashtable/SetHashtable do).
     class Reward { public int coin_icon = 25; public int dust_icon; }
 
     [Fact]
-    public void SimpleJsonRoundTripsAConfigTheWayTheGameReadsIt()
+    public void JsonRoundTripsAConfigTheWayTheGameReadsIt()
     {
         var item = new Hashtable { ["index"] = 3, ["okp"] = 199, ["cost"] = "0,99 \"$\"\n", ["isfbl"] = false, ["rewards"] = new Reward(),
             ["pic_icon"] = new Hashtable { ["name"] = "icon_01" }, ["list"] = new[] { 1, 2 } };
