@@ -19,11 +19,11 @@ namespace MatchGameHost
                 if (args[i] == "--data") data = args[i + 1];
                 else if (args[i] == "--server") server = args[i + 1];
                 else if (args[i] == "--frames") frames = int.Parse(args[i + 1]);
-                else { Console.Error.WriteLine("usage: MatchGameHost [--data DIR] [--server URL] [--frames N]"); return 2; }
+                else { System.Console.Error.WriteLine("usage: MatchGameHost [--data DIR] [--server URL] [--frames N]"); return 2; }
             }
             using var gameServer = StartServer(server, data);
             Start(data, server);
-            Console.CancelKeyPress += (s, e) => { e.Cancel = true; EngineLoop.Post(Application.Quit); };
+            System.Console.CancelKeyPress += (s, e) => { e.Cancel = true; EngineLoop.Post(Application.Quit); };
             int frame = 0;
             EngineLoop.Run(() => frames > 0 && ++frame > frames);
             if (!EngineLoop.QuitRequested) Application.Quit();
@@ -50,9 +50,9 @@ namespace MatchGameHost
 
         static void WriteLog(string message, string stackTrace, LogType type)
         {
-            if (type == LogType.Log) { Console.WriteLine(message); return; }
-            Console.WriteLine(type + ": " + message);
-            if (type == LogType.Exception) Console.WriteLine(stackTrace);
+            if (type == LogType.Log) { System.Console.WriteLine(message); return; }
+            System.Console.WriteLine(type + ": " + message);
+            if (type == LogType.Exception) System.Console.WriteLine(stackTrace);
         }
     }
 }

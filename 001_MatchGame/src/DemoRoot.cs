@@ -848,7 +848,7 @@ public class DemoRoot : MonoBehaviour
         {
             var keyPoint = new GameField.Point(6,0);
             
-            m_gameField.FillObjects(keyPoint);
+            m_gameField.FillObjects(new[] { keyPoint });
             var key = m_gameField[keyPoint];
             key.GetComponent<SpriteRndSelector>().SetType(17);
 

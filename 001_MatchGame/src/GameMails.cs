@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
+using Prefs = Game.Prefs;
 
 /// <summary>
 /// Queue of in-game reward messages, saved as a JSON array under "user_game_message".

@@ -1,4 +1,5 @@
 using System.Collections;
+using Prefs = Game.Prefs;
 
 public class ItemLevel
 {

@@ -161,7 +161,7 @@ public class LeaderboardPrestigeTab : MonoBehaviour
 
         for (int i = 0; i < prestigeboardItems.Length; i++)
         {
-            isPlayer = prestigeboardItems[i].gameid == State.player.gameId;
+            isPlayer = prestigeboardItems[i].gameid == Game.State.player.gameId;
             
             if (isPlayer)
             {

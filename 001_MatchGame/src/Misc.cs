@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Text;
 using Game;
+using TMPro;
+using UnityEngine;
 
 // Formatting and picking helpers shared by the HUD, windows and the map.
 public static class Misc
@@ -92,5 +94,29 @@ public static class Misc
             s_finishers.LoadInGame();
         }
         return s_finishers.Finishers != null && s_finishers.Finishers.Exists(f => f.FinisherId == questId);
+    }
+
+    // Letter geometry for the dialog and tutorial frames drawn around a bracketed word. Nothing is
+    // laid out here, so letters sit on a grid: half the font size wide, one font size high, lines
+    // broken at '\n'.
+    public static float GetWordSize(TMP_Text text, int startIndex, int endIndex)
+    {
+        return Mathf.Max(0, endIndex - startIndex) * text.fontSize * 0.5f;
+    }
+
+    public static Vector3 GetLetterPosition(TMP_Text text, int index)
+    {
+        string s = text.text ?? string.Empty;
+        index = Mathf.Clamp(index, 0, s.Length);
+        int lineStart = s.LastIndexOf('\n', Mathf.Max(0, index - 1)) + 1;
+        int line = 0;
+        for (int i = 0; i < lineStart; i++) if (s[i] == '\n') line++;
+        return new Vector3((index - lineStart) * text.fontSize * 0.5f, -line * text.fontSize, 0f);
+    }
+
+    // The index of the character after the given one (the end of the text at most).
+    public static int FindNextCharIndex(TMP_Text text, int index)
+    {
+        return Mathf.Min(index + 1, (text.text ?? string.Empty).Length);
     }
 }

@@ -30,9 +30,15 @@ public static class RectTransformExtensions
     {
         return Vector2.Scale(value, scale);
     }
+}
 
-    public static float DistanceTo(this Vector2 from, Vector2 to)
+namespace GameServices
+{
+    public static class VectorExtensions
     {
-        return Vector2.Distance(from, to);
+        public static float DistanceTo(this Vector2 from, Vector2 to)
+        {
+            return Vector2.Distance(from, to);
+        }
     }
 }

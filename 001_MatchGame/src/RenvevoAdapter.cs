@@ -6,6 +6,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Text;
 using UnityEngine;
+using Prefs = Game.Prefs;
 using UnityEngine.Networking;
 using UnityEngine.Purchasing;
 

@@ -1,4 +1,5 @@
 using UnityEngine;
+using Prefs = Game.Prefs;
 using System;
 using System.IO;
 using System.Text;

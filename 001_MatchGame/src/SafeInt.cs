@@ -46,6 +46,28 @@ public struct SafeInt
 		return string.Format("{0}:{1}:{2}",value,offset,mult);
 	}
 	
+	/// <summary>
+	/// Reads what ToString writes ("value:offset:mult"), or a plain number.
+	/// </summary>
+	public static bool TryParse(string s, out SafeInt result)
+	{
+		result = new SafeInt(0);
+		if (string.IsNullOrEmpty(s)) return false;
+		string[] parts = s.Split(':');
+		int v, o, m;
+		if (parts.Length == 3 && int.TryParse(parts[0], out v) && int.TryParse(parts[1], out o) && int.TryParse(parts[2], out m) && m != 0)
+		{
+			result = new SafeInt(v, o, m);
+			return true;
+		}
+		if (parts.Length == 1 && int.TryParse(parts[0], out v))
+		{
+			result = new SafeInt(v);
+			return true;
+		}
+		return false;
+	}
+
 	public override bool Equals (object obj)
 	{
 		// Throws on null.

@@ -1,3 +1,4 @@
+using Prefs = Game.Prefs;
 using UnityEngine;
 using UnityEngine.UI;
 

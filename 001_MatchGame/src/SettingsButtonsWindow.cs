@@ -125,11 +125,11 @@ public class SettingsButtonsWindow : MonoBehaviour
 	{
 		switch (Game.Main.Instance.m_SocialPlatform)
 		{
-			case SocialType.Ok:
+			case Game.SocialType.Ok:
 				// For the group button the term key itself is written, not its translation.
 				m_socialGroupButton.GetComponentInChildren<Text>().text = "settings_to_ok_group";
 				break;
-			case SocialType.Facebook:
+			case Game.SocialType.Facebook:
 				m_socialGroupButton.GetComponentInChildren<Text>().text = "settings_to_fb_group";
 				if (Game.Social.SocialService.CurrentSocial.IsLoggedIn)
 				{
@@ -140,7 +140,7 @@ public class SettingsButtonsWindow : MonoBehaviour
 					m_connectSocialButton.GetComponentInChildren<Text>().text = LocalizationManager.GetTermTranslation("settings_fb_connect");                            
 				}
 				break;
-			case SocialType.None:
+			case Game.SocialType.None:
 				// With no social platform the connect button is hidden, and nothing here shows it
 				// again.
 				if (m_connectSocialButton.gameObject.activeSelf)
@@ -195,9 +195,9 @@ public class SettingsButtonsWindow : MonoBehaviour
 	{
 		switch (Game.Main.Instance.m_SocialPlatform)
 		{
-			case SocialType.Ok:
+			case Game.SocialType.Ok:
 				break;
-			case SocialType.Facebook:
+			case Game.SocialType.Facebook:
 				Debug.LogError("Facebook.Unity.FB.OpenGroupPage() not implemented");
 				break;
 		}        

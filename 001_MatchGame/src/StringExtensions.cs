@@ -1,5 +1,7 @@
 using System.Text.RegularExpressions;
 
+namespace Core
+{
 public static partial class StringExtensions
 {
     // "house12" -> "house": numbered variants of a building share its sounds.
@@ -7,4 +9,5 @@ public static partial class StringExtensions
     {
         return value == null ? null : Regex.Replace(value, "[0-9]+$", string.Empty);
     }
+}
 }

@@ -60,7 +60,7 @@ public class Tween
     internal bool m_realTime;
     internal object m_target;
     internal string[] m_tags = new string[0];
-    internal Action m_onStart, m_onComplete, m_onFinal;
+    internal Action m_onStart, m_onUpdate, m_onComplete, m_onFinal;
     internal Func<float, float> m_ease = Ease.linear;
     private LoopMode m_loop;
 
@@ -248,6 +248,7 @@ public class Tween
                     return;
                 }
                 Apply(m_ease(raw));
+                Call(m_onUpdate);
             }
             else
             {
@@ -256,6 +257,7 @@ public class Tween
                 if (m_loop == LoopMode.PingPong && ((int)cycle & 1) == 1)
                     t = 1f - t;
                 Apply(m_ease(t));
+                Call(m_onUpdate);
             }
         }
         catch (Exception e)
@@ -282,6 +284,7 @@ public class Tween
         public Base Target(object target) { m_target = target; return this; }
         public Base Tags(params string[] tags) { m_tags = tags ?? new string[0]; return this; }
         public Base OnStart(Action action) { m_onStart = action; return this; }
+        public Base OnUpdate(Action action) { m_onUpdate = action; return this; }
         public Base OnComplete(Action action) { m_onComplete = action; return this; }
         public Base OnFinal(Action action) { m_onFinal = action; return this; }
         public Base Ease(Func<float, float> ease) { m_ease = ease ?? Tween.Ease.linear; return this; }
@@ -373,5 +376,14 @@ public class Tween
         {
             return new Vector3(set[0] ?? current.x, set[1] ?? current.y, set[2] ?? current.z);
         }
+    }
+}
+
+// tutorial.mask.Stop(): stops the tweens running on a component.
+public static class TweenExtensions
+{
+    public static void Stop(this Component target)
+    {
+        Tween.Stop(target);
     }
 }

@@ -43,7 +43,7 @@ public static class TweenUUI
         return GraphicOpacity(image, time, delay);
     }
 
-    public static Property TextOpacity(Text text, float time, float delay = 0f)
+    public static Property TextOpacity(Graphic text, float time, float delay = 0f)
     {
         return GraphicOpacity(text, time, delay);
     }

@@ -80,7 +80,7 @@ namespace GameServerStandIn
             catch (Exception e)
             {
                 try { ctx.Response.StatusCode = 500; ctx.Response.Close(); } catch (Exception) { }
-                Console.Error.WriteLine("GameServer: " + e.Message);
+                System.Console.Error.WriteLine("GameServer: " + e.Message);
             }
         }
 

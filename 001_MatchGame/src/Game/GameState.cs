@@ -1,4 +1,5 @@
 using System.Collections;
+using static Map.Buildings.TreeOfLife;
 using UnityEngine;
 
 namespace Game

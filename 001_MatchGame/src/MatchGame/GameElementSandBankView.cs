@@ -86,7 +86,7 @@ namespace MatchGame
 
                     var description = new GameObjectsFactory.ElementDescription
                     {
-                        m_type = ElementType.Sand,
+                        m_type = GameElementBase.ElementType.Sand,
                         m_sandType = GameElementSand.SandType.Simple,
                         m_pos = localPos,
                         m_Row = killParams.Row,

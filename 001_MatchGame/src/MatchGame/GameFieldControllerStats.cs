@@ -58,7 +58,7 @@ namespace MatchGame
         {
             // Pieces removed while the game is still pre-initializing are not counted as
             // destroyed.
-            if (GameControllerBase.Instance.State == GameController.GameState.PreInitGame)
+            if (GameControllerBase.Instance.State == GameController.GameState.Inited)
             {
                 return;
             }

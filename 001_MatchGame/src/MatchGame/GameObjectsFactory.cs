@@ -398,7 +398,8 @@ public class GameObjectsFactory : MonoBehaviour
 		public enum LevelType
 		{
 			TurnsLimit,
-			None_OldTimer
+			None_OldTimer,
+			Sand
 		}
 	}
 

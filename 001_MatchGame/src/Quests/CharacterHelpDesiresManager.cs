@@ -695,11 +695,11 @@ namespace Quests
 	public class CharacterLocationDesireDescription
 	{
 		[HeaderAttribute("Computable fields")]
-		[HideInInspectorAttribute]
+		[HideInInspector]
 		public double m_TimerStartTime;
-		[HideInInspectorAttribute]
+		[HideInInspector]
 		public double m_TimerEndTime;
-		[HideInInspectorAttribute]
+		[HideInInspector]
 		public CharacterDesire.CharacterDesireState m_State;
 		
 		public								string				m_QuestId					= "some_quest";

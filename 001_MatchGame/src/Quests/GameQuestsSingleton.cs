@@ -1,3 +1,4 @@
+using Prefs = Game.Prefs;
 using Map;
 using MatchGame;
 using System;

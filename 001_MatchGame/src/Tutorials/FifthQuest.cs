@@ -324,7 +324,7 @@ namespace Tutorials
         {
             // Only waits for a coin reward when a prize with identifier "coins" is on the map;
             // otherwise it ends at once.
-            Coins coin = map.prizes.prizes.Find(prize => prize.identifier == "coins") as Coins;
+            Map.Prizes.Coins coin = map.prizes.prizes.Find(prize => prize.identifier == "coins") as Map.Prizes.Coins;
             if(coin != null)
             {
                 yield return StartCoroutine(WaitForSignal(Signal.CoinRewardCollected));

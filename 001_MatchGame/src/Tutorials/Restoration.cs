@@ -145,7 +145,7 @@ namespace Tutorials
                 // one.
                 if (map.MapObjectsController.selectedObject == null)
                 {
-                    var helperArrow = (MapObjectHUD.Informer) decoration.CreateHUD("HelperArrow");
+                    var helperArrow = (Map.MapObjectHUD.Informer) decoration.CreateHUD("HelperArrow");
                     helperArrow.ShowArrow(TutorialArrow.Side.Top);
                     uiCamera.ignoreDrag = true;
 

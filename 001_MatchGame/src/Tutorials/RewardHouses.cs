@@ -81,7 +81,7 @@ namespace Tutorials
 				// The informer click is triggered by code, so the player only has to tap the dust
 				// prize that drops.
 				townHall.building.OnInformerClicked();
-				DropPrize<Dust>("dust");
+				DropPrize<global::Map.Prizes.Dust>("dust");
 				zoomPosition = map.Cell2WorldPosition(townHall.x, townHall.y);
 				map.mapPanZoom.ZoomTo(6f, zoomPosition, 1f);
 				yield return new WaitForSeconds(1);

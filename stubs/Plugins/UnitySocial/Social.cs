@@ -8,6 +8,7 @@ namespace UnityEngine.SocialPlatforms
     {
         string userName { get; }
         string id { get; }
+        Texture2D image { get; }
     }
 
     public interface ILocalUser : IUserProfile
@@ -36,6 +37,7 @@ namespace UnityEngine.SocialPlatforms
         public ILocalUser localUser { get { return this; } }
         public string userName { get { return string.Empty; } }
         public string id { get { return string.Empty; } }
+        public Texture2D image { get { return null; } }
         public bool authenticated { get { return false; } }
         public IUserProfile[] friends { get { return new IUserProfile[0]; } }
         public void Authenticate(Action<bool> callback) { callback?.Invoke(false); }

@@ -47,8 +47,8 @@ namespace Map.MapObjectBehaviours
             }
             else
             {
-                ContinueDestroy(State.current.RealTime,
-                    State.current.RealTime + mapObject.currentLevel.destroyCost.CreateTime, false);
+                ContinueDestroy(Game.State.current.RealTime,
+                    Game.State.current.RealTime + mapObject.currentLevel.destroyCost.CreateTime, false);
             }
         }
 

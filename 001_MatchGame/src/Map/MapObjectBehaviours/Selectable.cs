@@ -211,7 +211,7 @@ namespace Map.MapObjectBehaviours
         {
             // Stops any earlier blink first, so repeated taps never stack two tweens on the same
             // colours.
-            Tween.Tween.Stop(this.mapObject, "blink");
+            Tween.Stop(this.mapObject, "blink");
             tk2dBaseSprite sprite = null;
             if (this.mapObject.currentLevel.sprites.Length > 0)
             {
@@ -227,7 +227,7 @@ namespace Map.MapObjectBehaviours
                 return;
             }
 
-            var value = on ? (Tween.TweenValue)Tween.Tween.Value(0.75F, 0.0F).To(0.3F).PingPong : Tween.Tween.Value(0.2F, 0.0F).From(1.0F - sprite.color.r).To(0.0F);
+            var value = on ? (Tween.TweenValue)Tween.Value(0.75F, 0.0F).To(0.3F).PingPong : Tween.Value(0.2F, 0.0F).From(1.0F - sprite.color.r).To(0.0F);
             value.OnUpdate(delegate (float f)
                 {
                     var color = Color.Lerp(Color.white, Color.black, f);
@@ -250,7 +250,7 @@ namespace Map.MapObjectBehaviours
                     }
                 })
                 .Target(this.mapObject)
-                .Ease(Tween.Tween.Ease.easeInOutQuad)
+                .Ease(Tween.Ease.easeInOutQuad)
                 .Tags("blink")
                 .Start();
         }
@@ -280,7 +280,7 @@ namespace Map.MapObjectBehaviours
                     particles.gameObject.SetActive(true);
                     particles.Play();
 
-                    Tween.Tween
+                    Tween
                         .Delay(particles.main.duration + 0.04f, () =>
                         {
                             // The particle object may have been destroyed by the time the delay
@@ -350,19 +350,19 @@ namespace Map.MapObjectBehaviours
             ForEachLevelObject(
                 t =>
                 {
-                    Tween.Tween.Move(t, 0.075F, 0.03F)
+                    Tween.Move(t, 0.075F, 0.03F)
                         .ToY(-0.1F * bottomPosition)
                         .Start();
 
-                    Tween.Tween.Scale(t, 0.075F, 0.03F)
+                    Tween.Scale(t, 0.075F, 0.03F)
                         .To(0.8F, 1.1F)
                         .OnComplete(() =>
                             {
-                                Tween.Tween.Move(t, 0.1F, 0.0F)
+                                Tween.Move(t, 0.1F, 0.0F)
                                     .ToY(0.0F)
                                     .Start();
 
-                                Tween.Tween.Scale(t, 0.1F, 0.0F)
+                                Tween.Scale(t, 0.1F, 0.0F)
                                     .To(1.0F, 1.0F)
                                     .Start();
                             })

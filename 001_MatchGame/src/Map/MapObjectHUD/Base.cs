@@ -130,12 +130,12 @@ namespace Map.MapObjectHUD
             switch (side)
             {
                 case TutorialArrow.Side.Left:
-                    Tween.Tween.Move(this.m_Arrow, 1.0F, 0.1F).ToX(newPosition.x + 0.3F + posX).PingPong.Start();
-                    Tween.Tween.Scale(this.m_Arrow, 1.0F, 0.1F).From(0.65F, 0.65F).To(0.5F, 0.8F).PingPong.Start();
+                    Tween.Move(this.m_Arrow, 1.0F, 0.1F).ToX(newPosition.x + 0.3F + posX).PingPong.Start();
+                    Tween.Scale(this.m_Arrow, 1.0F, 0.1F).From(0.65F, 0.65F).To(0.5F, 0.8F).PingPong.Start();
                     break;
                 case TutorialArrow.Side.Top:
-                    Tween.Tween.Move(this.m_Arrow, 1.0F, 0.1F).ToY(newPosition.y - 0.3F - posY).PingPong.Start();
-                    Tween.Tween.Scale(this.m_Arrow, 1.0F, 0.1F).From(0.65F, 0.65F).To(0.5F, 0.8F).PingPong.Start();
+                    Tween.Move(this.m_Arrow, 1.0F, 0.1F).ToY(newPosition.y - 0.3F - posY).PingPong.Start();
+                    Tween.Scale(this.m_Arrow, 1.0F, 0.1F).From(0.65F, 0.65F).To(0.5F, 0.8F).PingPong.Start();
                     break;
             }
         }
@@ -165,7 +165,7 @@ namespace Map.MapObjectHUD
         {
             if (this.m_Arrow != null)
             {
-                Tween.Tween.Stop(this.m_Arrow);
+                Tween.Stop(this.m_Arrow);
                 if(this.m_ArrowOpacityTween != null)
                     this.m_ArrowOpacityTween.Stop();
                 this.m_ArrowOpacityTween = null;

@@ -14,8 +14,8 @@ namespace Map.MapObjectHUD
 		{
             // Times are recomputed from the upgrade's stored ends on every refresh, so the bar
             // follows the game's real clock.
-            totalTime = mapObject.upgrade.EndTime - mapObject.upgrade.StartTime;
-            timeLeft = mapObject.upgrade.EndTime - State.current.RealTime;
+            totalTime = (float)(mapObject.upgrade.EndTime - mapObject.upgrade.StartTime);
+            timeLeft = (float)(mapObject.upgrade.EndTime - State.current.RealTime);
 
             base.UpdateHUD();
 

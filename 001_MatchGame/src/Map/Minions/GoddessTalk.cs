@@ -86,7 +86,7 @@ namespace Map.Minions
 		{
 			// Taps are ignored while the bubble is appearing or hiding, so the animations are not
 			// cut off.
-			if (State.current.isAlien || Singleton<CharacterPhrasesManager>.Instance.DontShowTalks || this.m_IsAppearing ||
+			if (Game.State.current.isAlien || Singleton<CharacterPhrasesManager>.Instance.DontShowTalks || this.m_IsAppearing ||
 				this.m_IsHiding)
 			{
 				return;

@@ -100,8 +100,8 @@ namespace Map.UnityGui
             TimeLeftValue.text = Misc.LeftTimeToString(leftTime);
             SpeedUpCoins.text = _coinsToSpeedUp.Val.ToString();
             
-            float totalTime = _building.upgrade.EndTime - _building.upgrade.StartTime;
-            float curTime = Game.State.current.RealTime - _building.upgrade.StartTime;
+            float totalTime = (float)(_building.upgrade.EndTime - _building.upgrade.StartTime);
+            float curTime = (float)(Game.State.current.RealTime - _building.upgrade.StartTime);
             // Progress as a fraction of the upgrade span; a zero-length upgrade would divide by
             // zero here.
             TimeLeftSlide.value = curTime / totalTime;

@@ -974,7 +974,7 @@ namespace Game.Windows.UnityGui
                     }
 
                     // Autocollect is switched on only when a coin prize was actually created.
-                    Coins.Autocollect = true;
+                    Map.Prizes.Coins.Autocollect = true;
                 }
             }
         }

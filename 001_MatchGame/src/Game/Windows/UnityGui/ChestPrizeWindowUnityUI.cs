@@ -1,3 +1,4 @@
+using Quests;
 using System;
 using System.Collections.Generic;
 using Game.Windows.UnityGui;

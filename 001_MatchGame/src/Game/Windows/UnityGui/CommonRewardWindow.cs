@@ -4,7 +4,6 @@ using Standard_Assets.Utils;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Template;
 using UnityEngine;
 using UnityEngine.UI;
 using static Map.Store.Coins.Item;

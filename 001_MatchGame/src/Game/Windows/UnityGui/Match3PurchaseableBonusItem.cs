@@ -12,7 +12,7 @@ namespace Game.Windows.UnityGui
 	{
 		public Match3PurchaseableBonusType m_Type;
 		public SafeInt m_CountInPack;
-		public Game.Currency.CurrencyType m_Currency = Game.Currency.CurrencyType.Soft;
+		public Game.Currency.CurrencyType m_Currency = Game.Currency.CurrencyType.Game;
 		public SafeInt m_Price;
 
 		/// <summary>

@@ -3,6 +3,7 @@ using UnityEngine.UI;
 using I2.Loc;
 using Map.Store;
 using System.Collections;
+using JetBrains.Annotations;
 
 namespace Game.Windows.UnityGui.Currency
 {
