@@ -14,12 +14,14 @@ namespace MatchGameHost
         {
             string data = "save", server = "http://127.0.0.1:2017/";
             int frames = 0;
-            for (int i = 0; i + 1 < args.Length; i += 2)
+            for (int i = 0; i < args.Length; i += 2)
             {
-                if (args[i] == "--data") data = args[i + 1];
+                if (args[i] == "--verbose") { Debug.ShowAllLogs = true; i--; }
+                else if (i + 1 >= args.Length) { System.Console.Error.WriteLine("usage: MatchGameHost [--data DIR] [--server URL] [--frames N] [--verbose]"); return 2; }
+                else if (args[i] == "--data") data = args[i + 1];
                 else if (args[i] == "--server") server = args[i + 1];
                 else if (args[i] == "--frames") frames = int.Parse(args[i + 1]);
-                else { System.Console.Error.WriteLine("usage: MatchGameHost [--data DIR] [--server URL] [--frames N]"); return 2; }
+                else { System.Console.Error.WriteLine("usage: MatchGameHost [--data DIR] [--server URL] [--frames N] [--verbose]"); return 2; }
             }
             using var gameServer = StartServer(server, data);
             Start(data, server);

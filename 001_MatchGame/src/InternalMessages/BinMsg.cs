@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.IO;
+using System.Reflection;
 using System.Text;
 
 namespace InternalMessages
@@ -11,7 +12,7 @@ namespace InternalMessages
     public class BinMsg
     {
         private const byte TNull = 0, TFalse = 1, TTrue = 2, TInt = 3, TLong = 4, TFloat = 5, TDouble = 6,
-            TString = 7, TTable = 8, TList = 9, TBytes = 10, TDate = 11;
+            TString = 7, TTable = 8, TList = 9, TBytes = 10, TDate = 11, TObject = 12;
 
         public static byte[] Encode(object value)
         {
@@ -70,7 +71,20 @@ namespace InternalMessages
                         Write(w, item);
                     return;
                 default:
-                    throw new NotSupportedException("BinMsg cannot encode a " + value.GetType().FullName);
+                    // A plain data object (such as the IAPUserData kept in the state) by its type
+                    // name and public fields, so it reads back as the same type.
+                    if (value.GetType().GetConstructor(Type.EmptyTypes) == null)
+                        throw new NotSupportedException("BinMsg cannot encode a " + value.GetType().FullName);
+                    FieldInfo[] fields = value.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public);
+                    w.Write(TObject);
+                    w.Write(value.GetType().FullName);
+                    w.Write(fields.Length);
+                    foreach (FieldInfo field in fields)
+                    {
+                        w.Write(field.Name);
+                        Write(w, field.GetValue(value));
+                    }
+                    return;
             }
         }
 
@@ -109,6 +123,24 @@ namespace InternalMessages
                     for (int i = 0; i < count; i++)
                         list.Add(Read(r));
                     return list;
+                }
+                case TObject:
+                {
+                    string typeName = r.ReadString();
+                    Type type = typeof(BinMsg).Assembly.GetType(typeName);
+                    if (type == null)
+                        throw new FormatException("BinMsg: unknown object type " + typeName);
+                    object obj = Activator.CreateInstance(type);
+                    int count = Count(r);
+                    for (int i = 0; i < count; i++)
+                    {
+                        FieldInfo field = type.GetField(r.ReadString(), BindingFlags.Instance | BindingFlags.Public);
+                        object fieldValue = Read(r);
+                        if (field != null)
+                            field.SetValue(obj, fieldValue == null || field.FieldType.IsInstanceOfType(fieldValue)
+                                ? fieldValue : Convert.ChangeType(fieldValue, field.FieldType));
+                    }
+                    return obj;
                 }
                 default:
                     throw new FormatException("BinMsg: unknown type tag " + tag);

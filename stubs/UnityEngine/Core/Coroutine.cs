@@ -94,7 +94,7 @@ namespace UnityEngine
             if (m_done) return;
             bool more;
             try { more = m_routine.MoveNext(); }
-            catch (Exception e) { Debug.LogException(e, m_owner); Stop(); return; }
+            catch (Exception e) { Debug.ReportUncaught(e); Stop(); return; }
             if (!more) { Stop(); return; }
             object y = m_routine.Current;
             m_waitFor = y;

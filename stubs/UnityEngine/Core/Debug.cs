@@ -23,9 +23,18 @@ namespace UnityEngine
         public static ILogger unityLogger { get; } = new Logger();
         public static bool isDebugBuild { get { return true; } }
 
+        /// <summary>The host's switch: report every message even while the game has logging switched off.</summary>
+        public static bool ShowAllLogs;
+
+        // An exception a script did not catch: the engine reports it whatever the logger's switch says.
+        internal static void ReportUncaught(Exception e)
+        {
+            Application.RaiseLog(e.GetType().Name + ": " + e.Message, e.ToString(), LogType.Exception);
+        }
+
         static void Send(LogType type, object message, Exception e = null)
         {
-            if (!unityLogger.logEnabled || (type != LogType.Exception && type > unityLogger.filterLogType)) return;
+            if (!ShowAllLogs && (!unityLogger.logEnabled || (type != LogType.Exception && type > unityLogger.filterLogType))) return;
             string text = e != null ? e.GetType().Name + ": " + e.Message : (message == null ? "Null" : message.ToString());
             Application.RaiseLog(text, e != null ? e.ToString() : Environment.StackTrace, type);
         }

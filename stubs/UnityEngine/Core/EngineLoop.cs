@@ -69,7 +69,7 @@ namespace UnityEngine
         static void Safe(Action a)
         {
             try { a(); }
-            catch (Exception e) { Debug.LogException(e); }
+            catch (Exception e) { Debug.ReportUncaught(e); }
         }
 
         /// <summary>Runs one frame: Start, Update, coroutines, Invoke, LateUpdate, end of frame, destroys.</summary>
@@ -79,12 +79,9 @@ namespace UnityEngine
             try
             {
                 Time.Advance(deltaTime);
-                while (true)
-                {
-                    Action a;
-                    lock (s_mainThread) { if (s_mainThread.Count == 0) break; a = s_mainThread.Dequeue(); }
-                    Safe(a);
-                }
+                Action[] posted;
+                lock (s_mainThread) { posted = s_mainThread.ToArray(); s_mainThread.Clear(); }
+                foreach (Action a in posted) Safe(a);
                 RunStarts();
                 foreach (Behaviour b in s_behaviours.ToArray())
                     if (b is MonoBehaviour mb && mb.m_started && mb && mb.isActiveAndEnabled) mb.Call("Update");
@@ -124,7 +121,7 @@ namespace UnityEngine
                 {
                     bool ready;
                     try { ready = c.Ready(endOfFrame); }
-                    catch (Exception e) { Debug.LogException(e, mb); c.Stop(); continue; }
+                    catch (Exception e) { Debug.ReportUncaught(e); c.Stop(); continue; }
                     if (ready) c.Step();
                 }
             }

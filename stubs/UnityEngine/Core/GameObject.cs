@@ -78,6 +78,7 @@ namespace UnityEngine
                 foreach (Type rt in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
                     if (rt != null && GetComponent(rt) == null) AddComponent(rt);
             var c = (Component)Activator.CreateInstance(type, true);
+            InitSerializedDefaults(c);
             AttachComponent(c);
             if (c is Behaviour b) EngineLoop.Register(b);
             if (activeInHierarchy && c is MonoBehaviour mb) mb.DoAwakeAndEnable();

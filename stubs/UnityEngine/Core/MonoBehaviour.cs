@@ -37,7 +37,7 @@ namespace UnityEngine
             if (m == null) return null;
             object[] a = m.GetParameters().Length == 0 ? null : new[] { args.Length > 0 ? args[0] : null };
             try { return m.Invoke(this, a); }
-            catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e, this); return null; }
+            catch (TargetInvocationException e) { Debug.ReportUncaught(e.InnerException ?? e); return null; }
         }
 
         internal bool InvokeByName(string name, object value)
@@ -45,7 +45,7 @@ namespace UnityEngine
             MethodInfo m = FindMethod(GetType(), name);
             if (m == null) return false;
             try { m.Invoke(this, m.GetParameters().Length == 0 ? null : new[] { value }); }
-            catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e, this); }
+            catch (TargetInvocationException e) { Debug.ReportUncaught(e.InnerException ?? e); }
             return true;
         }
 

@@ -81,7 +81,10 @@ namespace UnityEngine
                 foreach (Component c in go.m_components)
                     if (c && type.IsInstanceOfType(c) && (!(c is Behaviour b) || b.enabled)) result.Add(c);
             }
-            return result.ToArray();
+            // As in the engine, the array's own type is the type asked for, so callers may cast it.
+            Array typed = Array.CreateInstance(type, result.Count);
+            for (int i = 0; i < result.Count; i++) typed.SetValue(result[i], i);
+            return (Object[])typed;
         }
 
         // ---- instantiation ----
@@ -132,6 +135,39 @@ namespace UnityEngine
             if (f.IsStatic || f.IsInitOnly || f.IsLiteral || f.IsNotSerialized) return false;
             if (f.IsPublic) return true;
             return f.GetCustomAttribute<SerializeField>() != null;
+        }
+
+        // The engine's serializer never leaves a serialized field null: strings are empty, arrays and
+        // lists are empty, and [Serializable] classes are made (to a depth of ten, as the engine does).
+        internal static void InitSerializedDefaults(object obj, int depth = 0)
+        {
+            if (depth > 9) return;
+            foreach (FieldInfo f in AllFields(obj.GetType()))
+            {
+                if (!IsSerializedField(f) || f.DeclaringType.Assembly == typeof(Object).Assembly) continue;
+                object value = f.GetValue(obj);
+                Type t = f.FieldType;
+                if (value != null)
+                {
+                    if (!t.IsValueType && IsSerializableClass(t) && depth < 9) InitSerializedDefaults(value, depth + 1);
+                    continue;
+                }
+                if (t == typeof(string)) f.SetValue(obj, "");
+                else if (t.IsArray && t.GetArrayRank() == 1) f.SetValue(obj, Array.CreateInstance(t.GetElementType(), 0));
+                else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(obj, Activator.CreateInstance(t));
+                else if (IsSerializableClass(t) && t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
+                {
+                    object made = Activator.CreateInstance(t, true);
+                    f.SetValue(obj, made);
+                    InitSerializedDefaults(made, depth + 1);
+                }
+            }
+        }
+
+        static bool IsSerializableClass(Type t)
+        {
+            return t.IsClass && !t.IsAbstract && !typeof(Object).IsAssignableFrom(t) && !typeof(Delegate).IsAssignableFrom(t)
+                && t.GetCustomAttribute<SerializableAttribute>() != null && t.Namespace?.StartsWith("System") != true && !t.IsGenericType;
         }
 
         internal static IEnumerable<FieldInfo> AllFields(Type t)
