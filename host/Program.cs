@@ -47,7 +47,10 @@ namespace MatchGameHost
             Server.ServerConfig.addressOverride = server;
             Application.logMessageReceived += WriteLog;
             Scenes.Register();
+            SceneManager.sceneLoaded += (scene, mode) => System.Console.WriteLine("[host] scene '" + scene.name + "' loaded");
             SceneManager.LoadScene(0);
+            // The phone's side: the publisher SDK reports that it has started to the "Renvevo" object.
+            EngineLoop.Post(() => GameObject.Find("Renvevo")?.SendMessage("SDKInit", "true", SendMessageOptions.DontRequireReceiver));
         }
 
         static void WriteLog(string message, string stackTrace, LogType type)

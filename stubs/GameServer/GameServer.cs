@@ -164,7 +164,7 @@ namespace GameServerStandIn
                 case "get_ab_test_status":
                     return "{\"status\":\"DISCARD\"}";
                 case "get_bonus_resource":
-                    return "{\"resources\":[]}";
+                    return "{\"complete\":true,\"resources\":[]}";
                 case "activate_bonus_resource":
                     return "{\"result\":\"ok\"}";
                 case "prestige":

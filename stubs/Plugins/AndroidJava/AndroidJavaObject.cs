@@ -1,5 +1,6 @@
 // Stand-in for the engine's Java bridge (UnityEngine.AndroidJavaObject, AndroidJavaClass): there is no Java here, so each call
-// is only recorded (class, member, arguments) and answers the default value of its type (null objects, empty results, false).
+// is only recorded (class, member, arguments) and answers a plain value: a Java object is another such recording object,
+// a string is empty, anything else is its type's default (false, 0).
 using System;
 using System.Collections.Generic;
 
@@ -32,11 +33,18 @@ namespace UnityEngine
         }
 
         public void Call(string methodName, params object[] args) { Record(methodName, args); }
-        public T Call<T>(string methodName, params object[] args) { Record(methodName, args); return default(T); }
-        public T Get<T>(string fieldName) { Record(fieldName, null); return default(T); }
+        public T Call<T>(string methodName, params object[] args) { Record(methodName, args); return Answer<T>(methodName); }
+        public T Get<T>(string fieldName) { Record(fieldName, null); return Answer<T>(fieldName); }
         public void CallStatic(string methodName, params object[] args) { Record(methodName, args); }
-        public T CallStatic<T>(string methodName, params object[] args) { Record(methodName, args); return default(T); }
-        public T GetStatic<T>(string fieldName) { Record(fieldName, null); return default(T); }
+        public T CallStatic<T>(string methodName, params object[] args) { Record(methodName, args); return Answer<T>(methodName); }
+        public T GetStatic<T>(string fieldName) { Record(fieldName, null); return Answer<T>(fieldName); }
+
+        static T Answer<T>(string member)
+        {
+            if (typeof(T) == typeof(AndroidJavaObject)) return (T)(object)new AndroidJavaObject(member);
+            if (typeof(T) == typeof(string)) return (T)(object)string.Empty;
+            return default(T);
+        }
         public void Dispose() { }
     }
 

@@ -1,6 +1,8 @@
 // Stand-in for the Unity engine: UnityEngine.Application (paths the host or a test sets, platform, log event, Quit).
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -16,10 +18,19 @@ namespace UnityEngine
         public static event LogCallback logMessageReceived;
         public static event LogCallback logMessageReceivedThreaded;
 
+        // A handler that throws does not stop the others, and its exception is not reported again (as in the engine).
         internal static void RaiseLog(string condition, string stackTrace, LogType type)
         {
-            logMessageReceived?.Invoke(condition, stackTrace, type);
-            logMessageReceivedThreaded?.Invoke(condition, stackTrace, type);
+            foreach (LogCallback handler in Handlers(logMessageReceived).Concat(Handlers(logMessageReceivedThreaded)))
+            {
+                try { handler(condition, stackTrace, type); }
+                catch (Exception) { }
+            }
+        }
+
+        static IEnumerable<LogCallback> Handlers(LogCallback d)
+        {
+            return d == null ? Enumerable.Empty<LogCallback>() : d.GetInvocationList().Cast<LogCallback>();
         }
 
         /// <summary>The folder under which persistentDataPath and temporaryCachePath live (set by the host or a test).</summary>

@@ -32,6 +32,7 @@ namespace UnityEngine
 
         internal static void Reset()
         {
+            s_realTime = false;
             time = 0f; deltaTime = 0f; s_unscaledTime = 0f; unscaledDeltaTime = 0f; timeScale = 1f; frameCount = 0;
         }
     }
