@@ -66,4 +66,35 @@ public class TownTests
         Assert.Equal(before + 25, State.current.PremiumCurrency.Val);
         Assert.Empty(m_Errors);
     }
+
+    [Fact]
+    public void DecorationSpaceIsTheNearestFreeFootprintInsideAnOpenLocation()
+    {
+        State.current = State.player = new GameState();
+        State.current.LastOpenLocationId = 10;                // first location open, second still dark
+        var go = new GameObject("Map");
+        go.SetActive(false);                                  // only the map's reference is needed
+        Map.Map map = go.AddComponent<Map.Map>();
+        map.LocationsManager.Load();                          // as Map.OnEnable does
+        Map.MapObject occupant = go.AddComponent<Map.MapObject>();
+
+        // Columns 0-3 lie in location 10, columns 4-5 in location 20; (1,1), (2,1) and (1,2) are taken.
+        var cells = new List<Map.MapCellsController.MapCellInfoDescr>();
+        for (int x = 0; x < 6; x++)
+            for (int y = 0; y < 4; y++)
+                cells.Add(new Map.MapCellsController.MapCellInfoDescr(x, y, (x == 1 && y == 1) || (x == 2 && y == 1) || (x == 1 && y == 2), (byte)(x < 4 ? 10 : 20)));
+        var controller = new Map.MapCellsController(map, cells.ToArray(), 6, 4, 0, 0, occupant);
+
+        Vector2 pos;
+        Assert.True(controller.FindFreeSpaceForDecoration(1, 1, 2, 2, 10, out pos));
+        Assert.Equal(new Vector2(2, 2), pos);
+        Assert.True(controller.FindFreeSpaceForDecoration(3, 0, 2, 2, 10, out pos));   // (3,0) would reach into location 20
+        Assert.Equal(new Vector2(2, 2), pos);
+        Assert.False(controller.FindFreeSpaceForDecoration(4, 0, 1, 1, 20, out pos));  // a dark location is never offered
+        Assert.False(controller.FindFreeSpaceForDecoration(0, 0, 3, 3, 10, out pos));  // no 3x3 clear of the taken cells
+        Assert.True(controller.GetSpaceAroundCell(2, 2, 3, new Vector2(1, 1), out pos));
+        Assert.Equal(new Vector2(2, 2), pos);
+        Assert.False(controller.GetSpaceAroundCell(3, 3, 5, new Vector2(1, 1), out pos));
+        Assert.Empty(m_Errors);
+    }
 }
