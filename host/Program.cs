@@ -23,6 +23,8 @@ namespace MatchGameHost
                 else if (args[i] == "--frames") frames = int.Parse(args[i + 1]);
                 else { System.Console.Error.WriteLine("usage: MatchGameHost [--data DIR] [--server URL] [--frames N] [--verbose]"); return 2; }
             }
+            Application.logMessageReceived += WriteLog;
+            SceneManager.sceneLoaded += (scene, mode) => System.Console.WriteLine("[host] scene '" + scene.name + "' loaded");
             using var gameServer = StartServer(server, data);
             Start(data, server);
             System.Console.CancelKeyPress += (s, e) => { e.Cancel = true; EngineLoop.Post(Application.Quit); };
@@ -40,14 +42,12 @@ namespace MatchGameHost
             return new GameServerStandIn.GameServer(server, Path.Combine(dataRoot, "server"));
         }
 
-        /// <summary>Everything but the loop: data folder, server setting, player log, scenes, the first scene.</summary>
+        /// <summary>Everything but the loop: data folder, server setting, scenes, the first scene.</summary>
         public static void Start(string dataRoot, string server)
         {
             Application.DataRoot = dataRoot;
             Server.ServerConfig.addressOverride = server;
-            Application.logMessageReceived += WriteLog;
             Scenes.Register();
-            SceneManager.sceneLoaded += (scene, mode) => System.Console.WriteLine("[host] scene '" + scene.name + "' loaded");
             SceneManager.LoadScene(0);
             // The phone's side: the publisher SDK reports that it has started to the "Renvevo" object.
             EngineLoop.Post(() => GameObject.Find("Renvevo")?.SendMessage("SDKInit", "true", SendMessageOptions.DontRequireReceiver));
