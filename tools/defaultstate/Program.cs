@@ -24,6 +24,6 @@ static class Program
         Write(dir, "default-state_nice",
             Obj("b_townHall", 40, 40), Obj("b_tavern", 46, 40), Obj("b_playerHouse", 40, 46),
             Obj("d_tree", 50, 46), Obj("d_heartPond", 52, 46));
-        Console.WriteLine("written to " + dir);
+        System.Console.WriteLine("written to " + dir);
     }
 }
