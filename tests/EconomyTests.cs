@@ -241,4 +241,37 @@ public class EconomyTests : IDisposable
         Assert.Equal(coins, State.player.PremiumCurrency.Val);
         Assert.True(m_Errors.Count == 0, string.Join("\n\n", m_Errors));
     }
+
+    [Fact]
+    public void SoundAndVibrationSwitchesAreSavedAtOnceAndAppliedOnTheNextStart()
+    {
+        Boot();
+        EngineLoop.RunFrames(30);                           // past the vibration throttle
+        // As SettingsGUI's switches do.
+        SoundController.MuteMusic();
+        SoundController.MuteSfx();
+        SoundController.DisableVibration(true);
+        Assert.True(SoundManager.MusicMuted && SoundManager.SFXMuted);
+        int vibrations = Handheld.vibrationCount;
+        DeviceAdapter.Vibrate();                            // as a super cell's blast does
+        Assert.Equal(vibrations, Handheld.vibrationCount);
+        var saved = Prefs.Load("global");                   // the file, not the live store
+        Assert.True(saved.Get<bool>("isMusicMuted") && saved.Get<bool>("isSoundMuted") && saved.Get<bool>("isVibrationDisable"));
+
+        SoundManager.MuteMusic(false);                      // a new process's sound player
+        SoundManager.MuteSFX(false);
+        Application.Quit();
+        Boot();
+        EngineLoop.RunFrames(30);
+        Assert.True(SoundManager.MusicMuted && SoundManager.SFXMuted);
+        DeviceAdapter.Vibrate();
+        Assert.Equal(vibrations, Handheld.vibrationCount);
+
+        SoundController.MuteMusic();
+        SoundController.MuteSfx();
+        SoundController.DisableVibration(false);
+        Assert.False(SoundManager.MusicMuted || SoundManager.SFXMuted);
+        DeviceAdapter.Vibrate();
+        Assert.Equal(vibrations + 1, Handheld.vibrationCount);
+    }
 }

@@ -93,9 +93,9 @@ namespace Game
         // Vibration (start)
         public static void DisableVibration(bool value)
         {
-            // The stored flag is passed to EnableVibration unchanged.
+            // The stored flag says "disabled", so EnableVibration gets its opposite.
             Prefs.Set("isVibrationDisable", value);
-            DeviceAdapter.EnableVibration(value);
+            DeviceAdapter.EnableVibration(!value);
             Prefs.Save(false, false);
         }
 
