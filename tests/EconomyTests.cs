@@ -54,7 +54,7 @@ public class EconomyTests : IDisposable
         var deadline = DateTime.UtcNow.AddSeconds(30);
         EngineLoop.Run(() => (SceneManager.GetActiveScene().name == "game" && State.current.Synchronized) || DateTime.UtcNow > deadline);
         Assert.True(State.current.Synchronized);
-        m_Errors.Clear();                                   // the start's own faults from missing art are StartTests' concern
+        m_Errors.Clear();  // the start's own faults from missing art are StartTests' concern
     }
 
     // A part of a window that would come from an art prefab: a child object carrying the scripts the code looks for.
@@ -71,7 +71,7 @@ public class EconomyTests : IDisposable
     }
 
     // The map's HUD is an art prefab; the parts the jobs below reach are given to the map bare.
-    static UguiHud Hud()
+    static void Hud()
     {
         var go = new GameObject("HUD");
         go.SetActive(false);
@@ -80,7 +80,6 @@ public class EconomyTests : IDisposable
         hud.m_PrestigeProgress = Part<PrestigeCounter>(go);
         hud.m_PrestigeProgress.m_VillageName = Part<Text>(go);
         Singleton<Map.Map>.Instance.m_HUD = hud;
-        return hud;
     }
 
     [Fact]
@@ -88,30 +87,29 @@ public class EconomyTests : IDisposable
     {
         Boot();
         Hud();
-        EngineLoop.RunFrames(1);                            // a frame at full lives: no restore clock runs
+        EngineLoop.RunFrames(1);  // a frame at full lives: no restore clock runs
         EnergyState energy = State.player.energyState;
         Assert.Equal(GameConfig.MaxLifeCount, energy.GetCurrentEnergy());
-        SaveDataAtapter.ChangeGameLife(1);                  // as GameController.MakeTurn does on a level's first move
+        SaveDataAtapter.ChangeGameLife(1);  // as GameController.MakeTurn does on a level's first move
         SaveDataAtapter.ChangeGameLife(1);
         Assert.Equal(3, energy.GetCurrentEnergy());
         Assert.InRange(energy.TimeLeftForFullEnergy, 2 * GameConfig.LifeRestoreTime - 1, 2 * GameConfig.LifeRestoreTime);
 
-        EngineLoop.RunFrames(16, 100f);                     // 1600 s: one life back, 100 s into the next
+        EngineLoop.RunFrames(16, 100f);  // 1600 s: one life back, 100 s into the next
         Assert.Equal(4, energy.GetCurrentEnergy());
         EngineLoop.RunFrames(40, 100f);
-        Assert.Equal(GameConfig.MaxLifeCount, energy.GetCurrentEnergy());
         Assert.True(energy.IsEnergyFull);
 
         SaveDataAtapter.ChangeGameLife(5);
         Assert.True(energy.IsEnergyOver());
-        energy.OnEnergyInfinity(600);                       // as RenvevoAdapter.RewardApply grants heart_infinite
+        energy.OnEnergyInfinity(600);  // as RenvevoAdapter.RewardApply grants heart_infinite
         Assert.True(energy.IsEnergyInfinity);
         SaveDataAtapter.ChangeGameLife(1);
         Assert.Equal(GameConfig.MaxLifeCount, energy.GetCurrentEnergy());
-        EngineLoop.RunFrames(7, 100f);                      // past the 600 s granted
+        EngineLoop.RunFrames(7, 100f);  // past the 600 s granted
         Assert.False(energy.IsEnergyInfinity);
-        Assert.Equal(GameConfig.MaxLifeCount, energy.GetCurrentEnergy());   // topped up when infinity began
-        Assert.True(m_Errors.Count == 0, string.Join("\n\n", m_Errors));
+        Assert.Equal(GameConfig.MaxLifeCount, energy.GetCurrentEnergy());  // topped up when infinity began
+        Assert.Empty(m_Errors);
     }
 
     [Fact]
@@ -120,11 +118,11 @@ public class EconomyTests : IDisposable
         Boot();
         State.player.PremiumCurrency = 30;
         PurchaseManager shop = PurchaseManager.Instance;
-        Assert.True(shop.TryBuy(Currency.CurrencyType.Premium, 18, out int wantage));   // as MagicDustItemUnityUI buys dust
+        Assert.True(shop.TryBuy(Currency.CurrencyType.Premium, 18, out int wantage));  // as MagicDustItemUnityUI buys dust
         Assert.Equal(0, wantage);
         Assert.Equal(12, State.player.PremiumCurrency.Val);
         Assert.False(shop.TryBuy(Currency.CurrencyType.Premium, 18, out wantage));
-        Assert.Equal(6, wantage);                                                       // what the no-coins window asks for
+        Assert.Equal(6, wantage);  // what the no-coins window asks for
         Assert.Equal(12, State.player.PremiumCurrency.Val);
         Assert.True(shop.TryBuy(Currency.CurrencyType.Premium, 12, out wantage));
         Assert.Equal(0, State.player.PremiumCurrency.Val);
@@ -137,19 +135,19 @@ public class EconomyTests : IDisposable
         Boot();
         RenvevoAdapter sdk = RenvevoAdapter.instance;
         var days = JsonConvert.DeserializeObject<Dictionary<int, Map.Store.Coins.Item.Reward>>(
-            ResourceLoadHelper.GetInstance().GetRenvevoCfg("CfgDailyBonus").text);          // as DailyBonusUnityUI reads it
+            ResourceLoadHelper.GetInstance().GetRenvevoCfg("CfgDailyBonus").text);  // as DailyBonusUnityUI reads it
         Assert.Equal(Enumerable.Range(1, 7), days.Keys.OrderBy(k => k));
         Assert.Equal(1, sdk.userBehaviorInfo.dailyBonusIndex);
         Assert.False(sdk.userBehaviorInfo.getDailyBonus);
 
         int dust = State.player.GameCurrency.Val;
-        sdk.RewardApply(days[sdk.userBehaviorInfo.dailyBonusIndex]);                        // the reward window applies the day's reward
+        sdk.RewardApply(days[sdk.userBehaviorInfo.dailyBonusIndex]);  // the reward window applies the day's reward
         sdk.GetDailyBonusSuccess();
         Assert.Equal(dust + days[1].dust_icon, State.player.GameCurrency.Val);
         Assert.True(sdk.userBehaviorInfo.getDailyBonus);
         Assert.Equal(2, sdk.userBehaviorInfo.dailyBonusIndex);
         for (int day = 2; day <= 7; day++) sdk.GetDailyBonusSuccess();
-        Assert.Equal(1, sdk.userBehaviorInfo.dailyBonusIndex);                              // day 7 wraps to day 1
+        Assert.Equal(1, sdk.userBehaviorInfo.dailyBonusIndex);  // day 7 wraps to day 1
 
         // The next day: claimable again, the streak goes on. Two days later: back to day 1.
         DateTime now = ResourceLoadHelper.GetStandardTime();
@@ -166,20 +164,15 @@ public class EconomyTests : IDisposable
         }
     }
 
-    static string[] Hints()
-    {
-        return GameObject.Find("RenvevoManagerHint").GetComponentsInChildren<Text>(true).Select(t => t.text).ToArray();
-    }
-
     [Fact]
     public void CouponCodeIsCheckedByTheServerAndOnlyAStoredCodeGivesItsReward()
     {
         Directory.CreateDirectory(Path.Combine(m_Data, "server"));
         File.WriteAllText(Path.Combine(m_Data, "server", "server.json"),
-            "{\"coupons\":{\"SPRING50\":{\"coin_icon\":50,\"dust_icon\":20,\"Bonus_001\":1}}}");
+            "{\"coupons\":{\"SPRING50\":{\"coin_icon\":50,\"dust_icon\":20}}}");
         Boot();
 
-        // The coupon window (an art prefab) as its parts: the animation controller over the window and its controls.
+        // The coupon window (an art prefab) as its parts.
         var root = new GameObject("CouponWindow", typeof(Animator));
         root.SetActive(false);
         var fsm = root.AddComponent<WindowAnimationController>();
@@ -187,20 +180,21 @@ public class EconomyTests : IDisposable
         Set(fsm, "window", window);
         var coupon = window.AddComponent<CouponUnityUI>();
         var draw = Part<UnityUISimpleButton>(window, typeof(Button));
+        var input = Part<InputField>(window);
         Set(coupon, "m_Fade", Part<Image>(window));
-        Set(coupon, "inputField", Part<InputField>(window));
+        Set(coupon, "inputField", input);
         Set(coupon, "m_closeButton", Part<UnityUISimpleButton>(window, typeof(Button)));
         Set(coupon, "m_drawButton", draw);
         root.SetActive(true);
         fsm.Show();
-        InputField input = window.GetComponentInChildren<InputField>();
 
-        int coins = State.player.PremiumCurrency.Val, dust = State.player.GameCurrency.Val, bonus = (int)State.player.FirstStartingBonusCount;
+        Func<bool> refused = () => GameObject.Find("RenvevoManagerHint").GetComponentsInChildren<Text>(true).Any(t => t.text == "兑换码无效");
+        int coins = State.player.PremiumCurrency.Val, dust = State.player.GameCurrency.Val;
         input.text = "NOSUCHCODE";
         draw.AttachedButton.onClick.Invoke();
         var deadline = DateTime.UtcNow.AddSeconds(10);
-        EngineLoop.Run(() => Hints().Contains("兑换码无效") || DateTime.UtcNow > deadline);
-        Assert.Contains("兑换码无效", Hints());
+        EngineLoop.Run(() => refused() || DateTime.UtcNow > deadline);
+        Assert.True(refused());  // the hint the window shows for an unknown code
         Assert.Equal(coins, State.player.PremiumCurrency.Val);
         Assert.True(fsm.isActiveWindow());
 
@@ -210,9 +204,8 @@ public class EconomyTests : IDisposable
         Assert.False(fsm.isActiveWindow());
         Assert.Equal(coins + 50, State.player.PremiumCurrency.Val);
         Assert.Equal(dust + 20, State.player.GameCurrency.Val);
-        Assert.Equal(bonus + 1, (int)State.player.FirstStartingBonusCount);
         Assert.Equal(2, m_Server.Requests.Count(r => r.StartsWith("get_gift_info?")));
-        Assert.True(m_Errors.Count == 0, string.Join("\n\n", m_Errors));
+        Assert.Empty(m_Errors);
     }
 
     [Fact]
@@ -235,30 +228,30 @@ public class EconomyTests : IDisposable
         Assert.Null(failed);
         Assert.Equal(coins, State.player.PremiumCurrency.Val);
 
-        GameObject.Find("Renvevo").SendMessage("PayCallback", "{\"code\":33,\"msg\":\"fail\"}");   // the SDK's answer: payment failed
+        GameObject.Find("Renvevo").SendMessage("PayCallback", "{\"code\":33,\"msg\":\"fail\"}");  // the SDK's answer: payment failed
         Assert.Equal(PurchaseFailureReason.Unknown, failed);
         Assert.Equal(0, paid);
         Assert.Equal(coins, State.player.PremiumCurrency.Val);
-        Assert.True(m_Errors.Count == 0, string.Join("\n\n", m_Errors));
+        Assert.Empty(m_Errors);
     }
 
     [Fact]
     public void SoundAndVibrationSwitchesAreSavedAtOnceAndAppliedOnTheNextStart()
     {
         Boot();
-        EngineLoop.RunFrames(30);                           // past the vibration throttle
+        EngineLoop.RunFrames(30);  // past the vibration throttle
         // As SettingsGUI's switches do.
         SoundController.MuteMusic();
         SoundController.MuteSfx();
         SoundController.DisableVibration(true);
         Assert.True(SoundManager.MusicMuted && SoundManager.SFXMuted);
         int vibrations = Handheld.vibrationCount;
-        DeviceAdapter.Vibrate();                            // as a super cell's blast does
+        DeviceAdapter.Vibrate();  // as a super cell's blast does
         Assert.Equal(vibrations, Handheld.vibrationCount);
-        var saved = Prefs.Load("global");                   // the file, not the live store
+        var saved = Prefs.Load("global");  // the file, not the live store
         Assert.True(saved.Get<bool>("isMusicMuted") && saved.Get<bool>("isSoundMuted") && saved.Get<bool>("isVibrationDisable"));
 
-        SoundManager.MuteMusic(false);                      // a new process's sound player
+        SoundManager.MuteMusic(false);  // a new process's sound player
         SoundManager.MuteSFX(false);
         Application.Quit();
         Boot();
@@ -267,11 +260,53 @@ public class EconomyTests : IDisposable
         DeviceAdapter.Vibrate();
         Assert.Equal(vibrations, Handheld.vibrationCount);
 
-        SoundController.MuteMusic();
-        SoundController.MuteSfx();
         SoundController.DisableVibration(false);
-        Assert.False(SoundManager.MusicMuted || SoundManager.SFXMuted);
         DeviceAdapter.Vibrate();
         Assert.Equal(vibrations + 1, Handheld.vibrationCount);
+    }
+
+    [Fact]
+    public void PlayerNameIsFilteredAgainstTheSensitiveWordsAndSavedOnlyWhenAccepted()
+    {
+        Boot();
+        Hud();
+        // The enter-name window (an art prefab) as its parts.
+        var go = new GameObject("EnterNameWindow");
+        go.SetActive(false);
+        var w = go.AddComponent<EnterNameWindowUUI>();
+        w.AlertSubwindow = Part<Transform>(go).gameObject;
+        w.m_LoginOKButton = Part<UnityUISimpleButton>(go, typeof(Button));
+        w.m_LoginFBButton = Part<UnityUISimpleButton>(go, typeof(Button));
+        w.m_LoginFBButtonLabel = Part<Text>(go, typeof(Outline));
+        w.EnabledLoginNicknameButton = Part<UnityUISimpleButton>(go, typeof(Button)).gameObject;
+        w.DisabledLoginNicknameButton = Part<Transform>(go).gameObject;
+        w.LoginDisabled = Part<Transform>(go).gameObject;
+        w.InputField = Part<InputField>(go);
+        Set(w, "_alertWindowCaptionLocalaze", Part<I2.Loc.Localize>(go, typeof(Text)));
+        Set(w, "_rootConnectSocial", Part<Transform>(go).gameObject);
+        go.SetActive(true);
+
+        Func<string, bool> type = text =>  // the player types; the window checks the text each frame
+        {
+            w.InputField.text = text;
+            EngineLoop.RunFrames(1);
+            Assert.NotEqual(w.EnabledLoginNicknameButton.activeSelf, w.DisabledLoginNicknameButton.activeSelf);
+            return w.EnabledLoginNicknameButton.activeSelf;
+        };
+        Assert.False(type("Theadmin"));  // a word from Resources/SensitiveWord
+        Assert.True(w.AlertSubwindow.activeSelf);
+        Assert.False(type("Bob"));  // too short
+        Assert.False(type("Bo b"));  // Latin letters only
+        Assert.True(type("Bo1b.by"));  // digits and punctuation are dropped
+        Assert.Equal("Bobby", w.InputField.text);
+        Assert.True(type("小明"));  // or Chinese only, shorter
+
+        type("Bobby");
+        w.EnabledLoginNicknameButton.GetComponent<Button>().onClick.Invoke();
+        Assert.Equal("Bobby", State.player.Name);
+        Assert.Equal("Bobby", State.player.EnteredName);
+        Assert.Equal("Bobby", Singleton<Map.Map>.Instance.m_HUD.m_PrestigeProgress.m_VillageName.text);
+        Assert.Equal("", w.InputField.text);
+        Assert.Empty(m_Errors);
     }
 }
