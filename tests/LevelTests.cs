@@ -13,6 +13,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
+using Object = UnityEngine.Object;
 
 // Level jobs through the host's start, the game's switch to the match-3 and its load of the shipped level_0001,
 // and the server jobs of levels and A/B tests against the server stand-in.
@@ -21,6 +22,7 @@ public class LevelTests
 {
     const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
     readonly List<string> m_Errors = new List<string>();
+    static List<string> s_Log;
     readonly string m_Data = Path.Combine(Path.GetTempPath(), "level-tests-" + Guid.NewGuid().ToString("N"));
     readonly string m_Server;
 
@@ -32,6 +34,7 @@ public class LevelTests
         l.Stop();
         EngineLoop.Reset();
         Application.DataRoot = m_Data;
+        s_Log = m_Errors;
         Application.logMessageReceived += (c, s, t) => { if (t == LogType.Exception) m_Errors.Add(c + "\n" + s); };
     }
 
@@ -39,13 +42,13 @@ public class LevelTests
     static void Fill(Component owner, Transform store, Func<string, Type> script)
     {
         foreach (FieldInfo f in owner.GetType().GetFields(Fields))
-            if (f.FieldType == typeof(GameObject) && (GameObject)f.GetValue(owner) == null)
+            if ((f.FieldType == typeof(GameObject) || f.FieldType == typeof(RectTransform)) && (Object)f.GetValue(owner) == null)
             {
-                var go = new GameObject(f.Name);
+                var go = new GameObject(f.Name, typeof(RectTransform));
                 go.transform.SetParent(store, false);
                 Type t = script(f.Name);
                 if (t != null) go.AddComponent(t);
-                f.SetValue(owner, go);
+                f.SetValue(owner, f.FieldType == typeof(GameObject) ? (object)go : go.transform);
             }
     }
 
@@ -73,6 +76,10 @@ public class LevelTests
         var factory = root.GetComponent<GameObjectsFactory>();
         Fill(factory, store.transform, FactoryScript);
         Fill(root.GetComponent<EffectController>(), store.transform, n => null);
+        Fill(root.GetComponent<EffectsManager>(), null, n => null);
+        Fill(root.GetComponent<LockGameFieldController>(), null, n => null);
+        FieldInfo intro = typeof(IntroductoryBonusesController).GetField("m_bonusSettings", Fields);
+        intro.SetValue(root.GetComponent<IntroductoryBonusesController>(), Array.CreateInstance(intro.FieldType.GetElementType(), 0));
         var sprites = new Dictionary<string, Sprite>();
         foreach (string colour in new[] { "blue", "red", "green", "yellow", "black", "white" })
         {
@@ -83,6 +90,9 @@ public class LevelTests
         }
         typeof(GameObjectsFactory).GetField("m_elementsColor6Sprites", Fields).SetValue(factory, sprites);
 
+        var effects = (Dictionary<string, BaseEffect>)typeof(EffectsManager).GetField("_effects", Fields).GetValue(root.GetComponent<EffectsManager>());
+        foreach (Type t in typeof(BaseEffect).Assembly.GetTypes().Where(t => typeof(BaseEffect).IsAssignableFrom(t) && !t.IsAbstract))
+            effects[t.Name] = (BaseEffect)ScriptableObject.CreateInstance(t);
         GameController.InitFromTown(new LoadMatch3Game { LevelPath = "level_0001", Number = 1, QuestType = QuestType.PlayLine });
         Synchronizer sync = Main.Instance.synchronizer;
         sync.SwitchToMatch3();
@@ -103,7 +113,8 @@ public class LevelTests
     {
         Func<int, int, bool> same = (y, x) => y >= 0 && x >= 0 && y < 9 && x < 12 && g[y, x] == g[r, c];
         return (same(r, c - 1) && (same(r, c - 2) || same(r, c + 1))) || (same(r, c + 1) && same(r, c + 2))
-            || (same(r - 1, c) && (same(r - 2, c) || same(r + 1, c))) || (same(r + 1, c) && same(r + 2, c));
+            || (same(r - 1, c) && (same(r - 2, c) || same(r + 1, c))) || (same(r + 1, c) && same(r + 2, c))
+            || new[] { (-1, -1), (-1, 1), (1, -1), (1, 1) }.Any(d => same(r + d.Item1, c) && same(r, c + d.Item2) && same(r + d.Item1, c + d.Item2));   // squares
     }
 
     // The first neighbouring pair whose swap does (or does not) line up three of a colour.
@@ -124,7 +135,14 @@ public class LevelTests
         throw new InvalidOperationException("no such swap");
     }
 
-    static void Settle() { EngineLoop.RunFrames(2); EngineLoop.Run(() => !MatchLogic.Instance.IsActive); EngineLoop.RunFrames(30); }
+    static void Settle()
+    {
+        var deadline = DateTime.UtcNow.AddSeconds(20);
+        EngineLoop.RunFrames(2);
+        EngineLoop.Run(() => !MatchLogic.Instance.IsActive || DateTime.UtcNow > deadline);
+        Assert.False(MatchLogic.Instance.IsActive, string.Join("\n", s_Log.Take(3)));
+        EngineLoop.RunFrames(30);
+    }
 
     [Fact]
     public void StartingALevelBuildsTheShippedFieldItsGeneratorsAndMoves()
@@ -146,6 +164,63 @@ public class LevelTests
             Assert.Equal(20, game.TurnsLeftLogic);
             Assert.Equal("level_0001", game.m_levelID);
             Assert.Equal(GameController.GameState.Inited, game.State);
+            Assert.Empty(m_Errors);
+        }
+    }
+
+    // The swap that matches goes on into the destroy effects (DestroyObjectEffect and the other effect assets), whose
+    // settings are art not shipped; the swap that does not match goes through the swap effects as bare instances.
+    [Fact]
+    public void SwapThatMakesNoMatchIsSwappedBackAndTakesNoMove()
+    {
+        using (var server = MatchGameHost.Program.StartServer(m_Server, m_Data))
+        {
+            GameController game = StartLevel(server);
+            var (from, to) = FindSwap(false);
+            GameElementBaseView a = from.ElementView, b = to.ElementView;
+            MatchLogic.Instance.Turn(from, to);                          // as SwapElementsController.DetectClick does
+            Settle();
+            Assert.Same(a, from.ElementView);
+            Assert.Same(b, to.ElementView);
+            Assert.Equal(20, game.TurnsLeftLogic);
+            Assert.True(game.IsZeroTurn);
+            Assert.Empty(m_Errors);
+        }
+    }
+
+    [Fact]
+    public void LevelSavedOnTheServerLoadsBackAndAnUnknownLevelIsAServerError()
+    {
+        using (var server = MatchGameHost.Program.StartServer(m_Server, m_Data))
+        {
+            Server.ServerConfig.addressOverride = m_Server;
+            Game.State.current = Game.State.player = new GameState();
+            var levels = new GameObject("ServerIO").AddComponent<Server.ServerLoadLevelController>();
+            var state = new Hashtable { ["m_Turns"] = 20, ["name"] = "level_0001" };
+            levels.SaveLevels(state, "level_0001");                      // as SavePanel.Savelevel does
+            EngineLoop.Run(() => server.Requests.Any(r => r.StartsWith("save_levels?")));
+            Hashtable loaded = levels.GetGameStateFromServer("level_0001").gamestate;
+            Assert.Equal(20, Convert.ToInt32(loaded["m_Turns"]));
+            Assert.Equal("level_0001", loaded["name"]);
+            Assert.Throws<Server.ServerErrorException>(() => levels.GetGameStateFromServer("level_9999"));
+            Assert.Empty(m_Errors);
+        }
+    }
+
+    [Fact]
+    public void TesterCheckWithNoTestOnTheServerCompletesOnceAndKeepsNoTest()
+    {
+        using (var server = MatchGameHost.Program.StartServer(m_Server, m_Data))
+        {
+            Server.ServerConfig.addressOverride = m_Server;
+            Game.State.current = Game.State.player = new GameState();
+            var ab = new GameObject("ServerIO").AddComponent<Server.ServerABTestingController>();
+            int completed = 0;
+            ab.CheckUserIsTester(() => completed++);                     // as the start's synchronisation does
+            Assert.Equal(1, completed);
+            Assert.Contains(server.Requests, r => r.StartsWith("check_ab_testing?"));
+            Assert.False(ABTestingData.Instance.IsAbTester);
+            Assert.False(Directory.Exists(Path.Combine(Application.persistentDataPath, "ab_testing_LEVELs")));
             Assert.Empty(m_Errors);
         }
     }
