@@ -50,9 +50,24 @@ namespace UnityEngine
         public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
         public static Object Load(string path, Type systemTypeInstance)
         {
-            if (!systemTypeInstance.IsAssignableFrom(typeof(TextAsset))) return null;
+            if (!systemTypeInstance.IsAssignableFrom(typeof(TextAsset))) return BlankArt(path, systemTypeInstance);
             string file = FindFile(path);
             return file == null ? null : new TextAsset(File.ReadAllBytes(file), Path.GetFileNameWithoutExtension(file));
+        }
+
+        // The game's art is not shipped: art asked for by its type loads as a blank placeholder (a 1x1
+        // texture, a sprite on it, a silent clip, a plain material). Prefabs stay absent (null).
+        static Object BlankArt(string path, Type type)
+        {
+            Object art = null;
+            if (type == typeof(Texture2D) || type == typeof(Texture)) art = new Texture2D(1, 1);
+            else if (type == typeof(Sprite)) art = Sprite.Create(new Texture2D(1, 1), new Rect(0f, 0f, 1f, 1f), new Vector2(0.5f, 0.5f));
+            else if (type == typeof(AudioClip)) art = AudioClip.Create(Path.GetFileName(path), 0, 1, 44100, false);
+            else if (type == typeof(Material)) art = new Material(Shader.Find("Standard"));
+            else if (type == typeof(AnimationClip)) art = new AnimationClip();
+            else if (type == typeof(Font)) art = new Font();
+            if (art != null) art.name = Path.GetFileName(path);
+            return art;
         }
 
         public static ResourceRequest LoadAsync<T>(string path) where T : Object { return LoadAsync(path, typeof(T)); }
