@@ -68,7 +68,8 @@ namespace GameServerStandIn
                 {
                     Requests.Add(path + ctx.Request.Url.Query);
                     answer = ctx.Request.HttpMethod == "HEAD" ? "" : Answer(path, query, form);
-                    File.WriteAllText(m_file, m_db.ToJsonString());
+                    File.WriteAllText(m_file + ".tmp", m_db.ToJsonString());
+                    File.Move(m_file + ".tmp", m_file, true);   // whole: a reader never sees it half-written
                 }
                 byte[] bytes = Encoding.UTF8.GetBytes(answer);
                 ctx.Response.Headers["Date"] = DateTime.UtcNow.ToString("r", CultureInfo.InvariantCulture);
