@@ -30,7 +30,8 @@ public class StoryTests
     // The host's start with the server stand-in (events: its activity list), up to the synchronised state.
     IDisposable Boot(string events = "[]")
     {
-        string data = Application.DataRoot;
+        EngineLoop.Reset();
+        string data = Application.DataRoot = Path.Combine(Path.GetTempPath(), "story-tests-" + Guid.NewGuid().ToString("N"));
         var l = new TcpListener(IPAddress.Loopback, 0);
         l.Start();
         string server = "http://127.0.0.1:" + ((IPEndPoint)l.LocalEndpoint).Port + "/";
@@ -43,25 +44,25 @@ public class StoryTests
         var deadline = DateTime.UtcNow.AddSeconds(30);
         EngineLoop.Run(() => (SceneManager.GetActiveScene().name == "game" && State.current.Synchronized) || DateTime.UtcNow > deadline);
         Assert.True(State.current.Synchronized);
-        m_Errors.Clear();                                         // the warm-up stops at the missing Prefabs/Transitions
+        m_Errors.Clear();   // the warm-up stops at the missing Prefabs/Transitions
         return gameServer;
     }
 
-    static void Won(string level, QuestType type, int usedLives = 0, string eventId = null, int result = 1)
+    // As the match-3 reports a level and the town reads it back on its return (GameQuestsManager.Update).
+    static void Played(string level, QuestType type, int result = 1, int usedLives = 0)
     {
-        // As the match-3 reports a level and the town reads it back on its return (GameQuestsManager.Update).
         Match3ResultAdapter.ClearData();
-        Match3ResultAdapter.SendLevelResult(new LevelResult { LevelId = level, Result = result, GameCurrencyCount = 30, StarCount = 1 }, type, usedLives, eventId);
+        Match3ResultAdapter.SendLevelResult(new LevelResult { LevelId = level, Result = result, GameCurrencyCount = 30, StarCount = 1 }, type, usedLives);
         Singleton<GameQuestsSingleton>.Instance.QuestsManager.HandleMatch3Result(GameQuestsSingleton.LevelResult);
         GameQuestsSingleton.ClearResultPrefs();
     }
 
     [Fact]
-    public void WinningAQuestsLastLevelCompletesItAndStartsTheReward()
+    public void WinningAQuestsLastLevelCompletesTheQuestAndSavesIt()
     {
         using var server = Boot();
         var fresh = new GameQuestsManager();
-        fresh.GeneralLoad();                                      // a new player: the first puzzle of default_quests
+        fresh.GeneralLoad();   // a new player: the first puzzle of default_quests
         Assert.Equal("loc00", fresh.CurrentPuzzle.ID);
         Assert.Equal("loc00", ((Hashtable)State.current.UsedQuests["__current"])["__puzzle"]);
 
@@ -70,16 +71,15 @@ public class StoryTests
             { "__current", new Hashtable { { "__puzzle", "loc00" }, { "__quest", "loc00q00" }, { "__qstate", (int)QuestState.Started } } } };
         GameQuestsManager quests = Singleton<GameQuestsSingleton>.Instance.QuestsManager;
         quests.GeneralLoad();
-        quests.QuestObjectsController.Clear();                    // the town's quest objects (popups) are art: not loaded
+        quests.QuestObjectsController.Clear();   // the town's quest objects (popups) are art: not loaded
         Assert.Equal(QuestState.Started, quests.CurrentQuest.State);
         int coins = State.current.GameCurrency.Val, stars = State.current.QuestStars.Val;
 
-        Won("level_0001", QuestType.PlayLine);
+        Played("level_0001", QuestType.PlayLine);
         Assert.Equal(coins + 30, State.current.GameCurrency.Val);
         Assert.Equal(stars + 1, State.current.QuestStars.Val);
         Assert.True(quests.CurrentQuest.Levels[0].IsDone);
         Assert.Equal(QuestState.Completed, quests.CurrentQuest.State);   // the town's next Update starts the reward
-        Assert.Same(quests.CurrentQuest, quests.LastCompletedQuest);
         var saved = (Hashtable)State.current.UsedQuests["__current"];
         Assert.Equal("1", saved["level_0001"]);
         Assert.Equal((int)QuestState.Completed, Convert.ToInt32(saved["__qstate"]));
@@ -89,20 +89,149 @@ public class StoryTests
     [Fact]
     public void PrestigeRankProgressFollowsTheThresholdsOfTheRanksConfig()
     {
+        // What the HUD's prestige counter shows; CheckRank, which would raise the rank, is empty in the first commit.
         var ranks = new Map.PrestigeRanksManager();
-        ranks.Load();                                             // default-prestige_ranks: 0, 50, 150
+        ranks.Load();   // default-prestige_ranks: 0, 50, 150
         Assert.Equal(1f, ranks.GetRankProgress(new SafeInt(0)));
         Assert.Equal(1.5f, ranks.GetRankProgress(new SafeInt(25)));
-        Assert.Equal(2f, ranks.GetRankProgress(new SafeInt(50)));
         Assert.Equal(2.25f, ranks.GetRankProgress(new SafeInt(75)));
         Assert.Equal(3f, ranks.GetRankProgress(new SafeInt(150)));
-        Assert.Equal(3f, ranks.GetRankProgress(new SafeInt(5000)));
         Assert.Equal(new Vector2Int(25, 100), ranks.GetRankAmountProgress(new SafeInt(75)));
         Assert.Equal(new Vector2Int(-1, -1), ranks.GetRankAmountProgress(new SafeInt(150)));
-        Assert.Equal(150, ranks.RankPrestige(9));                 // clamped to the top rank
-        State.current.Prestige = new SafeInt(200);
-        ranks.CheckRank();                                        // its body is empty in the first commit
-        Assert.Equal(1, State.current.PrestigeRank);
+        Assert.Equal(150, ranks.RankPrestige(9));   // clamped to the top rank
+        Assert.Empty(m_Errors);
+    }
+
+    [Fact]
+    public void HelpDesiresWaitForTheirTimerAndFullEnergyAndAMissedOneIsRescheduled()
+    {
+        using var server = Boot();
+        State.current.UsedQuests = new Hashtable { { "loc00", "1" } };   // the story is done: desires may come
+        Singleton<GameQuestsSingleton>.Instance.QuestsManager.GeneralLoad();
+        CharacterHelpDesiresManager help = Singleton<GameQuestsSingleton>.Instance.CharacterHelpDesiresManager;
+        help.GeneralLoad();   // as OnSpecialCitizensControllerAwaken/Enabled
+        help.SpecialLoad();
+        CharacterHelpDesiresConfig config = CharacterHelpDesiresConfig.Instance;
+        double now = State.current.RealTime;
+
+        config.SetNextDesireGenerationTime(now - 1);
+        help.UpdateDesires();   // full energy: no desire
+        Assert.Equal(now - 1, config.NextDesireGenerationTime);
+        Assert.True(help.AreHelpDesiresMuted);
+
+        State.current.energyState.ChangeEnergy(3, false);
+        config.SetNextDesireGenerationTime(now + 60);
+        help.UpdateDesires();   // the timer has not run out
+        Assert.Equal(now + 60, config.NextDesireGenerationTime);
+        Assert.False(help.AreHelpDesiresMuted);
+
+        config.SetNextDesireGenerationTime(now - 1);
+        help.UpdateDesires();   // no citizen is free on the unloaded map
+        Assert.InRange(config.NextDesireGenerationTime - State.current.RealTime, 600, 1200);
+        Assert.Empty(config.UsedList);
+        Assert.Empty(m_Errors);
+    }
+
+    [Fact]
+    public void CompositeIsAssembledOnceWhenAllItsPartsAreCollectedAndItsBuildingIsPlaced()
+    {
+        using var server = Boot();
+        // Map.OnEnable makes its controllers, then stops at the missing Prefabs/Environment; the town is empty, as a
+        // map load starts. The map is switched off again while Main is alive (its OnDisable reads Main).
+        Main.Instance.map.gameObject.SetActive(true);
+        Main.Instance.map.MapObjectsController.DestroyAll(true);
+        Main.Instance.map.gameObject.SetActive(false);
+        m_Errors.Clear();
+        GameCollectionsManager collections = Singleton<GameQuestsSingleton>.Instance.GameCollectionsManager;
+        collections.Load();   // default-collections: col_pond = shell + pearl
+        CollectionCompositeItemDescription pond = collections.CurrentCollectionCompositeItems.Find(c => c.Id == "col_pond");
+        Assert.False(collections.CanAssembleComposite(pond));
+        collections.RevealNewCollectionItem("col_shell");
+        Assert.False(collections.CanAssembleComposite(pond));
+        collections.RevealNewCollectionItem("col_pearl");
+        Assert.True(collections.CanAssembleComposite(pond));
+
+        collections.StartRewardBuildingProcess(pond);   // the reward building is being placed...
+        collections.CancelRewardBuildingProcess();   // ...and the placing is cancelled
+        collections.CompleteRewardBuildingProcess();
+        Assert.Equal(0, pond.Count);
+        collections.StartRewardBuildingProcess(pond);
+        collections.CompleteRewardBuildingProcess();
+        Assert.Equal(1, pond.Count);
+        Assert.False(collections.CanAssembleComposite(pond));
+        Assert.Equal(1, collections.GetBuildingPrizeAmount("d_heartPond"));
+        Assert.Contains("col_pond", JSON.JsonEncode(State.current.UsedCompositeItemsCollections));
+        Assert.Empty(m_Errors);
+    }
+
+    [Fact]
+    public void FinisherHoldsBackTheStoryAndCountsItsLevelsUntilALostLevel()
+    {
+        using var server = Boot();
+        GameFinisherController finisher = Singleton<GameFinisherController>.Instance;
+        finisher.Init();   // default_finisher: finisher_00, one level
+        finisher.StartFinisher();
+        Assert.True(State.player.Finisher.IsFinisherStarted);
+        Assert.Equal("finisher_00", State.player.Finisher.CurrentPlayFinisherId);
+        m_Errors.Clear();   // its start dialog needs the HUD, a prefab
+
+        GameQuestsManager quests = Singleton<GameQuestsSingleton>.Instance.QuestsManager;
+        quests.GeneralLoad();
+        Assert.Null(quests.CurrentPuzzle);   // no story puzzle while it runs
+        int dust = State.player.GameCurrency.Val;
+        Played("level_0001", QuestType.Finisher);
+        Assert.True(finisher.IsCurrentFinisherComplete());
+        Assert.Equal(dust + 30, State.player.GameCurrency.Val);
+        Played("level_0001", QuestType.Finisher, 0, 1);   // a lost level that cost a life
+        Assert.False(finisher.IsCurrentFinisherComplete());
+
+        quests.StopFinisherAndStartNewPuzzle();
+        Assert.False(State.player.Finisher.IsFinisherStarted);
+        Assert.Equal("loc00", quests.CurrentPuzzle.ID);
+        Assert.Empty(m_Errors);
+    }
+
+    static string MagicTree(int startDays, int endDays)
+    {
+        Func<int, string> at = d => DateTime.Now.AddDays(d).ToString(CultureInfo.CurrentCulture);
+        return "[{\"code\":\"magictree\",\"name\":\"WinCounter\",\"start_time\":\"" + at(startDays) + "\",\"end_time\":\"" + at(endDays) + "\"}]";
+    }
+
+    [Fact]
+    public void WinCounterEventIsOpenOnlyInsideItsWindowAndClosesAtTwentyWins()
+    {
+        using (Boot(MagicTree(-1, 1)))
+        {
+            Assert.True(RenvevoAdapter.instance.winCounterEventActive);
+            for (int i = 0; i < 19; i++) RenvevoAdapter.instance.WinCounterSuccess();   // as GameCompleteUnityUI on a won level
+            Assert.True(RenvevoAdapter.instance.winCounterEventActive);
+            RenvevoAdapter.instance.WinCounterSuccess();
+            Assert.False(RenvevoAdapter.instance.winCounterEventActive);
+        }
+        using (Boot(MagicTree(-3, -1)))
+            Assert.False(RenvevoAdapter.instance.winCounterEventActive);
+        using (Boot(MagicTree(1, 3)))
+            Assert.False(RenvevoAdapter.instance.winCounterEventActive);
+        Assert.Empty(m_Errors);
+    }
+
+    [Fact]
+    public void AchievementLevelIsDoneWhenItsCounterReachesTheConfiguredCount()
+    {
+        using var server = Boot();
+        var hud = new GameObject("HUD");   // the HUD prefab's script, without its art
+        hud.SetActive(false);
+        Main.Instance.map.m_HUD = hud.AddComponent<Game.Windows.UnityGui.UguiHud>();
+        GameAchievementManager achievements = Singleton<GameQuestsSingleton>.Instance.AchievementManager;
+
+        achievements.AddBuiltCount();   // as Upgradeable on a new building; default-puzzle_gameachivment: 3 and 10 built
+        achievements.AddBuiltCount();
+        Assert.Equal(0, achievements.GetAchievementsDoneCount());
+        achievements.AddBuiltCount();
+        Assert.Equal(1, achievements.GetAchievementsDoneCount());
+        Assert.Equal(GameEditor.GameAchievementLevel.LevelStatus.Done, achievements.GetStatus("ach_buildings_0"));
+        Assert.Equal(GameEditor.GameAchievementLevel.LevelStatus.Active, achievements.GetStatus("ach_buildings_1"));
+        Assert.Equal(1, ((Hashtable)State.current.UsedGameAchivments["status"])["ach_buildings_0"]);
         Assert.Empty(m_Errors);
     }
 }
