@@ -178,7 +178,9 @@ namespace UnityEngine
         /// <summary>Destroys every object and resets the clock and queues (between tests).</summary>
         public static void Reset()
         {
-            foreach (GameObject go in GameObject.s_all.ToArray()) if (go && go.transform.parent == null) Safe(() => Object.DestroyNow(go));
+            // OnDisable/OnDestroy may make new objects (a singleton asked for while its own is gone): destroy those too.
+            for (int pass = 0; pass < 5 && GameObject.s_all.Count > 0; pass++)
+                foreach (GameObject go in GameObject.s_all.ToArray()) if (go && go.transform.parent == null) Safe(() => Object.DestroyNow(go));
             GameObject.s_all.Clear();
             s_behaviours.Clear(); s_startQueue.Clear(); s_deferredAwake.Clear(); s_loadingScene = false; s_destroyQueue.Clear(); s_scheduled.Clear(); s_invokes.Clear();
             lock (s_mainThread) s_mainThread.Clear();
