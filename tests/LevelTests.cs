@@ -57,9 +57,10 @@ public class LevelTests
 
     // The host's start, then level_0001 as GameQuestsManager.StartMatch3 starts it. The scene's art is not shipped:
     // the views, prefabs and element sprites the code looks for are bare objects; the transition prefab is absent, so
-    // SwitchToMatch3 stops before its own call of TestSyncronizeTown, made here. The colour target's icon texture is
-    // absent too, so the level set-up stops at the target (Color6Target); the steps the load takes after it, as far
-    // as these jobs need them, are run as GameFieldController.LoadFromJsonData and GameController.OnEnable run them.
+    // SwitchToMatch3 stops before its own call of TestSyncronizeTown, made here. The colour target loads its icon
+    // texture untyped (Resources.Load(path) as Texture2D), which gets no placeholder, so the level set-up stops at the
+    // target (Color6Target); the steps the load takes after it, as far as these jobs need them, are run as
+    // GameFieldController.LoadFromJsonData and GameController.OnEnable run them. Effects load as blank assets.
     GameController StartLevel(GameServerStandIn.GameServer server)
     {
         TouchLocker.Unlock(true);
@@ -90,16 +91,13 @@ public class LevelTests
         }
         typeof(GameObjectsFactory).GetField("m_elementsColor6Sprites", Fields).SetValue(factory, sprites);
 
-        var effects = (Dictionary<string, BaseEffect>)typeof(EffectsManager).GetField("_effects", Fields).GetValue(root.GetComponent<EffectsManager>());
-        foreach (Type t in typeof(BaseEffect).Assembly.GetTypes().Where(t => typeof(BaseEffect).IsAssignableFrom(t) && !t.IsAbstract))
-            effects[t.Name] = (BaseEffect)ScriptableObject.CreateInstance(t);
         GameController.InitFromTown(new LoadMatch3Game { LevelPath = "level_0001", Number = 1, QuestType = QuestType.PlayLine });
         Synchronizer sync = Main.Instance.synchronizer;
         sync.SwitchToMatch3();
         bool switched = false;
         sync.TestSyncronizeTown(() => switched = true);
         EngineLoop.Run(() => switched);
-        Assert.All(m_Errors, e => Assert.Contains("Color6Target..ctor", e));
+        Assert.Contains("Color6Target..ctor", Assert.Single(m_Errors));
         m_Errors.Clear();
         GameControllerBase.TransporterController.Init(null, null);
         GameControllerBase.RandomColorsController.Init();

@@ -56,7 +56,7 @@ namespace UnityEngine
         }
 
         // The game's art is not shipped: art asked for by its type loads as a blank placeholder (a 1x1
-        // texture, a sprite on it, a silent clip, a plain material). Prefabs stay absent (null).
+        // texture, a sprite on it, a silent clip, a plain material, a fresh settings asset). Prefabs stay absent (null).
         static Object BlankArt(string path, Type type)
         {
             Object art = null;
@@ -66,6 +66,7 @@ namespace UnityEngine
             else if (type == typeof(Material)) art = new Material(Shader.Find("Standard"));
             else if (type == typeof(AnimationClip)) art = new AnimationClip();
             else if (type == typeof(Font)) art = new Font();
+            else if (typeof(ScriptableObject).IsAssignableFrom(type) && !type.IsAbstract) art = ScriptableObject.CreateInstance(type);
             if (art != null) art.name = Path.GetFileName(path);
             return art;
         }
