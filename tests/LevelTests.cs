@@ -18,7 +18,7 @@ using Object = UnityEngine.Object;
 // Level jobs through the host's start, the game's switch to the match-3 and its load of the shipped level_0001,
 // and the server jobs of levels and A/B tests against the server stand-in.
 [Collection("Engine")]
-public class LevelTests
+public class LevelTests : IDisposable
 {
     const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
     readonly List<string> m_Errors = new List<string>();
@@ -38,6 +38,9 @@ public class LevelTests
         Application.logMessageReceived += (c, s, t) => { if (t == LogType.Exception) m_Errors.Add(c + "\n" + s); };
     }
 
+    // The Java bridge stand-in keeps the latest 500 calls; a level's many SDK calls would fill it for the tests after.
+    public void Dispose() => ((List<AndroidJavaObject.JavaCall>)AndroidJavaObject.Calls).Clear();
+
     // Every empty object reference of the script becomes a bare inactive object carrying the script its users expect.
     static void Fill(Component owner, Transform store, Func<string, Type> script)
     {
@@ -53,14 +56,17 @@ public class LevelTests
     }
 
     static Type FactoryScript(string field) => field == "m_cellViewPrefab" ? typeof(CellView) : field == "m_generatorPrefab" ? typeof(GeneratorView)
-        : field == "m_framePrefab" ? typeof(Image) : field.EndsWith("ColorPrefab") ? typeof(GameElementColorView) : null;
+        : field == "m_framePrefab" ? typeof(Image) : field.EndsWith("ColorPrefab") ? typeof(GameElementColorView)
+        : field.EndsWith("SuperPrefab") ? typeof(CellView).Assembly.GetType("MatchGame." + field.Replace("m_", "").Replace("SuperPrefab", "View")
+            .Replace("orizontal", "").Replace("ertical", "").Replace("FireSphere", "SphereOfFire").Replace("TwoStarBonus", "TwoStarLightning"), true) : null;
 
     // The host's start, then level_0001 as GameQuestsManager.StartMatch3 starts it. The scene's art is not shipped:
-    // the views, prefabs and element sprites the code looks for are bare objects; the transition prefab is absent, so
-    // SwitchToMatch3 stops before its own call of TestSyncronizeTown, made here. The colour target loads its icon
-    // texture untyped (Resources.Load(path) as Texture2D), which gets no placeholder, so the level set-up stops at the
-    // target (Color6Target); the steps the load takes after it, as far as these jobs need them, are run as
-    // GameFieldController.LoadFromJsonData and GameController.OnEnable run them. Effects load as blank assets.
+    // the views, prefabs (the generator's mask, the effects' and windows' prefabs) and element sprites the code looks
+    // for are bare objects; the transition prefab is absent, so SwitchToMatch3 stops before its own call of
+    // TestSyncronizeTown, made here. The colour target loads its icon texture untyped (Resources.Load(path) as
+    // Texture2D), which gets no placeholder, so the level set-up stops at the target (Color6Target): the steps the load
+    // takes after it, as far as these jobs need them, are run as GameFieldController.LoadFromJsonData and
+    // GameController.OnEnable run them, and the target (20 red) is a plain TargetBase fed by the field's delete events.
     GameController StartLevel(GameServerStandIn.GameServer server)
     {
         TouchLocker.Unlock(true);
@@ -76,6 +82,7 @@ public class LevelTests
         GameObject root = Main.Instance.synchronizer.matchGame.transform.Find("GameController").gameObject;
         var factory = root.GetComponent<GameObjectsFactory>();
         Fill(factory, store.transform, FactoryScript);
+        Fill(factory.m_generatorPrefab.GetComponent<GeneratorView>(), factory.m_generatorPrefab.transform, n => null);
         Fill(root.GetComponent<EffectController>(), store.transform, n => null);
         Fill(root.GetComponent<EffectsManager>(), null, n => null);
         Fill(root.GetComponent<LockGameFieldController>(), null, n => null);
@@ -102,21 +109,69 @@ public class LevelTests
         GameControllerBase.TransporterController.Init(null, null);
         GameControllerBase.RandomColorsController.Init();
         GameControllerBase.MusicEditor.Init();
-        return (GameController)GameControllerBase.Instance;
+        Target(GameElementColor.Color.Red, 20);
+        GameControllerBase.StarBonusController.BonusStarEnergy = MatchGame.GameConfig.m_BonusStarTiers[0];
+        GameControllerBase.LampsController.SetLightStars(0);
+        GameControllerBase.GameFieldController.Stats.OnDeleteElement += GameControllerBase.TargetController.UpdateLogicStateTargets;
+        GameControllerBase.GameFieldController.Stats.OnDeleteElement += GameControllerBase.TargetController.UpdateViewStateTargets;
+        var effects = (Dictionary<string, BaseEffect>)typeof(EffectsManager).GetField("_effects", Fields).GetValue(root.GetComponent<EffectsManager>());
+        foreach (Type t in typeof(BaseEffect).Assembly.GetTypes().Where(t => typeof(BaseEffect).IsAssignableFrom(t) && !t.IsAbstract))
+        {
+            BaseEffect effect = effects[t.Name] = (BaseEffect)ScriptableObject.CreateInstance(t);
+            foreach (FieldInfo f in t.GetFields(Fields).Where(f => typeof(Object).IsAssignableFrom(f.FieldType)))
+            {
+                var go = new GameObject(f.Name, typeof(RectTransform));
+                go.transform.SetParent(store.transform, false);
+                Object value = typeof(BaseEffect).IsAssignableFrom(f.FieldType) ? ScriptableObject.CreateInstance(f.FieldType) : go.GetComponent(f.FieldType) ?? go.AddComponent(f.FieldType);
+                value.name = f.FieldType.Name;
+                f.SetValue(effect, value);
+            }
+        }
+        var windows = (Dictionary<string, WindowAnimationController>)typeof(DialogsManager).GetProperty("Windows", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+        foreach (string name in new[] { "ExitWindow", "RenvevoM3GameCompleteWindow", "RenvevoM3GameLostWindow" })
+        {
+            var go = new GameObject(name, typeof(RectTransform), typeof(Animator));
+            go.SetActive(false);
+            windows[name] = go.AddComponent<WindowAnimationController>();
+            typeof(WindowAnimationController).GetField("window", Fields).SetValue(windows[name], new GameObject("window"));
+            go.SetActive(true);
+        }
+        var game = (GameController)GameControllerBase.Instance;
+        // GameController.StartGame, as the start window's callback (TargetController.ActiveControllers) runs it, less its
+        // start event to the publisher's SDK, which in this process leaves the SDK stand-in unusable for later tests.
+        typeof(GameController).GetField("m_state", Fields).SetValue(game, GameController.GameState.Playing);
+        return game;
     }
 
     static GameElementColor.Color? Colour(int r, int c) => (GameControllerBase.GameFieldController.GetCellElementViewBase(r, c) as GameElementColorView)?.ColorElementModel.m_Color;
 
-    static bool InLine(GameElementColor.Color?[,] g, int r, int c)
+    static void Target(GameElementColor.Color colour, int count)
     {
-        Func<int, int, bool> same = (y, x) => y >= 0 && x >= 0 && y < 9 && x < 12 && g[y, x] == g[r, c];
-        return (same(r, c - 1) && (same(r, c - 2) || same(r, c + 1))) || (same(r, c + 1) && same(r, c + 2))
-            || (same(r - 1, c) && (same(r - 2, c) || same(r + 1, c))) || (same(r + 1, c) && same(r + 2, c))
-            || new[] { (-1, -1), (-1, 1), (1, -1), (1, 1) }.Any(d => same(r + d.Item1, c) && same(r, c + d.Item2) && same(r + d.Item1, c + d.Item2));   // squares
+        var targets = (Dictionary<TargetController.TargetType, TargetBase>)typeof(TargetController).GetField("m_targets", Fields).GetValue(GameControllerBase.TargetController);
+        var goal = new GameObjectsFactory.TargetDescription { m_type = TargetBase.Type.Color6, m_color = colour, m_quantity = count };
+        targets[TargetController.TargetType.Target1] = new TargetBase(count) { Key = GameFieldControllerStatsKeyGenerator.GenerateKey(goal) };
     }
 
-    // The first neighbouring pair whose swap does (or does not) line up three of a colour.
-    static (CellView, CellView) FindSwap(bool matching)
+    // The cells of colour that line up (three or more in a row or a column, or a square) through (r, c).
+    static IEnumerable<(int, int)> Lined(GameElementColor.Color?[,] g, int r, int c)
+    {
+        Func<int, int, bool> same = (y, x) => y >= 0 && x >= 0 && y < 9 && x < 12 && g[y, x] == g[r, c];
+        var cells = new List<(int, int)>();
+        foreach (var (dy, dx) in new[] { (0, 1), (1, 0) })
+        {
+            var run = Enumerable.Range(-2, 5).Select(k => (r + k * dy, c + k * dx)).ToList();
+            int lo = 2, hi = 2;
+            while (lo > 0 && same(run[lo - 1].Item1, run[lo - 1].Item2)) lo--;
+            while (hi < 4 && same(run[hi + 1].Item1, run[hi + 1].Item2)) hi++;
+            if (hi - lo >= 2) cells.AddRange(run.GetRange(lo, hi - lo + 1));
+        }
+        foreach (var (dy, dx) in new[] { (-1, -1), (-1, 1), (1, -1), (1, 1) })
+            if (same(r + dy, c) && same(r, c + dx) && same(r + dy, c + dx)) cells.AddRange(new[] { (r, c), (r + dy, c), (r, c + dx), (r + dy, c + dx) });
+        return cells;
+    }
+
+    // The first neighbouring pair whose swap lines up exactly count pieces (none, or three: one line), and those pieces.
+    static (CellView, CellView, GameElementBaseView[]) FindSwap(int count)
     {
         var g = new GameElementColor.Color?[9, 12];
         for (int r = 0; r < 9; r++) for (int c = 0; c < 12; c++) g[r, c] = Colour(r, c);
@@ -126,12 +181,16 @@ public class LevelTests
                 {
                     if (r2 > 8 || c2 > 11 || g[r, c] == g[r2, c2]) continue;
                     (g[r, c], g[r2, c2]) = (g[r2, c2], g[r, c]);
-                    bool match = InLine(g, r, c) || InLine(g, r2, c2);
+                    var lined = Lined(g, r, c).Concat(Lined(g, r2, c2)).Distinct().ToList();
                     (g[r, c], g[r2, c2]) = (g[r2, c2], g[r, c]);
-                    if (match == matching) return (GameControllerBase.GameFieldController.GetCellView(r, c), GameControllerBase.GameFieldController.GetCellView(r2, c2));
+                    Func<(int, int), (int, int)> before = p => p == (r, c) ? (r2, c2) : p == (r2, c2) ? (r, c) : p;
+                    if (lined.Count == count)
+                        return (Cell(r, c), Cell(r2, c2), lined.Select(before).Select(p => Cell(p.Item1, p.Item2).ElementView).ToArray());
                 }
         throw new InvalidOperationException("no such swap");
     }
+
+    static CellView Cell(int r, int c) => GameControllerBase.GameFieldController.GetCellView(r, c);
 
     static void Settle()
     {
@@ -161,27 +220,90 @@ public class LevelTests
             Assert.Equal(12, GameControllerBase.GeneratorController.Generators.Count);
             Assert.Equal(20, game.TurnsLeftLogic);
             Assert.Equal("level_0001", game.m_levelID);
-            Assert.Equal(GameController.GameState.Inited, game.State);
+            Assert.Equal(GameController.GameState.Playing, game.State);
             Assert.Empty(m_Errors);
         }
     }
 
-    // The swap that matches goes on into the destroy effects (DestroyObjectEffect and the other effect assets), whose
-    // settings are art not shipped; the swap that does not match goes through the swap effects as bare instances.
     [Fact]
-    public void SwapThatMakesNoMatchIsSwappedBackAndTakesNoMove()
+    public void SwapThatMakesThreeRemovesThemRefillsTheFieldAndTakesAMoveAndOneThatMakesNoneIsSwappedBack()
     {
         using (var server = MatchGameHost.Program.StartServer(m_Server, m_Data))
         {
             GameController game = StartLevel(server);
-            var (from, to) = FindSwap(false);
+            var (from, to, none) = FindSwap(0);
             GameElementBaseView a = from.ElementView, b = to.ElementView;
             MatchLogic.Instance.Turn(from, to);                          // as SwapElementsController.DetectClick does
             Settle();
             Assert.Same(a, from.ElementView);
             Assert.Same(b, to.ElementView);
-            Assert.Equal(20, game.TurnsLeftLogic);
             Assert.True(game.IsZeroTurn);
+
+            var (from3, to3, three) = FindSwap(3);
+            MatchLogic.Instance.Turn(from3, to3);
+            Settle();
+            Assert.All(three, v => Assert.True(v.IsGameObjectDestroy));
+            var field = Enumerable.Range(0, 108).Select(i => Cell(i / 12, i % 12)).ToList();
+            Assert.All(field, c => Assert.False(c.IsCellEmpty));         // fallen and refilled from the top row
+            Assert.DoesNotContain(field, c => three.Contains(c.ElementView));
+            Assert.Null(Matcher.FindMatch());                           // cascades resolved
+            Assert.Equal(19, game.TurnsLeftLogic);
+            Assert.Equal(GameController.GameState.Playing, game.State);
+            Assert.Empty(m_Errors);
+        }
+    }
+
+    [Fact]
+    public void LevelIsWonWhenItsTargetIsReached()
+    {
+        using (var server = MatchGameHost.Program.StartServer(m_Server, m_Data))
+        {
+            GameController game = StartLevel(server);
+            var (from, to, three) = FindSwap(3);
+            MatchLogic.Instance.Turn(from, to);
+            Settle();
+            Assert.Equal(GameController.GameState.Playing, game.State);
+            // The colour target counts only as a Color6Target flying to its target window, neither of which can be
+            // built here (see StartLevel): its last piece arriving is TargetBase.UpdateViewTargetBase completing it.
+            GameControllerBase.TargetController.ForceCompleteTargets();
+            EngineLoop.RunFrames(2);
+            Assert.True(game.IsLevelWin);
+            // EndLevel's win branch then needs TutorialController.Init, which the start window's callback runs and which
+            // needs the tutorial's art: it stops there, before its state change.
+            Assert.All(m_Errors, e => Assert.Contains("GameController.EndLevel", e));
+        }
+    }
+
+    [Fact]
+    public void LevelIsLostWhenTheMovesRunOut()
+    {
+        using (var server = MatchGameHost.Program.StartServer(m_Server, m_Data))
+        {
+            GameController game = StartLevel(server);
+            game.SetupLevelTurns(1);
+            var (from, to, three) = FindSwap(3);
+            MatchLogic.Instance.Turn(from, to);
+            Settle();
+            Assert.False(game.IsLevelWin);
+            Assert.Equal(0, game.TurnsLeftLogic);
+            Assert.Equal(GameController.GameState.FinishGame, game.State);
+            Assert.Empty(m_Errors);
+        }
+    }
+
+    [Fact]
+    public void BombRemovesThePieceItHitsAndTheFieldRefills()
+    {
+        using (var server = MatchGameHost.Program.StartServer(m_Server, m_Data))
+        {
+            GameController game = StartLevel(server);
+            CellView hit = Cell(4, 5);
+            GameElementBaseView piece = hit.ElementView;
+            MatchLogic.Instance.BombActivate(hit);                      // as BombBonus.Do does once its hammer lands
+            Settle();
+            Assert.True(piece.IsGameObjectDestroy);
+            Assert.False(hit.IsCellEmpty);
+            Assert.Equal(20, game.TurnsLeftLogic);
             Assert.Empty(m_Errors);
         }
     }
