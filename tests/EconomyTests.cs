@@ -217,12 +217,11 @@ public class EconomyTests : IDisposable
         Map.Store.Coins.Item item = Map.Store.CoinsSettings.Instance.list[0];
         int coins = State.player.PremiumCurrency.Val, paid = 0;
         PurchaseFailureReason? failed = null;
-        int calls = AndroidJavaObject.Calls.Count;
 
         // As CoinItemUnityUI.OnBuyClick: the reward is applied only when the SDK reports the payment done.
         sdk.Pay(item, () => { paid++; sdk.RewardApply(item.rewards); }, r => failed = r);
         EngineLoop.RunFrames(60);
-        var pay = AndroidJavaObject.Calls.Skip(calls).Last(c => c.Member == "pay");
+        var pay = AndroidJavaObject.Calls.Last(c => c.Member == "pay");
         Assert.Equal("currentActivity", pay.ClassName);
         Assert.Equal(0, paid);
         Assert.Null(failed);

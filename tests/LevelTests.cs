@@ -18,7 +18,7 @@ using Object = UnityEngine.Object;
 // Level jobs through the host's start, the game's switch to the match-3 and its load of the shipped level_0001,
 // and the server jobs of levels and A/B tests against the server stand-in.
 [Collection("Engine")]
-public class LevelTests : IDisposable
+public class LevelTests
 {
     const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
     readonly List<string> m_Errors = new List<string>();
@@ -38,8 +38,6 @@ public class LevelTests : IDisposable
         Application.logMessageReceived += (c, s, t) => { if (t == LogType.Exception) m_Errors.Add(c + "\n" + s); };
     }
 
-    // The Java bridge stand-in keeps the latest 500 calls; a level's many SDK calls would fill it for the tests after.
-    public void Dispose() => ((List<AndroidJavaObject.JavaCall>)AndroidJavaObject.Calls).Clear();
 
     // Every empty object reference of the script becomes a bare inactive object carrying the script its users expect.
     static void Fill(Component owner, Transform store, Func<string, Type> script)
