@@ -10,6 +10,12 @@ public static class JSON
 {
     public static Hashtable JsonDecode(string json)
     {
+        return Parse(json) as Hashtable;
+    }
+
+    // Any JSON value (table, list, string, float, bool), or null when the text is not JSON.
+    internal static object Parse(string json)
+    {
         if (json == null)
             return null;
         Parser parser = new Parser(json);
@@ -17,9 +23,7 @@ public static class JSON
         if (!parser.TryValue(out value))
             return null;
         parser.SkipWhite();
-        if (!parser.AtEnd)
-            return null;
-        return value as Hashtable;
+        return parser.AtEnd ? value : null;
     }
 
     public static string JsonEncode(object value)

@@ -1,19 +1,9 @@
-// Stand-in for the MiniJSON plug-in (class MiniJSON): JSON text to and from Hashtable/ArrayList values, numbers read as double.
-using System;
-using System.Collections;
-using System.Globalization;
-using PluginStandIns;
-
+// Stand-in for the MiniJSON plug-in (class MiniJSON): JSON text to and from Hashtable/ArrayList values, through the
+// game's own JSON codec (numbers read as float).
 public static class MiniJSON
 {
-    // The decoded value (Hashtable, ArrayList, string, double, bool), or null when the text is not JSON.
-    public static object jsonDecode(string json)
-    {
-        if (string.IsNullOrEmpty(json)) return null;
-        try { return JsonText.Parse(json, text => double.Parse(text, NumberStyles.Float, CultureInfo.InvariantCulture)); }
-        catch (FormatException) { return null; }
-        catch (OverflowException) { return null; }
-    }
+    // The decoded value (Hashtable, ArrayList, string, float, bool), or null when the text is not JSON.
+    public static object jsonDecode(string json) { return JSON.Parse(json); }
 
-    public static string jsonEncode(object json) { return JsonText.Write(json); }
+    public static string jsonEncode(object json) { return JSON.JsonEncode(json); }
 }
