@@ -7,7 +7,6 @@ public class UICamera : MonoBehaviour
     public class MouseOrTouch
     {
         public Vector2 pos;
-        public Vector2 lastPos;
         public Vector2 delta;
         public Vector2 totalDelta;
         public GameObject current;

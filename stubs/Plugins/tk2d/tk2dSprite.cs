@@ -11,7 +11,6 @@ public class tk2dSpriteDefinition
     public Vector3[] boundsData = { Vector3.zero, Vector3.zero };
     public Vector3[] untrimmedBoundsData = { Vector3.zero, Vector3.zero };
     public Material material;
-    public int materialId;
 
     public tk2dSpriteDefinition() { }
     public tk2dSpriteDefinition(string name, Vector3 center, Vector3 size)

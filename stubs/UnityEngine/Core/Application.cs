@@ -43,7 +43,6 @@ namespace UnityEngine
         public static string persistentDataPath { get { return Ensure(Path.Combine(s_dataRoot, "persistent")); } }
         public static string temporaryCachePath { get { return Ensure(Path.Combine(s_dataRoot, "cache")); } }
         public static string dataPath { get { return AppContext.BaseDirectory; } }
-        public static string streamingAssetsPath { get { return Path.Combine(AppContext.BaseDirectory, "StreamingAssets"); } }
         static string Ensure(string dir) { Directory.CreateDirectory(dir); return dir; }
 
         public static RuntimePlatform platform { get; set; } = RuntimePlatform.Android;
@@ -55,10 +54,8 @@ namespace UnityEngine
         public static bool isFocused { get { return true; } }
         public static string identifier { get; set; } = "com.matchgame.town";
         public static string version { get; set; } = "1.0.0";
-        public static string unityVersion { get { return "stand-in"; } }
         public static string productName { get; set; } = "MatchGame";
         public static int targetFrameRate { get { return EngineLoop.TargetFrameRate; } set { EngineLoop.TargetFrameRate = value; } }
-        public static bool runInBackground { get; set; }
 
         public static void OpenURL(string url) { Debug.Log("Application.OpenURL: " + url); }
         public static void Quit() { EngineLoop.Quit(); }

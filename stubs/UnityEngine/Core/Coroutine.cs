@@ -63,7 +63,6 @@ namespace UnityEngine
         object m_waitFor;
         float m_resumeAt;
         internal bool m_done;
-        internal bool m_atEndOfFrame;
 
         internal Coroutine(MonoBehaviour owner, IEnumerator routine) { m_owner = owner; m_root = m_routine = routine; }
 

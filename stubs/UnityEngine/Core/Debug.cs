@@ -21,7 +21,6 @@ namespace UnityEngine
     public static class Debug
     {
         public static ILogger unityLogger { get; } = new Logger();
-        public static bool isDebugBuild { get { return true; } }
 
         /// <summary>The host's switch: report every message even while the game has logging switched off.</summary>
         public static bool ShowAllLogs;
@@ -41,19 +40,15 @@ namespace UnityEngine
 
         public static void Log(object message) { Send(LogType.Log, message); }
         public static void Log(object message, Object context) { Send(LogType.Log, message); }
-        public static void LogFormat(string format, params object[] args) { Send(LogType.Log, string.Format(format, args)); }
         public static void LogWarning(object message) { Send(LogType.Warning, message); }
         public static void LogWarning(object message, Object context) { Send(LogType.Warning, message); }
-        public static void LogWarningFormat(string format, params object[] args) { Send(LogType.Warning, string.Format(format, args)); }
         public static void LogError(object message) { Send(LogType.Error, message); }
         public static void LogError(object message, Object context) { Send(LogType.Error, message); }
-        public static void LogErrorFormat(string format, params object[] args) { Send(LogType.Error, string.Format(format, args)); }
         public static void LogException(Exception exception) { Send(LogType.Exception, null, exception); }
         public static void LogException(Exception exception, Object context) { Send(LogType.Exception, null, exception); }
         public static void Assert(bool condition) { if (!condition) Send(LogType.Assert, "Assertion failed"); }
         public static void Assert(bool condition, object message) { if (!condition) Send(LogType.Assert, message); }
         public static void DrawLine(Vector3 start, Vector3 end) { }
         public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration = 0f) { }
-        public static void Break() { }
     }
 }

@@ -10,7 +10,6 @@ namespace UnityEngine
     {
         internal bool m_awoken, m_started, m_startPending;
         internal readonly List<Coroutine> m_coroutines = new List<Coroutine>();
-        public bool useGUILayout { get; set; }
 
         // ---- message methods, found by name as the engine does ----
         static readonly Dictionary<(Type, string), MethodInfo> s_methods = new Dictionary<(Type, string), MethodInfo>();

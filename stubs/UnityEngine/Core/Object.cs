@@ -21,7 +21,6 @@ namespace UnityEngine
             set { if (this is Component c && c.m_gameObject != null) c.m_gameObject.name = value; else m_name = value ?? ""; }
         }
 
-        public HideFlags hideFlags { get; set; }
 
         public int GetInstanceID() { return m_instanceId; }
 
@@ -213,7 +212,4 @@ namespace UnityEngine
             return copy;
         }
     }
-
-    [Flags]
-    public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSaveInEditor = 4, NotEditable = 8, DontSaveInBuild = 16, DontUnloadUnusedAsset = 32, DontSave = 52, HideAndDontSave = 61 }
 }

@@ -10,7 +10,6 @@ namespace UnityEngine
         Vector2 m_pivot = new Vector2(0.5f, 0.5f);
         Vector2 m_sizeDelta = new Vector2(100f, 100f);
 
-        public enum Edge { Left, Right, Top, Bottom }
         public enum Axis { Horizontal, Vertical }
 
         internal void CopyRectFrom(RectTransform o)
@@ -40,11 +39,6 @@ namespace UnityEngine
         {
             get { Vector3 lp = localPosition; return new Vector2(lp.x, lp.y) - AnchorReference; }
             set { Vector2 r = AnchorReference; localPosition = new Vector3(r.x + value.x, r.y + value.y, localPosition.z); }
-        }
-        public Vector3 anchoredPosition3D
-        {
-            get { Vector2 a = anchoredPosition; return new Vector3(a.x, a.y, localPosition.z); }
-            set { anchoredPosition = new Vector2(value.x, value.y); Vector3 lp = localPosition; localPosition = new Vector3(lp.x, lp.y, value.z); }
         }
 
         public Rect rect
@@ -79,28 +73,7 @@ namespace UnityEngine
             }
         }
 
-        public void SetSizeWithCurrentAnchors(Axis axis, float size)
-        {
-            Rect pr = ParentRect;
-            int i = (int)axis;
-            Vector2 sd = m_sizeDelta;
-            float parentSize = i == 0 ? pr.width : pr.height;
-            float span = i == 0 ? m_anchorMax.x - m_anchorMin.x : m_anchorMax.y - m_anchorMin.y;
-            if (i == 0) sd.x = size - parentSize * span; else sd.y = size - parentSize * span;
-            m_sizeDelta = sd;
-        }
 
-        public void SetInsetAndSizeFromParentEdge(Edge edge, float inset, float size)
-        {
-            bool vertical = edge == Edge.Top || edge == Edge.Bottom;
-            bool far = edge == Edge.Top || edge == Edge.Right;
-            float anchor = far ? 1f : 0f;
-            Vector2 amin = m_anchorMin, amax = m_anchorMax, sd = m_sizeDelta, ap = anchoredPosition;
-            if (vertical) { amin.y = anchor; amax.y = anchor; sd.y = size; ap.y = far ? -inset - size * (1f - m_pivot.y) : inset + size * m_pivot.y; }
-            else { amin.x = anchor; amax.x = anchor; sd.x = size; ap.x = far ? -inset - size * (1f - m_pivot.x) : inset + size * m_pivot.x; }
-            m_anchorMin = amin; m_anchorMax = amax; m_sizeDelta = sd;
-            anchoredPosition = ap;
-        }
 
         public void GetLocalCorners(Vector3[] corners)
         {
@@ -117,6 +90,5 @@ namespace UnityEngine
             for (int i = 0; i < 4; i++) corners[i] = TransformPoint(corners[i]);
         }
 
-        public void ForceUpdateRectTransforms() { }
     }
 }

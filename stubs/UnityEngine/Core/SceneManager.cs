@@ -31,9 +31,7 @@ namespace UnityEngine
             internal string m_name;
             internal int m_index;
             public string name { get { return m_name; } }
-            public int buildIndex { get { return m_index; } }
             public bool isLoaded { get { return m_name != null; } }
-            public bool IsValid() { return m_name != null; }
             public string path { get { return m_name; } }
             public GameObject[] GetRootGameObjects() { return EngineLoop.RootObjects().ToArray(); }
         }
@@ -54,7 +52,6 @@ namespace UnityEngine
                 s_scenes.Add((name, build));
             }
 
-            public static int sceneCountInBuildSettings { get { return s_scenes.Count; } }
             public static Scene GetActiveScene() { return s_active; }
 
             static int IndexOf(string name) { return s_scenes.FindIndex(s => s.name == name || s.name.EndsWith("/" + name + ".unity")); }
@@ -105,11 +102,6 @@ namespace UnityEngine
                 return op;
             }
 
-            public static Scene GetSceneByName(string name)
-            {
-                int i = IndexOf(name);
-                return i < 0 ? default(Scene) : new Scene { m_name = s_scenes[i].name, m_index = i };
-            }
         }
     }
 }

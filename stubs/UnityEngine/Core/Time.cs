@@ -14,11 +14,8 @@ namespace UnityEngine
         public static float unscaledTime { get { return s_unscaledTime; } }
         public static float unscaledDeltaTime { get; private set; }
         public static float timeScale { get; set; } = 1f;
-        public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float smoothDeltaTime { get { return deltaTime; } }
         public static int frameCount { get; private set; }
         public static int renderedFrameCount { get { return frameCount; } }
-        public static float timeSinceLevelLoad { get { return time; } }
         public static float realtimeSinceStartup { get { return s_realTime ? (float)s_clock.Elapsed.TotalSeconds : s_unscaledTime; } }
 
         internal static void Advance(float dt)

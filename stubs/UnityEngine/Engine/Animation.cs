@@ -12,23 +12,10 @@ namespace UnityEngine
     {
         // Set by whoever builds the clip (the host or a test); Unity computes it from the curves.
         public float length { get; set; }
-        public float frameRate { get; set; } = 60f;
-        public bool legacy { get; set; }
     }
 
     public class RuntimeAnimatorController : Object
     {
-        public AnimationClip[] animationClips { get; set; } = new AnimationClip[0];
-    }
-
-    public struct AnimatorStateInfo
-    {
-        internal int m_hash;
-        internal float m_time;
-        public int shortNameHash { get { return m_hash; } }
-        public int fullPathHash { get { return m_hash; } }
-        public float normalizedTime { get { return m_time; } }
-        public bool IsName(string name) { return Animator.StringToHash(name) == m_hash; }
     }
 
     public class Animator : Behaviour
@@ -39,8 +26,6 @@ namespace UnityEngine
 
         public RuntimeAnimatorController runtimeAnimatorController { get; set; }
         public float speed { get; set; } = 1f;
-        public bool applyRootMotion { get; set; }
-        public float playbackTime { get { return m_stateTime; } }
 
         // FNV-1a over the UTF-8 bytes: one stable id per name.
         public static int StringToHash(string name)
@@ -61,7 +46,6 @@ namespace UnityEngine
             m_stateTime = float.IsNegativeInfinity(normalizedTime) ? 0f : normalizedTime;
         }
 
-        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo { m_hash = m_stateHash, m_time = m_stateTime }; }
 
         // Triggers stay set until reset (nothing here consumes them); GetBool reads them as Unity does.
         public void SetTrigger(string name) { SetTrigger(StringToHash(name)); }
@@ -72,14 +56,11 @@ namespace UnityEngine
         public void SetBool(int id, bool value) { m_params[id] = value; }
         public bool GetBool(string name) { return GetBool(StringToHash(name)); }
         public bool GetBool(int id) { return m_params.TryGetValue(id, out object v) && v is bool b && b; }
-        public void SetInteger(string name, int value) { m_params[StringToHash(name)] = value; }
-        public int GetInteger(string name) { return m_params.TryGetValue(StringToHash(name), out object v) && v is int i ? i : 0; }
         public void SetFloat(string name, float value) { m_params[StringToHash(name)] = value; }
         public float GetFloat(string name) { return m_params.TryGetValue(StringToHash(name), out object v) && v is float f ? f : 0f; }
 
         // Advances the current state's time by deltaTime (in seconds of the state's clip, when one is known).
         public void Update(float deltaTime) { m_stateTime += deltaTime * speed; }
-        public void Rebind() { m_params.Clear(); m_stateHash = 0; m_stateTime = 0f; }
     }
 
     public sealed class AnimationState
@@ -96,7 +77,6 @@ namespace UnityEngine
     {
         readonly List<AnimationState> m_states = new List<AnimationState>();
         public AnimationClip clip { get; set; }
-        public bool playAutomatically { get; set; } = true;
 
         public void AddClip(AnimationClip c, string newName) { m_states.RemoveAll(s => s.name == newName); m_states.Add(new AnimationState { name = newName, clip = c }); }
         public AnimationState this[string name] { get { return m_states.Find(s => s.name == name); } }

@@ -26,7 +26,6 @@ namespace UnityEngine
         public float pitch { get; set; } = 1f;
         public bool loop { get; set; }
         public bool mute { get; set; }
-        public bool playOnAwake { get; set; } = true;
 
         // Playing lasts the clip's length scaled by pitch (forever when looping).
         public bool isPlaying

@@ -17,7 +17,6 @@ namespace UnityEngine
 
     public struct Touch
     {
-        public int fingerId { get; set; }
         public Vector2 position { get; set; }
         public TouchPhase phase { get; set; }
     }
@@ -25,9 +24,9 @@ namespace UnityEngine
     public static class Input
     {
         static readonly HashSet<KeyCode> s_held = new HashSet<KeyCode>();
-        static readonly Dictionary<KeyCode, int> s_downFrame = new Dictionary<KeyCode, int>(), s_upFrame = new Dictionary<KeyCode, int>();
+        static readonly Dictionary<KeyCode, int> s_downFrame = new Dictionary<KeyCode, int>();
         static readonly bool[] s_button = new bool[3];
-        static readonly int[] s_buttonDown = { -1, -1, -1 }, s_buttonUp = { -1, -1, -1 };
+        static readonly int[] s_buttonDown = { -1, -1, -1 };
         static Touch[] s_touches = new Touch[0];
         static int s_anyDownFrame = -1;
 
@@ -40,32 +39,23 @@ namespace UnityEngine
         {
             if (down == s_held.Contains(key)) return;
             if (down) { s_held.Add(key); s_downFrame[key] = s_anyDownFrame = EventFrame; }
-            else { s_held.Remove(key); s_upFrame[key] = EventFrame; }
+            else s_held.Remove(key);
         }
 
         public static void SetMouseButton(int button, bool down)
         {
             if (s_button[button] == down) return;
             s_button[button] = down;
-            if (down) s_buttonDown[button] = s_anyDownFrame = EventFrame; else s_buttonUp[button] = EventFrame;
+            if (down) s_buttonDown[button] = s_anyDownFrame = EventFrame;
         }
 
         public static void SetMouse(Vector3 position, int button, bool down) { mousePosition = position; SetMouseButton(button, down); }
         public static void SetTouches(params Touch[] touches) { s_touches = touches ?? new Touch[0]; }
 
-        public static void ResetInputAxes()
-        {
-            s_held.Clear(); s_downFrame.Clear(); s_upFrame.Clear(); s_touches = new Touch[0]; s_anyDownFrame = -1;
-            for (int i = 0; i < 3; i++) { s_button[i] = false; s_buttonDown[i] = s_buttonUp[i] = -1; }
-        }
 
         public static bool GetKey(KeyCode key) { return s_held.Contains(key); }
         public static bool GetKeyDown(KeyCode key) { return s_downFrame.TryGetValue(key, out int f) && f == Time.frameCount; }
-        public static bool GetKeyUp(KeyCode key) { return s_upFrame.TryGetValue(key, out int f) && f == Time.frameCount; }
-        public static bool GetMouseButton(int button) { return s_button[button]; }
         public static bool GetMouseButtonDown(int button) { return s_buttonDown[button] == Time.frameCount; }
-        public static bool GetMouseButtonUp(int button) { return s_buttonUp[button] == Time.frameCount; }
-        public static bool anyKey { get { return s_held.Count > 0 || s_button.Any(b => b); } }
         public static bool anyKeyDown { get { return s_anyDownFrame == Time.frameCount; } }
 
         public static int touchCount { get { return s_touches.Length; } }

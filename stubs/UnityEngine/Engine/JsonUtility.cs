@@ -34,12 +34,6 @@ namespace UnityEngine
             return target;
         }
 
-        public static void FromJsonOverwrite(string json, object objectToOverwrite)
-        {
-            if (string.IsNullOrEmpty(json)) return;
-            if (objectToOverwrite == null) throw new ArgumentNullException(nameof(objectToOverwrite));
-            Populate(ParseRoot(json), ref objectToOverwrite, objectToOverwrite.GetType());
-        }
 
         static object ParseRoot(string json)
         {

@@ -32,8 +32,6 @@ namespace UnityEngine
                 return m_playing;
             }
         }
-        public bool isStopped { get { return !isPlaying; } }
-        public int particleCount { get { return m_particles.Length; } }
 
         public void Play() { Play(true); }
         public void Play(bool withChildren) { ForEach(withChildren, ps => { if (!ps.isPlaying) { ps.m_playing = true; ps.m_playStart = Time.time; } }); }
@@ -69,7 +67,6 @@ namespace UnityEngine
             public Vector3 position { get; set; }
             public Vector3 velocity { get; set; }
             public float startSize { get; set; }
-            public float remainingLifetime { get; set; }
             public float startLifetime { get; set; }
             public Color32 startColor { get; set; }
         }
@@ -103,12 +100,10 @@ namespace UnityEngine
             public bool loop { get { return m_ps.m_loop; } set { m_ps.m_loop = value; } }
             public bool prewarm { get { return m_ps.m_prewarm; } set { m_ps.m_prewarm = value; } }
             public int maxParticles { get { return m_ps.m_maxParticles; } set { m_ps.m_maxParticles = value; } }
-            public float simulationSpeed { get { return m_ps.m_simulationSpeed; } set { m_ps.m_simulationSpeed = value; } }
             public MinMaxGradient startColor { get { return m_ps.m_startColor; } set { m_ps.m_startColor = value; } }
             public MinMaxCurve startLifetime { get { return m_ps.m_startLifetime; } set { m_ps.m_startLifetime = value; } }
             public MinMaxCurve startRotation { get { return m_ps.m_startRotation; } set { m_ps.m_startRotation = value; } }
             public MinMaxCurve startSize { get { return m_ps.m_startSize; } set { m_ps.m_startSize = value; } }
-            public MinMaxCurve startSpeed { get { return m_ps.m_startSpeed; } set { m_ps.m_startSpeed = value; } }
         }
 
         public struct EmissionModule
@@ -122,9 +117,7 @@ namespace UnityEngine
         {
             readonly ParticleSystem m_ps;
             internal TextureSheetAnimationModule(ParticleSystem ps) { m_ps = ps; }
-            public int spriteCount { get { return m_ps.m_sheetSprites.Count; } }
             public Sprite GetSprite(int index) { return m_ps.m_sheetSprites[index]; }
-            public void AddSprite(Sprite sprite) { m_ps.m_sheetSprites.Add(sprite); }
             public void SetSprite(int index, Sprite sprite)
             {
                 if (index < 0 || index >= m_ps.m_sheetSprites.Count) throw new ArgumentOutOfRangeException(nameof(index));

@@ -4,7 +4,6 @@ namespace UnityEngine
     public class Collider2D : Behaviour
     {
         public Vector2 offset { get; set; }
-        public bool isTrigger { get; set; }
         internal virtual Bounds LocalBounds { get { return new Bounds(new Vector3(offset.x, offset.y, 0f), Vector3.zero); } }
 
         public Bounds bounds

@@ -5,8 +5,6 @@ using System.Collections.Generic;
 namespace UnityEngine
 {
     public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGB565 = 7 }
-    public enum FilterMode { Point, Bilinear, Trilinear }
-    public enum TextureWrapMode { Repeat, Clamp, Mirror, MirrorOnce }
 
     // Sorting layers by name; "Default" is 0 and others get ids as they are first named.
     public static class SortingLayer
@@ -29,8 +27,6 @@ namespace UnityEngine
         protected int m_width, m_height;
         public int width { get { return m_width; } }
         public int height { get { return m_height; } }
-        public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
-        public TextureWrapMode wrapMode { get; set; }
     }
 
     public sealed class Texture2D : Texture
@@ -192,7 +188,6 @@ namespace UnityEngine
 
         public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
         public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
-        public bool HasProperty(string name) { return m_props.ContainsKey(name); }
         public void SetFloat(string name, float value) { m_props[name] = value; }
         public float GetFloat(string name) { return m_props.TryGetValue(name, out object v) && v is float f ? f : 0f; }
         public void SetInt(string name, int value) { SetFloat(name, value); }
@@ -206,7 +201,6 @@ namespace UnityEngine
     public sealed class MaterialPropertyBlock
     {
         internal readonly Dictionary<string, object> m_props = new Dictionary<string, object>();
-        public bool isEmpty { get { return m_props.Count == 0; } }
         public void Clear() { m_props.Clear(); }
         public void SetTexture(string name, Texture value) { m_props[name] = value; }
         public Texture GetTexture(string name) { return m_props.TryGetValue(name, out object v) ? v as Texture : null; }
@@ -271,8 +265,6 @@ namespace UnityEngine
         bool m_sizeSet;
         public Sprite sprite { get; set; }
         public Color color { get; set; } = Color.white;
-        public bool flipX { get; set; }
-        public bool flipY { get; set; }
         public SpriteDrawMode drawMode { get; set; }
         public Vector2 size
         {

@@ -78,12 +78,10 @@ namespace UnityEngine
             public Result result { get { return !m_done ? Result.InProgress : m_response.Kind; } }
             public bool isNetworkError { get { return result == Result.ConnectionError; } }
             public bool isHttpError { get { return result == Result.ProtocolError; } }
-            public float downloadProgress { get { return m_done ? 1f : 0f; } }
 
             public void SetRequestHeader(string name, string value) { m_requestHeaders[name] = value; }
             public string GetRequestHeader(string name) { return m_requestHeaders.TryGetValue(name, out string v) ? v : null; }
             public string GetResponseHeader(string name) { return m_done && m_response.Headers.TryGetValue(name, out string v) ? v : null; }
-            public Dictionary<string, string> GetResponseHeaders() { return m_done ? new Dictionary<string, string>(m_response.Headers) : null; }
 
             public UnityWebRequestAsyncOperation SendWebRequest()
             {
@@ -224,7 +222,6 @@ namespace UnityEngine
         }
 
         public static string EscapeURL(string s) { return WWWForm.Escape(s); }
-        public static string UnEscapeURL(string s) { return WebUtility.UrlDecode(s); }
 
         public string url { get; private set; }
         public bool isDone { get { return m_done; } }
@@ -242,7 +239,6 @@ namespace UnityEngine
         }
         public byte[] bytes { get { return m_done ? (m_response.Body ?? new byte[0]) : new byte[0]; } }
         public string text { get { return m_done ? WebTransport.Decode(bytes) : ""; } }
-        public Dictionary<string, string> responseHeaders { get { return m_done ? new Dictionary<string, string>(m_response.Headers) : new Dictionary<string, string>(); } }
 
         public Texture2D texture
         {

@@ -30,7 +30,6 @@ namespace UnityEngine.Events
         protected Delegate[] CallsSnapshot() { return Calls.ToArray(); }
 
         public void RemoveAllListeners() { Calls.Clear(); }
-        public int GetPersistentEventCount() { return 0; }
         internal int ListenerCount { get { return Calls.Count; } }
     }
 

@@ -47,14 +47,10 @@ public struct Color : IEquatable<Color>
     public static Color white => new Color(1f, 1f, 1f, 1f);
     public static Color black => new Color(0f, 0f, 0f, 1f);
     public static Color yellow => new Color(1f, 0.921568632f, 0.0156862754f, 1f);
-    public static Color cyan => new Color(0f, 1f, 1f, 1f);
     public static Color magenta => new Color(1f, 0f, 1f, 1f);
-    public static Color gray => new Color(0.5f, 0.5f, 0.5f, 1f);
     public static Color grey => new Color(0.5f, 0.5f, 0.5f, 1f);
     public static Color clear => new Color(0f, 0f, 0f, 0f);
 
-    public float grayscale => 0.299f * r + 0.587f * g + 0.114f * b;
-    public float maxColorComponent => Mathf.Max(Mathf.Max(r, g), b);
 
     public static Color Lerp(Color a, Color b, float t) => LerpUnclamped(a, b, Mathf.Clamp01(t));
     public static Color LerpUnclamped(Color a, Color b, float t) =>

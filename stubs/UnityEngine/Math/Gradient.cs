@@ -41,24 +41,6 @@ public class Gradient
 
     public GradientMode mode { get; set; } = GradientMode.Blend;
 
-    public GradientColorKey[] colorKeys
-    {
-        get => (GradientColorKey[])m_ColorKeys.Clone();
-        set => m_ColorKeys = SortColorKeys(value);
-    }
-
-    public GradientAlphaKey[] alphaKeys
-    {
-        get => (GradientAlphaKey[])m_AlphaKeys.Clone();
-        set => m_AlphaKeys = SortAlphaKeys(value);
-    }
-
-    public void SetKeys(GradientColorKey[] colorKeys, GradientAlphaKey[] alphaKeys)
-    {
-        m_ColorKeys = SortColorKeys(colorKeys);
-        m_AlphaKeys = SortAlphaKeys(alphaKeys);
-    }
-
     public Color Evaluate(float time)
     {
         Color c = EvaluateColor(time);
@@ -100,31 +82,5 @@ public class Gradient
             }
         }
         return k[k.Length - 1].alpha;
-    }
-
-    private static GradientColorKey[] SortColorKeys(GradientColorKey[] keys)
-    {
-        GradientColorKey[] copy = keys == null ? new GradientColorKey[0] : (GradientColorKey[])keys.Clone();
-        int[] order = Order(copy.Length, i => copy[i].time);
-        GradientColorKey[] sorted = new GradientColorKey[copy.Length];
-        for (int i = 0; i < order.Length; i++) sorted[i] = copy[order[i]];
-        return sorted;
-    }
-
-    private static GradientAlphaKey[] SortAlphaKeys(GradientAlphaKey[] keys)
-    {
-        GradientAlphaKey[] copy = keys == null ? new GradientAlphaKey[0] : (GradientAlphaKey[])keys.Clone();
-        int[] order = Order(copy.Length, i => copy[i].time);
-        GradientAlphaKey[] sorted = new GradientAlphaKey[copy.Length];
-        for (int i = 0; i < order.Length; i++) sorted[i] = copy[order[i]];
-        return sorted;
-    }
-
-    private static int[] Order(int count, Func<int, float> timeOf)
-    {
-        int[] order = new int[count];
-        for (int i = 0; i < count; i++) order[i] = i;
-        Array.Sort(order, (p, q) => { int c = timeOf(p).CompareTo(timeOf(q)); return c != 0 ? c : p.CompareTo(q); });
-        return order;
     }
 }

@@ -61,7 +61,6 @@ public struct Mathf
     public static float Log(float f, float p) => (float)Math.Log(f, p);
     public static float Log(float f) => (float)Math.Log(f);
     public static float Log10(float f) => (float)Math.Log10(f);
-    public static float Ceil(float f) => (float)Math.Ceiling(f);
     public static float Floor(float f) => (float)Math.Floor(f);
     public static float Round(float f) => (float)Math.Round(f);
     public static int CeilToInt(float f) => (int)Math.Ceiling(f);
@@ -90,12 +89,6 @@ public struct Mathf
 
     public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
     public static float LerpUnclamped(float a, float b, float t) => a + (b - a) * t;
-    public static float LerpAngle(float a, float b, float t)
-    {
-        float delta = Repeat(b - a, 360f);
-        if (delta > 180f) delta -= 360f;
-        return a + delta * Clamp01(t);
-    }
     public static float InverseLerp(float a, float b, float value) => a != b ? Clamp01((value - a) / (b - a)) : 0f;
 
     public static float MoveTowards(float current, float target, float maxDelta)
@@ -103,26 +96,7 @@ public struct Mathf
         if (Abs(target - current) <= maxDelta) return target;
         return current + Sign(target - current) * maxDelta;
     }
-    public static float MoveTowardsAngle(float current, float target, float maxDelta)
-    {
-        float deltaAngle = DeltaAngle(current, target);
-        if (-maxDelta < deltaAngle && deltaAngle < maxDelta) return target;
-        target = current + deltaAngle;
-        return MoveTowards(current, target, maxDelta);
-    }
-    public static float DeltaAngle(float current, float target)
-    {
-        float delta = Repeat(target - current, 360f);
-        if (delta > 180f) delta -= 360f;
-        return delta;
-    }
 
-    public static float SmoothStep(float from, float to, float t)
-    {
-        t = Clamp01(t);
-        t = -2f * t * t * t + 3f * t * t;
-        return to * t + from * (1f - t);
-    }
 
     public static bool Approximately(float a, float b) =>
         Abs(b - a) < Max(0.000001f * Max(Abs(a), Abs(b)), Epsilon * 8f);

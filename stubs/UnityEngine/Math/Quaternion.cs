@@ -230,12 +230,6 @@ public struct Quaternion : IEquatable<Quaternion>
             wa * a.x + wb * b.x, wa * a.y + wb * b.y, wa * a.z + wb * b.z, wa * a.w + wb * b.w));
     }
 
-    public static Quaternion RotateTowards(Quaternion from, Quaternion to, float maxDegreesDelta)
-    {
-        float angle = Angle(from, to);
-        if (angle == 0f) return to;
-        return SlerpUnclamped(from, to, Math.Min(1f, maxDegreesDelta / angle));
-    }
 
     public override bool Equals(object other) => other is Quaternion q && Equals(q);
     public bool Equals(Quaternion other) => x == other.x && y == other.y && z == other.z && w == other.w;

@@ -56,8 +56,6 @@ public struct Vector3 : IEquatable<Vector3>
     public float sqrMagnitude => x * x + y * y + z * z;
     public Vector3 normalized => Normalize(this);
 
-    public static float Magnitude(Vector3 vector) => vector.magnitude;
-    public static float SqrMagnitude(Vector3 vector) => vector.sqrMagnitude;
 
     public static Vector3 Normalize(Vector3 value)
     {

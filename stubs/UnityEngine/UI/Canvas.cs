@@ -36,15 +36,9 @@ namespace UnityEngine.UI
     [RequireComponent(typeof(Canvas))]
     public class CanvasScaler : UIBehaviour
     {
-        public enum ScaleMode { ConstantPixelSize, ScaleWithScreenSize, ConstantPhysicalSize }
-
-        [SerializeField] ScaleMode m_serializedScaleMode = ScaleMode.ConstantPixelSize;
         [SerializeField] Vector2 m_serializedReferenceResolution = new Vector2(800f, 600f);
-        [SerializeField] float m_serializedMatchWidthOrHeight;
 
-        public ScaleMode uiScaleMode { get { return m_serializedScaleMode; } set { m_serializedScaleMode = value; } }
         public Vector2 referenceResolution { get { return m_serializedReferenceResolution; } set { m_serializedReferenceResolution = value; } }
-        public float matchWidthOrHeight { get { return m_serializedMatchWidthOrHeight; } set { m_serializedMatchWidthOrHeight = value; } }
     }
 
     [RequireComponent(typeof(Canvas))]

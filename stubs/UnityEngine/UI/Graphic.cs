@@ -12,7 +12,6 @@ namespace UnityEngine
         public void SetColor(Color color) { m_color = color; }
         public float GetAlpha() { return m_color.a; }
         public void SetAlpha(float alpha) { m_color.a = alpha; }
-        public bool cull { get; set; }
     }
 
     public interface ICanvasRaycastFilter { bool IsRaycastLocationValid(Vector2 sp, Camera eventCamera); }
@@ -74,8 +73,6 @@ namespace UnityEngine.UI
 
     public abstract class MaskableGraphic : Graphic
     {
-        [SerializeField] bool m_serializedMaskable = true;
-        public bool maskable { get { return m_serializedMaskable; } set { m_serializedMaskable = value; } }
     }
 
     public class Image : MaskableGraphic, ICanvasRaycastFilter

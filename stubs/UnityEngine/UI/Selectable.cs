@@ -177,16 +177,13 @@ namespace UnityEngine.UI
     [RequireComponent(typeof(RectTransform))]
     public class Toggle : Selectable, IPointerClickHandler, ISubmitHandler
     {
-        public enum ToggleTransition { None, Fade }
         [Serializable] public class ToggleEvent : UnityEvent<bool> { }
 
         [SerializeField] bool m_serializedIsOn;
         [SerializeField] ToggleGroup m_serializedGroup;
         [SerializeField] ToggleEvent m_serializedOnValueChanged = new ToggleEvent();
-        [SerializeField] ToggleTransition m_serializedToggleTransition = ToggleTransition.Fade;
         [SerializeField] Graphic m_serializedGraphic;
 
-        public ToggleTransition toggleTransition { get { return m_serializedToggleTransition; } set { m_serializedToggleTransition = value; } }
         public Graphic graphic { get { return m_serializedGraphic; } set { m_serializedGraphic = value; ShowState(true); } }
 
         public ToggleEvent onValueChanged { get { return m_serializedOnValueChanged; } set { m_serializedOnValueChanged = value; } }
@@ -213,7 +210,7 @@ namespace UnityEngine.UI
             ToggleGroup g = m_serializedGroup != null && m_serializedGroup.isActiveAndEnabled && IsActive() ? m_serializedGroup : null;
             if (!value && g != null && !g.allowSwitchOff && !g.ActiveToggles().Any(t => t != this)) return;
             m_serializedIsOn = value;
-            ShowState(m_serializedToggleTransition == ToggleTransition.None);
+            ShowState(false);
             if (value && g != null) g.NotifyToggleOn(this, notify);
             if (notify) m_serializedOnValueChanged.Invoke(m_serializedIsOn);
         }
@@ -281,7 +278,6 @@ namespace UnityEngine.UI
         [Serializable] public class SliderEvent : UnityEvent<float> { }
 
         [SerializeField] RectTransform m_serializedFillRect;
-        [SerializeField] RectTransform m_serializedHandleRect;
         [SerializeField] Direction m_serializedDirection = Direction.LeftToRight;
         [SerializeField] float m_serializedMinValue;
         [SerializeField] float m_serializedMaxValue = 1f;
@@ -290,7 +286,6 @@ namespace UnityEngine.UI
         [SerializeField] SliderEvent m_serializedOnValueChanged = new SliderEvent();
 
         public RectTransform fillRect { get { return m_serializedFillRect; } set { m_serializedFillRect = value; ShowValue(); } }
-        public RectTransform handleRect { get { return m_serializedHandleRect; } set { m_serializedHandleRect = value; ShowValue(); } }
         public Direction direction { get { return m_serializedDirection; } set { m_serializedDirection = value; ShowValue(); } }
         public float minValue { get { return m_serializedMinValue; } set { if (m_serializedMinValue == value) return; m_serializedMinValue = value; Set(m_serializedValue, true); } }
         public float maxValue { get { return m_serializedMaxValue; } set { if (m_serializedMaxValue == value) return; m_serializedMaxValue = value; Set(m_serializedValue, true); } }
@@ -333,12 +328,6 @@ namespace UnityEngine.UI
                 Vector2 min = m_serializedFillRect.anchorMin, max = m_serializedFillRect.anchorMax;
                 if (Reversed) { min[a] = 1f - n; max[a] = 1f; } else { min[a] = 0f; max[a] = n; }
                 m_serializedFillRect.anchorMin = min; m_serializedFillRect.anchorMax = max;
-            }
-            if (m_serializedHandleRect != null)
-            {
-                Vector2 min = m_serializedHandleRect.anchorMin, max = m_serializedHandleRect.anchorMax;
-                min[a] = max[a] = Reversed ? 1f - n : n;
-                m_serializedHandleRect.anchorMin = min; m_serializedHandleRect.anchorMax = max;
             }
         }
 
@@ -402,7 +391,6 @@ namespace UnityEngine.UI
         [Serializable] public class SubmitEvent : UnityEvent<string> { }
         [Serializable] public class OnChangeEvent : UnityEvent<string> { }
 
-        [SerializeField] Text m_serializedTextComponent;
         [SerializeField] Graphic m_serializedPlaceholder;
         [SerializeField] int m_serializedCharacterLimit;
         [SerializeField] string m_serializedText = "";
@@ -410,7 +398,6 @@ namespace UnityEngine.UI
         [SerializeField] OnChangeEvent m_serializedOnValueChanged = new OnChangeEvent();
         bool m_focused;
 
-        public Text textComponent { get { return m_serializedTextComponent; } set { m_serializedTextComponent = value; ShowText(); } }
         public Graphic placeholder { get { return m_serializedPlaceholder; } set { m_serializedPlaceholder = value; ShowText(); } }
         public bool isFocused { get { return m_focused; } }
         public SubmitEvent onEndEdit { get { return m_serializedOnEndEdit; } set { m_serializedOnEndEdit = value; } }
@@ -424,7 +411,6 @@ namespace UnityEngine.UI
         }
 
         public string text { get { return m_serializedText; } set { Set(value, true); } }
-        public void SetTextWithoutNotify(string input) { Set(input, false); }
 
         void Set(string input, bool notify)
         {
@@ -438,7 +424,6 @@ namespace UnityEngine.UI
 
         void ShowText()
         {
-            if (m_serializedTextComponent != null) m_serializedTextComponent.text = m_serializedText;
             if (m_serializedPlaceholder != null) m_serializedPlaceholder.enabled = m_serializedText.Length == 0;
         }
 
