@@ -48,6 +48,7 @@ namespace MatchGameHost
             Application.DataRoot = dataRoot;
             Server.ServerConfig.addressOverride = server;
             Scenes.Register();
+            Prefabs.Register();
             SceneManager.LoadScene(0);
             // The phone's side: the publisher SDK reports that it has started to the "Renvevo" object.
             EngineLoop.Post(() => GameObject.Find("Renvevo")?.SendMessage("SDKInit", "true", SendMessageOptions.DontRequireReceiver));

@@ -267,9 +267,11 @@ public class Tween
         }
     }
 
+    // Tweens advance after every script's Update: what a tween's callback switches on starts (Start) before the
+    // scripts that watch for it update again.
     private sealed class Runner : MonoBehaviour
     {
-        private void Update()
+        private void LateUpdate()
         {
             Tick();
         }

@@ -21,8 +21,8 @@ namespace Map
         void Awake()
         {
             Instance = this;
-            gameObject.SetActive(false);
             m_ScreenshotMapPanZoom = GetComponentInChildren<MapPanZoom>();
+            gameObject.SetActive(false);
         }
 
         void OnDestroy()

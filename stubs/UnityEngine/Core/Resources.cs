@@ -50,13 +50,27 @@ namespace UnityEngine
         public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
         public static Object Load(string path, Type systemTypeInstance)
         {
+            if (s_prefabMakers.ContainsKey(path)) return Prefab(path, systemTypeInstance);
             if (!systemTypeInstance.IsAssignableFrom(typeof(TextAsset))) return BlankArt(path, systemTypeInstance);
             string file = FindFile(path);
             return file == null ? null : new TextAsset(File.ReadAllBytes(file), Path.GetFileNameWithoutExtension(file));
         }
 
+        static readonly Dictionary<string, Func<GameObject>> s_prefabMakers = new Dictionary<string, Func<GameObject>>();
+        static readonly Dictionary<string, GameObject> s_prefabs = new Dictionary<string, GameObject>();
+
+        /// <summary>The host's part: how the prefab at the path is made (prefab files are engine assets and are not
+        /// shipped). It is made on first load and kept while it lives.</summary>
+        public static void RegisterPrefab(string path, Func<GameObject> make) { s_prefabMakers[path] = make; }
+
+        static Object Prefab(string path, Type type)
+        {
+            if (!s_prefabs.TryGetValue(path, out GameObject prefab) || !prefab) s_prefabs[path] = prefab = s_prefabMakers[path]();
+            return type.IsInstanceOfType(prefab) ? prefab : typeof(Component).IsAssignableFrom(type) ? prefab.GetComponent(type) : null;
+        }
+
         // The game's art is not shipped: art asked for by its type loads as a blank placeholder (a 1x1
-        // texture, a sprite on it, a silent clip, a plain material, a fresh settings asset). Prefabs stay absent (null).
+        // texture, a sprite on it, a silent clip, a plain material, a fresh settings asset). Prefabs the host has not registered stay absent (null).
         static Object BlankArt(string path, Type type)
         {
             Object art = null;
