@@ -17,7 +17,7 @@ namespace MatchGameHost
         {
             Resources.RegisterPrefab("Prefabs/Transitions", () => Template("Transitions", Transitions));
             Resources.RegisterPrefab("Prefabs/Environment", () => Template("Environment", p => Part(p, "", "Map.TownEnvironment")));
-            Resources.RegisterPrefab("TutorialPrefab", () => Template("Tutorial", p => { Part(p, "", "UnityEngine.RectTransform", "Tutorial"); Parts(p, 2, false); }));
+            Resources.RegisterPrefab("TutorialPrefab", () => Of("Tutorial", "Tutorial"));
             Window("PuzzleWindow", "PuzzleContentController");
             Window("DecorShopWindow", "Game.Windows.UnityGui.DecorationsWindow", ("ItemPrefab", "Game.Windows.UnityGui.DecorationItem"));
         }
@@ -35,6 +35,17 @@ namespace MatchGameHost
             prefab.transform.SetParent(s_root.transform, false);
             build(prefab);
             return prefab;
+        }
+
+        /// <summary>A prefab of a UI object with the scripts and the parts they refer to.</summary>
+        public static GameObject Of(string name, params string[] scripts)
+        {
+            return Template(name, prefab =>
+            {
+                Part(prefab, "", "UnityEngine.RectTransform");
+                Part(prefab, "", scripts);
+                Parts(prefab, 2, false);
+            });
         }
 
         // The clouds and the case that cover the screen while the game synchronises or switches to a level.
@@ -146,8 +157,9 @@ namespace MatchGameHost
             ("_createdButtonRoot", "UnityEngine.CanvasGroup"),
         };
 
-        /// <summary>Every empty reference of the object's scripts to a part (an object, a transform, a UI element or a
-        /// script, but a window's, which is never a part) gets a bare child object, named by the field, carrying it; those
+        /// <summary>Every empty reference of the object's scripts to a script the object carries points at it; every other
+        /// one to a part (an object, a transform, a UI element or a script, but a window's, which is never a part) gets a
+        /// bare child object, named by the field, carrying it; those
         /// parts' own references get theirs down to the given depth. A prefab the script copies (a field named so, or
         /// every one when prefabs is set) is a prefab of its own. A part whose field or type is named in with (or in
         /// s_with) also carries the script named with it ("Child/Script": its child carries it).</summary>
@@ -162,6 +174,7 @@ namespace MatchGameHost
                         bool part = ft == typeof(GameObject) || (typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract && ft.Name != "WindowAnimationController");
                         if (!part || f.IsNotSerialized || (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null)
                             || (UnityEngine.Object)f.GetValue(script) != null) continue;
+                        if (typeof(MonoBehaviour).IsAssignableFrom(ft) && owner.GetComponent(ft) != null) { f.SetValue(script, owner.GetComponent(ft)); continue; }
                         GameObject go = prefabs || f.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0
                             ? Template(f.Name, p => Part(p, "", "UnityEngine.RectTransform")) : Part(owner, f.Name, "UnityEngine.RectTransform");
                         if (ft != typeof(GameObject) && go.GetComponent(ft) == null) go.AddComponent(ft);
