@@ -48,13 +48,13 @@ public class EconomyTests : IDisposable
     void Boot()
     {
         if (m_Server == null) m_Server = MatchGameHost.Program.StartServer(m_Url, m_Data);
-        EngineLoop.Reset();
-        TouchLocker.Unlock(true);
+        StartTests.NewProcess();
+        m_Errors.Clear();   // the last run's objects are torn down by the reset, not by a quitting player
         MatchGameHost.Program.Start(m_Data, m_Url);
         var deadline = DateTime.UtcNow.AddSeconds(30);
         EngineLoop.Run(() => (SceneManager.GetActiveScene().name == "game" && State.current.Synchronized) || DateTime.UtcNow > deadline);
         Assert.True(State.current.Synchronized);
-        m_Errors.Clear();  // the start's own faults from missing art are StartTests' concern
+        Assert.Empty(m_Errors);
     }
 
     // A part of a window that would come from an art prefab: a child object carrying the scripts the code looks for.
@@ -70,7 +70,7 @@ public class EconomyTests : IDisposable
         o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(o, value);
     }
 
-    // The map's HUD is an art prefab; the parts the jobs below reach are given to the map bare.
+    // The boot stops before the town makes the map's HUD; the parts the jobs below reach are given to the map bare.
     static void Hud()
     {
         var go = new GameObject("HUD");

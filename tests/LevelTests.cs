@@ -60,19 +60,19 @@ public class LevelTests
 
     // The host's start, then level_0001 as GameQuestsManager.StartMatch3 starts it. The scene's art is not shipped:
     // the views, prefabs (the generator's mask, the effects' and windows' prefabs) and element sprites the code looks
-    // for are bare objects; the transition prefab is absent, so SwitchToMatch3 stops before its own call of
-    // TestSyncronizeTown, made here. The colour target loads its icon texture untyped (Resources.Load(path) as
+    // for are bare objects; the boot stops at the synchronised state, before the warm-up makes the transitions, so
+    // SwitchToMatch3 stops before its own call of TestSyncronizeTown, made here. The colour target loads its icon texture untyped (Resources.Load(path) as
     // Texture2D), which gets no placeholder, so the level set-up stops at the target (Color6Target): the steps the load
     // takes after it, as far as these jobs need them, are run as GameFieldController.LoadFromJsonData and
     // GameController.OnEnable run them, and the target (20 red) is a plain TargetBase fed by the field's delete events.
     GameController StartLevel(GameServerStandIn.GameServer server)
     {
-        TouchLocker.Unlock(true);
+        StartTests.NewProcess();
         MatchGameHost.Program.Start(m_Data, m_Server);
         var deadline = DateTime.UtcNow.AddSeconds(30);
         EngineLoop.Run(() => (SceneManager.GetActiveScene().name == "game" && Game.State.current.Synchronized) || DateTime.UtcNow > deadline);
         Assert.True(Game.State.current.Synchronized);
-        m_Errors.Clear();                                        // the town's own missing art
+        Assert.Empty(m_Errors);
 
         var store = new GameObject("prefabs");
         store.SetActive(false);

@@ -12,8 +12,8 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-// Story and meta-progression jobs through the first commit's managers. The windows that drive them are
-// prefabs (not shipped), so each job is driven at the manager method its window or the town calls.
+// Story and meta-progression jobs through the first commit's managers. The boot stops at the synchronised state, and
+// each job is driven at the manager method its window or the town calls.
 [Collection("Engine")]
 public class StoryTests
 {
@@ -30,7 +30,7 @@ public class StoryTests
     // The host's start with the server stand-in (events: its activity list), up to the synchronised state.
     IDisposable Boot(string events = "[]")
     {
-        EngineLoop.Reset();
+        StartTests.NewProcess();
         string data = Application.DataRoot = Path.Combine(Path.GetTempPath(), "story-tests-" + Guid.NewGuid().ToString("N"));
         var l = new TcpListener(IPAddress.Loopback, 0);
         l.Start();
@@ -39,12 +39,10 @@ public class StoryTests
         Directory.CreateDirectory(Path.Combine(data, "server"));
         File.WriteAllText(Path.Combine(data, "server", "server.json"), "{\"events\":" + events + "}");
         var gameServer = MatchGameHost.Program.StartServer(server, data);
-        TouchLocker.Unlock(true);
         MatchGameHost.Program.Start(data, server);
         var deadline = DateTime.UtcNow.AddSeconds(30);
         EngineLoop.Run(() => (SceneManager.GetActiveScene().name == "game" && State.current.Synchronized) || DateTime.UtcNow > deadline);
         Assert.True(State.current.Synchronized);
-        m_Errors.Clear();   // the warm-up stops at the missing Prefabs/Transitions
         return gameServer;
     }
 
@@ -136,12 +134,12 @@ public class StoryTests
     public void CompositeIsAssembledOnceWhenAllItsPartsAreCollectedAndItsBuildingIsPlaced()
     {
         using var server = Boot();
-        // Map.OnEnable makes its controllers, then stops at the missing Prefabs/Environment; the town is empty, as a
-        // map load starts. The map is switched off again while Main is alive (its OnDisable reads Main).
+        // The boot stops at the synchronised state, before the town: the map is switched on here and emptied, as a map
+        // load starts, then switched off again while Main is alive (its OnDisable reads Main).
         Main.Instance.map.gameObject.SetActive(true);
         Main.Instance.map.MapObjectsController.DestroyAll(true);
         Main.Instance.map.gameObject.SetActive(false);
-        m_Errors.Clear();
+        m_Errors.Clear();   // the map came up before the warm-up made the clouds its phrases wait for
         GameCollectionsManager collections = Singleton<GameQuestsSingleton>.Instance.GameCollectionsManager;
         collections.Load();   // default-collections: col_pond = shell + pearl
         CollectionCompositeItemDescription pond = collections.CurrentCollectionCompositeItems.Find(c => c.Id == "col_pond");
@@ -173,7 +171,7 @@ public class StoryTests
         finisher.StartFinisher();
         Assert.True(State.player.Finisher.IsFinisherStarted);
         Assert.Equal("finisher_00", State.player.Finisher.CurrentPlayFinisherId);
-        m_Errors.Clear();   // its start dialog needs the HUD, a prefab
+        m_Errors.Clear();   // its start dialog needs the map's HUD, made when the town comes up after the boot stops
 
         GameQuestsManager quests = Singleton<GameQuestsSingleton>.Instance.QuestsManager;
         quests.GeneralLoad();
@@ -219,7 +217,7 @@ public class StoryTests
     public void AchievementLevelIsDoneWhenItsCounterReachesTheConfiguredCount()
     {
         using var server = Boot();
-        var hud = new GameObject("HUD");   // the HUD prefab's script, without its art
+        var hud = new GameObject("HUD");   // the HUD's script: the boot stops before the town makes it
         hud.SetActive(false);
         Main.Instance.map.m_HUD = hud.AddComponent<Game.Windows.UnityGui.UguiHud>();
         GameAchievementManager achievements = Singleton<GameQuestsSingleton>.Instance.AchievementManager;
