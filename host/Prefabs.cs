@@ -62,7 +62,6 @@ namespace MatchGameHost
             Clips(prefab);
         }
 
-        // The town's HUD on the canvas: its buttons, panels and labels.
         // The fog over the locations not yet open: a part for each location.
         public static void Darkness(GameObject prefab)
         {
@@ -104,6 +103,7 @@ namespace MatchGameHost
             return objects.ToArray();
         }
 
+        // The town's HUD on the canvas: its buttons, panels and labels.
         public static void Hud(GameObject prefab)
         {
             Part(prefab, "", "UnityEngine.RectTransform", "Game.Windows.UnityGui.UguiHud");
@@ -121,8 +121,7 @@ namespace MatchGameHost
                 FieldInfo f = c.GetType().GetField(field, Fields);
                 Type item = f.FieldType.GetGenericArguments()[0];
                 GameObject go = Part(c.gameObject, field, "UnityEngine.RectTransform", item.FullName);
-                foreach (var w in s_with)
-                    if (FindType(w.part)?.IsAssignableFrom(item) ?? false) Part(go, "", w.script);
+                Carry(go, field, item);
                 var list = (System.Collections.IList)Activator.CreateInstance(f.FieldType);
                 list.Add(go.GetComponent(item));
                 f.SetValue(c, list);
@@ -157,12 +156,11 @@ namespace MatchGameHost
             ("_createdButtonRoot", "UnityEngine.CanvasGroup"),
         };
 
-        /// <summary>Every empty reference of the object's scripts to a script the object carries points at it; every other
-        /// one to a part (an object, a transform, a UI element or a script, but a window's, which is never a part) gets a
-        /// bare child object, named by the field, carrying it; those
-        /// parts' own references get theirs down to the given depth. A prefab the script copies (a field named so, or
-        /// every one when prefabs is set) is a prefab of its own. A part whose field or type is named in with (or in
-        /// s_with) also carries the script named with it ("Child/Script": its child carries it).</summary>
+        /// <summary>Every empty reference of the object's scripts to a script the object carries points at it; every
+        /// other one to a part (an object, a transform, a UI element or a script, but a window's, which is never a part)
+        /// gets a bare child object, named by the field, carrying it; those parts' own references get theirs down to the
+        /// given depth. A prefab the script copies (a field named so, or every one when prefabs is set) is a prefab of
+        /// its own. A part also carries the scripts Carry gives it.</summary>
         public static void Parts(GameObject owner, int depth, bool prefabs, params (string part, string script)[] with)
         {
             if (depth == 0) return;
@@ -178,13 +176,23 @@ namespace MatchGameHost
                         GameObject go = prefabs || f.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0
                             ? Template(f.Name, p => Part(p, "", "UnityEngine.RectTransform")) : Part(owner, f.Name, "UnityEngine.RectTransform");
                         if (ft != typeof(GameObject) && go.GetComponent(ft) == null) go.AddComponent(ft);
-                        foreach (var w in with.Concat(s_with))
-                            if (w.part == f.Name || (FindType(w.part)?.IsAssignableFrom(ft) ?? false))
-                                Part(go, w.script.Contains('/') ? w.script.Substring(0, w.script.LastIndexOf('/')) : "", w.script.Substring(w.script.LastIndexOf('/') + 1));
+                        Carry(go, f.Name, ft, with);
                         f.SetValue(script, ft == typeof(GameObject) ? go : (object)go.GetComponent(ft));
                         Parts(go, depth - 1, false, with);
                     }
             Clips(owner);
+        }
+
+        /// <summary>The scripts a part for the field (of the type) carries as well: those named with its field or its type
+        /// in with or s_with ("Child/Script": its child carries it).</summary>
+        static void Carry(GameObject part, string field, Type type, params (string part, string script)[] with)
+        {
+            foreach (var w in with.Concat(s_with))
+                if (w.part == field || (FindType(w.part)?.IsAssignableFrom(type) ?? false))
+                {
+                    int slash = w.script.LastIndexOf('/');
+                    Part(part, slash < 0 ? "" : w.script.Substring(0, slash), w.script.Substring(slash + 1));
+                }
         }
 
         /// <summary>Gives every animation clip field of the object's scripts a blank clip of a second.</summary>
