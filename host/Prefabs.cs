@@ -169,7 +169,7 @@ namespace MatchGameHost
                     foreach (FieldInfo f in t.GetFields(Fields))
                     {
                         Type ft = f.FieldType;
-                        bool part = ft == typeof(GameObject) || (typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract && ft.Name != "WindowAnimationController");
+                        bool part = ft == typeof(GameObject) || (typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract && ft != typeof(WindowAnimationController));
                         if (!part || f.IsNotSerialized || (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null)
                             || (UnityEngine.Object)f.GetValue(script) != null) continue;
                         if (typeof(MonoBehaviour).IsAssignableFrom(ft) && owner.GetComponent(ft) != null) { f.SetValue(script, owner.GetComponent(ft)); continue; }

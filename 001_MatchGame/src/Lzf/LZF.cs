@@ -29,6 +29,19 @@ namespace Lzf
             if (length == 0)
                 return new byte[0];
 
+            // Copies one byte into the literal run, closing the run when it is full.
+            void CopyLiteral()
+            {
+                lit++;
+                output[op++] = input[ip++];
+                if (lit == MaxLiteral)
+                {
+                    output[op - lit - 1] = (byte)(lit - 1);
+                    lit = 0;
+                    op++;
+                }
+            }
+
             while (ip < length - 2)
             {
                 int hval = (input[ip] << 16) | (input[ip + 1] << 8) | input[ip + 2];
@@ -79,29 +92,11 @@ namespace Lzf
                     }
                 }
                 else
-                {
-                    lit++;
-                    output[op++] = input[ip++];
-                    if (lit == MaxLiteral)
-                    {
-                        output[op - lit - 1] = (byte)(lit - 1);
-                        lit = 0;
-                        op++;
-                    }
-                }
+                    CopyLiteral();
             }
 
             while (ip < length)
-            {
-                lit++;
-                output[op++] = input[ip++];
-                if (lit == MaxLiteral)
-                {
-                    output[op - lit - 1] = (byte)(lit - 1);
-                    lit = 0;
-                    op++;
-                }
-            }
+                CopyLiteral();
 
             if (lit > 0)
                 output[op - lit - 1] = (byte)(lit - 1);
