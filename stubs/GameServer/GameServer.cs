@@ -138,7 +138,9 @@ namespace GameServerStandIn
                     if (p == null) return "{\"error\":\"no id\"}";
                     foreach (string k in new[] { "name", "deviceid", "language" }) if (Get(q, k) != null) p[k] = Get(q, k);
                     foreach (string k in new[] { "level", "helpgiven", "helpreceived" }) if (Get(q, k) != null) p[k] = Int(Get(q, k));
-                    if (Get(form, "state") != null) p["state"] = Get(form, "state");
+                    // The game escapes its Base64 state with its own ServerUtils.EscapeURL, which leaves '+' as it is: the form
+                    // reads it as a space, put back here (Base64 holds no spaces).
+                    if (Get(form, "state") != null) p["state"] = Get(form, "state").Replace(' ', '+');
                     if (Get(form, "resources") != null) p["resources"] = new JsonArray(Get(form, "resources").Split(',').Select(x => (JsonNode)x).ToArray());
                     return "{\"result\":\"ok\"}";
                 }

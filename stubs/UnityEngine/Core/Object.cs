@@ -205,8 +205,9 @@ namespace UnityEngine
                 foreach (object item in src) dst.Add(CopyValue(item, map, depth + 1));
                 return dst;
             }
-            if (t.IsValueType || !t.IsSerializable || t.Namespace?.StartsWith("System") == true) return value;
-            object copy = Activator.CreateInstance(t, true);
+            // A serializable class or struct of the game's is copied field by field (its references pointed into the copy).
+            if (!t.IsSerializable || t.Namespace?.StartsWith("System") == true || (t.IsValueType && t.Assembly == typeof(Object).Assembly)) return value;
+            object copy = t.IsValueType ? Activator.CreateInstance(t) : Activator.CreateInstance(t, true);
             foreach (FieldInfo f in AllFields(t))
                 if (!f.IsStatic && !f.IsLiteral) f.SetValue(copy, IsSerializedField(f) ? CopyValue(f.GetValue(value), map, depth + 1) : f.GetValue(value));
             return copy;

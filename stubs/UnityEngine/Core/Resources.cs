@@ -53,20 +53,27 @@ namespace UnityEngine
             if (s_prefabMakers.ContainsKey(path)) return Prefab(path, systemTypeInstance);
             if (!systemTypeInstance.IsAssignableFrom(typeof(TextAsset))) return BlankArt(path, systemTypeInstance);
             string file = FindFile(path);
-            return file == null ? null : new TextAsset(File.ReadAllBytes(file), Path.GetFileNameWithoutExtension(file));
+            if (file != null) return new TextAsset(File.ReadAllBytes(file), Path.GetFileNameWithoutExtension(file));
+            // Asked for without a type, a path that holds no text is art: an image file's main asset, its texture.
+            return systemTypeInstance == typeof(Object) ? BlankArt(path, typeof(Texture2D)) : null;
         }
 
-        static readonly Dictionary<string, Func<GameObject>> s_prefabMakers = new Dictionary<string, Func<GameObject>>();
-        static readonly Dictionary<string, GameObject> s_prefabs = new Dictionary<string, GameObject>();
+        static readonly Dictionary<string, Func<Object>> s_prefabMakers = new Dictionary<string, Func<Object>>();
+        static readonly Dictionary<string, Object> s_prefabs = new Dictionary<string, Object>();
 
         /// <summary>The host's part: how the prefab at the path is made (prefab files are engine assets and are not
         /// shipped). It is made on first load and kept while it lives.</summary>
-        public static void RegisterPrefab(string path, Func<GameObject> make) { s_prefabMakers[path] = make; }
+        public static void RegisterPrefab(string path, Func<GameObject> make) { RegisterAsset(path, make); }
+
+        /// <summary>The host's part for any other engine asset the code loads with its settings (a settings asset, a
+        /// sprite of a sheet): made on first load and kept while it lives. LoadAll of a folder gives those under it.</summary>
+        public static void RegisterAsset(string path, Func<Object> make) { s_prefabMakers[path] = make; s_prefabs.Remove(path); }
 
         static Object Prefab(string path, Type type)
         {
-            if (!s_prefabs.TryGetValue(path, out GameObject prefab) || !prefab) s_prefabs[path] = prefab = s_prefabMakers[path]();
-            return type.IsInstanceOfType(prefab) ? prefab : typeof(Component).IsAssignableFrom(type) ? prefab.GetComponent(type) : null;
+            if (!s_prefabs.TryGetValue(path, out Object prefab) || !prefab) s_prefabs[path] = prefab = s_prefabMakers[path]();
+            if (type.IsInstanceOfType(prefab)) return prefab;
+            return prefab is GameObject go && typeof(Component).IsAssignableFrom(type) ? go.GetComponent(type) : null;
         }
 
         // The game's art is not shipped: art asked for by its type loads as a blank placeholder (a 1x1
@@ -98,6 +105,8 @@ namespace UnityEngine
         public static Object[] LoadAll(string path, Type type)
         {
             var result = new List<Object>();
+            foreach (string asset in s_prefabMakers.Keys.Where(k => k == path || k.StartsWith(path + "/")).OrderBy(k => k, StringComparer.Ordinal).ToList())
+                if (Prefab(asset, type) is Object found) result.Add(found);
             string dir = Path.Combine(RootPath, path);
             if (!type.IsAssignableFrom(typeof(TextAsset)) || !Directory.Exists(dir)) return result.ToArray();
             foreach (string f in Directory.GetFiles(dir, "*", SearchOption.AllDirectories).OrderBy(f => f, StringComparer.Ordinal))

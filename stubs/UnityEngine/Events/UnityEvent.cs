@@ -1,6 +1,8 @@
-// Stand-in for the Unity engine: UnityEngine.Events (UnityAction delegates and UnityEvent with run-time listeners).
+// Stand-in for the Unity engine: UnityEngine.Events (UnityAction delegates and UnityEvent with run-time listeners, and the
+// persistent ones a scene or prefab holds: a script's method by name, pointed at the copy's script when the object is copied).
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 
 namespace UnityEngine.Events
 {
@@ -14,6 +16,24 @@ namespace UnityEngine.Events
     {
         [NonSerialized] List<Delegate> m_calls;
         [NonSerialized] UnityEventBase m_callsOwner;
+        [SerializeField] List<PersistentCall> m_PersistentCalls = new List<PersistentCall>();
+
+        [Serializable]
+        class PersistentCall
+        {
+            [SerializeField] public Object m_Target;
+            [SerializeField] public string m_MethodName;
+        }
+
+        internal void AddPersistentCall(Object target, string method) { m_PersistentCalls.Add(new PersistentCall { m_Target = target, m_MethodName = method }); }
+
+        // The persistent calls run first, each on its target while it lives.
+        protected void InvokePersistent(object[] args)
+        {
+            foreach (PersistentCall c in m_PersistentCalls.ToArray())
+                if (c.m_Target)
+                    c.m_Target.GetType().GetMethod(c.m_MethodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Invoke(c.m_Target, args);
+        }
 
         List<Delegate> Calls
         {
@@ -38,7 +58,7 @@ namespace UnityEngine.Events
     {
         public void AddListener(UnityAction call) { AddCall(call); }
         public void RemoveListener(UnityAction call) { RemoveCall(call); }
-        public void Invoke() { foreach (Delegate d in CallsSnapshot()) ((UnityAction)d)(); }
+        public void Invoke() { InvokePersistent(null); foreach (Delegate d in CallsSnapshot()) ((UnityAction)d)(); }
     }
 
     [Serializable]
@@ -55,5 +75,17 @@ namespace UnityEngine.Events
         public void AddListener(UnityAction<T0, T1> call) { AddCall(call); }
         public void RemoveListener(UnityAction<T0, T1> call) { RemoveCall(call); }
         public void Invoke(T0 arg0, T1 arg1) { foreach (Delegate d in CallsSnapshot()) ((UnityAction<T0, T1>)d)(arg0, arg1); }
+    }
+}
+
+namespace UnityEditor.Events
+{
+    /// <summary>The editor's part: a listener kept with the scene or prefab (the method of a script, by its name).</summary>
+    public static class UnityEventTools
+    {
+        public static void AddPersistentListener(UnityEngine.Events.UnityEvent unityEvent, UnityEngine.Events.UnityAction call)
+        {
+            unityEvent.AddPersistentCall((UnityEngine.Object)call.Target, call.Method.Name);
+        }
     }
 }

@@ -30,7 +30,13 @@ namespace UnityEngine.UI
 
         public virtual Color color { get { return m_serializedColor; } set { m_serializedColor = value; } }
         public virtual bool raycastTarget { get { return m_serializedRaycastTarget; } set { m_serializedRaycastTarget = value; } }
-        public virtual Material material { get { return m_serializedMaterial; } set { m_serializedMaterial = value; } }
+        static Material s_defaultMaterial;
+        // With none set, a graphic draws with the UI's default material (one, shared).
+        public virtual Material material
+        {
+            get { return m_serializedMaterial ? m_serializedMaterial : s_defaultMaterial ? s_defaultMaterial : (s_defaultMaterial = new Material(Shader.Find("UI/Default"))); }
+            set { m_serializedMaterial = value; }
+        }
         public virtual Texture mainTexture { get { return null; } }
         public RectTransform rectTransform { get { return transform as RectTransform; } }
         public CanvasRenderer canvasRenderer { get { return GetComponent<CanvasRenderer>() ?? gameObject.AddComponent<CanvasRenderer>(); } }

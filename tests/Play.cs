@@ -1,0 +1,169 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using Game.Windows.UnityGui;
+using MatchGame;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+// The player's side of the job tests: the host's start with the server stand-in on this machine, taps on the game's own
+// buttons and cells, and the exceptions the game logs.
+sealed class Play : IDisposable
+{
+    public const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+    public readonly string Data = Path.Combine(Path.GetTempPath(), "play-" + Guid.NewGuid().ToString("N"));
+    public readonly string Server;
+    public readonly GameServerStandIn.GameServer GameServer;
+    public readonly List<string> Faults = new List<string>();
+    static Play s_current;
+
+    /// <summary>The host's start into the town; a player past the tutorials has played a first start and quit.</summary>
+    public Play(bool pastTutorials = true)
+    {
+        var l = new TcpListener(IPAddress.Loopback, 0);
+        l.Start();
+        Server = "http://127.0.0.1:" + ((IPEndPoint)l.LocalEndpoint).Port + "/";
+        l.Stop();
+        s_current = this;
+        Application.logMessageReceived += OnLog;
+        GameServer = MatchGameHost.Program.StartServer(Server, Data);
+        Boot();
+        if (!pastTutorials) return;
+        Tutorial.CompleteAllTutorials();
+        Application.Quit();
+        Boot();
+        Frames(1);
+    }
+
+    void OnLog(string condition, string stackTrace, LogType type) { if (type == LogType.Exception) Faults.Add(condition + "\n" + stackTrace); }
+
+    public void Dispose()
+    {
+        Application.logMessageReceived -= OnLog;
+        GameServer?.Dispose();
+    }
+
+    /// <summary>A start as a new process makes it, run until the town is up: synchronised, the clouds gone.</summary>
+    public void Boot()
+    {
+        StartTests.NewProcess();
+        Faults.Clear();   // the last run's objects are torn down by the reset, not by a quitting player
+        MatchGameHost.Program.Start(Data, Server);
+        var deadline = DateTime.UtcNow.AddSeconds(30);
+        EngineLoop.Run(() => (SceneManager.GetActiveScene().name == "game" && Game.State.current.Synchronized
+            && Game.Main.Instance.synchronizer.cloudsTransition != null && !Game.Main.Instance.synchronizer.IsSynchronizing) || DateTime.UtcNow > deadline);
+        Assert.True(Game.State.current.Synchronized);
+        NoFaults();
+    }
+
+    /// <summary>The game state the server stand-in holds for the player (as the game posts it: Base64 of LZF of BinMsg),
+    /// once it holds one that passes the check.</summary>
+    public System.Collections.Hashtable ServerState(Func<System.Collections.Hashtable, bool> check)
+    {
+        var deadline = DateTime.UtcNow.AddSeconds(10);
+        while (true)
+        {
+            string file = Path.Combine(Data, "server", "server.json");
+            var players = File.Exists(file) ? System.Text.Json.Nodes.JsonNode.Parse(File.ReadAllText(file))["players"].AsObject() : null;
+            string posted = players?.Select(p => (string)p.Value["state"]).FirstOrDefault(x => x != null);
+            var state = posted == null ? null : BinMsg.Decode(Lzf.LZF.Decompress(Convert.FromBase64String(posted))) as System.Collections.Hashtable;
+            if (state != null && check(state)) return state;
+            Assert.True(DateTime.UtcNow < deadline, "the server holds no such state");
+            System.Threading.Thread.Sleep(100);
+        }
+    }
+
+    public void NoFaults() { Assert.True(Faults.Count == 0, string.Join("\n----\n", Faults)); }
+
+    /// <summary>The given seconds of play, a frame each twentieth of a second.</summary>
+    public static void Frames(float seconds) { EngineLoop.RunFrames((int)(seconds * 20), 0.05f); }
+
+    /// <summary>A tap on the button: its click event, then a second of play.</summary>
+    public static void Tap(UnityUISimpleBase button)
+    {
+        Assert.True(button.gameObject.activeInHierarchy, button.name + " is not on the screen");
+        button.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+        Frames(1);
+    }
+
+    /// <summary>A script's own field (a button or a part the player sees on its window).</summary>
+    public static T Part<T>(object owner, string field) { return (T)owner.GetType().GetField(field, Fields).GetValue(owner); }
+
+    /// <summary>The window on the screen with the script.</summary>
+    public static T Shown<T>() where T : Component
+    {
+        T window = UnityEngine.Object.FindObjectOfType<T>();
+        Assert.True(window != null, typeof(T).Name + " is not shown");
+        return window;
+    }
+
+    // ---- the match-3 field: 9 rows (row 0 at the bottom) of 12 cells ----
+
+    public static CellView Cell(int r, int c) { return GameControllerBase.GameFieldController.GetCellView(r, c); }
+
+    public static GameElementColor.Color? Colour(int r, int c) { return (Cell(r, c).ElementView as GameElementColorView)?.ColorElementModel.m_Color; }
+
+    /// <summary>Two taps, on one cell and on its neighbour, as the event system hands them to the cells.</summary>
+    public static void Swap(CellView from, CellView to)
+    {
+        var tap = new PointerEventData(EventSystem.current);
+        from.OnPointerClick(tap);
+        to.OnPointerClick(tap);
+        Settle();
+    }
+
+    /// <summary>Play until the field is still.</summary>
+    public static void Settle()
+    {
+        var deadline = DateTime.UtcNow.AddSeconds(20);
+        Frames(0.2f);
+        while (MatchLogic.Instance.IsActive && DateTime.UtcNow < deadline) Frames(0.1f);
+        Assert.False(MatchLogic.Instance.IsActive, "the field did not settle\n" + string.Join("\n----\n", s_current.Faults));
+        Frames(2);
+    }
+
+    // The cells of the colour at (r, c) that line up through it: three or more in a row or a column, or a square.
+    static IEnumerable<(int, int)> Lined(GameElementColor.Color?[,] g, int r, int c)
+    {
+        Func<int, int, bool> same = (y, x) => y >= 0 && x >= 0 && y < 9 && x < 12 && g[r, c] != null && g[y, x] == g[r, c];
+        var cells = new List<(int, int)>();
+        foreach (var (dy, dx) in new[] { (0, 1), (1, 0) })
+        {
+            var run = Enumerable.Range(-2, 5).Select(k => (r + k * dy, c + k * dx)).ToList();
+            int lo = 2, hi = 2;
+            while (lo > 0 && same(run[lo - 1].Item1, run[lo - 1].Item2)) lo--;
+            while (hi < 4 && same(run[hi + 1].Item1, run[hi + 1].Item2)) hi++;
+            if (hi - lo >= 2) cells.AddRange(run.GetRange(lo, hi - lo + 1));
+        }
+        foreach (var (dy, dx) in new[] { (-1, -1), (-1, 1), (1, -1), (1, 1) })
+            if (same(r + dy, c) && same(r, c + dx) && same(r + dy, c + dx)) cells.AddRange(new[] { (r, c), (r + dy, c), (r, c + dx), (r + dy, c + dx) });
+        return cells;
+    }
+
+    /// <summary>The first swap of two neighbouring colour pieces, neither of the colour left alone, that lines up count
+    /// pieces (0: a swap that matches nothing), with the pieces it lines up.</summary>
+    public static (CellView, CellView, GameElementBaseView[]) FindSwap(int count, GameElementColor.Color? leave = null)
+    {
+        var g = new GameElementColor.Color?[9, 12];
+        for (int r = 0; r < 9; r++) for (int c = 0; c < 12; c++) g[r, c] = Colour(r, c);
+        for (int r = 0; r < 9; r++)
+            for (int c = 0; c < 12; c++)
+                foreach (var (r2, c2) in new[] { (r, c + 1), (r + 1, c) })
+                {
+                    if (r2 > 8 || c2 > 11 || g[r, c] == null || g[r2, c2] == null || g[r, c] == g[r2, c2] || g[r, c] == leave || g[r2, c2] == leave) continue;
+                    (g[r, c], g[r2, c2]) = (g[r2, c2], g[r, c]);
+                    var lined = Lined(g, r, c).Concat(Lined(g, r2, c2)).Distinct().ToList();
+                    (g[r, c], g[r2, c2]) = (g[r2, c2], g[r, c]);
+                    Func<(int, int), (int, int)> before = p => p == (r, c) ? (r2, c2) : p == (r2, c2) ? (r, c) : p;
+                    if (lined.Count == count)
+                        return (Cell(r, c), Cell(r2, c2), lined.Select(before).Select(p => Cell(p.Item1, p.Item2).ElementView).ToArray());
+                }
+        throw new InvalidOperationException("no such swap");
+    }
+}
