@@ -74,6 +74,31 @@ public class LevelTests
         }
     }
 
+    // level_0001's chains: a strong one (two levels) from (3, 8) up, a weak one from (3, 9) up; the blue beside them comes
+    // down from (4, 10).
+    [Fact]
+    public void MatchTakesOneLevelOffEachChainItHitsAndTheLastLevelFreesItsCells()
+    {
+        using (var play = new Play())
+        {
+            GameController game = StartLevel();
+            BlockerController blockers = GameControllerBase.BlockerController;
+            Assert.Equal(2, blockers.ChainController.ChainsCount);
+            Assert.True(blockers.IsCellUnderBlocker(Play.Cell(3, 8)) && blockers.IsCellUnderBlocker(Play.Cell(3, 9)));
+            var chained = new[] { Play.Cell(3, 8).ElementView, Play.Cell(3, 9).ElementView };
+            GameElementBaseView third = Play.Cell(4, 10).ElementView;
+
+            Play.Swap(Play.Cell(3, 10), Play.Cell(4, 10));
+            Assert.Equal(2, game.TurnsLeftLogic);
+            Assert.True(third.IsGameObjectDestroy);
+            Assert.Equal(chained, new[] { Play.Cell(3, 8).ElementView, Play.Cell(3, 9).ElementView });   // shielded by the hit
+            Assert.Equal(1, blockers.ChainController.ChainsCount);
+            Assert.True(blockers.IsCellUnderBlocker(Play.Cell(3, 8)) && blockers.IsCellUnderBlocker(Play.Cell(4, 8)));
+            Assert.False(blockers.IsCellUnderBlocker(Play.Cell(3, 9)) || blockers.IsCellUnderBlocker(Play.Cell(4, 9)));
+            play.NoFaults();
+        }
+    }
+
     [Fact]
     public void LevelLostOrLeftAfterAMoveGoesBackToTheTownWithALifeLess()
     {

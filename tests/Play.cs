@@ -146,17 +146,19 @@ sealed class Play : IDisposable
         return cells;
     }
 
-    /// <summary>The first swap of two neighbouring colour pieces, neither of the colour left alone, that lines up count
+    /// <summary>The first swap of two neighbouring free colour pieces, neither of the colour left alone, that lines up count
     /// pieces (0: a swap that matches nothing), with the pieces it lines up.</summary>
     public static (CellView, CellView, GameElementBaseView[]) FindSwap(int count, GameElementColor.Color? leave = null)
     {
         var g = new GameElementColor.Color?[9, 12];
         for (int r = 0; r < 9; r++) for (int c = 0; c < 12; c++) g[r, c] = Colour(r, c);
+        Func<int, int, bool> free = (r, c) => !GameControllerBase.BlockerController.IsCellUnderBlocker(Cell(r, c));
         for (int r = 0; r < 9; r++)
             for (int c = 0; c < 12; c++)
                 foreach (var (r2, c2) in new[] { (r, c + 1), (r + 1, c) })
                 {
-                    if (r2 > 8 || c2 > 11 || g[r, c] == null || g[r2, c2] == null || g[r, c] == g[r2, c2] || g[r, c] == leave || g[r2, c2] == leave) continue;
+                    if (r2 > 8 || c2 > 11 || g[r, c] == null || g[r2, c2] == null || g[r, c] == g[r2, c2] || g[r, c] == leave || g[r2, c2] == leave
+                        || !free(r, c) || !free(r2, c2)) continue;
                     (g[r, c], g[r2, c2]) = (g[r2, c2], g[r, c]);
                     var lined = Lined(g, r, c).Concat(Lined(g, r2, c2)).Distinct().ToList();
                     (g[r, c], g[r2, c2]) = (g[r2, c2], g[r, c]);
