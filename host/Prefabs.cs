@@ -25,12 +25,25 @@ namespace MatchGameHost
             Window("Match3/M3GameTaskWindow", "Game.Windows.UnityGui.Match3GameTaskWindow", true, StartBonuses, ("m_rootHints", "Hint/UnityEngine.RectTransform"));
             Window("Match3/RenvevoM3GameCompleteWindow", "Game.Windows.UnityGui.Currency.GameCompleteUnityUI");
             Window("Match3/RenvevoM3RewardGameWindow", "uGui.M3.M3RewardGameWindow", true, RewardWindow, ("_panelHud", "Panel/UnityEngine.RectTransform"));
-            Window("Match3/RenvevoM3GameLostWindow", "Game.Windows.UnityGui.Match3GameLostWindow");
-            Window("LostLiveWindow", "Game.Windows.UnityGui.LostLiveWindow", true, null);
+            Window("Match3/RenvevoM3GameLostWindow", "Game.Windows.UnityGui.Match3GameLostWindow", false, Closing(null, "m_addStepsButton"));
+            Window("LostLiveWindow", "Game.Windows.UnityGui.LostLiveWindow", true, Closing(null, "m_closeButton", "m_replayButton"));
+            // Replaying a lost level on the last life offers the best start booster: an icon and a motivation (a term, none
+            // here) for each kind.
+            Window("Match3/M3UseIntroBonusOnReplayWindow", "Game.Windows.UnityGui.Match3UseIntroBonusOnReplayWindow", true, Closing(prefab =>
+            {
+                var offer = prefab.GetComponent<Game.Windows.UnityGui.Match3UseIntroBonusOnReplayWindow>();
+                typeof(Game.Windows.UnityGui.Match3UseIntroBonusOnReplayWindow).GetField("m_PossibleBonusIcons", Fields).SetValue(offer,
+                    Array.ConvertAll(Enum.GetNames(typeof(MatchGame.IntroductoryBonusesController.Match3StartingBonusType)), Blank));
+                typeof(Game.Windows.UnityGui.Match3UseIntroBonusOnReplayWindow).GetField("m_PossibleBonusMotivations", Fields).SetValue(offer, new[] { "", "", "" });
+            }, "m_UseBonusButton", "m_BuyBonusButton", "m_closeBtn"));
             Resources.RegisterPrefab("Windows/UUI/IAPSideInfo", () => Of("IAPSideInfo", "IAPSideInfoUnityUI"));
             // The leave window's two states: before the first move and after it.
             Window("ExitWindow", "Game.Windows.UnityGui.ExitWindow", false, w => Listed(w, "Game.Windows.UnityGui.ExitWindow", "m_states", 2));
             Window("Match3/M3LeaveWarningWindow", "Game.Windows.UnityGui.Match3LeaveWarningWindow");
+            // The level's booster shop, and the windows of too few coins and of the coin shop they lead to.
+            Window("Match3/M3BuyBonusesWindow", "Game.Windows.UnityGui.Match3BuyBonusesWindow", true, Closing(BoosterShop, "m_CloseButton"));
+            Window("NoCoinsWindow", "Map.Store.NoCoins", true, Closing(null, "m_closeButton", "m_buyButton"));
+            Window("RenvevoCoinsShopWindow", "Game.Windows.UnityGui.Currency.CoinsUnityUI", ("ItemPrefab", "Game.Windows.UnityGui.Currency.CoinItemUnityUI"));
             Window("Match3/HelpTitle", null);
             Window("Match3/Tutorial/TutorialDialogBoxWindow", "TutorialDialogBox", true, null);
             Resources.RegisterPrefab("Windows/UUI/WinCounterEvent", () => Of("WinCounterEvent", "WinCounterEventUnityUI"));
@@ -70,7 +83,46 @@ namespace MatchGameHost
         static void StartBonuses(GameObject window)
         {
             Listed(window, "Game.Windows.UnityGui.Match3GameTaskWindow", "m_IntroductoryBonuses", 3, (bonus, i) =>
-                bonus.GetType().GetField("m_BonusType", Fields).SetValue(bonus, (MatchGame.IntroductoryBonusesController.Match3StartingBonusType)i));
+            {
+                bonus.GetType().GetField("m_BonusType", Fields).SetValue(bonus, (MatchGame.IntroductoryBonusesController.Match3StartingBonusType)i);
+                bonus.transform.SetParent(window.transform.Find("Window"), false);   // shown and hidden with the window
+            });
+        }
+
+        // A window whose named buttons close it as the editor wires them: the button's window event (UnityUISimpleBase.Fsm)
+        // hides the window before the button's own action runs.
+        static Action<GameObject> Closing(Action<GameObject> build, params string[] buttons)
+        {
+            return prefab =>
+            {
+                build?.Invoke(prefab);
+                foreach (var button in prefab.GetComponentsInChildren<Game.Windows.UnityGui.UnityUISimpleBase>(true).Where(b => buttons.Contains(b.name)))
+                {
+                    button.Fsm = prefab.GetComponent<WindowAnimationController>();
+                    button.FsmEventName = "Hide";
+                }
+            };
+        }
+
+        // The booster shop's goods, a pack of each kind for premium coins, and an icon for each kind. The packs are the
+        // editor's data, which the code does not hold: here one piece each, at the prices the replay window asks for one
+        // start booster (Match3UseIntroBonusOnReplayWindow), the hammer at the lowest.
+        static void BoosterShop(GameObject prefab)
+        {
+            var shop = prefab.GetComponent<Game.Windows.UnityGui.Match3BuyBonusesWindow>();
+            var goods = new System.Collections.Generic.List<Game.Windows.UnityGui.Match3PurchaseableBonusItem>();
+            var icons = new System.Collections.Generic.List<Sprite>();
+            foreach (var (type, price) in new[] { (Game.Windows.UnityGui.Match3PurchaseableBonusItem.Match3PurchaseableBonusType.Bomb, 50),
+                (Game.Windows.UnityGui.Match3PurchaseableBonusItem.Match3PurchaseableBonusType.FirstIntroductory, 50),
+                (Game.Windows.UnityGui.Match3PurchaseableBonusItem.Match3PurchaseableBonusType.SecondIntroductory, 70),
+                (Game.Windows.UnityGui.Match3PurchaseableBonusItem.Match3PurchaseableBonusType.ThirdIntroductory, 90) })
+            {
+                goods.Add(new Game.Windows.UnityGui.Match3PurchaseableBonusItem { m_Type = type, m_CountInPack = new SafeInt(1),
+                    m_Currency = Game.Currency.CurrencyType.Premium, m_Price = new SafeInt(price) });
+                icons.Add(Blank(type.ToString()));
+            }
+            typeof(Game.Windows.UnityGui.Match3BuyBonusesWindow).GetField("m_AllGoods", Fields).SetValue(shop, goods);
+            typeof(Game.Windows.UnityGui.Match3BuyBonusesWindow).GetField("m_AllBonusesIcons", Fields).SetValue(shop, icons);
         }
 
         // The reward window: the counters and flying prizes of magic dust, stars, premium coins and lives (in the order the
@@ -279,7 +331,7 @@ namespace MatchGameHost
                     Resources.RegisterAsset("Effects/" + set + effect, () => Asset(FindType(effect.Split('-')[0]), effect));
         }
 
-        static Sprite Blank(string name)
+        public static Sprite Blank(string name)
         {
             Sprite sprite = Sprite.Create(new Texture2D(1, 1), new Rect(0f, 0f, 1f, 1f), new Vector2(0.5f, 0.5f));
             sprite.name = name;
