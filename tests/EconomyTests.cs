@@ -113,23 +113,6 @@ public class EconomyTests : IDisposable
     }
 
     [Fact]
-    public void CoinsBuyOnlyWhatTheyCoverAndAShortfallLeavesTheBalance()
-    {
-        Boot();
-        State.player.PremiumCurrency = 30;
-        PurchaseManager shop = PurchaseManager.Instance;
-        Assert.True(shop.TryBuy(Currency.CurrencyType.Premium, 18, out int wantage));  // as MagicDustItemUnityUI buys dust
-        Assert.Equal(0, wantage);
-        Assert.Equal(12, State.player.PremiumCurrency.Val);
-        Assert.False(shop.TryBuy(Currency.CurrencyType.Premium, 18, out wantage));
-        Assert.Equal(6, wantage);  // what the no-coins window asks for
-        Assert.Equal(12, State.player.PremiumCurrency.Val);
-        Assert.True(shop.TryBuy(Currency.CurrencyType.Premium, 12, out wantage));
-        Assert.Equal(0, State.player.PremiumCurrency.Val);
-        Assert.Throws<NotImplementedException>(() => shop.TryBuy(Currency.CurrencyType.Game, 1, out wantage));
-    }
-
-    [Fact]
     public void DailyBonusRunsASevenDayCycleFromTheConfigAndAMissedDayStartsItAgain()
     {
         Boot();

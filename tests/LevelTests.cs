@@ -21,19 +21,6 @@ using Object = UnityEngine.Object;
 [Collection("Engine")]
 public class LevelTests
 {
-    // The HUD's quests button starts the first quest's level: its task window, then its play button.
-    static GameController StartLevel()
-    {
-        Play.Tap(Map.Map.Instance.m_HUD.m_QuestsButton);
-        Play.Frames(2);
-        var task = Play.Shown<Game.Windows.UnityGui.Match3GameTaskWindow>();
-        var game = (GameController)GameControllerBase.Instance;
-        Assert.Equal(GameController.GameState.Inited, game.State);
-        Play.Tap(Play.Part<Game.Windows.UnityGui.UnityUISimpleButton>(task, "m_okBtn"));
-        Assert.Equal(GameController.GameState.Playing, game.State);
-        return game;
-    }
-
     static bool InTown() => Map.Map.Instance.gameObject.activeSelf && !Main.Instance.synchronizer.matchGame.activeSelf;
 
     [Fact]
@@ -41,7 +28,7 @@ public class LevelTests
     {
         using (var play = new Play())
         {
-            GameController game = StartLevel();
+            GameController game = Play.StartLevel();
             // The field is level_0001's: its three reds on the bottom row, its stone, its two targets and its moves.
             Assert.Equal("level_0001", game.m_levelID);
             Assert.Equal(3, game.TurnsLeftLogic);
@@ -81,7 +68,7 @@ public class LevelTests
     {
         using (var play = new Play())
         {
-            GameController game = StartLevel();
+            GameController game = Play.StartLevel();
             BlockerController blockers = GameControllerBase.BlockerController;
             Assert.Equal(2, blockers.ChainController.ChainsCount);
             Assert.True(blockers.IsCellUnderBlocker(Play.Cell(3, 8)) && blockers.IsCellUnderBlocker(Play.Cell(3, 9)));
@@ -105,7 +92,7 @@ public class LevelTests
         using (var play = new Play())
         {
             int lives = Game.State.player.energyState.GetCurrentEnergy();
-            GameController game = StartLevel();
+            GameController game = Play.StartLevel();
             for (int move = 0; move < 3; move++)
             {
                 var (from, to, three) = Play.FindSwap(3, GameElementColor.Color.Red);
@@ -120,7 +107,7 @@ public class LevelTests
             Assert.Equal(lives - 1, Game.State.player.energyState.GetCurrentEnergy());
 
             // After a move the level's settings button opens the leave window, whose exit costs a life too.
-            game = StartLevel();
+            game = Play.StartLevel();
             var (a, b, _) = Play.FindSwap(3, GameElementColor.Color.Red);
             Play.Swap(a, b);
             GameObject.Find("MatchGame/UI/SettingsButton").GetComponent<Button>().onClick.Invoke();

@@ -85,22 +85,50 @@ sealed class Play : IDisposable
     public static void Frames(float seconds) { EngineLoop.RunFrames((int)(seconds * 20), 0.05f); }
 
     /// <summary>A tap on the button: its click event, then a second of play.</summary>
-    public static void Tap(UnityUISimpleBase button)
+    public static void Tap(UnityUISimpleBase button) { Tap(button.GetComponent<UnityEngine.UI.Button>()); }
+
+    public static void Tap(UnityEngine.UI.Button button)
     {
         Assert.True(button.gameObject.activeInHierarchy, button.name + " is not on the screen");
-        button.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+        button.onClick.Invoke();
         Frames(1);
     }
 
     /// <summary>A script's own field (a button or a part the player sees on its window).</summary>
-    public static T Part<T>(object owner, string field) { return (T)owner.GetType().GetField(field, Fields).GetValue(owner); }
+    public static T Part<T>(object owner, string field)
+    {
+        for (Type t = owner.GetType(); ; t = t.BaseType)
+            if (t.GetField(field, Fields | BindingFlags.DeclaredOnly) is FieldInfo f) return (T)f.GetValue(owner);
+    }
+
+    /// <summary>Whether the window with the script is on the screen (its animation controller shows it).</summary>
+    public static bool Open(Component window) { return window.gameObject.GetComponentInParent<WindowAnimationController>(true).isActiveWindow(); }
 
     /// <summary>The window on the screen with the script.</summary>
     public static T Shown<T>() where T : Component
     {
         T window = UnityEngine.Object.FindObjectOfType<T>();
-        Assert.True(window != null, typeof(T).Name + " is not shown");
+        Assert.True(window != null && Open(window), typeof(T).Name + " is not shown");
         return window;
+    }
+
+    /// <summary>The HUD's quests button opens the first quest's level: its task window.</summary>
+    public static Match3GameTaskWindow OpenLevel()
+    {
+        Tap(Map.Map.Instance.m_HUD.m_QuestsButton);
+        Frames(2);
+        var task = Shown<Match3GameTaskWindow>();
+        Assert.Equal(GameController.GameState.Inited, ((GameController)GameControllerBase.Instance).State);
+        return task;
+    }
+
+    /// <summary>The first quest's level opened from the HUD and started by its task window's play button.</summary>
+    public static GameController StartLevel()
+    {
+        Tap(Part<UnityUISimpleButton>(OpenLevel(), "m_okBtn"));
+        var game = (GameController)GameControllerBase.Instance;
+        Assert.Equal(GameController.GameState.Playing, game.State);
+        return game;
     }
 
     // ---- the match-3 field: 9 rows (row 0 at the bottom) of 12 cells ----
