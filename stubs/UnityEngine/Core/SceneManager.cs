@@ -30,7 +30,8 @@ namespace UnityEngine
         {
             internal string m_name;
             internal int m_index;
-            public string name { get { return m_name; } }
+            // A scene registered by its path ("Assets/.../name.unity") is named by its file's name.
+            public string name { get { return m_name == null ? null : System.IO.Path.GetFileNameWithoutExtension(m_name); } }
             public bool isLoaded { get { return m_name != null; } }
             public string path { get { return m_name; } }
             public GameObject[] GetRootGameObjects() { return EngineLoop.RootObjects().ToArray(); }
@@ -62,8 +63,10 @@ namespace UnityEngine
                 Scene old = s_active;
                 if (mode == LoadSceneMode.Single)
                 {
-                    foreach (GameObject go in EngineLoop.RootObjects())
-                        if (!go.m_dontDestroyOnLoad) Object.DestroyNow(go);
+                    // The scene's objects are all switched off (OnDisable) before any is destroyed (OnDestroy).
+                    var unloaded = EngineLoop.RootObjects().Where(go => !go.m_dontDestroyOnLoad).ToList();
+                    foreach (GameObject go in unloaded) go.SetActive(false);
+                    foreach (GameObject go in unloaded) Object.DestroyNow(go);
                     if (old.isLoaded) sceneUnloaded?.Invoke(old);
                 }
                 var scene = new Scene { m_name = s_scenes[index].name, m_index = index };

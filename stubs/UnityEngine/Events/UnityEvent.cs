@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine: UnityEngine.Events (UnityAction delegates and UnityEvent with run-time listeners, and the
-// persistent ones a scene or prefab holds: a script's method by name, pointed at the copy's script when the object is copied).
+// persistent ones a scene or prefab holds: a script's method by name, with the bool it is called with if it takes one, pointed
+// at the copy's script when the object is copied).
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -23,16 +24,22 @@ namespace UnityEngine.Events
         {
             [SerializeField] public Object m_Target;
             [SerializeField] public string m_MethodName;
+            [SerializeField] public bool m_HasBoolArgument, m_BoolArgument;   // a method of one bool, called with the value kept
         }
 
         internal void AddPersistentCall(Object target, string method) { m_PersistentCalls.Add(new PersistentCall { m_Target = target, m_MethodName = method }); }
+        internal void AddPersistentCall(Object target, string method, bool argument)
+        {
+            m_PersistentCalls.Add(new PersistentCall { m_Target = target, m_MethodName = method, m_HasBoolArgument = true, m_BoolArgument = argument });
+        }
 
         // The persistent calls run first, each on its target while it lives.
         protected void InvokePersistent(object[] args)
         {
             foreach (PersistentCall c in m_PersistentCalls.ToArray())
                 if (c.m_Target)
-                    c.m_Target.GetType().GetMethod(c.m_MethodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Invoke(c.m_Target, args);
+                    c.m_Target.GetType().GetMethod(c.m_MethodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
+                        .Invoke(c.m_Target, c.m_HasBoolArgument ? new object[] { c.m_BoolArgument } : args);
         }
 
         List<Delegate> Calls
@@ -86,6 +93,11 @@ namespace UnityEditor.Events
         public static void AddPersistentListener(UnityEngine.Events.UnityEvent unityEvent, UnityEngine.Events.UnityAction call)
         {
             unityEvent.AddPersistentCall((UnityEngine.Object)call.Target, call.Method.Name);
+        }
+
+        public static void AddBoolPersistentListener(UnityEngine.Events.UnityEventBase unityEvent, UnityEngine.Events.UnityAction<bool> call, bool argument)
+        {
+            unityEvent.AddPersistentCall((UnityEngine.Object)call.Target, call.Method.Name, argument);
         }
     }
 }
