@@ -36,8 +36,9 @@ public static class DialogsManager
     {
         get
         {
-            // A failed Find leaves the field null, so the lookup is retried on the next access.
-            return _windowsUgui ?? (_windowsUgui = GameObject.Find("UnityGUI/Canvas/Windows"));
+            // A failed Find leaves the field null, so the lookup is retried on the next access (as it is once the scene
+            // that held the object is gone).
+            return _windowsUgui != null ? _windowsUgui : (_windowsUgui = GameObject.Find("UnityGUI/Canvas/Windows"));
         }
     }
     
@@ -131,7 +132,8 @@ public static class DialogsManager
 
         WindowAnimationController controller;
 
-        if (Windows.TryGetValue(windowName, out controller))
+        // A window of a scene that is gone is made again.
+        if (Windows.TryGetValue(windowName, out controller) && controller != null)
         {
             return controller;
         }
