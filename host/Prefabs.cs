@@ -34,6 +34,22 @@ namespace MatchGameHost
             Window("Match3/HelpTitle", null);
             Window("Match3/Tutorial/TutorialDialogBoxWindow", "TutorialDialogBox", true, null);
             Resources.RegisterPrefab("Windows/UUI/WinCounterEvent", () => Of("WinCounterEvent", "WinCounterEventUnityUI"));
+            // The effects, by their type's name and by the names the code asks for (each begins with its type's name), in the
+            // sets for strong and weak devices.
+            var effects = typeof(BaseEffect).Assembly.GetTypes().Where(t => typeof(BaseEffect).IsAssignableFrom(t) && !t.IsAbstract).Select(t => t.Name)
+                .Concat(new[] { "MoveLocalEffect-WaveDeform", "MoveLocalEffect-AfterFall", "MoveLocalEffect-WaveDestroy", "RotateEffect-Star",
+                    "DestroyObjectEffect-Wave", "ReceiveEffect-Star", "FlyBonusEffect-Star", "DustFlyEffect-StarRays", "DustFlyEffect-StarDust",
+                    "BonusPanelExplosion-Star", "ArrowEffect-Down", "StarEffect-LampSmallStar", "ExplosionEffect-Vertical", "ExplosionEffect-Small",
+                    "ExplosionEffect-Medium", "ExplosionEffect-Horizontal", "ExplosionEffect-ExtraBig", "ExplosionEffect-Big" })
+                .Concat(new[] { "Element Receive", "Spawn", "DestroyChip", "StarTargetReceive", "StarSlider", "StarImageReceive", "Receive",
+                    "HideChip", "DisplacementSmall", "CreateSuperChip", "BonusAfterMerge" }.Select(n => "ImageEffect-" + n))
+                .Concat(new[] { "Element", "Fall", "StarParticles", "Ray", "Pearl", "Particles", "Flower", "ChipMoves", "Bonus", "Bear" }.Select(n => "FlyEffect-" + n));
+            foreach (string effect in effects)
+                foreach (string set in new[] { "hi/", "lo/" })
+                    Resources.RegisterAsset("Effects/" + set + effect, () => Asset(FindType(effect.Split('-')[0]), effect));
+            // The effects demo's explosions of pods and chests: a particle system that is gone after its time.
+            foreach (string explosion in new[] { "Pod1_explosion", "Pod2_explosion", "Chest_1_effect", "Chest_2_effect", "Chest_3_effect" })
+                Resources.RegisterPrefab(explosion, () => Template(explosion, p => Part(p, "", "UnityEngine.ParticleSystem", "DestroyEffect")));
             // The icon each kind of level target shows in the target windows.
             foreach (string target in new[] { "Color", "Stone", "Weight", "Gift", "PearlBank", "Flower", "Box", "Bear", "Diamond",
                 "Crystalball", "Sand", "Lightstar", "Carpet", "Balloon" })
@@ -249,7 +265,7 @@ namespace MatchGameHost
 
         /// <summary>The match-3's controllers (on the object tagged GameController) with the parts they refer to; the
         /// factory's prefabs with their views, each colour's view naming its sprites in the elements' sheet
-        /// (Elements/Elements: a blank sprite per colour and level); the effects the effects manager loads.</summary>
+        /// (Elements/Elements: a blank sprite per colour and level).</summary>
         public static void Match3(GameObject controller)
         {
             Parts(controller, 3, false, s_match3);
@@ -264,22 +280,9 @@ namespace MatchGameHost
                     Resources.RegisterAsset("Elements/Elements/" + name, () => Blank(name));
                 }
             }
-            // The effects, by their type's name and by the names the code asks for (each begins with its type's name), in the
-            // sets for strong and weak devices.
-            var effects = typeof(BaseEffect).Assembly.GetTypes().Where(t => typeof(BaseEffect).IsAssignableFrom(t) && !t.IsAbstract).Select(t => t.Name)
-                .Concat(new[] { "MoveLocalEffect-WaveDeform", "MoveLocalEffect-AfterFall", "MoveLocalEffect-WaveDestroy", "RotateEffect-Star",
-                    "DestroyObjectEffect-Wave", "ReceiveEffect-Star", "FlyBonusEffect-Star", "DustFlyEffect-StarRays", "DustFlyEffect-StarDust",
-                    "BonusPanelExplosion-Star", "ArrowEffect-Down", "StarEffect-LampSmallStar", "ExplosionEffect-Vertical", "ExplosionEffect-Small",
-                    "ExplosionEffect-Medium", "ExplosionEffect-Horizontal", "ExplosionEffect-ExtraBig", "ExplosionEffect-Big" })
-                .Concat(new[] { "Element Receive", "Spawn", "DestroyChip", "StarTargetReceive", "StarSlider", "StarImageReceive", "Receive",
-                    "HideChip", "DisplacementSmall", "CreateSuperChip", "BonusAfterMerge" }.Select(n => "ImageEffect-" + n))
-                .Concat(new[] { "Element", "Fall", "StarParticles", "Ray", "Pearl", "Particles", "Flower", "ChipMoves", "Bonus", "Bear" }.Select(n => "FlyEffect-" + n));
-            foreach (string effect in effects)
-                foreach (string set in new[] { "hi/", "lo/" })
-                    Resources.RegisterAsset("Effects/" + set + effect, () => Asset(FindType(effect.Split('-')[0]), effect));
         }
 
-        static Sprite Blank(string name)
+        public static Sprite Blank(string name)
         {
             Sprite sprite = Sprite.Create(new Texture2D(1, 1), new Rect(0f, 0f, 1f, 1f), new Vector2(0.5f, 0.5f));
             sprite.name = name;

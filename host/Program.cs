@@ -12,21 +12,22 @@ namespace MatchGameHost
     {
         public static int Main(string[] args)
         {
-            string data = "save", server = "http://127.0.0.1:2017/";
+            string data = "save", server = "http://127.0.0.1:2017/", scene = null;
             int frames = 0;
             for (int i = 0; i < args.Length; i += 2)
             {
                 if (args[i] == "--verbose") { Debug.ShowAllLogs = true; i--; }
-                else if (i + 1 >= args.Length) { System.Console.Error.WriteLine("usage: MatchGameHost [--data DIR] [--server URL] [--frames N] [--verbose]"); return 2; }
+                else if (i + 1 >= args.Length) { System.Console.Error.WriteLine("usage: MatchGameHost [--data DIR] [--server URL] [--frames N] [--scene NAME] [--verbose]"); return 2; }
                 else if (args[i] == "--data") data = args[i + 1];
                 else if (args[i] == "--server") server = args[i + 1];
                 else if (args[i] == "--frames") frames = int.Parse(args[i + 1]);
-                else { System.Console.Error.WriteLine("usage: MatchGameHost [--data DIR] [--server URL] [--frames N] [--verbose]"); return 2; }
+                else if (args[i] == "--scene") scene = args[i + 1];
+                else { System.Console.Error.WriteLine("usage: MatchGameHost [--data DIR] [--server URL] [--frames N] [--scene NAME] [--verbose]"); return 2; }
             }
             Application.logMessageReceived += WriteLog;
             SceneManager.sceneLoaded += (scene, mode) => System.Console.WriteLine("[host] scene '" + scene.name + "' loaded");
             using var gameServer = StartServer(server, data);
-            Start(data, server);
+            Start(data, server, scene);
             System.Console.CancelKeyPress += (s, e) => { e.Cancel = true; EngineLoop.Post(Application.Quit); };
             int frame = 0;
             EngineLoop.Run(() => frames > 0 && ++frame > frames);
@@ -42,12 +43,13 @@ namespace MatchGameHost
             return new GameServerStandIn.GameServer(server, Path.Combine(dataRoot, "server"));
         }
 
-        /// <summary>Everything but the loop: data folder, server setting, scenes, the first scene.</summary>
-        public static void Start(string dataRoot, string server)
+        /// <summary>Everything but the loop: data folder, server setting, scenes, the first scene (the loader, which leads
+        /// into the game or the scene named).</summary>
+        public static void Start(string dataRoot, string server, string scene = null)
         {
             Application.DataRoot = dataRoot;
             Server.ServerConfig.addressOverride = server;
-            Scenes.Register();
+            Scenes.Register(scene);
             Prefabs.Register();
             SceneManager.LoadScene(0);
             // The phone's side: the publisher SDK reports that it has started to the "Renvevo" object.
