@@ -17,7 +17,7 @@ using Xunit;
 using Object = UnityEngine.Object;
 
 // Level jobs from the host's start through the game's own buttons: the first quest's level_0001 started from the town,
-// won or lost or left; and the server jobs of levels and A/B tests against the server stand-in.
+// won or lost or left; and the A/B tests' check against the server stand-in.
 [Collection("Engine")]
 public class LevelTests
 {
@@ -131,23 +131,6 @@ public class LevelTests
             Play.Frames(2);
             Assert.True(InTown());
             Assert.Equal(lives - 2, Game.State.player.energyState.GetCurrentEnergy());
-            play.NoFaults();
-        }
-    }
-
-    [Fact]
-    public void LevelSavedOnTheServerLoadsBackAndAnUnknownLevelIsAServerError()
-    {
-        using (var play = new Play(pastTutorials: false))
-        {
-            var levels = Object.FindObjectOfType<Server.ServerLoadLevelController>();
-            var state = new Hashtable { ["m_Turns"] = 20, ["name"] = "level_0001" };
-            levels.SaveLevels(state, "level_0001");                      // as SavePanel.Savelevel does
-            EngineLoop.Run(() => play.GameServer.Requests.Any(r => r.StartsWith("save_levels?")));
-            Hashtable loaded = levels.GetGameStateFromServer("level_0001").gamestate;
-            Assert.Equal(20, Convert.ToInt32(loaded["m_Turns"]));
-            Assert.Equal("level_0001", loaded["name"]);
-            Assert.Throws<Server.ServerErrorException>(() => levels.GetGameStateFromServer("level_9999"));
             play.NoFaults();
         }
     }

@@ -23,8 +23,9 @@ sealed class Play : IDisposable
     public readonly List<string> Faults = new List<string>();
     static Play s_current;
 
-    /// <summary>The host's start into the town; a player past the tutorials has played a first start and quit.</summary>
-    public Play(bool pastTutorials = true)
+    /// <summary>The host's start into the town (a player past the tutorials has played a first start and quit), or into the
+    /// scene named (the host's --scene).</summary>
+    public Play(bool pastTutorials = true, string scene = null)
     {
         var l = new TcpListener(IPAddress.Loopback, 0);
         l.Start();
@@ -33,8 +34,8 @@ sealed class Play : IDisposable
         s_current = this;
         Application.logMessageReceived += OnLog;
         GameServer = MatchGameHost.Program.StartServer(Server, Data);
-        Boot();
-        if (!pastTutorials) return;
+        Boot(scene);
+        if (!pastTutorials || scene != null) return;
         Tutorial.CompleteAllTutorials();
         Application.Quit();
         Boot();
@@ -49,16 +50,18 @@ sealed class Play : IDisposable
         GameServer?.Dispose();
     }
 
-    /// <summary>A start as a new process makes it, run until the town is up: synchronised, the clouds gone.</summary>
-    public void Boot()
+    /// <summary>A start as a new process makes it, run until the town is up (synchronised, the clouds gone) or the scene
+    /// named is loaded.</summary>
+    public void Boot(string scene = null)
     {
         StartTests.NewProcess();
         Faults.Clear();   // the last run's objects are torn down by the reset, not by a quitting player
-        MatchGameHost.Program.Start(Data, Server);
+        MatchGameHost.Program.Start(Data, Server, scene);
         var deadline = DateTime.UtcNow.AddSeconds(30);
-        EngineLoop.Run(() => (SceneManager.GetActiveScene().name == "game" && Game.State.current.Synchronized
-            && Game.Main.Instance.synchronizer.cloudsTransition != null && !Game.Main.Instance.synchronizer.IsSynchronizing) || DateTime.UtcNow > deadline);
-        Assert.True(Game.State.current.Synchronized);
+        EngineLoop.Run(() => (scene != null ? SceneManager.GetActiveScene().name == scene : SceneManager.GetActiveScene().name == "game"
+            && Game.State.current.Synchronized && Game.Main.Instance.synchronizer.cloudsTransition != null
+            && !Game.Main.Instance.synchronizer.IsSynchronizing) || DateTime.UtcNow > deadline);
+        Assert.True(scene != null ? SceneManager.GetActiveScene().name == scene : Game.State.current.Synchronized);
         NoFaults();
     }
 
