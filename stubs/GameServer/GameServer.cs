@@ -1,7 +1,8 @@
 // Stand-in for the game's server (the game API, the config and stats hosts, the hot-update CDN and the time
 // check), answering on this machine only. It is not the real server: load and save keep, per id, the state
 // that was sent; lists answer with what has been stored or empty; coupons that were not stored answer as an
-// unknown code; purchase validation always answers false.
+// unknown code; the stored gifts are every player's until that player takes each; purchase validation always
+// answers false.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -35,8 +36,8 @@ namespace GameServerStandIn
             Directory.CreateDirectory(dataFolder);
             m_file = Path.Combine(dataFolder, "server.json");
             m_db = File.Exists(m_file) ? JsonNode.Parse(File.ReadAllText(m_file)).AsObject() : new JsonObject();
-            foreach (string table in new[] { "players", "coupons", "events", "levels" })
-                if (m_db[table] == null) m_db[table] = table == "events" ? (JsonNode)new JsonArray() : new JsonObject();
+            foreach (string table in new[] { "players", "coupons", "events", "levels", "gifts" })
+                if (m_db[table] == null) m_db[table] = table == "events" || table == "gifts" ? (JsonNode)new JsonArray() : new JsonObject();
             m_listener.Prefixes.Add(prefix.EndsWith("/") ? prefix : prefix + "/");
             m_listener.Start();
             new Thread(Listen) { IsBackground = true, Name = "GameServer" }.Start();
@@ -117,7 +118,7 @@ namespace GameServerStandIn
         string Answer(string path, Dictionary<string, string> q, Dictionary<string, string> form)
         {
             // The hot-update CDN: no bundle differs, so the file list is empty.
-            if (path.EndsWith("filelist.txt")) return "";
+            if (path.EndsWith("filelist.txt")) return "[]";
             // The publisher's statistics log.
             if (path.EndsWith("alonedudailog")) return "ok";
             string id = Get(q, "id") ?? Get(q, "gameid") ?? Get(q, "game_state_id");
@@ -167,9 +168,22 @@ namespace GameServerStandIn
                 case "get_ab_test_status":
                     return "{\"status\":\"DISCARD\"}";
                 case "get_bonus_resource":
-                    return "{\"complete\":true,\"resources\":[]}";
+                {
+                    // Each gift (bonus_type, bonus_count, create_bonus_at), active once the player has taken it.
+                    var taken = Player(id, false)?["gifts_taken"]?.AsArray().Select(t => (string)t).ToList() ?? new List<string>();
+                    var gifts = new JsonArray(m_db["gifts"].AsArray().Select(g => (JsonNode)new JsonObject { ["bonus_type"] = (string)g["bonus_type"],
+                        ["bonus_count"] = (int)g["bonus_count"], ["create_bonus_at"] = (string)g["create_bonus_at"],
+                        ["is_active"] = taken.Contains((string)g["create_bonus_at"]) ? 1 : 0 }).ToArray());
+                    return Json(new JsonObject { ["complete"] = true, ["resources"] = gifts });
+                }
                 case "activate_bonus_resource":
-                    return "{\"result\":\"ok\"}";
+                {
+                    JsonObject p = Player(id, true);
+                    if (p == null) return "{\"error\":\"no id\"}";
+                    if (p["gifts_taken"] == null) p["gifts_taken"] = new JsonArray();
+                    p["gifts_taken"].AsArray().Add(Get(q, "create_at_bonus") ?? "");
+                    return "{\"complete\":true}";
+                }
                 case "prestige":
                 {
                     JsonObject p = Player(id, true);

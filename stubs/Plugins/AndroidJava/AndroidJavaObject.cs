@@ -1,6 +1,8 @@
 // Stand-in for the engine's Java bridge (UnityEngine.AndroidJavaObject, AndroidJavaClass): there is no Java here, so each call
 // is only recorded (class, member, arguments) and answers a plain value: a Java object is another such recording object,
-// a string is empty, anything else is its type's default (false, 0).
+// a string is empty, anything else is its type's default (false, 0), unless a test has set the member's answer. The
+// publisher SDK's activity answers as the phone's SDK does, by messages to the "Renvevo" object on the next frames: a
+// payment gets its order's number and then "not paid", an order's check "not paid".
 using System;
 using System.Collections.Generic;
 
@@ -21,6 +23,9 @@ namespace UnityEngine
 
         readonly string m_className;
 
+        // Answers a test has set, by member (the SDK's channel), kept until it clears them.
+        public static readonly Dictionary<string, object> Answers = new Dictionary<string, object>();
+
         public AndroidJavaObject(string className, params object[] args) { m_className = className; Record("<new>", args); }
 
         protected void Record(string member, object[] args)
@@ -32,7 +37,22 @@ namespace UnityEngine
             }
         }
 
-        public void Call(string methodName, params object[] args) { Record(methodName, args); }
+        public void Call(string methodName, params object[] args)
+        {
+            Record(methodName, args);
+            if (m_className != "currentActivity") return;
+            if (methodName == "pay")
+                Send("ReturnOrderNo", "{\"code\":0,\"msg\":\"" + Guid.NewGuid().ToString("N") + "\"}", () => Send("PayCallback", "{\"code\":33,\"msg\":\"not paid\"}"));
+            else if (methodName == "checkPay")
+                Send("PayCallback", "{\"code\":102,\"msg\":\"not paid\"}");
+        }
+
+        // A message of the phone's SDK to the "Renvevo" object on the next frame, then what follows it.
+        static void Send(string message, string json, Action then = null)
+        {
+            EngineLoop.Post(() => { GameObject.Find("Renvevo")?.SendMessage(message, json, SendMessageOptions.DontRequireReceiver); then?.Invoke(); });
+        }
+
         public T Call<T>(string methodName, params object[] args) { Record(methodName, args); return Answer<T>(methodName); }
         public T Get<T>(string fieldName) { Record(fieldName, null); return Answer<T>(fieldName); }
         public void CallStatic(string methodName, params object[] args) { Record(methodName, args); }
@@ -41,6 +61,7 @@ namespace UnityEngine
 
         static T Answer<T>(string member)
         {
+            if (Answers.TryGetValue(member, out object set)) return (T)set;
             if (typeof(T) == typeof(AndroidJavaObject)) return (T)(object)new AndroidJavaObject(member);
             if (typeof(T) == typeof(string)) return (T)(object)string.Empty;
             return default(T);

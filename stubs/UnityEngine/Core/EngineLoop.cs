@@ -72,7 +72,7 @@ namespace UnityEngine
             catch (Exception e) { Debug.ReportUncaught(e); }
         }
 
-        /// <summary>Runs one frame: Start, Update, coroutines, Invoke, LateUpdate, end of frame, destroys.</summary>
+        /// <summary>Runs one frame: Start, Update, the animators, coroutines, Invoke, LateUpdate, end of frame, destroys.</summary>
         public static void Frame(float deltaTime)
         {
             InFrame = true;
@@ -86,6 +86,8 @@ namespace UnityEngine
                 foreach (Behaviour b in s_behaviours.ToArray())
                     if (b is MonoBehaviour mb && mb.m_started && mb && mb.isActiveAndEnabled) mb.Call("Update");
                 RunStarts();
+                foreach (Behaviour b in s_behaviours.ToArray())
+                    if (b is Animator animator && animator && animator.isActiveAndEnabled) animator.Update(deltaTime);
                 foreach (var s in s_scheduled.Where(s => s.at <= Time.time).ToList()) { s_scheduled.Remove(s); Safe(s.action); }
                 foreach (InvokeEntry e in s_invokes.Where(e => e.at <= Time.time).ToList())
                 {

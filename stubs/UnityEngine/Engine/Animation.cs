@@ -1,4 +1,5 @@
-// Stand-in for the Unity engine: Animator, Animation, clips and PlayableDirector; they record what is asked of them and animate nothing.
+// Stand-in for the Unity engine: Animator, Animation, clips and PlayableDirector; they record what is asked of them and animate nothing,
+// but an Animator whose controller has a state for a trigger plays that state's clip in time and calls the clip's events.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -12,10 +13,21 @@ namespace UnityEngine
     {
         // Set by whoever builds the clip (the host or a test); Unity computes it from the curves.
         public float length { get; set; }
+        // Its events: a method of the animated object's scripts, by name, called when the clip passes the event's time.
+        public AnimationEvent[] events { get; set; } = new AnimationEvent[0];
+    }
+
+    public sealed class AnimationEvent
+    {
+        public float time { get; set; }
+        public string functionName { get; set; }
     }
 
     public class RuntimeAnimatorController : Object
     {
+        // Set by whoever builds the controller (the host): the clip of the state each trigger starts (Unity keeps these
+        // as states and transitions).
+        public readonly Dictionary<string, AnimationClip> triggerStates = new Dictionary<string, AnimationClip>();
     }
 
     public class Animator : Behaviour
@@ -23,8 +35,10 @@ namespace UnityEngine
         readonly Dictionary<int, object> m_params = new Dictionary<int, object>();
         int m_stateHash;
         float m_stateTime;
+        RuntimeAnimatorController m_serializedController;
+        AnimationClip m_clip;
 
-        public RuntimeAnimatorController runtimeAnimatorController { get; set; }
+        public RuntimeAnimatorController runtimeAnimatorController { get { return m_serializedController; } set { m_serializedController = value; } }
         public float speed { get; set; } = 1f;
 
         // FNV-1a over the UTF-8 bytes: one stable id per name.
@@ -59,8 +73,22 @@ namespace UnityEngine
         public void SetFloat(string name, float value) { m_params[StringToHash(name)] = value; }
         public float GetFloat(string name) { return m_params.TryGetValue(StringToHash(name), out object v) && v is float f ? f : 0f; }
 
-        // Advances the current state's time by deltaTime (in seconds of the state's clip, when one is known).
-        public void Update(float deltaTime) { m_stateTime += deltaTime * speed; }
+        // Advances the current state's time by deltaTime (in seconds of the state's clip, when one is known); the engine loop
+        // calls it each frame. A set trigger the controller has a state for starts that state (the trigger is used up); its
+        // clip's events are called as the time passes them, and the clip ends at its length.
+        public void Update(float deltaTime)
+        {
+            if (m_serializedController != null)
+                foreach (var state in m_serializedController.triggerStates)
+                    if (GetBool(state.Key)) { ResetTrigger(state.Key); m_clip = state.Value; m_stateTime = 0f; }
+            float from = m_stateTime;
+            m_stateTime += deltaTime * speed;
+            if (m_clip == null) return;
+            foreach (AnimationEvent e in m_clip.events)
+                if (e.time >= from && (e.time < m_stateTime || m_stateTime >= m_clip.length))
+                    gameObject.SendMessage(e.functionName, SendMessageOptions.DontRequireReceiver);
+            if (m_stateTime >= m_clip.length) m_clip = null;
+        }
     }
 
     public sealed class AnimationState
