@@ -27,12 +27,31 @@ namespace MatchGameHost
             Window("Match3/RenvevoM3RewardGameWindow", "uGui.M3.M3RewardGameWindow", true, RewardWindow, ("_panelHud", "Panel/UnityEngine.RectTransform"));
             Window("Match3/RenvevoM3GameLostWindow", "Game.Windows.UnityGui.Match3GameLostWindow");
             Window("LostLiveWindow", "Game.Windows.UnityGui.LostLiveWindow", true, null);
-            Resources.RegisterPrefab("Windows/UUI/IAPSideInfo", () => Of("IAPSideInfo", "IAPSideInfoUnityUI"));
+            Resources.RegisterPrefab("Windows/UUI/IAPSideInfo", () => Template("IAPSideInfo", SideInfo));
             // The leave window's two states: before the first move and after it.
             Window("ExitWindow", "Game.Windows.UnityGui.ExitWindow", false, w => Listed(w, "Game.Windows.UnityGui.ExitWindow", "m_states", 2));
             Window("Match3/M3LeaveWarningWindow", "Game.Windows.UnityGui.Match3LeaveWarningWindow");
             Window("Match3/HelpTitle", null);
             Window("Match3/Tutorial/TutorialDialogBoxWindow", "TutorialDialogBox", true, null);
+            // The lives windows (full, and one regenerating with the offer beside it), the shops of premium coins (its
+            // products) and of magic dust, the window of too few coins, an offer's details.
+            Window("HealthCompleteWindow", "HealthCompleteWindow", false, w => Closes(w, "m_CloseButton"));
+            Window("RenvevoHealthInProgressWindow", "Game.Windows.UnityGui.LifesUnityUI", false, w => Closes(w, "m_CloseButton"));
+            Window("RenvevoCoinsShopWindow", "Game.Windows.UnityGui.Currency.CoinsUnityUI", false, w => Closes(w, "m_closeButton"),
+                ("ItemPrefab", "Game.Windows.UnityGui.Currency.CoinItemUnityUI"));
+            Window("CurrencyShopWindow", "Game.Windows.UnityGui.Currency.MagicDustUnityUI", false, w => Closes(w, "m_CloseButton"),
+                ("ItemPrefab", "Game.Windows.UnityGui.Currency.MagicDustItemUnityUI"));
+            Window("NoCoinsWindow", "Map.Store.NoCoins", true, w => Closes(w, "m_buyButton", "m_closeButton"));
+            Window("IAPDetailWindow", "Game.Windows.UnityGui.Currency.CoinsIconUnityUI", false, w => Offer(w, "Game.Windows.UnityGui.Currency.CoinsIconUnityUI", 6));
+            // The daily bonus (a day of the cycle each), the reward window that shows what is given (its chest, a prize for
+            // each kind, the button that takes them), the coupon window, the mail window with its button that takes the gifts.
+            Window("DailyBonusWindow", "Game.Windows.UnityGui.Currency.DailyBonusUnityUI", false, w => Listed(w, "Game.Windows.UnityGui.Currency.DailyBonusUnityUI", "items", 7,
+                (day, i) => { Listed(day.gameObject, "DailyBonusItem", "icons", 4); Listed(day.gameObject, "DailyBonusItem", "texts", 4); }));
+            Window("CommonRewardWindow", "Game.Windows.UnityGui.CommonRewardWindow", false, RewardChest);
+            Window("CouponWindow", "Game.Windows.UnityGui.Currency.CouponUnityUI");
+            Window("MailWindow", "Game.MailsWindow", false, w => Pressed(w.transform.Find("Window").gameObject, "Ok", w.GetComponentInChildren<Game.MailsWindow>(true).OnClickOkButton));
+            // The settings window, as far as its button to the coupon window.
+            Window("RenvevoSettingsWindow", "SettingsButtonsWindow");
             Resources.RegisterPrefab("Windows/UUI/WinCounterEvent", () => Of("WinCounterEvent", "WinCounterEventUnityUI"));
             // The icon each kind of level target shows in the target windows.
             foreach (string target in new[] { "Color", "Stone", "Weight", "Gift", "PearlBank", "Flower", "Box", "Bear", "Diamond",
@@ -86,6 +105,54 @@ namespace MatchGameHost
                 ((CustomCounter)reward.GetType().GetField("CustomCounter").GetValue(reward)).transform.SetParent(prefab.transform.Find("_panelHud"), false);
             UnityEditor.Events.UnityEventTools.AddPersistentListener(Part(prefab, "ReturnToTown", "UnityEngine.UI.Button").GetComponent<UnityEngine.UI.Button>().onClick, window.ReturnToTownClick);
             UnityEditor.Events.UnityEventTools.AddPersistentListener(Part(prefab, "NextLevel", "UnityEngine.UI.Button").GetComponent<UnityEngine.UI.Button>().onClick, window.RunNextLevelClick);
+        }
+
+        // The offer beside a window: its product's name, price and discount badge, a place for each of its rewards, its buy button.
+        static void SideInfo(GameObject prefab)
+        {
+            Part(prefab, "", "UnityEngine.RectTransform", "IAPSideInfoUnityUI");
+            Parts(prefab, 2, false);
+            Offer(prefab, "IAPSideInfoUnityUI", 6);
+        }
+
+        // An offer's places for its rewards, and its discount on a badge of its own.
+        static void Offer(GameObject owner, string script, int count)
+        {
+            Component offer = owner.GetComponentInChildren(FindType(script), true);
+            Items(offer.gameObject, offer, "layouts", count, (layout, i) => { });
+            Part(offer.gameObject, "Discount/Badge");
+            ((Component)offer.GetType().GetField("discount", Fields).GetValue(offer)).transform.SetParent(offer.transform.Find("Discount/Badge"), false);
+        }
+
+        // The reward window's placer of its effect beside the script, a prize for each of the eight kinds, and its button
+        // that takes them.
+        static void RewardChest(GameObject prefab)
+        {
+            GameObject window = prefab.transform.Find("Window").gameObject;
+            Part(window, "", "EffectPlacer");
+            Parts(window, 2, false);
+            Listed(window, "Game.Windows.UnityGui.CommonRewardWindow", "rewardParams", 8);
+            var chest = window.GetComponent<Game.Windows.UnityGui.CommonRewardWindow>();
+            GameObject take = ((GameObject)typeof(Game.Windows.UnityGui.CommonRewardWindow).GetField("GetRewardButton", Fields).GetValue(chest));
+            Pressed(take.transform.parent.gameObject, take.name, chest.StartFly);
+        }
+
+        /// <summary>A button under the owner (the part of that name) whose press, as the editor wires it, calls the method.</summary>
+        static void Pressed(GameObject owner, string name, UnityEngine.Events.UnityAction method)
+        {
+            UnityEditor.Events.UnityEventTools.AddPersistentListener(Part(owner, name, "UnityEngine.UI.Image", "UnityEngine.UI.Button").GetComponent<UnityEngine.UI.Button>().onClick, method);
+        }
+
+        /// <summary>The window's named buttons hide it, by the event the editor sends to its animation controller.</summary>
+        static void Closes(GameObject prefab, params string[] buttons)
+        {
+            foreach (MonoBehaviour script in prefab.GetComponentsInChildren<MonoBehaviour>(true))
+                foreach (string field in buttons)
+                    if (script.GetType().GetField(field, Fields)?.GetValue(script) is Game.Windows.UnityGui.UnityUISimpleBase button)
+                    {
+                        button.Fsm = prefab.GetComponent<WindowAnimationController>();
+                        button.FsmEventName = "Hide";
+                    }
         }
 
         /// <summary>The named array of settings of the script holds count items, each with the parts it refers to (under
@@ -189,6 +256,19 @@ namespace MatchGameHost
             f.SetValue(c, list);
         }
 
+        // A window's show and hide animations: blank clips of half a second, each ending with the event its controller
+        // waits for.
+        static readonly RuntimeAnimatorController s_windowAnimations = WindowAnimations();
+
+        static RuntimeAnimatorController WindowAnimations()
+        {
+            var animations = new RuntimeAnimatorController();
+            foreach (string state in new[] { "ShowWindow", "HideWindow" })
+                animations.triggerStates[state] = new AnimationClip { name = state, length = 0.5f,
+                    events = new[] { new AnimationEvent { time = 0.5f, functionName = "End" + state + "Animation" } } };
+            return animations;
+        }
+
         // A window under Resources/Windows/UUI: the animation controller on the root, which hides the window (its child,
         // with the window's script) until it is shown; the parts the script refers to, those named with their scripts.
         static void Window(string path, string script, params (string field, string script)[] named) { Window(path, script, false, null, named); }
@@ -203,6 +283,7 @@ namespace MatchGameHost
                 GameObject window = Part(prefab, "Window", "UnityEngine.RectTransform");
                 if (script != null) Part(onRoot ? prefab : window, "", script);
                 Ref(prefab, "WindowAnimationController", "window", window);
+                prefab.GetComponent<Animator>().runtimeAnimatorController = s_windowAnimations;
                 Parts(onRoot ? prefab : window, 2, false, named);
                 build?.Invoke(prefab);
             }));

@@ -22,7 +22,7 @@ using Object = UnityEngine.Object;
 public class LevelTests
 {
     // The HUD's quests button starts the first quest's level: its task window, then its play button.
-    static GameController StartLevel()
+    internal static GameController StartLevel()
     {
         Play.Tap(Map.Map.Instance.m_HUD.m_QuestsButton);
         Play.Frames(2);

@@ -23,8 +23,9 @@ sealed class Play : IDisposable
     public readonly List<string> Faults = new List<string>();
     static Play s_current;
 
-    /// <summary>The host's start into the town; a player past the tutorials has played a first start and quit.</summary>
-    public Play(bool pastTutorials = true)
+    /// <summary>The host's start into the town; a player past the tutorials has played a first start and quit, having won
+    /// the first levelsWon levels of the quests. The server stand-in starts with the given data (its coupons, gifts).</summary>
+    public Play(bool pastTutorials = true, int levelsWon = 0, string server = null)
     {
         var l = new TcpListener(IPAddress.Loopback, 0);
         l.Start();
@@ -32,10 +33,24 @@ sealed class Play : IDisposable
         l.Stop();
         s_current = this;
         Application.logMessageReceived += OnLog;
+        if (server != null)
+        {
+            Directory.CreateDirectory(Path.Combine(Data, "server"));
+            File.WriteAllText(Path.Combine(Data, "server", "server.json"), server);
+        }
         GameServer = MatchGameHost.Program.StartServer(Server, Data);
         Boot();
         if (!pastTutorials) return;
         Tutorial.CompleteAllTutorials();
+        // The levels' results as a level's end hands them to the quests, which take them back in the town.
+        if (levelsWon > 0)
+        {
+            for (int level = 1; level <= levelsWon; level++)
+                Match3ResultAdapter.SendLevelResult(new LevelResult { LevelId = "level_" + level.ToString("0000"), Result = 1 }, QuestType.PlayLine, 0);
+            Match3ResultAdapter.ExitFromMatch();
+            Match3ResultAdapter.ClearData();
+            Frames(1);
+        }
         Application.Quit();
         Boot();
         Frames(1);
@@ -47,6 +62,7 @@ sealed class Play : IDisposable
     {
         Application.logMessageReceived -= OnLog;
         GameServer?.Dispose();
+        AndroidJavaObject.Answers.Clear();
     }
 
     /// <summary>A start as a new process makes it, run until the town is up: synchronised, the clouds gone.</summary>
