@@ -20,6 +20,8 @@ public class Match3PlayTests
             Play.Swap(from, to);
         }
         Play.Frames(3);   // the targets' counters catch up before the level ends
+        var game = (GameController)GameControllerBase.Instance;
+        Assert.True(game.State == GameController.GameState.FinishGame && !game.IsLevelWin, "not lost: " + game.State + " won " + game.IsLevelWin + " moves " + game.TurnsLeftLogic);
         return Play.Shown<Match3GameLostWindow>();
     }
 
