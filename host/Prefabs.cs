@@ -20,7 +20,7 @@ namespace MatchGameHost
             Resources.RegisterPrefab("TutorialPrefab", () => Of("Tutorial", "Tutorial"));
             Window("PuzzleWindow", "PuzzleContentController");
             Window("QuestWindow", "Quests.QuestWindowUGUI", ("_levelPrefab", "Quests.QuestLevelItem"));
-            Window("DecorShopWindow", "Game.Windows.UnityGui.DecorationsWindow", ("ItemPrefab", "Game.Windows.UnityGui.DecorationItem"));
+            Window("DecorShopWindow", "Game.Windows.UnityGui.DecorationsWindow", false, ShopItem, ("ItemPrefab", "Game.Windows.UnityGui.DecorationItem"));
             // The match-3's windows; the task and reward windows' scripts sit beside their animation controller.
             Window("Match3/M3GameTaskWindow", "Game.Windows.UnityGui.Match3GameTaskWindow", true, StartBonuses, ("m_rootHints", "Hint/UnityEngine.RectTransform"));
             Window("Match3/RenvevoM3GameCompleteWindow", "Game.Windows.UnityGui.Currency.GameCompleteUnityUI");
@@ -33,6 +33,18 @@ namespace MatchGameHost
             Window("Match3/M3LeaveWarningWindow", "Game.Windows.UnityGui.Match3LeaveWarningWindow");
             Window("Match3/HelpTitle", null);
             Window("Match3/Tutorial/TutorialDialogBoxWindow", "TutorialDialogBox", true, null);
+            // The windows the town's bottom panel opens for the selected object or location, and the one that tells of too
+            // little dust.
+            Window("BuildingInfoWindow", "Map.UnityGui.BuildInformationUUI", false, BuildingInfo, ("Title", "UnityEngine.UI.Text"), ("Description", "UnityEngine.UI.Text"));
+            Window("LocationInfoWindow", "Map.UnityGui.LocationInfoUUI", ("Title", "UnityEngine.UI.Text"), ("Description", "UnityEngine.UI.Text"));
+            Window("SelectElementsWindow", "Game.SelectElementSkinWindow", false, SkinToggles);
+            Window("NoGameCurrencyWindow", "Map.Store.NoGameCurrencyWindow", true, null);
+            // The building cut-scene's effects: the star over a reward building, the popup of a decoration's count, and
+            // the cloud over a decoration replaced by another, by its size.
+            Resources.RegisterPrefab("build_upgrade_effect", () => Template("build_upgrade_effect", p => Part(p, "", "UnityEngine.Animator")));
+            Resources.RegisterPrefab("Decoration_grab", () => Template("Decoration_grab", p => { Part(p, "", "Game.PopupBuildDecoration"); Parts(p, 2, false); }));
+            foreach (string size in new[] { "1x1", "2x2", "2x2_mass", "3x3", "4x4" })
+                Resources.RegisterPrefab("decoration_upgrade_effect_" + size, () => Template("decoration_upgrade_effect_" + size, p => Part(p, "", "UnityEngine.ParticleSystem")));
             Resources.RegisterPrefab("Windows/UUI/WinCounterEvent", () => Of("WinCounterEvent", "WinCounterEventUnityUI"));
             // The icon each kind of level target shows in the target windows.
             foreach (string target in new[] { "Color", "Stone", "Weight", "Gift", "PearlBank", "Flower", "Box", "Bear", "Diamond",
@@ -88,6 +100,63 @@ namespace MatchGameHost
             UnityEditor.Events.UnityEventTools.AddPersistentListener(Part(prefab, "NextLevel", "UnityEngine.UI.Button").GetComponent<UnityEngine.UI.Button>().onClick, window.RunNextLevelClick);
         }
 
+        /// <summary>The script's labels sit on panels of their own, which the script hides with them.</summary>
+        static void Panels(Component script, params string[] labels)
+        {
+            foreach (string label in labels)
+                ((Component)script.GetType().GetField(label, Fields).GetValue(script)).transform.SetParent(Part(script.gameObject, label + "Panel").transform, false);
+        }
+
+        // A shop item's amount and prestige labels sit on panels; its buy buttons (green, and grey while the player cannot
+        // pay) buy.
+        static void ShopItem(GameObject prefab)
+        {
+            var item = prefab.GetComponentInChildren<Game.Windows.UnityGui.DecorationsWindow>(true).ItemPrefab.GetComponent<Game.Windows.UnityGui.DecorationItem>();
+            Panels(item, "m_amount", "m_PrestigeCount");
+            foreach (var buy in new[] { item.m_BuyButtonGreen, item.m_BuyButtonGrey })
+                UnityEditor.Events.UnityEventTools.AddPersistentListener(buy.onClick, item.OnBuyClick);
+        }
+
+        // The building's window: its prestige labels sit on panels, the building's icon is fitted to a blank background.
+        static void BuildingInfo(GameObject prefab)
+        {
+            var window = prefab.GetComponentInChildren<Map.UnityGui.BuildInformationUUI>(true);
+            Panels(window, "PrestigePoints", "PrestigePointsX2");
+            window.transform.Find("_background").GetComponent<UnityEngine.UI.Image>().sprite = Blank("background");
+        }
+
+        // The skin window: for each colour a toggle per level of its pieces, one of them on at a time, each showing its
+        // skin's image.
+        static void SkinToggles(GameObject prefab)
+        {
+            var window = prefab.GetComponentInChildren<Game.SelectElementSkinWindow>(true);
+            foreach (string colour in new[] { "_greenElements", "_blueElements", "_redElements", "_yellowElements" })
+            {
+                var group = Part(window.gameObject, colour + "Group", "UnityEngine.UI.ToggleGroup").GetComponent<UnityEngine.UI.ToggleGroup>();
+                Items(window.gameObject, window, colour, Enum.GetValues(typeof(MatchGame.GameElementColor.Level)).Length, (skin, i) =>
+                {
+                    var toggle = ((Game.SelectElementSkinWindow.SelectElementDescription)skin).ElementToggle;
+                    toggle.targetGraphic = toggle.gameObject.AddComponent<UnityEngine.UI.Image>();
+                    toggle.group = group;
+                });
+            }
+        }
+
+        /// <summary>The panels a town object shows above it, each named as the code asks for it: the build confirmation,
+        /// the info, the demolition and work progress, the garden's and the master house's bubbles (this one with a blank
+        /// image of its colour's piece for each level).</summary>
+        public static Map.MapObjectHUD.Base[] MapHuds()
+        {
+            return new[] { "Build", "Info", "Destroy", "ProgressBar", "InformerGarden", "InformerMaster" }.Select(name => Template(name, p =>
+            {
+                Part(p, "", "Map.MapObjectHUD." + name);
+                Parts(p, 2, false);
+                foreach (string colour in new[] { "_greenSprites", "_redSprites", "_yellowSprites", "_blueSprites" })
+                    p.GetComponent<Map.MapObjectHUD.InformerMaster>()?.GetType().GetField(colour, Fields).SetValue(p.GetComponent<Map.MapObjectHUD.InformerMaster>(),
+                        Enumerable.Range(0, Enum.GetValues(typeof(MatchGame.GameElementColor.Level)).Length).Select(i => Blank(colour + i)).ToArray());
+            }).GetComponent<Map.MapObjectHUD.Base>()).ToArray();
+        }
+
         /// <summary>The named array of settings of the script holds count items, each with the parts it refers to (under
         /// a part of its own), the i-th set up by init.</summary>
         static void Items(GameObject owner, Component script, string field, int count, Action<object, int> init, params (string part, string script)[] with)
@@ -135,10 +204,16 @@ namespace MatchGameHost
             Parts(prefab, 3, false);
         }
 
-        // The town's objects (buildings, decorations): one for each the map-objects config describes, with a level for
-        // each level it has a cost for; the buildings quests start from can show their quest.
-        public static Map.MapObject[] MapObjects()
+        // The town's objects, their art in the map's sprite collection "Town": one for each the map-objects config
+        // describes, with a level for each level it has a cost for; the buildings quests start from can show their quest.
+        // What the object is its id tells: a decoration ("d_") takes a cell, any number of them may be bought, and it is
+        // moved and demolished; a building ("b_") takes three by three cells and is upgraded; a broken one ("_broken")
+        // stays where it is. A master house ("b_masterHouse_" emerald, ruby, gold or water: of the green, red, yellow or
+        // blue pieces) and a garden ("b_garden", ten dust a minute) carry the script of their work. A touch on the object
+        // reaches it.
+        public static Map.MapObject[] MapObjects(tk2dSpriteCollectionData art)
         {
+            var sprites = new System.Collections.Generic.List<tk2dSpriteDefinition>();
             var quests = new Quests.GameQuestsConfig();
             quests.LoadInGame();
             var questBuildings = quests.Puzzles.SelectMany(p => p.Quests).Select(q => q.InitBuilding).ToList();
@@ -146,17 +221,43 @@ namespace MatchGameHost
             foreach (var descr in Map.GameMapObjectsConfig.Instance.Descrs)
                 objects.Add(Template(descr.Key, prefab =>
                 {
+                    string id = descr.Key;
+                    if (id.StartsWith("b_masterHouse_"))
+                        typeof(Map.Buildings.MasterHouse).GetField("_masterColor", Fields).SetValue(prefab.AddComponent<Map.Buildings.MasterHouse>(),
+                            (Map.MapObjectHUD.InformerMaster.InformerColor)Array.IndexOf(new[] { "emerald", "ruby", "gold", "water" }, id.Substring(14)));
+                    if (id == "b_garden")
+                    {
+                        var garden = prefab.AddComponent<Map.Buildings.PrizeBuilding>();
+                        garden.dailyPrizes = new[] { new Map.Buildings.PrizeBuilding.DailyPrize { buildingLevel = 1, prizeType = Game.Currency.CurrencyType.Game, prizeCount = 10 } };
+                        garden.m_ElementsCraftTimes = new[] { 60 };
+                    }
                     Map.MapObject mapObject = prefab.AddComponent<Map.MapObject>();
-                    mapObject.identifier = descr.Key;
+                    prefab.AddComponent<Map.MapObjectTouch>();
+                    mapObject.identifier = id;
+                    mapObject.SetCollectionID("Town");
+                    mapObject.isDecoration = id.StartsWith("d_");
+                    mapObject.broken = id.EndsWith("_broken");
+                    mapObject.columns = mapObject.rows = mapObject.isDecoration ? 1 : 3;
+                    mapObject.maxCount = mapObject.isDecoration ? -1 : 1;
+                    mapObject.selectable = true;
+                    mapObject.moveable = !mapObject.broken;
+                    mapObject.destroyable = mapObject.isDecoration;
+                    mapObject.upgradeable = !mapObject.isDecoration;
                     mapObject.levels = new Map.MapObjectLevel[descr.Value.Cost.Count - 1];
                     for (int level = 1; level < descr.Value.Cost.Count; level++)
                     {
                         mapObject.levels[level - 1] = Part(prefab, "level" + level).AddComponent<Map.MapObjectLevel>();
                         mapObject.levels[level - 1].level = level;
+                        // The level's look: a blank sprite of the object's size.
+                        sprites.Add(new tk2dSpriteDefinition(id + "_" + level, Vector3.zero, new Vector3(0.36f * mapObject.columns, 0.42f * mapObject.rows, 0f)));
+                        var sprite = Part(prefab, "level" + level + "/sprite").AddComponent<tk2dSprite>();
+                        sprite.SetSprite(art, sprites.Count - 1);
+                        mapObject.levels[level - 1].sprites = new tk2dBaseSprite[] { sprite };
                     }
-                    if (questBuildings.Contains(descr.Key)) prefab.AddComponent<Map.MapObjectQuest>();
+                    if (questBuildings.Contains(id)) prefab.AddComponent<Map.MapObjectQuest>();
                     Parts(prefab, 3, false);
                 }).GetComponent<Map.MapObject>());
+            art.spriteDefinitions = sprites.ToArray();
             return objects.ToArray();
         }
 
@@ -167,6 +268,10 @@ namespace MatchGameHost
             Parts(prefab, 3, false);
             Listed(prefab, "Game.Windows.UnityGui.BottomPanelController", "m_UpgradeButtons");
             Listed(prefab, "Game.Windows.UnityGui.BottomPanelController", "m_ChangeSkinButtons");
+            // A priced button's currency icons and price background are images of their own, apart from the button's.
+            foreach (var button in prefab.GetComponentsInChildren<Game.Windows.UnityGui.UnityUIButtonWithPrice>(true))
+                foreach (string image in new[] { "m_GameCurrencyIcon", "m_PremiumCurrencyIcon", "m_PriceBackground" })
+                    typeof(Game.Windows.UnityGui.UnityUIButtonWithPrice).GetField(image).SetValue(button, Part(button.gameObject, image, "UnityEngine.UI.Image").GetComponent<UnityEngine.UI.Image>());
         }
 
         /// <summary>The named list of the script (found on the object or below it) holds count parts (the template button

@@ -92,6 +92,31 @@ sealed class Play : IDisposable
         Frames(1);
     }
 
+    /// <summary>A touch on a town object, the map or a panel above it, as NGUI's event camera hands it to the object under
+    /// the finger: its touch state set, then press, the finger dragged by the given screen pixels (a frame a step), release,
+    /// and a click when it did not move.</summary>
+    public static void Touch(GameObject target, Vector2 drag = default(Vector2), int steps = 5)
+    {
+        var touch = new UICamera.MouseOrTouch { pos = new Vector2(Screen.width / 2f, Screen.height / 2f), current = target, pressed = target };
+        UICamera.currentTouch = touch;
+        UICamera.currentTouchID = 0;
+        UICamera.currentCamera = Game.Main.Instance.camera3D;
+        target.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+        Frames(0.1f);
+        for (int i = 1; drag != Vector2.zero && i <= steps; i++)
+        {
+            touch.delta = drag / steps;
+            touch.totalDelta = drag * i / steps;
+            touch.pos += touch.delta;
+            target.SendMessage("OnDrag", touch.delta, SendMessageOptions.DontRequireReceiver);
+            Frames(0.1f);
+        }
+        target.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
+        if (drag == Vector2.zero) target.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+        UICamera.currentTouchID = -1;
+        Frames(1);
+    }
+
     /// <summary>A script's own field (a button or a part the player sees on its window).</summary>
     public static T Part<T>(object owner, string field) { return (T)owner.GetType().GetField(field, Fields).GetValue(owner); }
 

@@ -157,7 +157,11 @@ namespace UnityEngine
         /// <summary>Runs the given number of frames of fixed length (for tests).</summary>
         public static void RunFrames(int count, float deltaTime = 1f / 60f)
         {
-            for (int i = 0; i < count && !QuitRequested; i++) Frame(deltaTime);
+            for (int i = 0; i < count && !QuitRequested; i++)
+            {
+                if (Time.s_realTime) Time.s_fixedFramesTime += deltaTime;
+                Frame(deltaTime);
+            }
         }
 
         /// <summary>Application.Quit: OnApplicationQuit on every live script, then the loop stops.</summary>

@@ -8,6 +8,8 @@ namespace UnityEngine
         static readonly Stopwatch s_clock = Stopwatch.StartNew();
         internal static bool s_realTime;
         static float s_unscaledTime;
+        // Time that fixed frames stood for after a real-time run: they advance the real-time clock as well.
+        internal static float s_fixedFramesTime;
 
         public static float time { get; private set; }
         public static float deltaTime { get; private set; }
@@ -16,7 +18,7 @@ namespace UnityEngine
         public static float timeScale { get; set; } = 1f;
         public static int frameCount { get; private set; }
         public static int renderedFrameCount { get { return frameCount; } }
-        public static float realtimeSinceStartup { get { return s_realTime ? (float)s_clock.Elapsed.TotalSeconds : s_unscaledTime; } }
+        public static float realtimeSinceStartup { get { return s_realTime ? (float)s_clock.Elapsed.TotalSeconds + s_fixedFramesTime : s_unscaledTime; } }
 
         internal static void Advance(float dt)
         {
@@ -30,6 +32,7 @@ namespace UnityEngine
         internal static void Reset()
         {
             s_realTime = false;
+            s_fixedFramesTime = 0f;
             time = 0f; deltaTime = 0f; s_unscaledTime = 0f; unscaledDeltaTime = 0f; timeScale = 1f; frameCount = 0;
         }
     }

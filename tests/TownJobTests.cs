@@ -1,0 +1,106 @@
+using System;
+using System.Linq;
+using Game;
+using Game.Windows.UnityGui;
+using Map;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using Xunit;
+
+// Town jobs from the host's start with a player past the tutorials, by the game's own buttons and touches: browsing the
+// town, building, moving and demolishing, a garden's prize, element skins and the fog over the locations.
+[Collection("Engine")]
+public class TownJobTests
+{
+    static Map.Map Town => Map.Map.Instance;
+
+    static T Button<T>(string field) where T : UnityUISimpleBase
+    {
+        return Play.Part<T>(Town.m_HUD.GetComponentInChildren<BottomPanelController>(true), field);
+    }
+
+    /// <summary>A selected town object dragged by the finger until it is over the cell (x, y): the screen pixels the
+    /// object's move turns into that many cells at the camera's zoom.</summary>
+    static void Drag(MapObject mo, int x, int y)
+    {
+        Vector2 world = Town.Cell2WorldPosition(x, y) - (Vector2)mo.transform.localPosition;
+        float pixel = Town.mapPanZoom.GetOrthographicSize() * 2f / Main.Instance.camera3D.pixelHeight;
+        Play.Touch(mo.gameObject, world / pixel);
+    }
+
+    [Fact]
+    public void DecorationIsBoughtPlacedMovedAndDemolishedAndTheTownIsLoadedAgainOnTheNextStart()
+    {
+        using (var play = new Play())
+        {
+            // The store lists the decorations the config sells; the tree costs 50 of the player's 400 dust.
+            Play.Tap(Town.m_HUD.m_BuildingsStoreButton);
+            var shop = Play.Shown<DecorationsWindow>();
+            Assert.Equal(new[] { "d_tree", "d_bush", "d_heartPond" }, Enumerable.Range(0, 3).Select(i => shop.GetDecorationItem(i).Description.Id));
+            Assert.Equal(400, State.current.GameCurrency.Val);
+            shop.GetDecorationItem(0).m_BuyButtonGreen.onClick.Invoke();
+            Play.Frames(2);
+
+            // The new tree waits on free cells for its place; over the town hall it cannot be placed.
+            MapObject tree = Town.MapObjectsController.movingObject;
+            MapObject bush = Town.MapObjectsController.FindExistingObject("d_bush");
+            Assert.Equal("d_tree", tree.identifier);
+            var build = (Map.MapObjectHUD.Build)tree.GetHUD("Build");
+            Drag(tree, 41, 41);
+            Assert.False(build.yesButton.gameObject.activeSelf);
+            Drag(tree, 56, 50);
+            Play.Touch(build.yesButton.gameObject);
+            Assert.False(tree.newCreated);
+            Assert.Equal((56, 50), (tree.x, tree.y));
+            Assert.Same(tree, Town.MapCellsController.GetCell(56, 50).m_MapObject);
+            Assert.Equal(350, State.current.GameCurrency.Val);
+
+            // The bush, selected, is moved: onto the town hall it goes back to its cell, onto free cells it stays there.
+            Play.Touch(bush.gameObject);
+            Assert.Same(bush, Town.MapObjectsController.selectedObject);
+            Assert.True(Button<UnityUIButtonWithPrice>("m_DestroyButton").gameObject.activeSelf);
+            Drag(bush, 41, 41);
+            Play.Touch(Town.mapPanZoom.gameObject);
+            Assert.Equal((52, 46), (bush.x, bush.y));
+            Play.Touch(bush.gameObject);
+            Drag(bush, 58, 50);
+            Assert.Equal((58, 50), (bush.x, bush.y));
+            Assert.Same(bush, Town.MapCellsController.GetCell(58, 50).m_MapObject);
+            Assert.Null(Town.MapCellsController.GetCell(52, 46).m_MapObject);
+
+            // The old tree is demolished for 10 dust: it goes when its demolition time is up.
+            MapObject oldTree = Town.MapObjectsController.FindExistingObject("d_tree");
+            Play.Touch(oldTree.gameObject);
+            Play.Tap(Button<UnityUIButtonWithPrice>("m_DestroyButton"));
+            Assert.Equal(340, State.current.GameCurrency.Val);
+            Assert.True(oldTree.destroy.Destroying());
+            Play.Frames(11);
+            Assert.False(oldTree);
+            Assert.Null(Town.MapCellsController.GetCell(50, 46).m_MapObject);
+
+            // A building selected shows its info button, which opens the window about it.
+            Play.Touch(Town.MapObjectsController.FindExistingObject("b_playerHouse").gameObject);
+            Play.Tap(Button<UnityUIAnimatedButton>("m_InfoButton"));
+            Assert.Equal("obj_b_playerHouse_name", Play.Part<I2.Loc.Localize>(Play.Shown<Map.UnityGui.BuildInformationUUI>(), "Title").Term);
+            Play.Touch(Town.mapPanZoom.gameObject);
+
+            // With too little dust the store offers the tree no more, and its grey button opens the dust offer instead.
+            State.current.GameCurrency = new SafeInt(40);   // no job of the town gives dust back in a few taps
+            Play.Tap(Town.m_HUD.m_BuildingsStoreButton);
+            var item = Play.Shown<DecorationsWindow>().GetDecorationItem(0);
+            Assert.False(item.m_BuyButtonGreen.gameObject.activeSelf);
+            item.m_BuyButtonGrey.onClick.Invoke();
+            Play.Frames(1);
+            Assert.True(Play.Shown<Map.Store.NoGameCurrencyWindow>().gameObject.activeInHierarchy);
+            Assert.Equal(40, State.current.GameCurrency.Val);
+            play.NoFaults();
+
+            // The next start lays the town out as it was left.
+            Application.Quit();
+            play.Boot();
+            var layout = Town.MapObjectsController.mapObjects.Where(m => m.isDecoration).Select(m => (m.identifier, m.x, m.y)).OrderBy(m => m.x).ToArray();
+            Assert.Equal(new[] { ("d_tree", 56, 50), ("d_bush", 58, 50) }, layout);
+            play.NoFaults();
+        }
+    }
+}
