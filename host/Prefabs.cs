@@ -45,6 +45,7 @@ namespace MatchGameHost
             Resources.RegisterPrefab("Decoration_grab", () => Template("Decoration_grab", p => { Part(p, "", "Game.PopupBuildDecoration"); Parts(p, 2, false); }));
             foreach (string size in new[] { "1x1", "2x2", "2x2_mass", "3x3", "4x4" })
                 Resources.RegisterPrefab("decoration_upgrade_effect_" + size, () => Template("decoration_upgrade_effect_" + size, p => Part(p, "", "UnityEngine.ParticleSystem")));
+            Resources.RegisterPrefab("Prefabs/AlertPrefab", () => Of("AlertPrefab", "Game.Windows.UnityGui.AlertMessage"));   // a message over the town
             Resources.RegisterPrefab("Windows/UUI/WinCounterEvent", () => Of("WinCounterEvent", "WinCounterEventUnityUI"));
             // The icon each kind of level target shows in the target windows.
             foreach (string target in new[] { "Color", "Stone", "Weight", "Gift", "PearlBank", "Flower", "Box", "Bear", "Diamond",

@@ -103,4 +103,40 @@ public class TownJobTests
             play.NoFaults();
         }
     }
+
+    // A click on a prize lying on the map, as the engine hands it to the prize under the mouse.
+    static void Take(Map.Prizes.Base prize)
+    {
+        prize.SendMessage("OnMouseUpAsButton");
+        Play.Frames(1);
+    }
+
+    [Fact]
+    public void GardenDropsItsPrizeWhenItsTimeIsUpAndATapTakesIt()
+    {
+        using (var play = new Play())
+        {
+            // The garden's first prize is ready since the first start: its bubble drops it and a tap on it takes 10 dust.
+            MapObject garden = Town.MapObjectsController.FindExistingObject("b_garden");
+            var bubble = (Map.MapObjectHUD.InformerGarden)garden.GetHUD("InformerGarden");
+            Play.Touch(bubble.m_InformerTouch.gameObject);
+            var prize = Assert.IsType<Map.Prizes.Dust>(Assert.Single(Town.prizes.prizes));
+            Assert.Same(garden, prize.mapObject);
+            Take(prize);
+            Assert.Equal(410, State.current.GameCurrency.Val);
+
+            // The next is a minute away: the garden's button, selected, drops nothing before then, and the prize after it.
+            Play.Touch(garden.gameObject);
+            var button = Button<UnityUIButtonWithPrice>("m_GardenButton");
+            Play.Tap(button);
+            Assert.Empty(Town.prizes.prizes);
+            Assert.StartsWith("Ready in 00:5", GameObject.Find("Canvas/Alerts").GetComponentInChildren<AlertMessage>().m_text.text);
+            Play.Frames(60);
+            Play.Tap(button);
+            prize = Assert.IsType<Map.Prizes.Dust>(Assert.Single(Town.prizes.prizes));
+            Take(prize);
+            Assert.Equal(420, State.current.GameCurrency.Val);
+            play.NoFaults();
+        }
+    }
 }

@@ -387,7 +387,7 @@ namespace Map.Buildings
             {
                 // Not ready yet: shows the localised alert followed by the remaining time.
                 string alertRoad = I2.Loc.LocalizationManager.GetTermTranslation("alert_garden_craft_in_seconds");
-                Singleton<Map>.Instance.m_HUD.ShowAlertTranslate($"{alertRoad} {TimerText}");
+                Singleton<Map>.Instance.m_HUD.ShowAlertTranslate($"{alertRoad} {TimerText}", false);
                 return;
             }
 
