@@ -139,4 +139,30 @@ public class TownJobTests
             play.NoFaults();
         }
     }
+
+    [Fact]
+    public void MasterHouseOpensTheSkinWindowAndTheChosenSkinIsSaved()
+    {
+        using (var play = new Play())
+        {
+            // The emerald master house at level 1 opens the green pieces' first two skins, the newest chosen.
+            Play.Touch(Town.MapObjectsController.FindExistingObject("b_masterHouse_emerald").gameObject);
+            Play.Tap(Button<UnityUIAnimatedButton>("m_ChangeElementSkinButton"));
+            var window = Play.Shown<SelectElementSkinWindow>();
+            var green = Play.Part<SelectElementSkinWindow.SelectElementDescription[]>(window, "_greenElements").Select(d => d.ElementToggle).ToArray();
+            Assert.Equal(new[] { true, true, false }, green.Take(3).Select(t => t.interactable));
+            Assert.Equal(new[] { false, true, false }, green.Take(3).Select(t => t.isOn));
+            Assert.Equal(1, State.player.elementLevels.GetLevelByKey(ItemLevel.ElementKey.Green));
+
+            // The player picks the first skin; it is saved, and kept on the next start.
+            green[0].OnPointerClick(new PointerEventData(EventSystem.current));
+            Assert.Equal(new[] { true, false }, green.Take(2).Select(t => t.isOn));
+            Assert.Equal(0, State.player.elementLevels.GetLevelByKey(ItemLevel.ElementKey.Green));
+            play.NoFaults();
+            Application.Quit();
+            play.Boot();
+            Assert.Equal(0, State.player.elementLevels.GetLevelByKey(ItemLevel.ElementKey.Green));
+            play.NoFaults();
+        }
+    }
 }

@@ -204,10 +204,11 @@ namespace UnityEngine.UI
         public void SetIsOnWithoutNotify(bool value) { Set(value, false); }
 
         // A change raises onValueChanged with the new state; in a group that must keep one toggle on, the last one on stays on.
+        // A toggle whose OnEnable has not run yet (set by a parent's OnEnable) is not in its group yet and leaves it alone.
         void Set(bool value, bool notify)
         {
             if (m_serializedIsOn == value) return;
-            ToggleGroup g = m_serializedGroup != null && m_serializedGroup.isActiveAndEnabled && IsActive() ? m_serializedGroup : null;
+            ToggleGroup g = m_serializedGroup != null && m_serializedGroup.isActiveAndEnabled && IsActive() && m_serializedGroup.Holds(this) ? m_serializedGroup : null;
             if (!value && g != null && !g.allowSwitchOff && !g.ActiveToggles().Any(t => t != this)) return;
             m_serializedIsOn = value;
             ShowState(false);
@@ -256,6 +257,7 @@ namespace UnityEngine.UI
 
         public void RegisterToggle(Toggle toggle) { if (!m_toggles.Contains(toggle)) m_toggles.Add(toggle); }
         public void UnregisterToggle(Toggle toggle) { m_toggles.Remove(toggle); }
+        internal bool Holds(Toggle toggle) { return m_toggles.Contains(toggle); }
 
         // Turns every other toggle of the group off.
         public void NotifyToggleOn(Toggle toggle, bool sendCallback = true)
