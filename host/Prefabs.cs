@@ -189,7 +189,7 @@ namespace MatchGameHost
             Clips(prefab);
         }
 
-        // The fog over the locations not yet open: a part for each location.
+        // The fog over the locations not yet open: a part for each location, with its sprite, which a touch reaches.
         public static void Darkness(GameObject prefab)
         {
             Map.Darkness darkness = prefab.AddComponent<Map.Darkness>();
@@ -197,8 +197,9 @@ namespace MatchGameHost
             foreach (Quests.GameLocationsManager.LocationNumber location in Enum.GetValues(typeof(Quests.GameLocationsManager.LocationNumber)))
                 if (location > 0)
                 {
-                    Map.DarknessPart part = Part(prefab, location.ToString()).AddComponent<Map.DarknessPart>();
+                    Map.DarknessPart part = Part(prefab, location.ToString(), "Map.DarknessPart", "Map.DarknessPartTouch").GetComponent<Map.DarknessPart>();
                     part.m_PartId = (int)location;
+                    Parts(part.gameObject, 2, false);
                     parts.Add(part);
                 }
             darkness.m_DynamicDarknessParts = parts.ToArray();

@@ -38,13 +38,17 @@ public class TownJobTests
             var shop = Play.Shown<DecorationsWindow>();
             Assert.Equal(new[] { "d_tree", "d_bush", "d_heartPond" }, Enumerable.Range(0, 3).Select(i => shop.GetDecorationItem(i).Description.Id));
             Assert.Equal(400, State.current.GameCurrency.Val);
+            Vector3 view = Main.Instance.camera3D.transform.localPosition;
+            Vector2 centre = Town.World2CellPosition(view.x, view.y);
             shop.GetDecorationItem(0).m_BuyButtonGreen.onClick.Invoke();
             Play.Frames(2);
 
-            // The new tree waits on free cells for its place; over the town hall it cannot be placed.
+            // The new tree waits for its place on the free cell at the view's centre; over the town hall it cannot be
+            // placed.
             MapObject tree = Town.MapObjectsController.movingObject;
             MapObject bush = Town.MapObjectsController.FindExistingObject("d_bush");
             Assert.Equal("d_tree", tree.identifier);
+            Assert.Equal(centre, new Vector2(tree.x, tree.y));
             var build = (Map.MapObjectHUD.Build)tree.GetHUD("Build");
             Drag(tree, 41, 41);
             Assert.False(build.yesButton.gameObject.activeSelf);
@@ -105,11 +109,7 @@ public class TownJobTests
     }
 
     // A click on a prize lying on the map, as the engine hands it to the prize under the mouse.
-    static void Take(Map.Prizes.Base prize)
-    {
-        prize.SendMessage("OnMouseUpAsButton");
-        Play.Frames(1);
-    }
+    static void Take(Map.Prizes.Base prize) { prize.SendMessage("OnMouseUpAsButton"); }
 
     [Fact]
     public void GardenDropsItsPrizeWhenItsTimeIsUpAndATapTakesIt()
@@ -122,8 +122,15 @@ public class TownJobTests
             Play.Touch(bubble.m_InformerTouch.gameObject);
             var prize = Assert.IsType<Map.Prizes.Dust>(Assert.Single(Town.prizes.prizes));
             Assert.Same(garden, prize.mapObject);
+            // Taken, it is granted at once, and once only, and saved no more while it flies to the dust counter; then it is
+            // gone.
+            Take(prize);
             Take(prize);
             Assert.Equal(410, State.current.GameCurrency.Val);
+            Assert.Empty(Town.prizes.ToArrayList());
+            Assert.Single(Town.prizes.prizes);
+            Play.Frames(1);
+            Assert.Empty(Town.prizes.prizes);
 
             // The next is a minute away: the garden's button, selected, drops nothing before then, and the prize after it.
             Play.Touch(garden.gameObject);
@@ -135,6 +142,7 @@ public class TownJobTests
             Play.Tap(button);
             prize = Assert.IsType<Map.Prizes.Dust>(Assert.Single(Town.prizes.prizes));
             Take(prize);
+            Play.Frames(1);
             Assert.Equal(420, State.current.GameCurrency.Val);
             play.NoFaults();
         }
@@ -162,6 +170,83 @@ public class TownJobTests
             Application.Quit();
             play.Boot();
             Assert.Equal(0, State.player.elementLevels.GetLevelByKey(ItemLevel.ElementKey.Green));
+            play.NoFaults();
+        }
+    }
+
+    /// <summary>Two fingers on the map moved apart or together from one spread to another (screen pixels), as NGUI hands
+    /// each finger's touch to the map in turn.</summary>
+    static void Pinch(float from, float to)
+    {
+        GameObject map = Town.mapPanZoom.gameObject;
+        var centre = new Vector2(Screen.width / 2f, Screen.height / 2f);
+        var fingers = new[] { new UICamera.MouseOrTouch { pos = centre - new Vector2(from / 2f, 0f) }, new UICamera.MouseOrTouch { pos = centre + new Vector2(from / 2f, 0f) } };
+        Action<int, string, object> send = (id, message, value) =>
+        {
+            UICamera.currentTouchID = id;
+            UICamera.currentTouch = fingers[id];
+            map.SendMessage(message, value, SendMessageOptions.DontRequireReceiver);
+        };
+        send(0, "OnPress", true);
+        send(1, "OnPress", true);
+        for (int step = 1; step <= 5; step++)
+        {
+            float spread = from + (to - from) * step / 5f;
+            fingers[0].pos = centre - new Vector2(spread / 2f, 0f);
+            fingers[1].pos = centre + new Vector2(spread / 2f, 0f);
+            send(0, "OnDrag", null);
+            send(1, "OnDrag", null);
+            Play.Frames(0.1f);
+        }
+        send(1, "OnPress", false);
+        send(0, "OnPress", false);
+        UICamera.currentTouchID = -1;
+        Play.Frames(2);
+    }
+
+    [Fact]
+    public void TownIsPannedAndZoomedWithinItsBounds()
+    {
+        using (var play = new Play())
+        {
+            // A finger dragged over the map moves the town with it.
+            Camera camera = Main.Instance.camera3D;
+            GameObject map = Town.mapPanZoom.gameObject;
+            Vector3 start = camera.transform.localPosition;
+            float size = camera.orthographicSize, pixel = size * 2f / camera.pixelHeight;
+            Play.Touch(map, new Vector2(-200f, 100f));
+            Play.Frames(2);
+            Assert.Equal(start.x + 200f * pixel, camera.transform.localPosition.x, 0.01f);
+            Assert.Equal(start.y - 100f * pixel, camera.transform.localPosition.y, 0.01f);
+
+            // However far it is dragged, the view stops at the town's edge (its cells reach x 35.64).
+            Play.Touch(map, new Vector2(-100000f, 0f));
+            Play.Frames(3);
+            Assert.Equal(Town.mapPanZoom.panBounds.xMax - size * camera.aspect, camera.transform.localPosition.x, 0.01f);
+
+            // Two fingers spread twice as far apart zoom in twice; pinched together, the view widens only to its widest.
+            Pinch(100f, 201f);
+            Assert.Equal(size / 2f, camera.orthographicSize, 0.01f);
+            Pinch(300f, 10f);
+            Assert.Equal(Town.mapPanZoom.pinchMax, camera.orthographicSize, 0.01f);
+            play.NoFaults();
+        }
+    }
+
+    [Fact]
+    public void DarkLocationIsShownForAWhileWhenItsFogIsTapped()
+    {
+        using (var play = new Play())
+        {
+            // The player has the first eight locations open; the ninth's fog, tapped, lifts a little and shows its title.
+            var ninth = Quests.GameQuestsSingleton.Instance.GameLocationsManager.GetDarknessPart(90);
+            Assert.True(ninth.gameObject.activeInHierarchy);
+            Play.Touch(ninth.gameObject);
+            Assert.Same(ninth, Town.m_SelectedLocation);
+            Assert.NotNull(ninth.hudsTransform.GetComponentInChildren<LocationTitle>());
+            Play.Frames(4);
+            Assert.Null(Town.m_SelectedLocation);
+            Assert.Null(ninth.hudsTransform.GetComponentInChildren<LocationTitle>());
             play.NoFaults();
         }
     }
