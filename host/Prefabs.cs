@@ -152,8 +152,9 @@ namespace MatchGameHost
             {
                 Part(p, "", "Map.MapObjectHUD." + name);
                 Parts(p, 2, false);
-                foreach (string colour in new[] { "_greenSprites", "_redSprites", "_yellowSprites", "_blueSprites" })
-                    p.GetComponent<Map.MapObjectHUD.InformerMaster>()?.GetType().GetField(colour, Fields).SetValue(p.GetComponent<Map.MapObjectHUD.InformerMaster>(),
+                var master = p.GetComponent<Map.MapObjectHUD.InformerMaster>();
+                foreach (string colour in master != null ? new[] { "_greenSprites", "_redSprites", "_yellowSprites", "_blueSprites" } : new string[0])
+                    typeof(Map.MapObjectHUD.InformerMaster).GetField(colour, Fields).SetValue(master,
                         Enumerable.Range(0, Enum.GetValues(typeof(MatchGame.GameElementColor.Level)).Length).Select(i => Blank(colour + i)).ToArray());
             }).GetComponent<Map.MapObjectHUD.Base>()).ToArray();
         }

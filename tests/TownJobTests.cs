@@ -14,6 +14,7 @@ public class TownJobTests
 {
     static Map.Map Town => Map.Map.Instance;
 
+    // A button of the town's bottom panel.
     static T Button<T>(string field) where T : UnityUISimpleBase
     {
         return Play.Part<T>(Town.m_HUD.GetComponentInChildren<BottomPanelController>(true), field);
@@ -40,6 +41,7 @@ public class TownJobTests
             Assert.Equal(400, State.current.GameCurrency.Val);
             Vector3 view = Main.Instance.camera3D.transform.localPosition;
             Vector2 centre = Town.World2CellPosition(view.x, view.y);
+            Assert.True(shop.GetDecorationItem(0).m_BuyButtonGreen.gameObject.activeInHierarchy);
             shop.GetDecorationItem(0).m_BuyButtonGreen.onClick.Invoke();
             Play.Frames(2);
 
@@ -59,7 +61,8 @@ public class TownJobTests
             Assert.Same(tree, Town.MapCellsController.GetCell(56, 50).m_MapObject);
             Assert.Equal(350, State.current.GameCurrency.Val);
 
-            // The bush, selected, is moved: onto the town hall it goes back to its cell, onto free cells it stays there.
+            // The bush, selected, is moved: left over the town hall it goes back to its cell at the next tap on the map;
+            // over free cells it stays there.
             Play.Touch(bush.gameObject);
             Assert.Same(bush, Town.MapObjectsController.selectedObject);
             Assert.True(Button<UnityUIButtonWithPrice>("m_DestroyButton").gameObject.activeSelf);
@@ -95,7 +98,7 @@ public class TownJobTests
             Assert.False(item.m_BuyButtonGreen.gameObject.activeSelf);
             item.m_BuyButtonGrey.onClick.Invoke();
             Play.Frames(1);
-            Assert.True(Play.Shown<Map.Store.NoGameCurrencyWindow>().gameObject.activeInHierarchy);
+            Assert.Equal(10, Play.Shown<Map.Store.NoGameCurrencyWindow>().m_amount);
             Assert.Equal(40, State.current.GameCurrency.Val);
             play.NoFaults();
 
