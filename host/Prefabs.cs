@@ -33,7 +33,29 @@ namespace MatchGameHost
             Window("Match3/M3LeaveWarningWindow", "Game.Windows.UnityGui.Match3LeaveWarningWindow");
             Window("Match3/HelpTitle", null);
             Window("Match3/Tutorial/TutorialDialogBoxWindow", "TutorialDialogBox", true, null);
-            Resources.RegisterPrefab("Windows/UUI/WinCounterEvent", () => Of("WinCounterEvent", "WinCounterEventUnityUI"));
+            // The win-counter event's panel on the level's win window: its milestones' reward widgets on a grid.
+            Resources.RegisterPrefab("Windows/UUI/WinCounterEvent", () => Template("WinCounterEvent", p =>
+            {
+                Part(p, "", "UnityEngine.RectTransform", "WinCounterEventUnityUI");
+                Parts(p, 2, false, ("rewardRoot", "UnityEngine.UI.GridLayoutGroup"));
+                Listed(p, "WinCounterEventUnityUI", "rewardWidgets", 3);
+            }));
+            // A timed event's window, its script beside its animation controller.
+            Window("RenvevoEventsWindow", "Game.EventWindow", true, EventWindow, ("_eventLevelPrefab", "Quests.EventQuestLevelItem"));
+            // The chest window that shows a reward: a display for each kind of reward (in the order the script reads them),
+            // the effect placer beside its script, and its button that the editor wires to fly the rewards off.
+            Window("CommonRewardWindow", "Game.Windows.UnityGui.CommonRewardWindow", false, w =>
+            {
+                Part(w, "Window", "EffectPlacer");
+                Parts(w.transform.Find("Window").gameObject, 2, false);
+                Listed(w, "Game.Windows.UnityGui.CommonRewardWindow", "rewardParams", 8);
+                Wire(w, "Game.Windows.UnityGui.CommonRewardWindow", "GetRewardButton", "StartFly");
+            });
+            // The finisher's window with its level items, its reward window with the button the editor wires, and the quest
+            // reward window its reward's scroll scene squeezes.
+            Window("FinisherWindow", "Quests.FinisherWindowUGUI", false, w => Listed(w, "Quests.FinisherWindowUGUI", "_levels", 1, (item, i) => LevelItem(item)));
+            Window("FinisherRewardWindow", "Quests.FinisherRewardWindow", false, w => Wire(w, "Quests.FinisherRewardWindow", "m_RewardButton", "OnGetRewardClick"));
+            Window("QuestRewardWindow", "Quests.QuestRewardWindow");
             // The icon each kind of level target shows in the target windows.
             foreach (string target in new[] { "Color", "Stone", "Weight", "Gift", "PearlBank", "Flower", "Box", "Bear", "Diamond",
                 "Crystalball", "Sand", "Lightstar", "Carpet", "Balloon" })
@@ -88,6 +110,38 @@ namespace MatchGameHost
             UnityEditor.Events.UnityEventTools.AddPersistentListener(Part(prefab, "NextLevel", "UnityEngine.UI.Button").GetComponent<UnityEngine.UI.Button>().onClick, window.RunNextLevelClick);
         }
 
+        // The event window: its level items' prefab, its finish button's image and a row for each reward count.
+        static void EventWindow(GameObject prefab)
+        {
+            var window = prefab.GetComponent<Game.EventWindow>();
+            LevelItem(((GameObject)typeof(Game.EventWindow).GetField("_eventLevelPrefab", Fields).GetValue(window)).GetComponent<Quests.EventQuestLevelItem>());
+            var finish = (UnityEngine.UI.Button)typeof(Game.EventWindow).GetField("_finishButton", Fields).GetValue(window);
+            finish.image = finish.gameObject.AddComponent<UnityEngine.UI.Image>();
+            foreach (FieldInfo f in typeof(Game.EventWindow).GetFields(Fields))
+                if (f.FieldType == typeof(UnityEngine.UI.Text) && f.Name.EndsWith("Count"))
+                    ((Component)f.GetValue(window)).transform.SetParent(Part(prefab, f.Name + "Row").transform, false);
+        }
+
+        // A level item: its button, wired in the editor to start the level, and its pictograph of the level's field (a cell
+        // of each kind and room for the field's cells).
+        static void LevelItem(Component item)
+        {
+            UnityEditor.Events.UnityEventTools.AddPersistentListener(item.gameObject.AddComponent<UnityEngine.UI.Button>().onClick, ((Quests.BaseQuestLevelItem)item).OnClick);
+            foreach (string sprite in new[] { "CellSpriteAvailable", "CellSpriteComplete" })
+                typeof(Quests.BaseQuestLevelItem).GetField(sprite, Fields).SetValue(item, Blank(sprite));
+            ((UnityEngine.UI.Image)typeof(Quests.BaseQuestLevelItem).GetField("PictographImage", Fields).GetValue(item)).rectTransform.sizeDelta = new Vector2(120f, 90f);
+        }
+
+        // A button of the script that the editor wires to one of its methods.
+        static void Wire(GameObject owner, string script, string button, string method)
+        {
+            Component c = owner.GetComponentInChildren(FindType(script), true);
+            object part = c.GetType().GetField(button, Fields).GetValue(c);
+            GameObject go = part as GameObject ?? ((Component)part).gameObject;
+            var onClick = (go.GetComponent<UnityEngine.UI.Button>() ?? go.AddComponent<UnityEngine.UI.Button>()).onClick;
+            UnityEditor.Events.UnityEventTools.AddPersistentListener(onClick, (UnityEngine.Events.UnityAction)Delegate.CreateDelegate(typeof(UnityEngine.Events.UnityAction), c, method));
+        }
+
         /// <summary>The named array of settings of the script holds count items, each with the parts it refers to (under
         /// a part of its own), the i-th set up by init.</summary>
         static void Items(GameObject owner, Component script, string field, int count, Action<object, int> init, params (string part, string script)[] with)
@@ -135,8 +189,11 @@ namespace MatchGameHost
             Parts(prefab, 3, false);
         }
 
+        /// <summary>The name of the town's sprite collection (no sprites: art), which its objects and their icons draw from.</summary>
+        public const string TownSprites = "Town";
+
         // The town's objects (buildings, decorations): one for each the map-objects config describes, with a level for
-        // each level it has a cost for; the buildings quests start from can show their quest.
+        // each level it has a cost for, drawn from the town's sprites; the buildings quests start from can show their quest.
         public static Map.MapObject[] MapObjects()
         {
             var quests = new Quests.GameQuestsConfig();
@@ -148,6 +205,7 @@ namespace MatchGameHost
                 {
                     Map.MapObject mapObject = prefab.AddComponent<Map.MapObject>();
                     mapObject.identifier = descr.Key;
+                    mapObject.SetCollectionID(TownSprites);
                     mapObject.levels = new Map.MapObjectLevel[descr.Value.Cost.Count - 1];
                     for (int level = 1; level < descr.Value.Cost.Count; level++)
                     {
@@ -182,9 +240,9 @@ namespace MatchGameHost
                 GameObject go = Part(c.gameObject, count == 1 ? field : field + i, "UnityEngine.RectTransform", item == typeof(GameObject) ? "UnityEngine.Transform" : item.FullName);
                 Carry(go, field, item);
                 object part = item == typeof(GameObject) ? go : (object)go.GetComponent(item);
+                Parts(go, 1, false);
                 init?.Invoke(go.GetComponent(item), i);
                 if (f.FieldType.IsArray) list[i] = part; else list.Add(part);
-                Parts(go, 1, false);
             }
             f.SetValue(c, list);
         }

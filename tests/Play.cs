@@ -23,8 +23,10 @@ sealed class Play : IDisposable
     public readonly List<string> Faults = new List<string>();
     static Play s_current;
 
-    /// <summary>The host's start into the town; a player past the tutorials has played a first start and quit.</summary>
-    public Play(bool pastTutorials = true)
+    /// <summary>The host's start into the town; a player past the tutorials has played a first start and quit, with what
+    /// saved adds to the game state before quitting. server: what the server stand-in holds before the start (its
+    /// data file's JSON).</summary>
+    public Play(bool pastTutorials = true, Action saved = null, string server = null)
     {
         var l = new TcpListener(IPAddress.Loopback, 0);
         l.Start();
@@ -32,10 +34,16 @@ sealed class Play : IDisposable
         l.Stop();
         s_current = this;
         Application.logMessageReceived += OnLog;
+        if (server != null)
+        {
+            Directory.CreateDirectory(Path.Combine(Data, "server"));
+            File.WriteAllText(Path.Combine(Data, "server", "server.json"), server);
+        }
         GameServer = MatchGameHost.Program.StartServer(Server, Data);
         Boot();
         if (!pastTutorials) return;
         Tutorial.CompleteAllTutorials();
+        saved?.Invoke();
         Application.Quit();
         Boot();
         Frames(1);

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -159,57 +158,6 @@ public class StoryTests
         Assert.False(collections.CanAssembleComposite(pond));
         Assert.Equal(1, collections.GetBuildingPrizeAmount("d_heartPond"));
         Assert.Contains("col_pond", JSON.JsonEncode(State.current.UsedCompositeItemsCollections));
-        Assert.Empty(m_Errors);
-    }
-
-    [Fact]
-    public void FinisherHoldsBackTheStoryAndCountsItsLevelsUntilALostLevel()
-    {
-        using var server = Boot();
-        GameFinisherController finisher = Singleton<GameFinisherController>.Instance;
-        finisher.Init();   // default_finisher: finisher_00, one level
-        finisher.StartFinisher();
-        Assert.True(State.player.Finisher.IsFinisherStarted);
-        Assert.Equal("finisher_00", State.player.Finisher.CurrentPlayFinisherId);
-        m_Errors.Clear();   // its start dialog needs the map's HUD, made when the town comes up after the boot stops
-
-        GameQuestsManager quests = Singleton<GameQuestsSingleton>.Instance.QuestsManager;
-        quests.GeneralLoad();
-        Assert.Null(quests.CurrentPuzzle);   // no story puzzle while it runs
-        int dust = State.player.GameCurrency.Val;
-        Played("level_0001", QuestType.Finisher);
-        Assert.True(finisher.IsCurrentFinisherComplete());
-        Assert.Equal(dust + 30, State.player.GameCurrency.Val);
-        Played("level_0001", QuestType.Finisher, 0, 1);   // a lost level that cost a life
-        Assert.False(finisher.IsCurrentFinisherComplete());
-
-        quests.StopFinisherAndStartNewPuzzle();
-        Assert.False(State.player.Finisher.IsFinisherStarted);
-        Assert.Equal("loc00", quests.CurrentPuzzle.ID);
-        Assert.Empty(m_Errors);
-    }
-
-    static string MagicTree(int startDays, int endDays)
-    {
-        Func<int, string> at = d => DateTime.Now.AddDays(d).ToString(CultureInfo.CurrentCulture);
-        return "[{\"code\":\"magictree\",\"name\":\"WinCounter\",\"start_time\":\"" + at(startDays) + "\",\"end_time\":\"" + at(endDays) + "\"}]";
-    }
-
-    [Fact]
-    public void WinCounterEventIsOpenOnlyInsideItsWindowAndClosesAtTwentyWins()
-    {
-        using (Boot(MagicTree(-1, 1)))
-        {
-            Assert.True(RenvevoAdapter.instance.winCounterEventActive);
-            for (int i = 0; i < 19; i++) RenvevoAdapter.instance.WinCounterSuccess();   // as GameCompleteUnityUI on a won level
-            Assert.True(RenvevoAdapter.instance.winCounterEventActive);
-            RenvevoAdapter.instance.WinCounterSuccess();
-            Assert.False(RenvevoAdapter.instance.winCounterEventActive);
-        }
-        using (Boot(MagicTree(-3, -1)))
-            Assert.False(RenvevoAdapter.instance.winCounterEventActive);
-        using (Boot(MagicTree(1, 3)))
-            Assert.False(RenvevoAdapter.instance.winCounterEventActive);
         Assert.Empty(m_Errors);
     }
 

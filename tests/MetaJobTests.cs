@@ -1,0 +1,135 @@
+using System;
+using System.Collections;
+using System.Globalization;
+using System.Linq;
+using Game;
+using Game.Windows.UnityGui;
+using Game.Windows.UnityGui.Currency;
+using MatchGame;
+using Quests;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+// Meta-progression jobs from the host's start through the game's own buttons: the finisher once the quest line is done,
+// the timed events and the win-counter event.
+[Collection("Engine")]
+public class MetaJobTests
+{
+    // A player whose quest line is done. The game's own way there (the quests' rewards with their windows and cut-scenes)
+    // is the quest line's job, so the saved state holds the one puzzle of default_quests as done.
+    static void QuestLineDone() { State.player.UsedQuests = new Hashtable { { "loc00", "1" } }; }
+
+    // The win-counter event ("magictree") on the server's event list, open from yesterday to tomorrow.
+    static string MagicTree()
+    {
+        Func<int, string> at = d => DateTime.Now.AddDays(d).ToString(CultureInfo.CurrentCulture);
+        return "{\"events\":[{\"code\":\"magictree\",\"name\":\"WinCounter\",\"start_time\":\"" + at(-1) + "\",\"end_time\":\"" + at(1) + "\"}]}";
+    }
+
+    // A tap on a level item's button: the level's task window.
+    static void Start(BaseQuestLevelItem level)
+    {
+        level.GetComponent<Button>().onClick.Invoke();
+        Play.Frames(2);
+    }
+
+    // The task window's play button, then the swap that wins level_0001 (its reds beside the stone): the win window.
+    static GameCompleteUnityUI Win()
+    {
+        Play.Tap(Play.Part<UnityUISimpleButton>(Play.Shown<Match3GameTaskWindow>(), "m_okBtn"));
+        Play.Swap(Play.Cell(0, 2), Play.Cell(0, 3));
+        Assert.True(GameControllerBase.Instance.IsLevelWin);
+        Play.Frames(3);
+        return Play.Shown<GameCompleteUnityUI>();
+    }
+
+    // The win window's continue, then the reward window's button back to the town.
+    static void BackToTown(GameCompleteUnityUI complete)
+    {
+        Play.Tap(complete.CloseButton);
+        Play.Settle();
+        Play.Shown<uGui.M3.M3RewardGameWindow>().transform.Find("ReturnToTown").GetComponent<Button>().onClick.Invoke();
+        Play.Frames(5);
+    }
+
+    // A tap on the cut-scene dialog: its next line, or its end.
+    static void NextLine()
+    {
+        Play.Part<Button>(CutSceneManager.Instance, "m_ShowNextDialogButton").onClick.Invoke();
+        Play.Frames(2);
+    }
+
+    [Fact]
+    public void FinisherOffersItsLevelsOnceTheQuestLineIsDoneAndAWonFinisherGivesItsReward()
+    {
+        using (var play = new Play(saved: QuestLineDone))
+        {
+            Play.Tap(Map.Map.Instance.m_HUD.m_QuestsButton);
+            Assert.True(State.player.Finisher.IsFinisherStarted);
+            Assert.True(CutSceneManager.Instance.IsDialogPlaying);   // the finisher's start dialog, once
+            NextLine();
+            var finisher = Play.Shown<FinisherWindowUGUI>();
+            Start(Play.Part<FinisherLevelItem[]>(finisher, "_levels")[0]);
+            Assert.Equal(QuestType.Finisher, GameController.MatchParams.QuestType);
+            BackToTown(Win());
+            Assert.True(GameFinisherController.Instance.IsCurrentFinisherComplete());
+
+            // The finisher window comes back complete; its scroll flies to the reward window (default_finisher: a bush,
+            // a hammer, five coins and a start bonus).
+            Play.Frames(3);
+            var reward = Play.Shown<FinisherRewardWindow>();
+            int hammers = State.player.BombBonusCount.Val, coins = State.player.PremiumCurrency.Val, bonuses = State.player.ThirdStartingBonusCount.Val;
+            Play.Part<Button>(reward, "m_RewardButton").onClick.Invoke();
+            Play.Frames(3);
+            Assert.Equal((hammers + 1, coins + 5, bonuses + 1), (State.player.BombBonusCount.Val, State.player.PremiumCurrency.Val, State.player.ThirdStartingBonusCount.Val));
+            Assert.Equal(1, State.player.Finisher.GetRewardDecorCount("d_bush"));
+            NextLine();   // its finish dialog; then the finisher starts again from its first level
+            Assert.False(CutSceneManager.Instance.IsDialogPlaying);
+            Assert.False(GameFinisherController.Instance.IsCurrentFinisherComplete());
+            play.NoFaults();
+        }
+    }
+
+    [Fact]
+    public void TimedEventOpensItsLevelsAndTheWinCounterEventCountsWinsUpToItsReward()
+    {
+        using (var play = new Play(saved: QuestLineDone, server: MagicTree()))
+        {
+            // default_events' event_00, running now and open once the quest loc00q01 is done: its button on the HUD.
+            Play.Tap(Map.Map.Instance.m_HUD.RootDynamicButtons.GetComponentsInChildren<EventCounter>().Single().GetComponent<UnityUISimpleButton>());
+            var events = Play.Shown<EventWindow>();
+            Start(Play.Part<Transform>(events, "_eventLevelsRoot").GetComponentsInChildren<EventQuestLevelItem>().Single());
+            Assert.Equal(("level_0001", "event_00"), (GameController.MatchParams.LevelPath, GameController.MatchParams.EventId));
+
+            // The win window shows the win-counter event's panel with the first win; its first milestone's button shows
+            // that milestone's reward (CfgWinCounterEvent: fifty dust at two wins).
+            GameCompleteUnityUI complete = Win();
+            var counter = complete.GetComponentInChildren<WinCounterEventUnityUI>();
+            Assert.True(counter.gameObject.activeInHierarchy);
+            Assert.Equal(1, RenvevoAdapter.instance.userBehaviorInfo.winCounter);
+            Play.Tap(Play.Part<UnityUISimpleButton>(counter, "btnReward0"));
+            Assert.Equal("x50", Play.Part<CommonPropWidget[]>(counter, "rewardWidgets")[0].propAmount.text);
+            BackToTown(complete);
+
+            // Back in the town the event's window shows its level done and its finish button.
+            Assert.True(State.player.Events.IsCompleteLevel("event_00", "level_0001"));
+            Assert.True(Play.Part<Button>(Play.Shown<EventWindow>(), "_finishButton").gameObject.activeInHierarchy);
+
+            // The second win (the finisher's level, from the quests button) reaches the counter's first milestone: its
+            // reward is given and shown in the reward window.
+            Play.Tap(Map.Map.Instance.m_HUD.m_QuestsButton);
+            NextLine();
+            Start(Play.Part<FinisherLevelItem[]>(Play.Shown<FinisherWindowUGUI>(), "_levels")[0]);
+            int dust = State.player.GameCurrency.Val;
+            complete = Win();
+            Assert.Equal(2, RenvevoAdapter.instance.userBehaviorInfo.winCounter);
+            Assert.Equal(dust + 50, State.player.GameCurrency.Val);
+            Assert.False(complete.CloseButton.gameObject.activeInHierarchy);   // the win window waits for the reward window
+            Play.Part<GameObject>(Play.Shown<CommonRewardWindow>(), "GetRewardButton").GetComponent<Button>().onClick.Invoke();
+            Play.Frames(1);
+            Assert.True(complete.CloseButton.gameObject.activeInHierarchy);
+            play.NoFaults();
+        }
+    }
+}
