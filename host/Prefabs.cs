@@ -56,6 +56,7 @@ namespace MatchGameHost
             Window("FinisherWindow", "Quests.FinisherWindowUGUI", false, w => Listed(w, "Quests.FinisherWindowUGUI", "_levels", 1, (item, i) => LevelItem(item)));
             Window("FinisherRewardWindow", "Quests.FinisherRewardWindow", false, w => Wire(w, "Quests.FinisherRewardWindow", "m_RewardButton", "OnGetRewardClick"));
             Window("QuestRewardWindow", "Quests.QuestRewardWindow");
+            Window("LeaderboardWindow", null, false, Leaderboards);
             // The icon each kind of level target shows in the target windows.
             foreach (string target in new[] { "Color", "Stone", "Weight", "Gift", "PearlBank", "Flower", "Box", "Bear", "Diamond",
                 "Crystalball", "Sand", "Lightstar", "Carpet", "Balloon" })
@@ -108,6 +109,50 @@ namespace MatchGameHost
                 ((CustomCounter)reward.GetType().GetField("CustomCounter").GetValue(reward)).transform.SetParent(prefab.transform.Find("_panelHud"), false);
             UnityEditor.Events.UnityEventTools.AddPersistentListener(Part(prefab, "ReturnToTown", "UnityEngine.UI.Button").GetComponent<UnityEngine.UI.Button>().onClick, window.ReturnToTownClick);
             UnityEditor.Events.UnityEventTools.AddPersistentListener(Part(prefab, "NextLevel", "UnityEngine.UI.Button").GetComponent<UnityEngine.UI.Button>().onClick, window.RunNextLevelClick);
+        }
+
+        // The leaderboards: the prestige board's tab and the friends' tab, each with the prefabs it copies onto its content
+        // (a category's header, a splitter, the loading mark, a row with its badges and kind icons), and a toggle of a group
+        // for each, which the editor wires to show its tab; the prestige tab's exit button hides the window.
+        static void Leaderboards(GameObject prefab)
+        {
+            GameObject window = prefab.transform.Find("Window").gameObject;
+            var group = Part(window, "Tabs", "UnityEngine.RectTransform", "UnityEngine.UI.ToggleGroup").GetComponent<UnityEngine.UI.ToggleGroup>();
+            foreach (string script in new[] { "LeaderboardPrestigeTab", "LeaderboardFriendsTab" })
+            {
+                GameObject tab = Part(window, script, "UnityEngine.RectTransform", script);
+                Component c = tab.GetComponent(script);
+                foreach ((string field, string part) in new[] { ("m_Category", "LeaderboardCategoryItem"), ("m_Splitter", null), ("m_LoadingProgress", null), ("PrestigeboardItem", "LeaderboardItem") })
+                {
+                    FieldInfo f = c.GetType().GetField(field, Fields);
+                    if (f == null) continue;
+                    GameObject made = Template(field, p =>
+                    {
+                        Part(p, "", "UnityEngine.RectTransform");
+                        if (part != null) Part(p, "", part);
+                        Parts(p, 2, false);
+                    });
+                    if (made.GetComponent<LeaderboardItem>() is LeaderboardItem row)
+                    {
+                        Sprites(row, "m_AvailableSpritesForBadge", 3);
+                        Sprites(row, "m_AvailableSpritesForItemTypeIcon", Enum.GetValues(typeof(LeaderboardItemType)).Length);
+                    }
+                    f.SetValue(c, f.FieldType == typeof(GameObject) ? (object)made : made.GetComponent(f.FieldType));
+                }
+                Parts(tab, 2, false);
+                var toggle = Part(group.gameObject, script + "Toggle", "UnityEngine.RectTransform", "UnityEngine.UI.Toggle").GetComponent<UnityEngine.UI.Toggle>();
+                toggle.isOn = script == "LeaderboardPrestigeTab";
+                toggle.group = group;
+                UnityEditor.Events.UnityEventTools.AddPersistentListener(toggle.onValueChanged, tab.SetActive);
+                tab.SetActive(toggle.isOn);
+            }
+            window.GetComponentInChildren<LeaderboardPrestigeTab>(true).m_ExitWindowButton.FsmEventName = "Hide";
+        }
+
+        // Blank pictures for a script's array of sprites.
+        static void Sprites(Component script, string field, int count)
+        {
+            script.GetType().GetField(field, Fields).SetValue(script, Enumerable.Range(0, count).Select(i => Blank(field + i)).ToArray());
         }
 
         // The event window: its level items' prefab, its finish button's image and a row for each reward count.
@@ -225,6 +270,11 @@ namespace MatchGameHost
             Parts(prefab, 3, false);
             Listed(prefab, "Game.Windows.UnityGui.BottomPanelController", "m_UpgradeButtons");
             Listed(prefab, "Game.Windows.UnityGui.BottomPanelController", "m_ChangeSkinButtons");
+            // The quest stars' button, the prestige bar and the rank each sit on a panel of their own, which a visited
+            // town's HUD hides.
+            var hud = prefab.GetComponent<Game.Windows.UnityGui.UguiHud>();
+            foreach (Component c in new Component[] { hud.m_QuestStarsButton, hud.m_PrestigeProgress.m_ProgressBar, hud.m_PrestigeProgress.m_Rank })
+                c.transform.SetParent(Part(c.transform.parent.gameObject, c.name + "Panel", "UnityEngine.RectTransform").transform, false);
         }
 
         /// <summary>The named list of the script (found on the object or below it) holds count parts (the template button

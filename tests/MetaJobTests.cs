@@ -132,4 +132,66 @@ public class MetaJobTests
             play.NoFaults();
         }
     }
+
+    // Two other players on the server, on the prestige board: Alice, whose town is default-state_nice's (the tavern and
+    // the town hall whole), and Bob, who has saved no town.
+    static string OtherPlayers()
+    {
+        var nice = BinMsg.Decode(UnityEngine.Resources.Load<TextAsset>("default-state_nice").bytes);
+        string town = Convert.ToBase64String(Lzf.LZF.Compress(BinMsg.Encode(new Hashtable { { "map", nice } })));
+        return "{\"players\":{\"g-alice\":{\"name\":\"Alice\",\"deviceid\":\"\",\"level\":5,\"prestige\":120,\"state\":\"" + town
+            + "\"},\"g-bob\":{\"name\":\"Bob\",\"deviceid\":\"\",\"level\":3,\"prestige\":60}}}";
+    }
+
+    static string[] Town() { return Map.Map.Instance.MapObjectsController.mapObjects.Select(o => o.identifier + "@" + o.x + "," + o.y).OrderBy(o => o).ToArray(); }
+
+    // Play until the HUD shows the button, after a switch of towns.
+    static void Until(Func<UnityUISimpleBase> button)
+    {
+        var deadline = DateTime.UtcNow.AddSeconds(20);
+        EngineLoop.Run(() => button().gameObject.activeInHierarchy || DateTime.UtcNow > deadline);
+        Play.Frames(1);
+    }
+
+    [Fact]
+    public void LeaderboardListsThePrestigeBoardAndVisitsAnotherPlayersTownReadOnly()
+    {
+        using (var play = new Play(server: OtherPlayers()))
+        {
+            string[] own = Town();
+            int coins = State.player.PremiumCurrency.Val;
+            // The HUD keeps its leaderboards button hidden (UguiHud.Activate); its click, as the HUD wires it, opens the window.
+            Map.Map.Instance.m_HUD.m_LeaderboardsButton.GetComponent<Button>().onClick.Invoke();
+            Play.Frames(2);
+            var board = Play.Shown<LeaderboardPrestigeTab>();
+            Play.Frames(2);   // the board's answer
+            var rows = board.GetComponentsInChildren<LeaderboardItem>();
+            Assert.Equal(new[] { "Alice 120", "Bob 60" }, rows.Take(2).Select(r => Play.Part<Text>(r, "m_Username").text + " " + Play.Part<Text>(r, "m_ScoreText").text));
+            Assert.Contains(play.GameServer.Requests, r => r.StartsWith("prestigeboards?"));
+
+            // A tap on Alice's row: her town, only to look at.
+            Play.Tap(rows[0].Button);
+            Until(() => Map.Map.Instance.m_HUD.m_BackToHomeButton);
+            Assert.True(State.current.isAlien);
+            Assert.Equal("g-alice", State.current.gameId);
+            Assert.Contains("b_tavern", Town().Select(o => o.Split('@')[0]));
+            Assert.False(Map.Map.Instance.m_HUD.m_QuestsButton.gameObject.activeInHierarchy);
+
+            // The way back: the player's own town as it was.
+            Play.Tap(Map.Map.Instance.m_HUD.m_BackToHomeButton);
+            Until(() => Map.Map.Instance.m_HUD.m_QuestsButton);
+            Assert.Same(State.player, State.current);
+            Assert.Equal(own, Town());
+            Assert.Equal(coins, State.player.PremiumCurrency.Val);
+
+            // The friends' tab shows only its notice.
+            Map.Map.Instance.m_HUD.m_LeaderboardsButton.GetComponent<Button>().onClick.Invoke();
+            Play.Shown<LeaderboardPrestigeTab>().transform.parent.Find("Tabs/LeaderboardFriendsTabToggle").GetComponent<Toggle>()
+                .OnPointerClick(new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current));
+            Play.Frames(1);
+            Assert.True(Play.Part<Text>(Play.Shown<LeaderboardFriendsTab>(), "m_FriendsInDevelopment").gameObject.activeInHierarchy);
+            Assert.Null(UnityEngine.Object.FindObjectOfType<LeaderboardPrestigeTab>());
+            play.NoFaults();
+        }
+    }
 }

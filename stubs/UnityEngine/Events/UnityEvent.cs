@@ -66,7 +66,7 @@ namespace UnityEngine.Events
     {
         public void AddListener(UnityAction<T0> call) { AddCall(call); }
         public void RemoveListener(UnityAction<T0> call) { RemoveCall(call); }
-        public void Invoke(T0 arg0) { foreach (Delegate d in CallsSnapshot()) ((UnityAction<T0>)d)(arg0); }
+        public void Invoke(T0 arg0) { InvokePersistent(new object[] { arg0 }); foreach (Delegate d in CallsSnapshot()) ((UnityAction<T0>)d)(arg0); }
     }
 
     [Serializable]
@@ -84,6 +84,12 @@ namespace UnityEditor.Events
     public static class UnityEventTools
     {
         public static void AddPersistentListener(UnityEngine.Events.UnityEvent unityEvent, UnityEngine.Events.UnityAction call)
+        {
+            unityEvent.AddPersistentCall((UnityEngine.Object)call.Target, call.Method.Name);
+        }
+
+        /// <summary>A listener that takes the event's argument (a toggle's state).</summary>
+        public static void AddPersistentListener<T0>(UnityEngine.Events.UnityEvent<T0> unityEvent, UnityEngine.Events.UnityAction<T0> call)
         {
             unityEvent.AddPersistentCall((UnityEngine.Object)call.Target, call.Method.Name);
         }
