@@ -57,6 +57,11 @@ namespace MatchGameHost
             Window("FinisherRewardWindow", "Quests.FinisherRewardWindow", false, w => Wire(w, "Quests.FinisherRewardWindow", "m_RewardButton", "OnGetRewardClick"));
             Window("QuestRewardWindow", "Quests.QuestRewardWindow");
             Window("LeaderboardWindow", null, false, Leaderboards);
+            // The achievements' window and the item it copies for each: its three stars, its states (in progress, complete) and
+            // its price.
+            Window("AchievementsWindow", "Game.Windows.UnityGui.Achievements.AchievementsUnityUI", ("ItemPrefab", "Game.Windows.UnityGui.Achievements.AchievementsItemUnityUI"),
+                ("Levels", "UnityEngine.UI.Image"), ("Levels", "UnityEngine.UI.Image"), ("Levels", "UnityEngine.UI.Image"),
+                ("States", "UnityEngine.RectTransform"), ("States", "UnityEngine.RectTransform"), ("Cost", "UnityEngine.UI.Text"));
             // The icon each kind of level target shows in the target windows.
             foreach (string target in new[] { "Color", "Stone", "Weight", "Gift", "PearlBank", "Flower", "Box", "Bear", "Diamond",
                 "Crystalball", "Sand", "Lightstar", "Carpet", "Balloon" })

@@ -12,7 +12,8 @@ using UnityEngine.UI;
 using Xunit;
 
 // Meta-progression jobs from the host's start through the game's own buttons: the finisher once the quest line is done,
-// the timed events and the win-counter event.
+// the timed events and the win-counter event, the leaderboards with a visit to another player's town, the achievements.
+// Prestige ranks have no job test: the first commit's PrestigeRanksManager.CheckRank is empty, so no rank is reached.
 [Collection("Engine")]
 public class MetaJobTests
 {
@@ -191,6 +192,33 @@ public class MetaJobTests
             Play.Frames(1);
             Assert.True(Play.Part<Text>(Play.Shown<LeaderboardFriendsTab>(), "m_FriendsInDevelopment").gameObject.activeInHierarchy);
             Assert.Null(UnityEngine.Object.FindObjectOfType<LeaderboardPrestigeTab>());
+            play.NoFaults();
+        }
+    }
+
+    [Fact]
+    public void AchievementsWindowListsTheConfigsAchievementsAndALevelIsDoneAtItsCount()
+    {
+        using (var play = new Play())
+        {
+            // The HUD keeps its achievements button hidden (UguiHud.Activate); its click, as the HUD wires it, opens the window.
+            Map.Map.Instance.m_HUD.m_AchievementsButton.GetComponent<Button>().onClick.Invoke();
+            var items = Play.Shown<Game.Windows.UnityGui.Achievements.AchievementsUnityUI>().ScrollContent.GetComponentsInChildren<Game.Windows.UnityGui.Achievements.AchievementsItemUnityUI>();
+            Assert.Equal(new[] { "ach_buildings_title 0 / 3", "ach_buildings_title 0 / 10", "ach_wins_title 0 / 5", "ach_wins_title 0 / 20" },
+                items.Select(i => i.Title.text + " " + i.ProgressText.text));
+
+            // The window shows no progress (always "0 / n"), and the first commit pays no achievement's prize: the progress is
+            // the config's counters, a level done once its counter reaches its count (a new building counts, as Upgradeable
+            // reports it; default-puzzle_gameachivment: three and ten built).
+            GameAchievementManager achievements = GameQuestsSingleton.Instance.AchievementManager;
+            achievements.AddBuiltCount();
+            achievements.AddBuiltCount();
+            Assert.Equal(0, achievements.GetAchievementsDoneCount());
+            achievements.AddBuiltCount();
+            Assert.Equal(1, achievements.GetAchievementsDoneCount());
+            Assert.Equal(GameEditor.GameAchievementLevel.LevelStatus.Done, achievements.GetStatus("ach_buildings_0"));
+            Assert.Equal(GameEditor.GameAchievementLevel.LevelStatus.Active, achievements.GetStatus("ach_buildings_1"));
+            Assert.Equal(1, ((Hashtable)State.current.UsedGameAchivments["status"])["ach_buildings_0"]);
             play.NoFaults();
         }
     }

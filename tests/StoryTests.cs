@@ -160,24 +160,4 @@ public class StoryTests
         Assert.Contains("col_pond", JSON.JsonEncode(State.current.UsedCompositeItemsCollections));
         Assert.Empty(m_Errors);
     }
-
-    [Fact]
-    public void AchievementLevelIsDoneWhenItsCounterReachesTheConfiguredCount()
-    {
-        using var server = Boot();
-        var hud = new GameObject("HUD");   // the HUD's script: the boot stops before the town makes it
-        hud.SetActive(false);
-        Main.Instance.map.m_HUD = hud.AddComponent<Game.Windows.UnityGui.UguiHud>();
-        GameAchievementManager achievements = Singleton<GameQuestsSingleton>.Instance.AchievementManager;
-
-        achievements.AddBuiltCount();   // as Upgradeable on a new building; default-puzzle_gameachivment: 3 and 10 built
-        achievements.AddBuiltCount();
-        Assert.Equal(0, achievements.GetAchievementsDoneCount());
-        achievements.AddBuiltCount();
-        Assert.Equal(1, achievements.GetAchievementsDoneCount());
-        Assert.Equal(GameEditor.GameAchievementLevel.LevelStatus.Done, achievements.GetStatus("ach_buildings_0"));
-        Assert.Equal(GameEditor.GameAchievementLevel.LevelStatus.Active, achievements.GetStatus("ach_buildings_1"));
-        Assert.Equal(1, ((Hashtable)State.current.UsedGameAchivments["status"])["ach_buildings_0"]);
-        Assert.Empty(m_Errors);
-    }
 }
