@@ -51,8 +51,8 @@ namespace MatchGameHost
                 Listed(w, "Game.Windows.UnityGui.CommonRewardWindow", "rewardParams", 8);
                 Wire(w, "Game.Windows.UnityGui.CommonRewardWindow", "GetRewardButton", "StartFly");
             });
-            // The finisher's window with its level items, its reward window with the button the editor wires, and the quest
-            // reward window its reward's scroll scene squeezes.
+            // The finisher's window with a level item (default_finisher's finisher has one level), its reward window with the
+            // button the editor wires, and the quest reward window that its reward's scroll scene squeezes.
             Window("FinisherWindow", "Quests.FinisherWindowUGUI", false, w => Listed(w, "Quests.FinisherWindowUGUI", "_levels", 1, (item, i) => LevelItem(item)));
             Window("FinisherRewardWindow", "Quests.FinisherRewardWindow", false, w => Wire(w, "Quests.FinisherRewardWindow", "m_RewardButton", "OnGetRewardClick"));
             Window("QuestRewardWindow", "Quests.QuestRewardWindow");
