@@ -76,7 +76,6 @@ namespace MatchGameHost
             foreach (string size in new[] { "1x1", "2x2", "2x2_mass", "3x3", "4x4" })
                 Resources.RegisterPrefab("decoration_upgrade_effect_" + size, () => Template("decoration_upgrade_effect_" + size, p => Part(p, "", "UnityEngine.ParticleSystem")));
             Resources.RegisterPrefab("Prefabs/AlertPrefab", () => Of("AlertPrefab", "Game.Windows.UnityGui.AlertMessage"));   // a message over the town
-            Resources.RegisterPrefab("Windows/UUI/WinCounterEvent", () => Of("WinCounterEvent", "WinCounterEventUnityUI"));
             // The effects, by their type's name and by the names the code asks for (each begins with its type's name), in the
             // sets for strong and weak devices.
             var effects = typeof(BaseEffect).Assembly.GetTypes().Where(t => typeof(BaseEffect).IsAssignableFrom(t) && !t.IsAbstract).Select(t => t.Name)
@@ -93,6 +92,26 @@ namespace MatchGameHost
             // The effects demo's explosions of pods and chests: a particle system that is gone after its time.
             foreach (string explosion in new[] { "Pod1_explosion", "Pod2_explosion", "Chest_1_effect", "Chest_2_effect", "Chest_3_effect" })
                 Resources.RegisterPrefab(explosion, () => Template(explosion, p => Part(p, "", "UnityEngine.ParticleSystem", "DestroyEffect")));
+            // The win-counter event's panel on the level's win window: its milestones' reward widgets on a grid.
+            Resources.RegisterPrefab("Windows/UUI/WinCounterEvent", () => Template("WinCounterEvent", p =>
+            {
+                Part(p, "", "UnityEngine.RectTransform", "WinCounterEventUnityUI");
+                Parts(p, 2, false, ("rewardRoot", "UnityEngine.UI.GridLayoutGroup"));
+                Listed(p, "WinCounterEventUnityUI", "rewardWidgets", 3);
+            }));
+            // A timed event's window, its script beside its animation controller.
+            Window("RenvevoEventsWindow", "Game.EventWindow", true, EventWindow, ("_eventLevelPrefab", "Quests.EventQuestLevelItem"));
+            // The finisher's window with a level item (default_finisher's finisher has one level), its reward window with the
+            // button the editor wires, and the quest reward window that its reward's scroll scene squeezes.
+            Window("FinisherWindow", "Quests.FinisherWindowUGUI", false, w => Listed(w, "Quests.FinisherWindowUGUI", "_levels", 1, (item, i) => LevelItem(item)));
+            Window("FinisherRewardWindow", "Quests.FinisherRewardWindow", false, w => Wire(w, "Quests.FinisherRewardWindow", "m_RewardButton", "OnGetRewardClick"));
+            Window("QuestRewardWindow", "Quests.QuestRewardWindow");
+            Window("LeaderboardWindow", null, false, Leaderboards);
+            // The achievements' window and the item it copies for each: its three stars, its states (in progress, complete) and
+            // its price.
+            Window("AchievementsWindow", "Game.Windows.UnityGui.Achievements.AchievementsUnityUI", ("ItemPrefab", "Game.Windows.UnityGui.Achievements.AchievementsItemUnityUI"),
+                ("Levels", "UnityEngine.UI.Image"), ("Levels", "UnityEngine.UI.Image"), ("Levels", "UnityEngine.UI.Image"),
+                ("States", "UnityEngine.RectTransform"), ("States", "UnityEngine.RectTransform"), ("Cost", "UnityEngine.UI.Text"));
             // The icon each kind of level target shows in the target windows.
             foreach (string target in new[] { "Color", "Stone", "Weight", "Gift", "PearlBank", "Flower", "Box", "Bear", "Diamond",
                 "Crystalball", "Sand", "Lightstar", "Carpet", "Balloon" })
@@ -280,6 +299,82 @@ namespace MatchGameHost
             }).GetComponent<Map.MapObjectHUD.Base>()).ToArray();
         }
 
+        // The leaderboards: the prestige board's tab and the friends' tab, each with the prefabs it copies onto its content
+        // (a category's header, a splitter, the loading mark, a row with its badges and kind icons), and a toggle of a group
+        // for each, which the editor wires to show its tab; the prestige tab's exit button hides the window.
+        static void Leaderboards(GameObject prefab)
+        {
+            GameObject window = prefab.transform.Find("Window").gameObject;
+            var group = Part(window, "Tabs", "UnityEngine.RectTransform", "UnityEngine.UI.ToggleGroup").GetComponent<UnityEngine.UI.ToggleGroup>();
+            foreach (string script in new[] { "LeaderboardPrestigeTab", "LeaderboardFriendsTab" })
+            {
+                GameObject tab = Part(window, script, "UnityEngine.RectTransform", script);
+                Component c = tab.GetComponent(script);
+                foreach ((string field, string part) in new[] { ("m_Category", "LeaderboardCategoryItem"), ("m_Splitter", null), ("m_LoadingProgress", null), ("PrestigeboardItem", "LeaderboardItem") })
+                {
+                    FieldInfo f = c.GetType().GetField(field, Fields);
+                    if (f == null) continue;
+                    GameObject made = Template(field, p =>
+                    {
+                        Part(p, "", "UnityEngine.RectTransform");
+                        if (part != null) Part(p, "", part);
+                        Parts(p, 2, false);
+                    });
+                    if (made.GetComponent<LeaderboardItem>() is LeaderboardItem row)
+                    {
+                        Sprites(row, "m_AvailableSpritesForBadge", 3);
+                        Sprites(row, "m_AvailableSpritesForItemTypeIcon", Enum.GetValues(typeof(LeaderboardItemType)).Length);
+                    }
+                    f.SetValue(c, f.FieldType == typeof(GameObject) ? (object)made : made.GetComponent(f.FieldType));
+                }
+                Parts(tab, 2, false);
+                var toggle = Part(group.gameObject, script + "Toggle", "UnityEngine.RectTransform", "UnityEngine.UI.Toggle").GetComponent<UnityEngine.UI.Toggle>();
+                toggle.isOn = script == "LeaderboardPrestigeTab";
+                toggle.group = group;
+                UnityEditor.Events.UnityEventTools.AddPersistentListener(toggle.onValueChanged, tab.SetActive);
+                tab.SetActive(toggle.isOn);
+            }
+            window.GetComponentInChildren<LeaderboardPrestigeTab>(true).m_ExitWindowButton.FsmEventName = "Hide";
+        }
+
+        // Blank pictures for a script's array of sprites.
+        static void Sprites(Component script, string field, int count)
+        {
+            script.GetType().GetField(field, Fields).SetValue(script, Enumerable.Range(0, count).Select(i => Blank(field + i)).ToArray());
+        }
+
+        // The event window: its level items' prefab, its finish button's image and a row for each reward count.
+        static void EventWindow(GameObject prefab)
+        {
+            var window = prefab.GetComponent<Game.EventWindow>();
+            LevelItem(((GameObject)typeof(Game.EventWindow).GetField("_eventLevelPrefab", Fields).GetValue(window)).GetComponent<Quests.EventQuestLevelItem>());
+            var finish = (UnityEngine.UI.Button)typeof(Game.EventWindow).GetField("_finishButton", Fields).GetValue(window);
+            finish.image = finish.gameObject.AddComponent<UnityEngine.UI.Image>();
+            foreach (FieldInfo f in typeof(Game.EventWindow).GetFields(Fields))
+                if (f.FieldType == typeof(UnityEngine.UI.Text) && f.Name.EndsWith("Count"))
+                    ((Component)f.GetValue(window)).transform.SetParent(Part(prefab, f.Name + "Row").transform, false);
+        }
+
+        // A level item: its button, wired in the editor to start the level, and its pictograph of the level's field (a cell
+        // of each kind and room for the field's cells).
+        static void LevelItem(Component item)
+        {
+            UnityEditor.Events.UnityEventTools.AddPersistentListener(item.gameObject.AddComponent<UnityEngine.UI.Button>().onClick, ((Quests.BaseQuestLevelItem)item).OnClick);
+            foreach (string sprite in new[] { "CellSpriteAvailable", "CellSpriteComplete" })
+                typeof(Quests.BaseQuestLevelItem).GetField(sprite, Fields).SetValue(item, Blank(sprite));
+            ((UnityEngine.UI.Image)typeof(Quests.BaseQuestLevelItem).GetField("PictographImage", Fields).GetValue(item)).rectTransform.sizeDelta = new Vector2(120f, 90f);
+        }
+
+        // A button of the script that the editor wires to one of its methods.
+        static void Wire(GameObject owner, string script, string button, string method)
+        {
+            Component c = owner.GetComponentInChildren(FindType(script), true);
+            object part = c.GetType().GetField(button, Fields).GetValue(c);
+            GameObject go = part as GameObject ?? ((Component)part).gameObject;
+            var onClick = (go.GetComponent<UnityEngine.UI.Button>() ?? go.AddComponent<UnityEngine.UI.Button>()).onClick;
+            UnityEditor.Events.UnityEventTools.AddPersistentListener(onClick, (UnityEngine.Events.UnityAction)Delegate.CreateDelegate(typeof(UnityEngine.Events.UnityAction), c, method));
+        }
+
         /// <summary>The named array of settings of the script holds count items, each with the parts it refers to (under
         /// a part of its own), the i-th set up by init.</summary>
         static void Items(GameObject owner, Component script, string field, int count, Action<object, int> init, params (string part, string script)[] with)
@@ -396,6 +491,11 @@ namespace MatchGameHost
             foreach (var button in prefab.GetComponentsInChildren<Game.Windows.UnityGui.UnityUIButtonWithPrice>(true))
                 foreach (string image in new[] { "m_GameCurrencyIcon", "m_PremiumCurrencyIcon", "m_PriceBackground" })
                     typeof(Game.Windows.UnityGui.UnityUIButtonWithPrice).GetField(image).SetValue(button, Part(button.gameObject, image, "UnityEngine.UI.Image").GetComponent<UnityEngine.UI.Image>());
+            // The quest stars' button, the prestige bar and the rank each sit on a panel of their own, which a visited
+            // town's HUD hides.
+            var hud = prefab.GetComponent<Game.Windows.UnityGui.UguiHud>();
+            foreach (Component c in new Component[] { hud.m_QuestStarsButton, hud.m_PrestigeProgress.m_ProgressBar, hud.m_PrestigeProgress.m_Rank })
+                c.transform.SetParent(Part(c.transform.parent.gameObject, c.name + "Panel", "UnityEngine.RectTransform").transform, false);
         }
 
         /// <summary>The named list of the script (found on the object or below it) holds count parts (the template button
@@ -411,9 +511,9 @@ namespace MatchGameHost
                 GameObject go = Part(c.gameObject, count == 1 ? field : field + i, "UnityEngine.RectTransform", item == typeof(GameObject) ? "UnityEngine.Transform" : item.FullName);
                 Carry(go, field, item);
                 object part = item == typeof(GameObject) ? go : (object)go.GetComponent(item);
+                Parts(go, 1, false);
                 init?.Invoke(go.GetComponent(item), i);
                 if (f.FieldType.IsArray) list[i] = part; else list.Add(part);
-                Parts(go, 1, false);
             }
             f.SetValue(c, list);
         }

@@ -24,9 +24,9 @@ sealed class Play : IDisposable
     static Play s_current;
 
     /// <summary>The host's start into the town (a player past the tutorials has played a first start and quit, having won
-    /// the first levelsWon levels of the quests), or into the scene named (the host's --scene). The server stand-in starts
-    /// with the given data (its coupons, gifts).</summary>
-    public Play(bool pastTutorials = true, int levelsWon = 0, string server = null, string scene = null)
+    /// the first levelsWon levels of the quests and with what saved adds to the game state before quitting), or into the
+    /// scene named (the host's --scene). server: what the server stand-in holds before the start (its data file's JSON).</summary>
+    public Play(bool pastTutorials = true, int levelsWon = 0, string server = null, string scene = null, Action saved = null)
     {
         var l = new TcpListener(IPAddress.Loopback, 0);
         l.Start();
@@ -52,6 +52,7 @@ sealed class Play : IDisposable
             Match3ResultAdapter.ClearData();
             Frames(1);
         }
+        saved?.Invoke();
         Application.Quit();
         Boot();
         Frames(1);
