@@ -18,8 +18,9 @@ namespace MatchGameHost
             Resources.RegisterPrefab("Prefabs/Transitions", () => Template("Transitions", Transitions));
             Resources.RegisterPrefab("Prefabs/Environment", () => Template("Environment", p => Part(p, "", "Map.TownEnvironment")));
             Resources.RegisterPrefab("TutorialPrefab", () => Of("Tutorial", "Tutorial"));
-            Window("PuzzleWindow", "PuzzleContentController");
-            Window("QuestWindow", "Quests.QuestWindowUGUI", ("_levelPrefab", "Quests.QuestLevelItem"));
+            Window("PuzzleWindow", "PuzzleContentController", false, PuzzleWindow, ("_puzzleEmpty", "PuzzleEmptySettings"), ("_puzzle", "PuzzleSetting"),
+                ("_puzzleLayout", "UnityEngine.UI.GridLayoutGroup"), ("_puzzleOutlineLayout", "UnityEngine.UI.GridLayoutGroup"));
+            Window("QuestWindow", "Quests.QuestWindowUGUI", false, QuestWindow, ("_levelPrefab", "Quests.QuestLevelItem"));
             Window("DecorShopWindow", "Game.Windows.UnityGui.DecorationsWindow", ("ItemPrefab", "Game.Windows.UnityGui.DecorationItem"));
             // The match-3's windows; the task and reward windows' scripts sit beside their animation controller.
             Window("Match3/M3GameTaskWindow", "Game.Windows.UnityGui.Match3GameTaskWindow", true, StartBonuses, ("m_rootHints", "Hint/UnityEngine.RectTransform"));
@@ -33,6 +34,14 @@ namespace MatchGameHost
             Window("Match3/M3LeaveWarningWindow", "Game.Windows.UnityGui.Match3LeaveWarningWindow");
             Window("Match3/HelpTitle", null);
             Window("Match3/Tutorial/TutorialDialogBoxWindow", "TutorialDialogBox", true, null);
+            // The story's windows and the effect a reward building appears with.
+            Resources.RegisterPrefab("build_upgrade_effect", () => Of("build_upgrade_effect", "UnityEngine.Animator"));
+            Window("ChestReward", "Game.Windows.UnityGui.ChestRewardWindow", false, ChestReward);
+            Window("ComicsWindow", "Map.ComicsWindowUGUI", false, ComicsWindow);
+            Window("CollectionGrabWindow", "uGui.CollectionGrabWindow", true, null);
+            Window("CollectionsWindow", "Map.CollectionsWindow", false, CollectionsWindow, ("m_SingleItemPrefab", "Game.Windows.UnityGui.CollectionSingleItem"),
+                ("m_CompositeItemPrefab", "Game.Windows.UnityGui.CollectionCompositeItem"), ("m_CompositeItemPartPrefab", "Game.Windows.UnityGui.CollectionCompositeItemPart"),
+                ("m_ScrollContentToHandle", "UnityEngine.UI.GridLayoutGroup"));
             Resources.RegisterPrefab("Windows/UUI/WinCounterEvent", () => Of("WinCounterEvent", "WinCounterEventUnityUI"));
             // The icon each kind of level target shows in the target windows.
             foreach (string target in new[] { "Color", "Stone", "Weight", "Gift", "PearlBank", "Flower", "Box", "Bear", "Diamond",
@@ -105,6 +114,90 @@ namespace MatchGameHost
             f.SetValue(script, items);
         }
 
+        // ---- the story: quests, puzzles, desires, collections ----
+
+        /// <summary>The scripts the town's popups (over a quest's building or a character) carry beside their own: what
+        /// draws the popup, and the place its prizes fly from.</summary>
+        public static readonly (string part, string script)[] Popups =
+        {
+            ("PopupVisible", "UnityEngine.SpriteRenderer"), ("TMPro.TextMeshPro", "UnityEngine.MeshRenderer"), ("Map.Minions.PopupTouch", "PrizeTarget"),
+        };
+
+        // The quest window: a level's button (its tap plays the level) with the cells its pictograph is drawn of.
+        static void QuestWindow(GameObject prefab)
+        {
+            var level = ((GameObject)Field(prefab.GetComponentInChildren<Quests.QuestWindowUGUI>(true), "_levelPrefab")).GetComponent<Quests.QuestLevelItem>();
+            foreach (string sprite in new[] { "CellSpriteAvailable", "CellSpriteComplete", "CompleteSprite", "EnabledSprite" })
+                typeof(Quests.BaseQuestLevelItem).GetField(sprite, Fields).SetValue(level, Blank(sprite));
+            Tapped(level.gameObject, level.OnClick);
+        }
+
+        // The puzzle window: the pieces' grids, and beside them the window's counter of pieces with its dig button.
+        static void PuzzleWindow(GameObject prefab)
+        {
+            GameObject window = prefab.transform.Find("Window").gameObject;
+            Part(window, "", "PuzzleWindowUGUI");
+            Parts(window, 2, false);
+            Tapped(((UnityEngine.UI.Button)Field(window.GetComponent<PuzzleWindowUGUI>(), "DigButton")).gameObject, window.GetComponent<PuzzleWindowUGUI>().OnDiggingButtonClick);
+        }
+
+        // The chest of rewards: the places of one, three or five prizes, an icon (small and large) of each kind of prize, which
+        // flies to its counter, the effect the chest shows, and its button that sends the prizes flying.
+        static void ChestReward(GameObject prefab)
+        {
+            var chest = prefab.GetComponentInChildren<Game.Windows.UnityGui.ChestRewardWindow>(true);
+            Part(chest.gameObject, "", "EffectPlacer");
+            Parts(chest.gameObject, 2, false);
+            foreach (int count in new[] { 1, 3, 5 })
+            {
+                GameObject root = Part(chest.gameObject, "Prizes" + count, "UnityEngine.RectTransform");
+                chest.m_rewardParams.Add(new Game.Windows.UnityGui.RootParams { m_mainRoot = root,
+                    m_rootDirection = Enumerable.Range(0, count).Select(i => Part(root, "Prize" + i, "UnityEngine.RectTransform")).ToArray() });
+            }
+            var types = (System.Collections.Generic.List<Game.Windows.UnityGui.RewardType>)Field(chest, "_rewardTypes");
+            foreach (Game.Windows.UnityGui.RewardName name in Enum.GetValues(typeof(Game.Windows.UnityGui.RewardName)))
+                types.Add(new Game.Windows.UnityGui.RewardType { _RewardName = name,
+                    _smallIcon = Of(name + "_small", "RewardParams", "Map.Prizes.ChestReward"), _largeIcon = Of(name + "_large", "RewardParams", "Map.Prizes.ChestReward") });
+            Tapped((GameObject)Field(chest, "GetRewardButton"), chest.StartFly);
+        }
+
+        // The comics window: a page for each puzzle's comic (by its cut-scene's id), its button closes it.
+        static void ComicsWindow(GameObject prefab)
+        {
+            var comics = prefab.GetComponentInChildren<Map.ComicsWindowUGUI>(true);
+            var quests = new Quests.GameQuestsConfig();
+            quests.LoadInGame();
+            foreach (var puzzle in quests.Puzzles.Where(p => !string.IsNullOrEmpty(p.CutsceneID)))
+            {
+                var page = Part(comics.gameObject, puzzle.CutsceneID, "UnityEngine.RectTransform", "ComicsPageUGUI").GetComponent<ComicsPageUGUI>();
+                typeof(ComicsPageUGUI).GetField("m_id", Fields).SetValue(page, puzzle.CutsceneID);
+                page.gameObject.SetActive(false);
+                ((System.Collections.Generic.List<ComicsPageUGUI>)Field(comics, "m_comics")).Add(page);
+            }
+            Shows(comics.ComicsButton, "ComicsWindow", false);
+        }
+
+        // The collections window: its pages' dots, each with its button; its close button hides it.
+        static void CollectionsWindow(GameObject prefab)
+        {
+            Shows((Game.Windows.UnityGui.UnityUISimpleBase)Field(prefab.GetComponentInChildren<Map.CollectionsWindow>(true), "m_CloseButton"), "CollectionsWindow", false);
+            Parts(((Component)Field(prefab.GetComponentInChildren<Game.Windows.UnityGui.ContentPaging>(true), "m_DotPrefab")).gameObject, 1, false);
+        }
+
+        /// <summary>The object's button, its click wired in the editor to the action.</summary>
+        static void Tapped(GameObject owner, UnityEngine.Events.UnityAction action)
+        {
+            var button = owner.GetComponent<UnityEngine.UI.Button>() ?? owner.AddComponent<UnityEngine.UI.Button>();
+            UnityEditor.Events.UnityEventTools.AddPersistentListener(button.onClick, action);
+        }
+
+        static object Field(object owner, string field)
+        {
+            for (Type t = owner.GetType(); t != null; t = t.BaseType)
+                if (t.GetField(field, Fields) is FieldInfo f) return f.GetValue(owner);
+            return null;
+        }
+
         // The clouds and the case that cover the screen while the game synchronises or switches to a level.
         static void Transitions(GameObject prefab)
         {
@@ -136,7 +229,8 @@ namespace MatchGameHost
         }
 
         // The town's objects (buildings, decorations): one for each the map-objects config describes, with a level for
-        // each level it has a cost for; the buildings quests start from can show their quest.
+        // each level it has a cost for (from 0, each at its number's place), drawn from the town's sprite collection (Buildings, blank); the buildings quests
+        // start from can show their quest, the tavern the puzzle to dig.
         public static Map.MapObject[] MapObjects()
         {
             var quests = new Quests.GameQuestsConfig();
@@ -148,13 +242,15 @@ namespace MatchGameHost
                 {
                     Map.MapObject mapObject = prefab.AddComponent<Map.MapObject>();
                     mapObject.identifier = descr.Key;
-                    mapObject.levels = new Map.MapObjectLevel[descr.Value.Cost.Count - 1];
-                    for (int level = 1; level < descr.Value.Cost.Count; level++)
+                    mapObject.levels = new Map.MapObjectLevel[descr.Value.Cost.Count];
+                    for (int level = 0; level < descr.Value.Cost.Count; level++)
                     {
-                        mapObject.levels[level - 1] = Part(prefab, "level" + level).AddComponent<Map.MapObjectLevel>();
-                        mapObject.levels[level - 1].level = level;
+                        mapObject.levels[level] = Part(prefab, "level" + level).AddComponent<Map.MapObjectLevel>();
+                        mapObject.levels[level].level = level;
                     }
+                    mapObject.SetCollectionID("Buildings");
                     if (questBuildings.Contains(descr.Key)) prefab.AddComponent<Map.MapObjectQuest>();
+                    if (descr.Key == "b_tavern") prefab.AddComponent<Map.MapObjectPuzzle>();
                     Parts(prefab, 3, false);
                 }).GetComponent<Map.MapObject>());
             return objects.ToArray();
@@ -167,6 +263,24 @@ namespace MatchGameHost
             Parts(prefab, 3, false);
             Listed(prefab, "Game.Windows.UnityGui.BottomPanelController", "m_UpgradeButtons");
             Listed(prefab, "Game.Windows.UnityGui.BottomPanelController", "m_ChangeSkinButtons");
+            // The quest-stars counter: its panel (which the code hides and shows) holds the button, then the point stars fly
+            // from, and counts the stars; the button shows the quest window (the window its click shows is set in the editor).
+            var stars = prefab.GetComponent<Game.Windows.UnityGui.UguiHud>().m_QuestStarsButton;
+            GameObject counter = Part(prefab, "QuestStars", "UnityEngine.RectTransform", "Map.QuestStarsCounter");
+            stars.transform.SetParent(counter.transform, false);
+            Part(counter, "StarPoint", "UnityEngine.RectTransform");
+            Parts(counter, 2, false);
+            Shows(stars, "QuestWindow");
+        }
+
+        /// <summary>A button whose click shows or hides the named window (its window, event and operation set as the editor
+        /// sets them).</summary>
+        static void Shows(Game.Windows.UnityGui.UnityUISimpleBase button, string window, bool show = true)
+        {
+            button.WindowName = window;
+            button.FsmEventName = show ? "Show" : "Hide";
+            typeof(Game.Windows.UnityGui.UnityUISimpleBase).GetField("m_Operation", Fields).SetValue(button,
+                show ? Game.Windows.UnityGui.UnityUISimpleBase.Operation.Show : Game.Windows.UnityGui.UnityUISimpleBase.Operation.Hide);
         }
 
         /// <summary>The named list of the script (found on the object or below it) holds count parts (the template button
@@ -190,7 +304,8 @@ namespace MatchGameHost
         }
 
         // A window under Resources/Windows/UUI: the animation controller on the root, which hides the window (its child,
-        // with the window's script) until it is shown; the parts the script refers to, those named with their scripts.
+        // with the window's script) until it is shown, and its animator, whose showing and hiding take a third of a second
+        // and end with their events; the parts the script refers to, those named with their scripts.
         static void Window(string path, string script, params (string field, string script)[] named) { Window(path, script, false, null, named); }
 
         // A window whose script is on its root (onRoot) has its parts there too; build adds what the script's lists hold.
@@ -203,6 +318,8 @@ namespace MatchGameHost
                 GameObject window = Part(prefab, "Window", "UnityEngine.RectTransform");
                 if (script != null) Part(onRoot ? prefab : window, "", script);
                 Ref(prefab, "WindowAnimationController", "window", window);
+                prefab.GetComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController { animationClips = new[] {
+                    Clip("ShowWindow", "EndShowWindowAnimation"), Clip("HideWindow", "EndHideWindowAnimation") } };
                 Parts(onRoot ? prefab : window, 2, false, named);
                 build?.Invoke(prefab);
             }));
@@ -337,8 +454,8 @@ namespace MatchGameHost
             Clips(owner);
         }
 
-        // The references of the holder (a script, or a set of settings it holds: a serializable class's fields, the parts
-        // under the owner).
+        // The references of the holder (a script, or a set of settings it holds: a serializable class's or struct's fields,
+        // the parts under the owner).
         static void Fill(object holder, Type t, GameObject owner, int depth, bool prefabs, (string part, string script)[] with)
         {
             foreach (FieldInfo f in t.GetFields(Fields))
@@ -353,6 +470,11 @@ namespace MatchGameHost
                     object settings = value ?? Activator.CreateInstance(ft);
                     Fill(settings, ft, owner, depth, prefabs, with);
                     f.SetValue(holder, settings);
+                }
+                else if (ft.IsValueType && !ft.IsPrimitive && !ft.IsEnum && ft.IsSerializable && ft.Assembly == typeof(BaseEffect).Assembly)
+                {
+                    Fill(value, ft, owner, depth, prefabs, with);   // a serializable struct's references, on its boxed copy
+                    f.SetValue(holder, value);
                 }
                 else if (ft.IsArray && ((Array)value).Length == 0 && IsPart(ft.GetElementType()) && with.Any(w => w.part == f.Name))
                 {
@@ -396,6 +518,11 @@ namespace MatchGameHost
                     int slash = w.script.LastIndexOf('/');
                     Part(part, slash < 0 ? "" : w.script.Substring(0, slash), w.script.Substring(slash + 1));
                 }
+        }
+
+        static AnimationClip Clip(string name, string endEvent)
+        {
+            return new AnimationClip { name = name, length = 0.33f, events = new[] { new AnimationEvent { time = 0.33f, functionName = endEvent } } };
         }
 
         /// <summary>Gives every animation clip field of the object's scripts a blank clip of a second.</summary>

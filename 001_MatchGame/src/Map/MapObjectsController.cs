@@ -243,7 +243,7 @@ namespace Map
         /// <summary>
         /// Without force, nothing is rebuilt until a forced call has created the dictionaries.
         /// </summary>
-        public void UpdateBuildingsCount(bool force = false)
+        public void UpdateBuildingsCount(bool force = true)
         {
             if (buildingsCount == null)
             {

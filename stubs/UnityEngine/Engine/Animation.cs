@@ -1,4 +1,5 @@
-// Stand-in for the Unity engine: Animator, Animation, clips and PlayableDirector; they record what is asked of them and animate nothing.
+// Stand-in for the Unity engine: Animator, Animation, clips and PlayableDirector; they record what is asked of them and animate
+// nothing. A trigger that starts a state of the animator's controller sends the messages of its clip's events at their times.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -12,10 +13,20 @@ namespace UnityEngine
     {
         // Set by whoever builds the clip (the host or a test); Unity computes it from the curves.
         public float length { get; set; }
+        // The messages the clip sends to its animator's object, each at its time.
+        public AnimationEvent[] events { get; set; } = new AnimationEvent[0];
+    }
+
+    public sealed class AnimationEvent
+    {
+        public float time { get; set; }
+        public string functionName { get; set; }
     }
 
     public class RuntimeAnimatorController : Object
     {
+        // The clips of the controller's states; here a state is named as the trigger that starts it.
+        public AnimationClip[] animationClips { get; set; } = new AnimationClip[0];
     }
 
     public class Animator : Behaviour
@@ -24,7 +35,8 @@ namespace UnityEngine
         int m_stateHash;
         float m_stateTime;
 
-        public RuntimeAnimatorController runtimeAnimatorController { get; set; }
+        [SerializeField] RuntimeAnimatorController m_serializedController;
+        public RuntimeAnimatorController runtimeAnimatorController { get { return m_serializedController; } set { m_serializedController = value; } }
         public float speed { get; set; } = 1f;
 
         // FNV-1a over the UTF-8 bytes: one stable id per name.
@@ -49,7 +61,14 @@ namespace UnityEngine
 
         // Triggers stay set until reset (nothing here consumes them); GetBool reads them as Unity does.
         public void SetTrigger(string name) { SetTrigger(StringToHash(name)); }
-        public void SetTrigger(int id) { m_params[id] = true; }
+        public void SetTrigger(int id)
+        {
+            m_params[id] = true;
+            foreach (AnimationClip clip in runtimeAnimatorController != null ? runtimeAnimatorController.animationClips : new AnimationClip[0])
+                if (StringToHash(clip.name) == id)
+                    foreach (AnimationEvent e in clip.events)
+                        EngineLoop.Schedule(e.time, () => { if (this && isActiveAndEnabled) gameObject.SendMessage(e.functionName, SendMessageOptions.DontRequireReceiver); });
+        }
         public void ResetTrigger(string name) { ResetTrigger(StringToHash(name)); }
         public void ResetTrigger(int id) { m_params[id] = false; }
         public void SetBool(string name, bool value) { m_params[StringToHash(name)] = value; }

@@ -1,0 +1,89 @@
+using System.Collections;
+using System.Linq;
+using Game.Windows.UnityGui;
+using Quests;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+// Story jobs from the host's start through the game's own buttons: the quest line (default_quests: loc00, a collection
+// quest and a building quest, each with a piece of the puzzle) to the dug puzzle, the collections, the character's help
+// desire, the library.
+[Collection("Engine")]
+public class StoryJobTests
+{
+    static GameQuestsManager Quests => GameQuestsSingleton.Instance.QuestsManager;
+    static Game.Windows.UnityGui.UguiHud Hud => Map.Map.Instance.m_HUD;
+
+    // A level started from the town: its task window's play button, the swap that wins level_0001, the win window and the
+    // reward window's button back to the town.
+    static void WinLevel()
+    {
+        Play.Frames(2);
+        Play.Tap(Play.Part<UnityUISimpleButton>(Play.Shown<Match3GameTaskWindow>(), "m_okBtn"));
+        Play.Swap(Play.Cell(0, 2), Play.Cell(0, 3));
+        Play.Tap(Play.Shown<Game.Windows.UnityGui.Currency.GameCompleteUnityUI>().CloseButton);
+        Play.Settle();
+        Play.Shown<uGui.M3.M3RewardGameWindow>().transform.Find("ReturnToTown").GetComponent<Button>().onClick.Invoke();
+        Play.Frames(3);
+    }
+
+    // The quest window from the HUD's quest-stars button.
+    static QuestWindowUGUI QuestWindow()
+    {
+        Play.Tap(Hud.m_QuestStarsButton);
+        return Play.Shown<QuestWindowUGUI>();
+    }
+
+    static void Click(Button button) { button.onClick.Invoke(); Play.Frames(1); }
+
+    [Fact]
+    public void QuestLineFromTheQuestWindowFillsThePuzzleWhoseDiggingGivesItsBuildingAndComic()
+    {
+        using (var play = new Play())
+        {
+            // The first quest is taken on the start; its window lists its level, whose button plays it.
+            Assert.Equal(("loc00q00", QuestState.Started), (Quests.CurrentQuest.ID, Quests.CurrentQuest.State));
+            QuestLevelItem level = Assert.Single(QuestWindow().GetComponentsInChildren<QuestLevelItem>());
+            Click(level.GetComponent<Button>());
+            WinLevel();
+            Assert.True(Quests.CurrentQuest.Levels[0].IsDone);
+            Assert.Equal(QuestState.Rewarding, Quests.CurrentQuest.State);
+
+            // The quest window's finish button gives the reward: the collection item, shown and listed, and a piece.
+            Click(Play.Part<Button>(QuestWindow(), "_finishQuestButton"));
+            Play.Frames(3);
+            Click(Play.Part<Button>(Play.Shown<uGui.CollectionGrabWindow>(), "_tapToContinueButton"));
+            Play.Frames(5);
+            Play.Tap(Play.Part<UnityUISimpleButton>(Play.Shown<Map.CollectionsWindow>(), "m_CloseButton"));
+            Assert.Equal(("loc00q01", QuestState.Started), (Quests.CurrentQuest.ID, Quests.CurrentQuest.State));
+            Assert.Equal((1, 2), (Quests.GetCompleteQuestPieces(), Quests.GetMaxQuestPieces()));
+
+            // The second quest, played from the HUD's quests button: its reward, the player's house one level up, brings the
+            // last piece and the puzzle waits to be dug.
+            Play.Tap(Hud.m_QuestsButton);
+            WinLevel();
+            Click(Play.Part<Button>(QuestWindow(), "_finishQuestButton"));
+            Play.Frames(8);
+            Assert.Equal(2, Map.Map.Instance.MapObjectsController.FindExistingObject("b_playerHouse").currentLevel.level);
+            Assert.Equal(PuzzleState.NeedDigging, Quests.CurrentState);
+
+            // The full puzzle's window digs: the chest's prize, the puzzle's building by its cut-scene, then its comic, read.
+            Play.Tap(Hud.m_PuzzleButton);
+            var puzzle = Play.Shown<PuzzleWindowUGUI>();
+            Assert.Equal("2/2", Play.Part<Text>(puzzle, "_progressText").text + Play.Part<Text>(puzzle, "_total").text);
+            Click(puzzle.DigButton);
+            Play.Frames(2);
+            Click(Play.Part<GameObject>(Play.Shown<ChestRewardWindow>(), "GetRewardButton").GetComponent<Button>());
+            Play.Frames(8);
+            Assert.NotNull(Map.Map.Instance.MapObjectsController.FindExistingObject("d_heartPond"));
+            Play.Tap(Play.Shown<Map.ComicsWindowUGUI>().ComicsButton);
+            Assert.True(Quests.IsPuzzleComplete("loc00"));
+            Assert.Null(Quests.CurrentPuzzle);
+
+            Application.Quit();   // the game saves on quit
+            play.ServerState(state => (string)((Hashtable)state["citizenTasks"])["loc00"] == "1");
+            play.NoFaults();
+        }
+    }
+}
