@@ -16,7 +16,7 @@ public class StoryJobTests
     static Game.Windows.UnityGui.UguiHud Hud => Map.Map.Instance.m_HUD;
 
     // A level started from the town: its task window's play button, the swap that wins level_0001, the win window and the
-    // reward window's button back to the town.
+    // reward window's button back to the town, until the HUD is back.
     static void WinLevel()
     {
         Play.Frames(2);
@@ -25,7 +25,7 @@ public class StoryJobTests
         Play.Tap(Play.Shown<Game.Windows.UnityGui.Currency.GameCompleteUnityUI>().CloseButton);
         Play.Settle();
         Play.Shown<uGui.M3.M3RewardGameWindow>().transform.Find("ReturnToTown").GetComponent<Button>().onClick.Invoke();
-        Play.Frames(3);
+        Play.Frames(5);
     }
 
     // The quest window from the HUD's quest-stars button.
@@ -83,6 +83,44 @@ public class StoryJobTests
 
             Application.Quit();   // the game saves on quit
             play.ServerState(state => (string)((Hashtable)state["citizenTasks"])["loc00"] == "1");
+            play.NoFaults();
+        }
+    }
+
+    [Fact]
+    public void FoundCollectionItemIsShownAndListedAndItsCompleteCollectionBuildsItsReward()
+    {
+        using (var play = new Play())
+        {
+            GameCollectionsManager collections = GameQuestsSingleton.Instance.GameCollectionsManager;
+            Play.Tap(Hud.m_QuestsButton);
+            WinLevel();
+
+            // The done quest's popup over its building, tapped, flies its star and drops the quest's collection item.
+            var popup = Map.Map.Instance.MapObjectsController.FindExistingObject("b_tavern_broken").GetComponent<Map.MapObjectQuest>().PopupQuestTouchInstance;
+            Assert.True(popup.gameObject.activeInHierarchy);
+            popup.gameObject.SendMessage("OnClick");
+            Play.Frames(5);
+            var grab = Play.Shown<uGui.CollectionGrabWindow>();
+            Assert.Equal("Found: Shell", Play.Part<Text>(grab, "_collectionName").text);
+            Assert.Equal(1, collections.CurrentCollectionSingleItems.Find(i => i.Id == "col_shell").Count);
+
+            // The collections window lists default-collections' items; the one whose only part was found can be assembled.
+            Click(Play.Part<Button>(grab, "_tapToContinueButton"));
+            Play.Frames(2);
+            var window = Play.Shown<Map.CollectionsWindow>();
+            Assert.Equal(new[] { "col_shell", "col_pearl" }, window.GetComponentsInChildren<CollectionSingleItem>().Select(i => i.Description.Id));
+            Assert.Equal(new[] { "col_pond", "col_grove" }, window.GetComponentsInChildren<CollectionCompositeItem>(true).Select(i => i.Descr.Id));
+            Play.Frames(4);
+            Play.Tap(Play.Part<UnityUISimpleButton>(window, "m_AssembleButtonEnabled"));
+            Play.Frames(5);
+            Map.MapObject pond = Map.Map.Instance.MapObjectsController.FindExistingObject("d_heartPond");
+            Assert.Equal((56, 40), (pond.x, pond.y));
+            Assert.Equal(1, collections.CurrentCollectionCompositeItems.Find(c => c.Id == "col_pond").Count);
+            Assert.Equal("loc00q01", Quests.CurrentQuest.ID);   // the quest is rewarded once the windows are closed
+
+            Application.Quit();
+            play.ServerState(state => JSON.JsonEncode(state).Contains("col_pond"));
             play.NoFaults();
         }
     }
