@@ -37,6 +37,8 @@ namespace MatchGameHost
             // The story's windows and the effect a reward building appears with.
             Resources.RegisterPrefab("build_upgrade_effect", () => Of("build_upgrade_effect", "UnityEngine.Animator"));
             Window("ChestReward", "Game.Windows.UnityGui.ChestRewardWindow", false, ChestReward);
+            Window("CharacterHelpDesireInfoWindow", "Map.UnityGui.CharacterHelpDesireInfoWindow");
+            Resources.RegisterPrefab("Windows/UUI/Content/ChestPrizes/SmallIconHeart_icon", () => Of("SmallIconHeart_icon", "RewardParams", "Map.Prizes.ChestReward"));
             Window("ComicsWindow", "Map.ComicsWindowUGUI", false, ComicsWindow);
             Window("CollectionGrabWindow", "uGui.CollectionGrabWindow", true, null);
             Window("CollectionsWindow", "Map.CollectionsWindow", false, CollectionsWindow, ("m_SingleItemPrefab", "Game.Windows.UnityGui.CollectionSingleItem"),
@@ -122,6 +124,20 @@ namespace MatchGameHost
         {
             ("PopupVisible", "UnityEngine.SpriteRenderer"), ("TMPro.TextMeshPro", "UnityEngine.MeshRenderer"), ("Map.Minions.PopupTouch", "PrizeTarget"),
         };
+
+        /// <summary>A character of the town: its movement over the town (resting one to three seconds between its walks) and
+        /// its talk, the popups over it.</summary>
+        public static GameObject Citizen(Quests.CitizenName name)
+        {
+            return Template(name.ToString(), prefab =>
+            {
+                Part(prefab, "", "Map.MinionMoveModel", "Map.MinionMoveLogic", "Map.Minions.ScenarioCitizenTalk", "Map.Minions.ScenarioCitizen");
+                prefab.GetComponent<Map.Minions.ScenarioCitizen>().charName = name;
+                typeof(Map.MinionMoveModel).GetField("_sleepMinTime", Fields).SetValue(prefab.GetComponent<Map.MinionMoveModel>(), 1f);
+                typeof(Map.MinionMoveModel).GetField("_sleepMaxTime", Fields).SetValue(prefab.GetComponent<Map.MinionMoveModel>(), 3f);
+                Parts(prefab, 2, false, Popups);
+            });
+        }
 
         // The quest window: a level's button (its tap plays the level) with the cells its pictograph is drawn of.
         static void QuestWindow(GameObject prefab)
@@ -230,7 +246,8 @@ namespace MatchGameHost
 
         // The town's objects (buildings, decorations): one for each the map-objects config describes, with a level for
         // each level it has a cost for (from 0, each at its number's place), drawn from the town's sprite collection (Buildings, blank); the buildings quests
-        // start from can show their quest, the tavern the puzzle to dig.
+        // start from can show their quest, the tavern the puzzle to dig; the tavern's keeper, Bernardo, lives in it and comes
+        // out of it at its spawn cell.
         public static Map.MapObject[] MapObjects()
         {
             var quests = new Quests.GameQuestsConfig();
@@ -252,6 +269,13 @@ namespace MatchGameHost
                     if (questBuildings.Contains(descr.Key)) prefab.AddComponent<Map.MapObjectQuest>();
                     if (descr.Key == "b_tavern") prefab.AddComponent<Map.MapObjectPuzzle>();
                     Parts(prefab, 3, false);
+                    if (descr.Key.StartsWith("b_tavern"))
+                    {
+                        mapObject.hasDoor = true;
+                        mapObject.levels[1].initNames.Add(Quests.CitizenName.Bernardo);
+                        mapObject.levels[1].NavigationGrid = Part(mapObject.levels[1].gameObject, "NavigationGrid").AddComponent<Map.MapObjectNavigationGrid>();
+                        mapObject.levels[1].NavigationGrid.ObjectNavCell = new[] { new Map.MapObjectNavigationGrid.NavCell { Type = Map.MapObjectNavigationGrid.CellType.Spawn } };
+                    }
                 }).GetComponent<Map.MapObject>());
             return objects.ToArray();
         }
@@ -263,6 +287,10 @@ namespace MatchGameHost
             Parts(prefab, 3, false);
             Listed(prefab, "Game.Windows.UnityGui.BottomPanelController", "m_UpgradeButtons");
             Listed(prefab, "Game.Windows.UnityGui.BottomPanelController", "m_ChangeSkinButtons");
+            // The place on the lives' icon that a won life flies to.
+            GameObject lives = prefab.GetComponent<Game.Windows.UnityGui.UguiHud>().m_LifeIconButton.gameObject;
+            Part(lives, "", "PrizeTarget");
+            Parts(lives, 2, false);
             // The quest-stars counter: its panel (which the code hides and shows) holds the button, then the point stars fly
             // from, and counts the stars; the button shows the quest window (the window its click shows is set in the editor).
             var stars = prefab.GetComponent<Game.Windows.UnityGui.UguiHud>().m_QuestStarsButton;

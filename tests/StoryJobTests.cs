@@ -124,4 +124,52 @@ public class StoryJobTests
             play.NoFaults();
         }
     }
+
+    [Fact]
+    public void HelpDesireComesDueOnItsCharacterOnceALifeIsLostAndItsRightAnswerGivesTheLifeBack()
+    {
+        using (var play = new Play())
+        {
+            // Bernardo, the tavern's keeper, is out in the town; with full lives he asks for nothing.
+            var bernardo = Map.Minions.SpecialCitizensController.Instance.GetCitizen(CitizenName.Bernardo);
+            Assert.True(bernardo.gameObject.activeInHierarchy);
+            Play.Frames(2);
+            Assert.False(bernardo.PopupHelpDesireTouchInstance.gameObject.activeInHierarchy);
+
+            // A level left after a move costs a life; back in the town his help desire comes due and shows over him.
+            Play.Tap(Hud.m_QuestsButton);
+            Play.Frames(2);
+            Play.Tap(Play.Part<UnityUISimpleButton>(Play.Shown<Match3GameTaskWindow>(), "m_okBtn"));
+            var (from, to, _) = Play.FindSwap(3, MatchGame.GameElementColor.Color.Red);
+            Play.Swap(from, to);
+            GameObject.Find("MatchGame/UI/SettingsButton").GetComponent<Button>().onClick.Invoke();
+            Play.Frames(1);
+            Play.Tap(Play.Part<UnityUISimpleButton>(Play.Shown<ExitWindow>(), "m_exitAfterActionButton"));
+            Play.Frames(5);
+            Assert.Equal(4, Game.State.player.energyState.GetCurrentEnergy());
+            bernardo = Map.Minions.SpecialCitizensController.Instance.GetCitizen(CitizenName.Bernardo);   // put in the town again
+            var popup = bernardo.PopupHelpDesireTouchInstance;
+            Assert.True(popup.gameObject.activeInHierarchy);
+            CharacterHelpDesiresConfig desires = CharacterHelpDesiresConfig.Instance;
+            Assert.InRange(desires.NextDesireGenerationTime - Game.State.current.RealTime, 590, 1200);   // the next one in 10 to 20 minutes
+
+            // His popup, tapped, opens the window of answers: the cancel and the three others, one of them right.
+            popup.gameObject.SendMessage("OnClick");
+            Play.Frames(1);
+            var window = Play.Shown<Map.UnityGui.CharacterHelpDesireInfoWindow>();
+            var answers = window.GetComponentsInChildren<Map.UnityGui.CharacterHelpDesireSolutionItem>();
+            Assert.Equal(4, answers.Length);
+            var right = Play.Part<CharacterHelpDesireSolutionDescription>(window, "m_RewardableSolution");
+            int dust = Game.State.player.GameCurrency.Val;
+
+            // The right answer, paid in dust, is thanked for with a life that flies to the lives' counter.
+            Play.Tap(Play.Part<UnityUISimpleButton>(answers.Single(a => Play.Part<Text>(a, "m_CostText").text == right.DustPrice.ToString()), "m_UseSolutionButton"));
+            Play.Frames(3);
+            Assert.Equal(dust - right.DustPrice, Game.State.player.GameCurrency.Val);
+            Assert.Equal(5, Game.State.player.energyState.GetCurrentEnergy());
+            Assert.False(popup.gameObject.activeInHierarchy);
+            Assert.Empty(desires.UsedList);
+            play.NoFaults();
+        }
+    }
 }
