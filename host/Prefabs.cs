@@ -119,10 +119,11 @@ namespace MatchGameHost
         // ---- the story: quests, puzzles, desires, collections ----
 
         /// <summary>The scripts the town's popups (over a quest's building or a character) carry beside their own: what
-        /// draws the popup, and the place its prizes fly from.</summary>
+        /// draws the popup and its text (with the text's sub-mesh), and the place its prizes fly from.</summary>
         public static readonly (string part, string script)[] Popups =
         {
-            ("PopupVisible", "UnityEngine.SpriteRenderer"), ("TMPro.TextMeshPro", "UnityEngine.MeshRenderer"), ("Map.Minions.PopupTouch", "PrizeTarget"),
+            ("PopupVisible", "UnityEngine.SpriteRenderer"), ("TMPro.TextMeshPro", "UnityEngine.MeshRenderer"), ("TMPro.TextMeshPro", "SubMesh/TMPro.TMP_SubMesh"),
+            ("TMPro.TextMeshPro", "SubMesh/UnityEngine.MeshRenderer"), ("Map.Minions.PopupTouch", "PrizeTarget"),
         };
 
         /// <summary>A character of the town: its movement over the town (resting one to three seconds between its walks) and

@@ -14,13 +14,17 @@ using Xunit;
 [Collection("Engine")]
 public class StartTests
 {
-    /// <summary>What a new process starts without: the window cache that outlives the scene's objects.</summary>
+    /// <summary>What a new process starts without: the window cache that outlives the scene's objects, and the configs
+    /// the game keeps each in a static field of its own type (with the player's progress they hold).</summary>
     internal static void NewProcess()
     {
         EngineLoop.Reset();
         TouchLocker.Unlock(true);   // a new process starts with no touch lock
         foreach (string f in new[] { "m_windows", "_windowsUgui" })
             typeof(DialogsManager).GetField(f, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+        foreach (Type t in typeof(DialogsManager).Assembly.GetTypes().Where(t => t.Name.EndsWith("Config") && !typeof(UnityEngine.Object).IsAssignableFrom(t)))
+            foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.NonPublic).Where(f => f.FieldType == t))
+                f.SetValue(null, null);
     }
 
     [Fact]

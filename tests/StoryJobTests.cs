@@ -77,8 +77,11 @@ public class StoryJobTests
             Click(Play.Part<GameObject>(Play.Shown<ChestRewardWindow>(), "GetRewardButton").GetComponent<Button>());
             Play.Frames(8);
             Assert.NotNull(Map.Map.Instance.MapObjectsController.FindExistingObject("d_heartPond"));
-            Play.Tap(Play.Shown<Map.ComicsWindowUGUI>().ComicsButton);
+            var comics = Play.Shown<Map.ComicsWindowUGUI>();
+            Assert.True(comics.transform.Find("loc00_comics").gameObject.activeSelf);   // the puzzle's comic, read as it opens
             Assert.True(Quests.IsPuzzleComplete("loc00"));
+            Play.Tap(comics.ComicsButton);
+            Assert.False(comics.gameObject.activeInHierarchy);
             Assert.Null(Quests.CurrentPuzzle);
 
             Application.Quit();   // the game saves on quit
