@@ -246,9 +246,9 @@ namespace MatchGameHost
         }
 
         // The town's objects (buildings, decorations): one for each the map-objects config describes, with a level for
-        // each level it has a cost for (from 0, each at its number's place), drawn from the town's sprite collection (Buildings, blank); the buildings quests
-        // start from can show their quest, the tavern the puzzle to dig; the tavern's keeper, Bernardo, lives in it and comes
-        // out of it at its spawn cell.
+        // each level it has a cost for (from 0, each at its number's place), drawn from the town's sprite collection
+        // (Buildings); the buildings quests start from can show their quest, the tavern the puzzle to dig; the tavern's
+        // keeper, Bernardo, lives in it and comes out of it at its spawn cell.
         public static Map.MapObject[] MapObjects()
         {
             var quests = new Quests.GameQuestsConfig();
