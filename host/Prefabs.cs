@@ -18,8 +18,10 @@ namespace MatchGameHost
             Resources.RegisterPrefab("Prefabs/Transitions", () => Template("Transitions", Transitions));
             Resources.RegisterPrefab("Prefabs/Environment", () => Template("Environment", p => Part(p, "", "Map.TownEnvironment")));
             Resources.RegisterPrefab("TutorialPrefab", () => Of("Tutorial", "Tutorial"));
-            Window("PuzzleWindow", "PuzzleContentController");
-            Window("QuestWindow", "Quests.QuestWindowUGUI", ("_levelPrefab", "Quests.QuestLevelItem"));
+            Window("PuzzleWindow", "PuzzleContentController", false, PuzzleWindow, ("_puzzleEmpty", "PuzzleEmptySettings"), ("_puzzle", "PuzzleSetting"),
+                ("_puzzleLayout", "UnityEngine.UI.GridLayoutGroup"), ("_puzzleOutlineLayout", "UnityEngine.UI.GridLayoutGroup"));
+            Window("QuestWindow", "Quests.QuestWindowUGUI", false, w => LevelItem(((GameObject)Field(w.GetComponentInChildren<Quests.QuestWindowUGUI>(true), "_levelPrefab"))
+                .GetComponent<Quests.QuestLevelItem>()), ("_levelPrefab", "Quests.QuestLevelItem"));
             Window("DecorShopWindow", "Game.Windows.UnityGui.DecorationsWindow", false, ShopItem, ("ItemPrefab", "Game.Windows.UnityGui.DecorationItem"));
             // The match-3's windows; the task and reward windows' scripts sit beside their animation controller.
             Window("Match3/M3GameTaskWindow", "Game.Windows.UnityGui.Match3GameTaskWindow", true, StartBonuses, ("m_rootHints", "Hint/UnityEngine.RectTransform"));
@@ -112,6 +114,16 @@ namespace MatchGameHost
             Window("AchievementsWindow", "Game.Windows.UnityGui.Achievements.AchievementsUnityUI", ("ItemPrefab", "Game.Windows.UnityGui.Achievements.AchievementsItemUnityUI"),
                 ("Levels", "UnityEngine.UI.Image"), ("Levels", "UnityEngine.UI.Image"), ("Levels", "UnityEngine.UI.Image"),
                 ("States", "UnityEngine.RectTransform"), ("States", "UnityEngine.RectTransform"), ("Cost", "UnityEngine.UI.Text"));
+            // The story's windows: the chest of a dug puzzle's rewards, a character's help desire, the comics, a found
+            // collection item and the collections.
+            Window("ChestReward", "Game.Windows.UnityGui.ChestRewardWindow", false, ChestReward);
+            Window("CharacterHelpDesireInfoWindow", "Map.UnityGui.CharacterHelpDesireInfoWindow");
+            Resources.RegisterPrefab("Windows/UUI/Content/ChestPrizes/SmallIconHeart_icon", () => Of("SmallIconHeart_icon", "RewardParams", "Map.Prizes.ChestReward"));
+            Window("ComicsWindow", "Map.ComicsWindowUGUI", false, ComicsWindow);
+            Window("CollectionGrabWindow", "uGui.CollectionGrabWindow", true, null);
+            Window("CollectionsWindow", "Map.CollectionsWindow", false, CollectionsWindow, ("m_SingleItemPrefab", "Game.Windows.UnityGui.CollectionSingleItem"),
+                ("m_CompositeItemPrefab", "Game.Windows.UnityGui.CollectionCompositeItem"), ("m_CompositeItemPartPrefab", "Game.Windows.UnityGui.CollectionCompositeItemPart"),
+                ("m_ScrollContentToHandle", "UnityEngine.UI.GridLayoutGroup"));
             // The icon each kind of level target shows in the target windows.
             foreach (string target in new[] { "Color", "Stone", "Weight", "Gift", "PearlBank", "Flower", "Box", "Bear", "Diamond",
                 "Crystalball", "Sand", "Lightstar", "Carpet", "Balloon" })
@@ -392,6 +404,89 @@ namespace MatchGameHost
             f.SetValue(script, items);
         }
 
+        // ---- the story: quests, puzzles, desires, collections ----
+
+        /// <summary>The scripts the town's popups (over a quest's building or a character) carry beside their own: what
+        /// draws the popup and its text (with the text's sub-mesh), and the place its prizes fly from.</summary>
+        public static readonly (string part, string script)[] Popups =
+        {
+            ("PopupVisible", "UnityEngine.SpriteRenderer"), ("TMPro.TextMeshPro", "UnityEngine.MeshRenderer"), ("TMPro.TextMeshPro", "SubMesh/TMPro.TMP_SubMesh"),
+            ("TMPro.TextMeshPro", "SubMesh/UnityEngine.MeshRenderer"), ("Map.Minions.PopupTouch", "PrizeTarget"),
+        };
+
+        /// <summary>A character of the town: its movement over the town (resting one to three seconds between its walks) and
+        /// its talk, the popups over it.</summary>
+        public static GameObject Citizen(Quests.CitizenName name)
+        {
+            return Template(name.ToString(), prefab =>
+            {
+                Part(prefab, "", "Map.MinionMoveModel", "Map.MinionMoveLogic", "Map.Minions.ScenarioCitizenTalk", "Map.Minions.ScenarioCitizen");
+                prefab.GetComponent<Map.Minions.ScenarioCitizen>().charName = name;
+                typeof(Map.MinionMoveModel).GetField("_sleepMinTime", Fields).SetValue(prefab.GetComponent<Map.MinionMoveModel>(), 1f);
+                typeof(Map.MinionMoveModel).GetField("_sleepMaxTime", Fields).SetValue(prefab.GetComponent<Map.MinionMoveModel>(), 3f);
+                Parts(prefab, 2, false, Popups);
+            });
+        }
+
+        // The puzzle window: the pieces' grids, and beside them the window's counter of pieces with its dig button.
+        static void PuzzleWindow(GameObject prefab)
+        {
+            GameObject window = prefab.transform.Find("Window").gameObject;
+            Part(window, "", "PuzzleWindowUGUI");
+            Parts(window, 2, false);
+            Wire(window, "PuzzleWindowUGUI", "DigButton", "OnDiggingButtonClick");
+        }
+
+        // The chest of rewards: the places of one, three or five prizes, an icon (small and large) of each kind of prize, which
+        // flies to its counter, the effect the chest shows, and its button that sends the prizes flying.
+        static void ChestReward(GameObject prefab)
+        {
+            var chest = prefab.GetComponentInChildren<Game.Windows.UnityGui.ChestRewardWindow>(true);
+            Part(chest.gameObject, "", "EffectPlacer");
+            Parts(chest.gameObject, 2, false);
+            foreach (int count in new[] { 1, 3, 5 })
+            {
+                GameObject root = Part(chest.gameObject, "Prizes" + count, "UnityEngine.RectTransform");
+                chest.m_rewardParams.Add(new Game.Windows.UnityGui.RootParams { m_mainRoot = root,
+                    m_rootDirection = Enumerable.Range(0, count).Select(i => Part(root, "Prize" + i, "UnityEngine.RectTransform")).ToArray() });
+            }
+            var types = (System.Collections.Generic.List<Game.Windows.UnityGui.RewardType>)Field(chest, "_rewardTypes");
+            foreach (Game.Windows.UnityGui.RewardName name in Enum.GetValues(typeof(Game.Windows.UnityGui.RewardName)))
+                types.Add(new Game.Windows.UnityGui.RewardType { _RewardName = name,
+                    _smallIcon = Of(name + "_small", "RewardParams", "Map.Prizes.ChestReward"), _largeIcon = Of(name + "_large", "RewardParams", "Map.Prizes.ChestReward") });
+            Wire(chest.gameObject, "Game.Windows.UnityGui.ChestRewardWindow", "GetRewardButton", "StartFly");
+        }
+
+        // The comics window: a page for each puzzle's comic (by its cut-scene's id), its button closes it.
+        static void ComicsWindow(GameObject prefab)
+        {
+            var comics = prefab.GetComponentInChildren<Map.ComicsWindowUGUI>(true);
+            var quests = new Quests.GameQuestsConfig();
+            quests.LoadInGame();
+            foreach (var puzzle in quests.Puzzles.Where(p => !string.IsNullOrEmpty(p.CutsceneID)))
+            {
+                var page = Part(comics.gameObject, puzzle.CutsceneID, "UnityEngine.RectTransform", "ComicsPageUGUI").GetComponent<ComicsPageUGUI>();
+                typeof(ComicsPageUGUI).GetField("m_id", Fields).SetValue(page, puzzle.CutsceneID);
+                page.gameObject.SetActive(false);
+                ((System.Collections.Generic.List<ComicsPageUGUI>)Field(comics, "m_comics")).Add(page);
+            }
+            Shows(comics.ComicsButton, "ComicsWindow", false);
+        }
+
+        // The collections window: its pages' dots, each with its button; its close button hides it.
+        static void CollectionsWindow(GameObject prefab)
+        {
+            Shows((Game.Windows.UnityGui.UnityUISimpleBase)Field(prefab.GetComponentInChildren<Map.CollectionsWindow>(true), "m_CloseButton"), "CollectionsWindow", false);
+            Parts(((Component)Field(prefab.GetComponentInChildren<Game.Windows.UnityGui.ContentPaging>(true), "m_DotPrefab")).gameObject, 1, false);
+        }
+
+        static object Field(object owner, string field)
+        {
+            for (Type t = owner.GetType(); t != null; t = t.BaseType)
+                if (t.GetField(field, Fields) is FieldInfo f) return f.GetValue(owner);
+            return null;
+        }
+
         // The clouds and the case that cover the screen while the game synchronises or switches to a level.
         static void Transitions(GameObject prefab)
         {
@@ -424,12 +519,13 @@ namespace MatchGameHost
         }
 
         // The town's objects, their art in the map's sprite collection "Town": one for each the map-objects config
-        // describes, with a level for each level it has a cost for; the buildings quests start from can show their quest.
-        // What the object is its id tells: a decoration ("d_") takes a cell, any number of them may be bought, and it is
-        // moved and demolished; a building ("b_") takes three by three cells and is upgraded; a broken one ("_broken")
-        // stays where it is. A master house ("b_masterHouse_" emerald, ruby, gold or water: of the green, red, yellow or
-        // blue pieces) and a garden ("b_garden", ten dust a minute) carry the script of their work. A touch on the object
-        // reaches it.
+        // describes, with a level for each level it has a cost for (from 0, each at its number's place); the buildings
+        // quests start from can show their quest, the tavern the puzzle to dig. What the object is its id tells: a
+        // decoration ("d_") takes a cell, any number of them may be bought, and it is moved and demolished; a building
+        // ("b_") takes three by three cells and is upgraded; a broken one ("_broken") stays where it is. A master house
+        // ("b_masterHouse_" emerald, ruby, gold or water: of the green, red, yellow or blue pieces) and a garden
+        // ("b_garden", ten dust a minute) carry the script of their work. The tavern's keeper, Bernardo, lives in the
+        // tavern and comes out of it at its spawn cell. A touch on the object reaches it.
         public static Map.MapObject[] MapObjects(tk2dSpriteCollectionData art)
         {
             var sprites = new System.Collections.Generic.List<tk2dSpriteDefinition>();
@@ -462,19 +558,27 @@ namespace MatchGameHost
                     mapObject.moveable = !mapObject.broken;
                     mapObject.destroyable = mapObject.isDecoration;
                     mapObject.upgradeable = !mapObject.isDecoration;
-                    mapObject.levels = new Map.MapObjectLevel[descr.Value.Cost.Count - 1];
-                    for (int level = 1; level < descr.Value.Cost.Count; level++)
+                    mapObject.levels = new Map.MapObjectLevel[descr.Value.Cost.Count];
+                    for (int level = 0; level < descr.Value.Cost.Count; level++)
                     {
-                        mapObject.levels[level - 1] = Part(prefab, "level" + level).AddComponent<Map.MapObjectLevel>();
-                        mapObject.levels[level - 1].level = level;
+                        mapObject.levels[level] = Part(prefab, "level" + level).AddComponent<Map.MapObjectLevel>();
+                        mapObject.levels[level].level = level;
                         // The level's look: a blank sprite of the object's size.
                         sprites.Add(new tk2dSpriteDefinition(id + "_" + level, Vector3.zero, new Vector3(0.36f * mapObject.columns, 0.42f * mapObject.rows, 0f)));
                         var sprite = Part(prefab, "level" + level + "/sprite").AddComponent<tk2dSprite>();
                         sprite.SetSprite(art, sprites.Count - 1);
-                        mapObject.levels[level - 1].sprites = new tk2dBaseSprite[] { sprite };
+                        mapObject.levels[level].sprites = new tk2dBaseSprite[] { sprite };
                     }
                     if (questBuildings.Contains(id)) prefab.AddComponent<Map.MapObjectQuest>();
+                    if (id == "b_tavern") prefab.AddComponent<Map.MapObjectPuzzle>();
                     Parts(prefab, 3, false);
+                    if (id.StartsWith("b_tavern"))
+                    {
+                        mapObject.hasDoor = true;
+                        mapObject.levels[1].initNames.Add(Quests.CitizenName.Bernardo);
+                        mapObject.levels[1].NavigationGrid = Part(mapObject.levels[1].gameObject, "NavigationGrid").AddComponent<Map.MapObjectNavigationGrid>();
+                        mapObject.levels[1].NavigationGrid.ObjectNavCell = new[] { new Map.MapObjectNavigationGrid.NavCell { Type = Map.MapObjectNavigationGrid.CellType.Spawn } };
+                    }
                 }).GetComponent<Map.MapObject>());
             art.spriteDefinitions = sprites.ToArray();
             return objects.ToArray();
@@ -491,11 +595,31 @@ namespace MatchGameHost
             foreach (var button in prefab.GetComponentsInChildren<Game.Windows.UnityGui.UnityUIButtonWithPrice>(true))
                 foreach (string image in new[] { "m_GameCurrencyIcon", "m_PremiumCurrencyIcon", "m_PriceBackground" })
                     typeof(Game.Windows.UnityGui.UnityUIButtonWithPrice).GetField(image).SetValue(button, Part(button.gameObject, image, "UnityEngine.UI.Image").GetComponent<UnityEngine.UI.Image>());
-            // The quest stars' button, the prestige bar and the rank each sit on a panel of their own, which a visited
-            // town's HUD hides.
+            // The prestige bar and the rank each sit on a panel of their own, which a visited town's HUD hides.
             var hud = prefab.GetComponent<Game.Windows.UnityGui.UguiHud>();
-            foreach (Component c in new Component[] { hud.m_QuestStarsButton, hud.m_PrestigeProgress.m_ProgressBar, hud.m_PrestigeProgress.m_Rank })
+            foreach (Component c in new Component[] { hud.m_PrestigeProgress.m_ProgressBar, hud.m_PrestigeProgress.m_Rank })
                 c.transform.SetParent(Part(c.transform.parent.gameObject, c.name + "Panel", "UnityEngine.RectTransform").transform, false);
+            // The quest-stars counter: its panel (which the code hides and shows, as a visited town's HUD does) holds the
+            // button, then the point stars fly to, and counts the stars; the button shows the quest window (the window its
+            // click shows is set in the editor).
+            GameObject counter = Part(prefab, "QuestStars", "UnityEngine.RectTransform", "Map.QuestStarsCounter");
+            hud.m_QuestStarsButton.transform.SetParent(counter.transform, false);
+            Part(counter, "StarPoint", "UnityEngine.RectTransform");
+            Parts(counter, 2, false);
+            Shows(hud.m_QuestStarsButton, "QuestWindow");
+            // The place on the lives' icon that a won life flies to.
+            Part(hud.m_LifeIconButton.gameObject, "", "PrizeTarget");
+            Parts(hud.m_LifeIconButton.gameObject, 2, false);
+        }
+
+        /// <summary>A button whose click shows or hides the named window (its window, event and operation set as the editor
+        /// sets them).</summary>
+        static void Shows(Game.Windows.UnityGui.UnityUISimpleBase button, string window, bool show = true)
+        {
+            button.WindowName = window;
+            button.FsmEventName = show ? "Show" : "Hide";
+            typeof(Game.Windows.UnityGui.UnityUISimpleBase).GetField("m_Operation", Fields).SetValue(button,
+                show ? Game.Windows.UnityGui.UnityUISimpleBase.Operation.Show : Game.Windows.UnityGui.UnityUISimpleBase.Operation.Hide);
         }
 
         /// <summary>The named list of the script (found on the object or below it) holds count parts (the template button
@@ -667,8 +791,8 @@ namespace MatchGameHost
             Clips(owner);
         }
 
-        // The references of the holder (a script, or a set of settings it holds: a serializable class's fields, the parts
-        // under the owner).
+        // The references of the holder (a script, or a set of settings it holds: a serializable class's or struct's fields,
+        // the parts under the owner).
         static void Fill(object holder, Type t, GameObject owner, int depth, bool prefabs, (string part, string script)[] with)
         {
             foreach (FieldInfo f in t.GetFields(Fields))
@@ -683,6 +807,11 @@ namespace MatchGameHost
                     object settings = value ?? Activator.CreateInstance(ft);
                     Fill(settings, ft, owner, depth, prefabs, with);
                     f.SetValue(holder, settings);
+                }
+                else if (ft.IsValueType && !ft.IsPrimitive && !ft.IsEnum && ft.IsSerializable && ft.Assembly == typeof(BaseEffect).Assembly)
+                {
+                    Fill(value, ft, owner, depth, prefabs, with);   // a serializable struct's references, on its boxed copy
+                    f.SetValue(holder, value);
                 }
                 else if (ft.IsArray && ((Array)value).Length == 0 && IsPart(ft.GetElementType()) && with.Any(w => w.part == f.Name))
                 {

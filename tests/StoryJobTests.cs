@@ -1,0 +1,178 @@
+using System.Collections;
+using System.Linq;
+using Game.Windows.UnityGui;
+using Quests;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+// Story jobs from the host's start through the game's own buttons: the quest line (default_quests: loc00, a collection
+// quest and a building quest, each with a piece of the puzzle) to the dug puzzle, the collections, the character's help
+// desire, the library.
+[Collection("Engine")]
+public class StoryJobTests
+{
+    static GameQuestsManager Quests => GameQuestsSingleton.Instance.QuestsManager;
+    static Game.Windows.UnityGui.UguiHud Hud => Map.Map.Instance.m_HUD;
+
+    // A level started from the town: its task window's play button, the swap that wins level_0001, the win window and the
+    // reward window's button back to the town, until the HUD is back.
+    static void WinLevel()
+    {
+        Play.Frames(2);
+        Play.Tap(Play.Part<UnityUISimpleButton>(Play.Shown<Match3GameTaskWindow>(), "m_okBtn"));
+        Play.Swap(Play.Cell(0, 2), Play.Cell(0, 3));
+        Play.Tap(Play.Shown<Game.Windows.UnityGui.Currency.GameCompleteUnityUI>().CloseButton);
+        Play.Settle();
+        Play.Shown<uGui.M3.M3RewardGameWindow>().transform.Find("ReturnToTown").GetComponent<Button>().onClick.Invoke();
+        Play.Frames(5);
+    }
+
+    // The quest window from the HUD's quest-stars button.
+    static QuestWindowUGUI QuestWindow()
+    {
+        Play.Tap(Hud.m_QuestStarsButton);
+        return Play.Shown<QuestWindowUGUI>();
+    }
+
+    static void Click(Button button) { button.onClick.Invoke(); Play.Frames(1); }
+
+    [Fact]
+    public void QuestLineFromTheQuestWindowFillsThePuzzleWhoseDiggingGivesItsBuildingAndComic()
+    {
+        using (var play = new Play())
+        {
+            // The first quest is taken on the start; its window lists its level, whose button plays it.
+            Assert.Equal(("loc00q00", QuestState.Started), (Quests.CurrentQuest.ID, Quests.CurrentQuest.State));
+            QuestLevelItem level = Assert.Single(QuestWindow().GetComponentsInChildren<QuestLevelItem>());
+            Click(level.GetComponent<Button>());
+            WinLevel();
+            Assert.True(Quests.CurrentQuest.Levels[0].IsDone);
+            Assert.Equal(QuestState.Rewarding, Quests.CurrentQuest.State);
+
+            // The quest window's finish button gives the reward: the collection item, shown and listed, and a piece.
+            Click(Play.Part<Button>(QuestWindow(), "_finishQuestButton"));
+            Play.Frames(3);
+            Click(Play.Part<Button>(Play.Shown<uGui.CollectionGrabWindow>(), "_tapToContinueButton"));
+            Play.Frames(5);
+            Play.Tap(Play.Part<UnityUISimpleButton>(Play.Shown<Map.CollectionsWindow>(), "m_CloseButton"));
+            Assert.Equal(("loc00q01", QuestState.Started), (Quests.CurrentQuest.ID, Quests.CurrentQuest.State));
+            Assert.Equal((1, 2), (Quests.GetCompleteQuestPieces(), Quests.GetMaxQuestPieces()));
+
+            // The second quest, played from the HUD's quests button: its reward, the player's house one level up, brings the
+            // last piece and the puzzle waits to be dug.
+            Play.Tap(Hud.m_QuestsButton);
+            WinLevel();
+            Click(Play.Part<Button>(QuestWindow(), "_finishQuestButton"));
+            Play.Frames(8);
+            Assert.Equal(2, Map.Map.Instance.MapObjectsController.FindExistingObject("b_playerHouse").currentLevel.level);
+            Assert.Equal(PuzzleState.NeedDigging, Quests.CurrentState);
+
+            // The full puzzle's window digs: the chest's prize, the puzzle's building by its cut-scene, then its comic, read.
+            Play.Tap(Hud.m_PuzzleButton);
+            var puzzle = Play.Shown<PuzzleWindowUGUI>();
+            Assert.Equal("2/2", Play.Part<Text>(puzzle, "_progressText").text + Play.Part<Text>(puzzle, "_total").text);
+            Click(puzzle.DigButton);
+            Play.Frames(2);
+            Click(Play.Part<GameObject>(Play.Shown<ChestRewardWindow>(), "GetRewardButton").GetComponent<Button>());
+            Play.Frames(8);
+            Assert.NotNull(Map.Map.Instance.MapObjectsController.FindExistingObject("d_heartPond"));
+            var comics = Play.Shown<Map.ComicsWindowUGUI>();
+            Assert.True(comics.transform.Find("loc00_comics").gameObject.activeSelf);   // the puzzle's comic, read as it opens
+            Assert.True(Quests.IsPuzzleComplete("loc00"));
+            Play.Tap(comics.ComicsButton);
+            Assert.False(comics.gameObject.activeInHierarchy);
+            Assert.Null(Quests.CurrentPuzzle);
+
+            Application.Quit();   // the game saves on quit
+            play.ServerState(state => (string)((Hashtable)state["citizenTasks"])["loc00"] == "1");
+            play.NoFaults();
+        }
+    }
+
+    [Fact]
+    public void FoundCollectionItemIsShownAndListedAndItsCompleteCollectionBuildsItsReward()
+    {
+        using (var play = new Play())
+        {
+            GameCollectionsManager collections = GameQuestsSingleton.Instance.GameCollectionsManager;
+            Play.Tap(Hud.m_QuestsButton);
+            WinLevel();
+
+            // The done quest's popup over its building, tapped, flies its star and drops the quest's collection item.
+            var popup = Map.Map.Instance.MapObjectsController.FindExistingObject("b_tavern_broken").GetComponent<Map.MapObjectQuest>().PopupQuestTouchInstance;
+            Assert.True(popup.gameObject.activeInHierarchy);
+            popup.gameObject.SendMessage("OnClick");
+            Play.Frames(5);
+            var grab = Play.Shown<uGui.CollectionGrabWindow>();
+            Assert.Equal("Found: Shell", Play.Part<Text>(grab, "_collectionName").text);
+            Assert.Equal(1, collections.CurrentCollectionSingleItems.Find(i => i.Id == "col_shell").Count);
+
+            // The collections window lists default-collections' items; the one whose only part was found can be assembled.
+            Click(Play.Part<Button>(grab, "_tapToContinueButton"));
+            Play.Frames(2);
+            var window = Play.Shown<Map.CollectionsWindow>();
+            Assert.Equal(new[] { "col_shell", "col_pearl" }, window.GetComponentsInChildren<CollectionSingleItem>().Select(i => i.Description.Id));
+            Assert.Equal(new[] { "col_pond", "col_grove" }, window.GetComponentsInChildren<CollectionCompositeItem>(true).Select(i => i.Descr.Id));
+            Play.Frames(4);
+            Play.Tap(Play.Part<UnityUISimpleButton>(window, "m_AssembleButtonEnabled"));
+            Play.Frames(5);
+            Map.MapObject pond = Map.Map.Instance.MapObjectsController.FindExistingObject("d_heartPond");
+            Assert.Equal((56, 40), (pond.x, pond.y));
+            Assert.Equal(1, collections.CurrentCollectionCompositeItems.Find(c => c.Id == "col_pond").Count);
+            Assert.Equal("loc00q01", Quests.CurrentQuest.ID);   // the quest is rewarded once the windows are closed
+
+            Application.Quit();
+            play.ServerState(state => JSON.JsonEncode(state).Contains("col_pond"));
+            play.NoFaults();
+        }
+    }
+
+    [Fact]
+    public void HelpDesireComesDueOnItsCharacterOnceALifeIsLostAndItsRightAnswerGivesTheLifeBack()
+    {
+        using (var play = new Play())
+        {
+            // Bernardo, the tavern's keeper, is out in the town; with full lives he asks for nothing.
+            var bernardo = Map.Minions.SpecialCitizensController.Instance.GetCitizen(CitizenName.Bernardo);
+            Assert.True(bernardo.gameObject.activeInHierarchy);
+            Play.Frames(2);
+            Assert.False(bernardo.PopupHelpDesireTouchInstance.gameObject.activeInHierarchy);
+
+            // A level left after a move costs a life; back in the town his help desire comes due and shows over him.
+            Play.Tap(Hud.m_QuestsButton);
+            Play.Frames(2);
+            Play.Tap(Play.Part<UnityUISimpleButton>(Play.Shown<Match3GameTaskWindow>(), "m_okBtn"));
+            var (from, to, _) = Play.FindSwap(3, MatchGame.GameElementColor.Color.Red);
+            Play.Swap(from, to);
+            GameObject.Find("MatchGame/UI/SettingsButton").GetComponent<Button>().onClick.Invoke();
+            Play.Frames(1);
+            Play.Tap(Play.Part<UnityUISimpleButton>(Play.Shown<ExitWindow>(), "m_exitAfterActionButton"));
+            Play.Frames(5);
+            Assert.Equal(4, Game.State.player.energyState.GetCurrentEnergy());
+            bernardo = Map.Minions.SpecialCitizensController.Instance.GetCitizen(CitizenName.Bernardo);   // put in the town again
+            var popup = bernardo.PopupHelpDesireTouchInstance;
+            Assert.True(popup.gameObject.activeInHierarchy);
+            CharacterHelpDesiresConfig desires = CharacterHelpDesiresConfig.Instance;
+            Assert.InRange(desires.NextDesireGenerationTime - Game.State.current.RealTime, 590, 1200);   // the next one in 10 to 20 minutes
+
+            // His popup, tapped, opens the window of answers: the cancel and the three others, one of them right.
+            popup.gameObject.SendMessage("OnClick");
+            Play.Frames(1);
+            var window = Play.Shown<Map.UnityGui.CharacterHelpDesireInfoWindow>();
+            var answers = window.GetComponentsInChildren<Map.UnityGui.CharacterHelpDesireSolutionItem>();
+            Assert.Equal(4, answers.Length);
+            var right = Play.Part<CharacterHelpDesireSolutionDescription>(window, "m_RewardableSolution");
+            int dust = Game.State.player.GameCurrency.Val;
+
+            // The right answer, paid in dust, is thanked for with a life that flies to the lives' counter.
+            Play.Tap(Play.Part<UnityUISimpleButton>(answers.Single(a => Play.Part<Text>(a, "m_CostText").text == right.DustPrice.ToString()), "m_UseSolutionButton"));
+            Play.Frames(3);
+            Assert.Equal(dust - right.DustPrice, Game.State.player.GameCurrency.Val);
+            Assert.Equal(5, Game.State.player.energyState.GetCurrentEnergy());
+            Assert.False(popup.gameObject.activeInHierarchy);
+            Assert.Empty(desires.UsedList);
+            play.NoFaults();
+        }
+    }
+}
