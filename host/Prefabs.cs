@@ -17,8 +17,12 @@ namespace MatchGameHost
         {
             Resources.RegisterPrefab("Prefabs/Transitions", () => Template("Transitions", Transitions));
             Resources.RegisterPrefab("Prefabs/Environment", () => Template("Environment", p => Part(p, "", "Map.TownEnvironment")));
-            Resources.RegisterPrefab("TutorialPrefab", () => Of("Tutorial", "Tutorial"));
-            Window("PuzzleWindow", "PuzzleContentController");
+            Resources.RegisterPrefab("TutorialPrefab", () => Template("Tutorial", TutorialHud));
+            // The dark cover of the flashback tutorial's town destruction.
+            Resources.RegisterPrefab("Prefabs/DarkCaseTransition", () => Of("DarkCaseTransition"));
+            // The stars effect over a quest's reward building as it is built.
+            Resources.RegisterPrefab("build_upgrade_effect", () => Of("build_upgrade_effect", "UnityEngine.Animator"));
+            Window("PuzzleWindow", "PuzzleContentController PuzzleWindowUGUI", ("_puzzle", "PuzzleSetting"), ("_puzzleEmpty", "PuzzleEmptySettings"));
             Window("QuestWindow", "Quests.QuestWindowUGUI", ("_levelPrefab", "Quests.QuestLevelItem"));
             Window("DecorShopWindow", "Game.Windows.UnityGui.DecorationsWindow", ("ItemPrefab", "Game.Windows.UnityGui.DecorationItem"));
             // The match-3's windows; the task and reward windows' scripts sit beside their animation controller.
@@ -34,6 +38,13 @@ namespace MatchGameHost
             Window("Match3/HelpTitle", null);
             Window("Match3/Tutorial/TutorialDialogBoxWindow", "TutorialDialogBox", true, null);
             Resources.RegisterPrefab("Windows/UUI/WinCounterEvent", () => Of("WinCounterEvent", "WinCounterEventUnityUI"));
+            // The settings window: its buttons, the sound switches (each a toggle and a slider that answers a tap) and the
+            // language popup; the coupon window its licence button opens; the alerts the HUD shows.
+            Window("RenvevoSettingsWindow", "SettingsButtonsWindow Game.Windows.UnityGui.SettingsGUI", false, SettingsWindow,
+                ("m_musicSlider", "UnityEngine.EventSystems.EventTrigger"), ("m_sfxSlider", "UnityEngine.EventSystems.EventTrigger"),
+                ("m_VibrationSlider", "UnityEngine.EventSystems.EventTrigger"));
+            Window("CouponWindow", "Game.Windows.UnityGui.Currency.CouponUnityUI");
+            Resources.RegisterPrefab("Prefabs/AlertPrefab", () => Of("AlertPrefab", "Game.Windows.UnityGui.AlertMessage"));
             // The icon each kind of level target shows in the target windows.
             foreach (string target in new[] { "Color", "Stone", "Weight", "Gift", "PearlBank", "Flower", "Box", "Bear", "Diamond",
                 "Crystalball", "Sand", "Lightstar", "Carpet", "Balloon" })
@@ -64,6 +75,33 @@ namespace MatchGameHost
                 Part(prefab, "", scripts);
                 Parts(prefab, 2, false);
             });
+        }
+
+        // The tutorials' overlay; a tap on its screen goes on to the tutorial's next step.
+        static void TutorialHud(GameObject prefab)
+        {
+            Part(prefab, "", "UnityEngine.RectTransform", "Tutorial");
+            Parts(prefab, 2, false);
+            var tutorial = prefab.GetComponent<Tutorial>();
+            // The "press to continue" hint sits on a panel of its own, which the tutorial shows and hides.
+            tutorial.pressToContinue.transform.SetParent(Part(prefab, "PressToContinue", "UnityEngine.RectTransform").transform, false);
+            UnityEditor.Events.UnityEventTools.AddPersistentListener(Part(tutorial.tutorialHud, "", "UnityEngine.UI.Button").GetComponent<UnityEngine.UI.Button>().onClick, tutorial.Tap);
+        }
+
+        // The settings window's language popup holds a choice for each language the code names (its flag sprites: the
+        // first for Chinese and Russian, the second for English).
+        static void SettingsWindow(GameObject prefab)
+        {
+            var window = prefab.GetComponentInChildren<SettingsButtonsWindow>(true);
+            GameObject popup = (GameObject)typeof(SettingsButtonsWindow).GetField("m_switchLanguagePopup", Fields).GetValue(window);
+            foreach (string language in new[] { "zh-CHS", "ru-RU", "en" })
+            {
+                GameObject choice = Part(popup, language, "UnityEngine.RectTransform", "SettingsLanguage");
+                typeof(SettingsLanguage).GetField("m_languageRegion", Fields).SetValue(choice.GetComponent<SettingsLanguage>(), language);
+                typeof(SettingsLanguage).GetField("m_switchLanguagePopup", Fields).SetValue(choice.GetComponent<SettingsLanguage>(), popup);
+                Parts(choice, 2, false);
+            }
+            typeof(SettingsButtonsWindow).GetField("m_AvailableSpritesForSwitchLanguageButton", Fields).SetValue(window, new[] { Blank("flag0"), Blank("flag1") });
         }
 
         // The task window's start bonuses: one for each kind, in the kinds' order.
@@ -167,6 +205,11 @@ namespace MatchGameHost
             Parts(prefab, 3, false);
             Listed(prefab, "Game.Windows.UnityGui.BottomPanelController", "m_UpgradeButtons");
             Listed(prefab, "Game.Windows.UnityGui.BottomPanelController", "m_ChangeSkinButtons");
+            // The quest stars' panel: its counter, the stars button and the point the stars of a quest's popup fly from.
+            GameObject stars = Part(prefab, "QuestStars", "UnityEngine.RectTransform", "Map.QuestStarsCounter");
+            prefab.GetComponent<Game.Windows.UnityGui.UguiHud>().m_QuestStarsButton.transform.SetParent(stars.transform, false);
+            Part(stars, "StarPoint", "UnityEngine.RectTransform");
+            Parts(stars, 2, false);
         }
 
         /// <summary>The named list of the script (found on the object or below it) holds count parts (the template button
@@ -190,7 +233,8 @@ namespace MatchGameHost
         }
 
         // A window under Resources/Windows/UUI: the animation controller on the root, which hides the window (its child,
-        // with the window's script) until it is shown; the parts the script refers to, those named with their scripts.
+        // with the window's scripts, named in script apart by spaces) until it is shown; the parts the scripts refer to,
+        // those named with their scripts.
         static void Window(string path, string script, params (string field, string script)[] named) { Window(path, script, false, null, named); }
 
         // A window whose script is on its root (onRoot) has its parts there too; build adds what the script's lists hold.
@@ -201,7 +245,7 @@ namespace MatchGameHost
             {
                 Part(prefab, "", "UnityEngine.RectTransform", "UnityEngine.Animator", "UnityEngine.CanvasGroup", "WindowAnimationController");
                 GameObject window = Part(prefab, "Window", "UnityEngine.RectTransform");
-                if (script != null) Part(onRoot ? prefab : window, "", script);
+                if (script != null) Part(onRoot ? prefab : window, "", script.Split(' '));
                 Ref(prefab, "WindowAnimationController", "window", window);
                 Parts(onRoot ? prefab : window, 2, false, named);
                 build?.Invoke(prefab);
@@ -321,6 +365,8 @@ namespace MatchGameHost
             ("uGui.HUD.TopPanelController", "Panel/UnityEngine.RectTransform"),
             ("_createdButtonRoot", "UnityEngine.CanvasGroup"),
             ("Map.EnergyTimerCounter", "UnityEngine.Animator"),
+            ("PopupVisible", "UnityEngine.SpriteRenderer"),
+            ("Map.Minions.PopupQuestTouch", "PrizeTarget"),
         };
 
         /// <summary>Every empty reference of the object's scripts to a script the object carries points at it; every
@@ -337,8 +383,8 @@ namespace MatchGameHost
             Clips(owner);
         }
 
-        // The references of the holder (a script, or a set of settings it holds: a serializable class's fields, the parts
-        // under the owner).
+        // The references of the holder (a script, or a set of settings it holds: a serializable class's or struct's fields,
+        // the parts under the owner).
         static void Fill(object holder, Type t, GameObject owner, int depth, bool prefabs, (string part, string script)[] with)
         {
             foreach (FieldInfo f in t.GetFields(Fields))
@@ -348,7 +394,7 @@ namespace MatchGameHost
                 object value = f.GetValue(holder);
                 if (value == null && (ft == typeof(string) || ft.IsArray))   // as the serializer leaves them
                     f.SetValue(holder, value = ft == typeof(string) ? "" : Array.CreateInstance(ft.GetElementType(), 0));
-                if (ft.IsClass && ft.IsSerializable && !ft.IsArray && !ft.IsGenericType && ft != typeof(string) && ft.Assembly == typeof(BaseEffect).Assembly)
+                if ((ft.IsClass || (ft.IsValueType && !ft.IsEnum)) && ft.IsSerializable && !ft.IsArray && !ft.IsGenericType && ft != typeof(string) && ft.Assembly == typeof(BaseEffect).Assembly)
                 {
                     object settings = value ?? Activator.CreateInstance(ft);
                     Fill(settings, ft, owner, depth, prefabs, with);

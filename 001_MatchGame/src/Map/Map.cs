@@ -431,7 +431,7 @@ namespace Map
             // Save never writes it back.
             if (State.current.isAlien == false)
             {
-                MapObjectsController.UpdateBuildingsCount();
+                MapObjectsController.UpdateBuildingsCount(true);
                 MapObjectsController.UpdateBuildingsConnected(true, true);
                 prizes.FromArrayList(mapHashtable["prizes"] as ArrayList);
             }
