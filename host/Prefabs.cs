@@ -39,11 +39,10 @@ namespace MatchGameHost
             Window("Match3/Tutorial/TutorialDialogBoxWindow", "TutorialDialogBox", true, null);
             Resources.RegisterPrefab("Windows/UUI/WinCounterEvent", () => Of("WinCounterEvent", "WinCounterEventUnityUI"));
             // The settings window: its buttons, the sound switches (each a toggle and a slider that answers a tap) and the
-            // language popup; the coupon window its licence button opens; the alerts the HUD shows.
+            // language popup; the alerts the HUD shows.
             Window("RenvevoSettingsWindow", "SettingsButtonsWindow Game.Windows.UnityGui.SettingsGUI", false, SettingsWindow,
                 ("m_musicSlider", "UnityEngine.EventSystems.EventTrigger"), ("m_sfxSlider", "UnityEngine.EventSystems.EventTrigger"),
                 ("m_VibrationSlider", "UnityEngine.EventSystems.EventTrigger"));
-            Window("CouponWindow", "Game.Windows.UnityGui.Currency.CouponUnityUI");
             Resources.RegisterPrefab("Prefabs/AlertPrefab", () => Of("AlertPrefab", "Game.Windows.UnityGui.AlertMessage"));
             // The icon each kind of level target shows in the target windows.
             foreach (string target in new[] { "Color", "Stone", "Weight", "Gift", "PearlBank", "Flower", "Box", "Bear", "Diamond",
@@ -88,7 +87,7 @@ namespace MatchGameHost
             UnityEditor.Events.UnityEventTools.AddPersistentListener(Part(tutorial.tutorialHud, "", "UnityEngine.UI.Button").GetComponent<UnityEngine.UI.Button>().onClick, tutorial.Tap);
         }
 
-        // The settings window's language popup holds a choice for each language the code names (its flag sprites: the
+        // The settings window's language popup holds a choice for each language the code names (the flag sprites: the
         // first for Chinese and Russian, the second for English).
         static void SettingsWindow(GameObject prefab)
         {
@@ -102,6 +101,8 @@ namespace MatchGameHost
                 Parts(choice, 2, false);
             }
             typeof(SettingsButtonsWindow).GetField("m_AvailableSpritesForSwitchLanguageButton", Fields).SetValue(window, new[] { Blank("flag0"), Blank("flag1") });
+            // Each sound switch's toggle stands alone, in no group.
+            foreach (var toggle in prefab.GetComponentsInChildren<UnityEngine.UI.Toggle>(true)) toggle.group = null;
         }
 
         // The task window's start bonuses: one for each kind, in the kinds' order.

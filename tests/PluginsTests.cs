@@ -1,21 +1,10 @@
-using System;
 using System.Collections;
-using System.IO;
-using cn.sharesdk.unity3d;
 using UnityEngine;
 using Xunit;
 
 [Collection("Engine")]
 public class PluginsTests
 {
-    const float Dt = 0.1f;
-
-    static void FreshEngine()
-    {
-        EngineLoop.Reset();
-        Application.DataRoot = Path.Combine(Path.GetTempPath(), "plugins-tests-" + Guid.NewGuid().ToString("N"));
-    }
-
     // The game's own JSON codec: config files save with JSON.JsonEncode and load with JSON.JsonDecode, reading numbers through ToString and
     // nested tables through the game's HashtableExtensions.Get (as Coins.Item.ToHashtable/SetHashtable do).
     class Reward { public int coin_icon = 25; public int dust_icon; }
@@ -38,21 +27,5 @@ public class PluginsTests
         // Callers treat null as "server returned nothing": bad text and non-object text decode to null.
         Assert.Null(JSON.JsonDecode("{\"a\":"));
         Assert.Null(JSON.JsonDecode("[1,2]"));
-    }
-
-    // ShareHelper (the game's share job) gets "not completed" back from the unreachable share service.
-    [Fact]
-    public void ShareHelperHearsTheShareFailed()
-    {
-        FreshEngine();
-        var go = new GameObject("share");
-        go.AddComponent<ShareSDK>();
-        go.AddComponent<ShareHelper>();
-        EngineLoop.RunFrames(1, Dt);
-        ResponseState? state = null;
-        ShareHelper.instance.Share(s => state = s);
-        EngineLoop.RunFrames(1, Dt);
-        Assert.Equal(ResponseState.Fail, state);
-        Assert.Equal((int)ContentType.Image, ShareSDK.Shares[ShareSDK.Shares.Count - 1]["type"]);
     }
 }

@@ -28,14 +28,14 @@ public class ServicesTests
                 Tutorial.Instance.tutorialHud.GetComponent<Button>().onClick.Invoke();
             Play.Frames(0.5f);
         }
-        Assert.True(done(), "still waiting for " + what + " hud=" + Hud.IsHudShown + " lock=" + TouchLocker.Locked() + " msg=" + Tutorial.Instance.message.m_IsDisplaying + " tut=" + Tutorial.currentTutorialType + " q=" + GameQuestsSingleton.Instance.QuestsManager.CurrentQuest.State);
+        Assert.True(done(), "still waiting for " + what);
     }
 
     // The town is the player's again; a tutorial that guides the next step has said what to do.
     static bool Ready(bool guided) => Hud.IsHudShown && !TouchLocker.Locked() && (!guided || Tutorial.Instance.message.m_IsDisplaying);
 
-    /// <summary>The quests button starts the current quest's level, won as level_0001 is won (three reds beside the
-    /// stone); the reward window goes back to the town.</summary>
+    /// <summary>The quests button starts the level of the quest at hand, won as level_0001 is won (the quests' levels are
+    /// its copies: three reds beside the stone); the reward window goes back to the town.</summary>
     static void WinQuestLevel(string level)
     {
         Until(() => Ready(true), "the tutorial's word to play");
@@ -91,7 +91,8 @@ public class ServicesTests
             Assert.False(DialogsManager.IsAnyWindowActive());
             Played(Tutorial.Type.MapIntro, Tutorial.Type.MapFlashback, Tutorial.Type.FirstQuestNew, Tutorial.Type.Puzzle);
 
-            // The second quest's tutorial: loc00q01's level won (the quest ends with it), then loc00q02's, and its reward.
+            // The second quest's tutorial: loc00q01's level won (a quest with no reward, over with it), then loc00q02's, and
+            // loc00q02's reward.
             WinQuestLevel("level_0002");
             WinQuestLevel("level_0003");
             TakeReward("loc00q02", true);
@@ -101,6 +102,61 @@ public class ServicesTests
             Until(() => !Tutorial.IsTutorialActive(), "the end of the tutorials");
             Played(Tutorial.Type.MapIntro, Tutorial.Type.MapFlashback, Tutorial.Type.FirstQuestNew, Tutorial.Type.Puzzle,
                 Tutorial.Type.SecondQuestNew, Tutorial.Type.ThirdQuestNew);
+            play.NoFaults();
+        }
+    }
+
+    // A tap on a switch, as the event system hands it on.
+    static void Click(Component target)
+    {
+        ExecuteEvents.Execute(target.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+        Play.Frames(0.5f);
+    }
+
+    [Fact]
+    public void SettingsSwitchSoundVibrationAndLanguageForThisAndTheNextStartAndTheAlertsFollowTheLanguage()
+    {
+        using (var play = new Play())
+        {
+            Play.Tap(Hud.m_SettingsButton);
+            var buttons = Play.Shown<SettingsButtonsWindow>();
+            var sound = Play.Shown<SettingsGUI>();
+            Assert.Equal("ver. " + Application.version, Play.Part<Text>(buttons, "m_versionText").text);
+            Assert.False(Play.Part<UnityUISimpleButton>(buttons, "m_reportErrorButton").gameObject.activeSelf);   // the support mail is hidden
+
+            // Music and sound off, vibration (off until it is switched on) on; the slider beside it switches it off again.
+            // Each change is saved at once.
+            Func<bool> vibrates = () => (bool)typeof(Adapters.DeviceAdapter).GetField("_enableVibration", Play.Fields | System.Reflection.BindingFlags.Static).GetValue(null);
+            Assert.False(vibrates());
+            foreach (string toggle in new[] { "m_musicToggle", "m_sfxToggle", "m_VibrationToggle" }) Click(Play.Part<Toggle>(sound, toggle));
+            Assert.True(SoundManager.MusicMuted && SoundManager.SFXMuted && vibrates());
+            Click(Play.Part<Slider>(sound, "m_VibrationSlider"));
+            Assert.False(vibrates());
+            var saved = Prefs.Load("global");   // the file, not the live store
+            Assert.True(saved.Get<bool>("isMusicMuted") && saved.Get<bool>("isSoundMuted") && saved.Get<bool>("isVibrationDisable"));
+
+            // The language popup: Russian.
+            Play.Tap(Play.Part<UnityUISimpleButton>(buttons, "m_switchLanguageButton"));
+            GameObject popup = Play.Part<GameObject>(buttons, "m_switchLanguagePopup");
+            Play.Tap(Play.Part<UnityUISimpleButton>(popup.transform.Find("ru-RU").GetComponent<SettingsLanguage>(), "m_languageButton"));
+            Assert.Equal("ru-RU", I2.Loc.LocalizationManager.CurrentLanguageCode);
+            Assert.False(popup.activeSelf);
+
+            // The licence button closes the settings window (the coupon window it names waits on the end of its hide animation).
+            Play.Tap(Play.Part<UnityUISimpleButton>(buttons, "m_licenseAgreementButton"));
+            Assert.Null(UnityEngine.Object.FindObjectOfType<SettingsButtonsWindow>());
+
+            // The texts the game shows from now on are Russian: the alert of the puzzle window's play button.
+            Play.Tap(Hud.m_PuzzleButton);
+            Play.Tap(Play.Part<UnityUISimpleButton>(Play.Shown<PuzzleWindowUGUI>(), "PlayQuest"));
+            var alert = GameObject.Find("Canvas/Alerts").GetComponentInChildren<AlertMessage>();
+            Assert.Equal("Выполните задания, чтобы собрать пазл.", alert.m_text.text);
+
+            // The next start: sound off, vibration off, Russian.
+            Application.Quit();
+            play.Boot();
+            Assert.True(SoundManager.MusicMuted && SoundManager.SFXMuted && !vibrates());
+            Assert.Equal("ru-RU", I2.Loc.LocalizationManager.CurrentLanguageCode);
             play.NoFaults();
         }
     }

@@ -14,13 +14,18 @@ using Xunit;
 [Collection("Engine")]
 public class StartTests
 {
-    /// <summary>What a new process starts without: the window cache that outlives the scene's objects.</summary>
+    /// <summary>What a new process starts without: the window cache that outlives the scene's objects; the sound player's
+    /// mutes, the vibration switch and I2's language (read again from the saved choice).</summary>
     internal static void NewProcess()
     {
         EngineLoop.Reset();
         TouchLocker.Unlock(true);   // a new process starts with no touch lock
         foreach (string f in new[] { "m_windows", "_windowsUgui" })
             typeof(DialogsManager).GetField(f, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+        SoundManager.MuteMusic(false);
+        SoundManager.MuteSFX(false);
+        Adapters.DeviceAdapter.EnableVibration(true);
+        typeof(I2.Loc.LocalizationManager).GetField("s_current", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, -1);
     }
 
     [Fact]

@@ -67,7 +67,7 @@ public class PuzzleWindowUGUI : MonoBehaviour, IHelpTitleParams
         {
             string message = I2.Loc.LocalizationManager.GetTermTranslation("alert_puzzle_complete_quests");
 
-            Map.Map.Instance.m_HUD.ShowAlertTranslate(message);
+            Map.Map.Instance.m_HUD.ShowAlertTranslate(message, false);
         };
 
         int maxPieces = _questsManager.GetMaxQuestPieces();
