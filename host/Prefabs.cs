@@ -17,8 +17,12 @@ namespace MatchGameHost
         {
             Resources.RegisterPrefab("Prefabs/Transitions", () => Template("Transitions", Transitions));
             Resources.RegisterPrefab("Prefabs/Environment", () => Template("Environment", p => Part(p, "", "Map.TownEnvironment")));
-            Resources.RegisterPrefab("TutorialPrefab", () => Of("Tutorial", "Tutorial"));
-            Window("PuzzleWindow", "PuzzleContentController", false, PuzzleWindow, ("_puzzleEmpty", "PuzzleEmptySettings"), ("_puzzle", "PuzzleSetting"),
+            Resources.RegisterPrefab("TutorialPrefab", () => Template("Tutorial", TutorialHud));
+            // The dark cover of the flashback tutorial's town destruction.
+            Resources.RegisterPrefab("Prefabs/DarkCaseTransition", () => Of("DarkCaseTransition"));
+            // The puzzle window: its pieces' grids, and beside them the window's counter of pieces with its dig button.
+            Window("PuzzleWindow", "PuzzleContentController PuzzleWindowUGUI", false, w => Wire(w, "PuzzleWindowUGUI", "DigButton", "OnDiggingButtonClick"),
+                ("_puzzleEmpty", "PuzzleEmptySettings"), ("_puzzle", "PuzzleSetting"),
                 ("_puzzleLayout", "UnityEngine.UI.GridLayoutGroup"), ("_puzzleOutlineLayout", "UnityEngine.UI.GridLayoutGroup"));
             Window("QuestWindow", "Quests.QuestWindowUGUI", false, w => LevelItem(((GameObject)Field(w.GetComponentInChildren<Quests.QuestWindowUGUI>(true), "_levelPrefab"))
                 .GetComponent<Quests.QuestLevelItem>()), ("_levelPrefab", "Quests.QuestLevelItem"));
@@ -63,8 +67,11 @@ namespace MatchGameHost
             Window("CommonRewardWindow", "Game.Windows.UnityGui.CommonRewardWindow", false, RewardChest);
             Window("CouponWindow", "Game.Windows.UnityGui.Currency.CouponUnityUI");
             Window("MailWindow", "Game.MailsWindow", false, w => Pressed(w.transform.Find("Window").gameObject, "Ok", w.GetComponentInChildren<Game.MailsWindow>(true).OnClickOkButton));
-            // The settings window, as far as its button to the coupon window.
-            Window("RenvevoSettingsWindow", "SettingsButtonsWindow");
+            // The settings window: its buttons, the sound switches (each a toggle and a slider that answers a tap) and the
+            // language popup.
+            Window("RenvevoSettingsWindow", "SettingsButtonsWindow Game.Windows.UnityGui.SettingsGUI", false, SettingsWindow,
+                ("m_musicSlider", "UnityEngine.EventSystems.EventTrigger"), ("m_sfxSlider", "UnityEngine.EventSystems.EventTrigger"),
+                ("m_VibrationSlider", "UnityEngine.EventSystems.EventTrigger"));
             // The windows the town's bottom panel opens for the selected object or location, and the one that tells of too
             // little dust.
             Window("BuildingInfoWindow", "Map.UnityGui.BuildInformationUUI", false, BuildingInfo, ("Title", "UnityEngine.UI.Text"), ("Description", "UnityEngine.UI.Text"));
@@ -119,9 +126,9 @@ namespace MatchGameHost
             Window("ChestReward", "Game.Windows.UnityGui.ChestRewardWindow", false, ChestReward);
             Window("CharacterHelpDesireInfoWindow", "Map.UnityGui.CharacterHelpDesireInfoWindow");
             Resources.RegisterPrefab("Windows/UUI/Content/ChestPrizes/SmallIconHeart_icon", () => Of("SmallIconHeart_icon", "RewardParams", "Map.Prizes.ChestReward"));
-            Window("ComicsWindow", "Map.ComicsWindowUGUI", false, ComicsWindow);
+            Window("ComicsWindow", "Map.ComicsWindowUGUI", false, Closing(ComicsWindow, "ComicsButton"));
             Window("CollectionGrabWindow", "uGui.CollectionGrabWindow", true, null);
-            Window("CollectionsWindow", "Map.CollectionsWindow", false, CollectionsWindow, ("m_SingleItemPrefab", "Game.Windows.UnityGui.CollectionSingleItem"),
+            Window("CollectionsWindow", "Map.CollectionsWindow", false, Closing(CollectionsWindow, "m_CloseButton"), ("m_SingleItemPrefab", "Game.Windows.UnityGui.CollectionSingleItem"),
                 ("m_CompositeItemPrefab", "Game.Windows.UnityGui.CollectionCompositeItem"), ("m_CompositeItemPartPrefab", "Game.Windows.UnityGui.CollectionCompositeItemPart"),
                 ("m_ScrollContentToHandle", "UnityEngine.UI.GridLayoutGroup"));
             // The icon each kind of level target shows in the target windows.
@@ -154,6 +161,35 @@ namespace MatchGameHost
                 Part(prefab, "", scripts);
                 Parts(prefab, 2, false);
             });
+        }
+
+        // The tutorials' overlay; a tap on its screen goes on to the tutorial's next step.
+        static void TutorialHud(GameObject prefab)
+        {
+            Part(prefab, "", "UnityEngine.RectTransform", "Tutorial");
+            Parts(prefab, 2, false);
+            var tutorial = prefab.GetComponent<Tutorial>();
+            // The "press to continue" hint sits on a panel of its own, which the tutorial shows and hides.
+            tutorial.pressToContinue.transform.SetParent(Part(prefab, "PressToContinue", "UnityEngine.RectTransform").transform, false);
+            UnityEditor.Events.UnityEventTools.AddPersistentListener(Part(tutorial.tutorialHud, "", "UnityEngine.UI.Button").GetComponent<UnityEngine.UI.Button>().onClick, tutorial.Tap);
+        }
+
+        // The settings window's language popup holds a choice for each language the code names (the flag sprites: the
+        // first for Chinese and Russian, the second for English).
+        static void SettingsWindow(GameObject prefab)
+        {
+            var window = prefab.GetComponentInChildren<SettingsButtonsWindow>(true);
+            GameObject popup = (GameObject)typeof(SettingsButtonsWindow).GetField("m_switchLanguagePopup", Fields).GetValue(window);
+            foreach (string language in new[] { "zh-CHS", "ru-RU", "en" })
+            {
+                GameObject choice = Part(popup, language, "UnityEngine.RectTransform", "SettingsLanguage");
+                typeof(SettingsLanguage).GetField("m_languageRegion", Fields).SetValue(choice.GetComponent<SettingsLanguage>(), language);
+                typeof(SettingsLanguage).GetField("m_switchLanguagePopup", Fields).SetValue(choice.GetComponent<SettingsLanguage>(), popup);
+                Parts(choice, 2, false);
+            }
+            typeof(SettingsButtonsWindow).GetField("m_AvailableSpritesForSwitchLanguageButton", Fields).SetValue(window, new[] { Blank("flag0"), Blank("flag1") });
+            // Each sound switch's toggle stands alone, in no group.
+            foreach (var toggle in prefab.GetComponentsInChildren<UnityEngine.UI.Toggle>(true)) toggle.group = null;
         }
 
         // The task window's start bonuses: one for each kind, in the kinds' order.
@@ -428,15 +464,6 @@ namespace MatchGameHost
             });
         }
 
-        // The puzzle window: the pieces' grids, and beside them the window's counter of pieces with its dig button.
-        static void PuzzleWindow(GameObject prefab)
-        {
-            GameObject window = prefab.transform.Find("Window").gameObject;
-            Part(window, "", "PuzzleWindowUGUI");
-            Parts(window, 2, false);
-            Wire(window, "PuzzleWindowUGUI", "DigButton", "OnDiggingButtonClick");
-        }
-
         // The chest of rewards: the places of one, three or five prizes, an icon (small and large) of each kind of prize, which
         // flies to its counter, the effect the chest shows, and its button that sends the prizes flying.
         static void ChestReward(GameObject prefab)
@@ -457,7 +484,7 @@ namespace MatchGameHost
             Wire(chest.gameObject, "Game.Windows.UnityGui.ChestRewardWindow", "GetRewardButton", "StartFly");
         }
 
-        // The comics window: a page for each puzzle's comic (by its cut-scene's id), its button closes it.
+        // The comics window: a page for each puzzle's comic (by its cut-scene's id).
         static void ComicsWindow(GameObject prefab)
         {
             var comics = prefab.GetComponentInChildren<Map.ComicsWindowUGUI>(true);
@@ -470,16 +497,15 @@ namespace MatchGameHost
                 page.gameObject.SetActive(false);
                 ((System.Collections.Generic.List<ComicsPageUGUI>)Field(comics, "m_comics")).Add(page);
             }
-            Shows(comics.ComicsButton, "ComicsWindow", false);
         }
 
-        // The collections window: its pages' dots, each with its button; its close button hides it.
+        // The collections window: its pages' dots, each with its button.
         static void CollectionsWindow(GameObject prefab)
         {
-            Shows((Game.Windows.UnityGui.UnityUISimpleBase)Field(prefab.GetComponentInChildren<Map.CollectionsWindow>(true), "m_CloseButton"), "CollectionsWindow", false);
             Parts(((Component)Field(prefab.GetComponentInChildren<Game.Windows.UnityGui.ContentPaging>(true), "m_DotPrefab")).gameObject, 1, false);
         }
 
+        // A script's field, declared on its type or a base type.
         static object Field(object owner, string field)
         {
             for (Type t = owner.GetType(); t != null; t = t.BaseType)
@@ -612,14 +638,13 @@ namespace MatchGameHost
             Parts(hud.m_LifeIconButton.gameObject, 2, false);
         }
 
-        /// <summary>A button whose click shows or hides the named window (its window, event and operation set as the editor
-        /// sets them).</summary>
-        static void Shows(Game.Windows.UnityGui.UnityUISimpleBase button, string window, bool show = true)
+        /// <summary>A button whose click shows the named window (its window, event and operation set as the editor sets
+        /// them).</summary>
+        static void Shows(Game.Windows.UnityGui.UnityUISimpleBase button, string window)
         {
             button.WindowName = window;
-            button.FsmEventName = show ? "Show" : "Hide";
-            typeof(Game.Windows.UnityGui.UnityUISimpleBase).GetField("m_Operation", Fields).SetValue(button,
-                show ? Game.Windows.UnityGui.UnityUISimpleBase.Operation.Show : Game.Windows.UnityGui.UnityUISimpleBase.Operation.Hide);
+            button.FsmEventName = "Show";
+            typeof(Game.Windows.UnityGui.UnityUISimpleBase).GetField("m_Operation", Fields).SetValue(button, Game.Windows.UnityGui.UnityUISimpleBase.Operation.Show);
         }
 
         /// <summary>The named list of the script (found on the object or below it) holds count parts (the template button
@@ -656,7 +681,8 @@ namespace MatchGameHost
         }
 
         // A window under Resources/Windows/UUI: the animation controller on the root, which hides the window (its child,
-        // with the window's script) until it is shown; the parts the script refers to, those named with their scripts.
+        // with the window's scripts, named in script apart by spaces) until it is shown; the parts the scripts refer to,
+        // those named with their scripts.
         static void Window(string path, string script, params (string field, string script)[] named) { Window(path, script, false, null, named); }
 
         // A window whose script is on its root (onRoot) has its parts there too; build adds what the script's lists hold.
@@ -667,7 +693,7 @@ namespace MatchGameHost
             {
                 Part(prefab, "", "UnityEngine.RectTransform", "UnityEngine.Animator", "UnityEngine.CanvasGroup", "WindowAnimationController");
                 GameObject window = Part(prefab, "Window", "UnityEngine.RectTransform");
-                if (script != null) Part(onRoot ? prefab : window, "", script);
+                if (script != null) Part(onRoot ? prefab : window, "", script.Split(' '));
                 Ref(prefab, "WindowAnimationController", "window", window);
                 prefab.GetComponent<Animator>().runtimeAnimatorController = s_windowAnimations;
                 Parts(onRoot ? prefab : window, 2, false, named);
@@ -802,16 +828,11 @@ namespace MatchGameHost
                 object value = f.GetValue(holder);
                 if (value == null && (ft == typeof(string) || ft.IsArray))   // as the serializer leaves them
                     f.SetValue(holder, value = ft == typeof(string) ? "" : Array.CreateInstance(ft.GetElementType(), 0));
-                if (ft.IsClass && ft.IsSerializable && !ft.IsArray && !ft.IsGenericType && ft != typeof(string) && ft.Assembly == typeof(BaseEffect).Assembly)
+                if ((ft.IsClass || (ft.IsValueType && !ft.IsEnum)) && ft.IsSerializable && !ft.IsArray && !ft.IsGenericType && ft != typeof(string) && ft.Assembly == typeof(BaseEffect).Assembly)
                 {
                     object settings = value ?? Activator.CreateInstance(ft);
                     Fill(settings, ft, owner, depth, prefabs, with);
                     f.SetValue(holder, settings);
-                }
-                else if (ft.IsValueType && !ft.IsPrimitive && !ft.IsEnum && ft.IsSerializable && ft.Assembly == typeof(BaseEffect).Assembly)
-                {
-                    Fill(value, ft, owner, depth, prefabs, with);   // a serializable struct's references, on its boxed copy
-                    f.SetValue(holder, value);
                 }
                 else if (ft.IsArray && ((Array)value).Length == 0 && IsPart(ft.GetElementType()) && with.Any(w => w.part == f.Name))
                 {

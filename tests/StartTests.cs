@@ -14,8 +14,9 @@ using Xunit;
 [Collection("Engine")]
 public class StartTests
 {
-    /// <summary>What a new process starts without: the window cache that outlives the scene's objects, and the configs
-    /// the game keeps each in a static field of its own type (with the player's progress they hold).</summary>
+    /// <summary>What a new process starts without: the window cache that outlives the scene's objects; the configs the
+    /// game keeps each in a static field of its own type (with the player's progress they hold); the sound player's
+    /// mutes, the vibration switch and I2's language (read again from the saved choice).</summary>
     internal static void NewProcess()
     {
         EngineLoop.Reset();
@@ -25,6 +26,10 @@ public class StartTests
         foreach (Type t in typeof(DialogsManager).Assembly.GetTypes().Where(t => t.Name.EndsWith("Config") && !typeof(UnityEngine.Object).IsAssignableFrom(t)))
             foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.NonPublic).Where(f => f.FieldType == t))
                 f.SetValue(null, null);
+        SoundManager.MuteMusic(false);
+        SoundManager.MuteSFX(false);
+        Adapters.DeviceAdapter.EnableVibration(true);
+        typeof(I2.Loc.LocalizationManager).GetField("s_current", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, -1);
     }
 
     [Fact]

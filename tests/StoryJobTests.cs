@@ -7,21 +7,27 @@ using UnityEngine.UI;
 using Xunit;
 
 // Story jobs from the host's start through the game's own buttons: the quest line (default_quests: loc00, a collection
-// quest and a building quest, each with a piece of the puzzle) to the dug puzzle, the collections, the character's help
-// desire, the library.
+// quest, a quest with no reward and two building quests, the three with rewards each with a piece of the puzzle) to the
+// dug puzzle, the collections, the character's help desire.
 [Collection("Engine")]
 public class StoryJobTests
 {
     static GameQuestsManager Quests => GameQuestsSingleton.Instance.QuestsManager;
     static Game.Windows.UnityGui.UguiHud Hud => Map.Map.Instance.m_HUD;
 
-    // A level started from the town: its task window's play button, the swap that wins level_0001, the win window and the
+    // A level started from the town: its task window's play button, the swap that wins it (level_0001's reds beside the
+    // stone, as its copies' are; level_0002's the one its tutorial shows after a tap on its fade), the win window and the
     // reward window's button back to the town, until the HUD is back.
     static void WinLevel()
     {
         Play.Frames(2);
         Play.Tap(Play.Part<UnityUISimpleButton>(Play.Shown<Match3GameTaskWindow>(), "m_okBtn"));
-        Play.Swap(Play.Cell(0, 2), Play.Cell(0, 3));
+        if (MatchGame.GameControllerBase.Instance.m_levelID == "level_0002")
+        {
+            Play.Tap(GameObject.Find("MatchGame/Tutorial/m_clickableBcg").GetComponent<Button>());
+            Play.Swap(Play.Cell(1, 2), Play.Cell(0, 2));
+        }
+        else Play.Swap(Play.Cell(0, 2), Play.Cell(0, 3));
         Play.Tap(Play.Shown<Game.Windows.UnityGui.Currency.GameCompleteUnityUI>().CloseButton);
         Play.Settle();
         Play.Shown<uGui.M3.M3RewardGameWindow>().transform.Find("ReturnToTown").GetComponent<Button>().onClick.Invoke();
@@ -36,6 +42,28 @@ public class StoryJobTests
     }
 
     static void Click(Button button) { button.onClick.Invoke(); Play.Frames(1); }
+
+    // The quest's finish dialog, once it comes, read line by line to its end.
+    static void ReadDialog()
+    {
+        var dialogs = Game.Windows.UnityGui.CutSceneManager.Instance;
+        for (int wait = 0; wait < 10 && !dialogs.IsDialogPlaying; wait++) Play.Frames(0.5f);
+        for (int line = 0; line < 10 && dialogs.IsDialogPlaying; line++) Click(Play.Part<Button>(dialogs, "m_ShowNextDialogButton"));
+        Assert.False(dialogs.IsDialogPlaying);
+        Play.Frames(1);
+    }
+
+    // The quest at hand played from the HUD's quests button and its reward given by the quest window's finish button.
+    static void PlayQuest(string quest)
+    {
+        Assert.Equal((quest, QuestState.Started), (Quests.CurrentQuest.ID, Quests.CurrentQuest.State));
+        Play.Tap(Hud.m_QuestsButton);
+        WinLevel();
+        if (!Quests.CurrentQuest.HasReward()) return;
+        Click(Play.Part<Button>(QuestWindow(), "_finishQuestButton"));
+        Play.Frames(8);
+        ReadDialog();
+    }
 
     [Fact]
     public void QuestLineFromTheQuestWindowFillsThePuzzleWhoseDiggingGivesItsBuildingAndComic()
@@ -56,22 +84,22 @@ public class StoryJobTests
             Click(Play.Part<Button>(Play.Shown<uGui.CollectionGrabWindow>(), "_tapToContinueButton"));
             Play.Frames(5);
             Play.Tap(Play.Part<UnityUISimpleButton>(Play.Shown<Map.CollectionsWindow>(), "m_CloseButton"));
-            Assert.Equal(("loc00q01", QuestState.Started), (Quests.CurrentQuest.ID, Quests.CurrentQuest.State));
-            Assert.Equal((1, 2), (Quests.GetCompleteQuestPieces(), Quests.GetMaxQuestPieces()));
+            ReadDialog();
+            Assert.Equal((1, 3), (Quests.GetCompleteQuestPieces(), Quests.GetMaxQuestPieces()));
 
-            // The second quest, played from the HUD's quests button: its reward, the player's house one level up, brings the
-            // last piece and the puzzle waits to be dug.
-            Play.Tap(Hud.m_QuestsButton);
-            WinLevel();
-            Click(Play.Part<Button>(QuestWindow(), "_finishQuestButton"));
-            Play.Frames(8);
+            // The next quests, played from the HUD's quests button: the second has no reward; the third's, the player's house
+            // one level up, and the fourth's, the town hall one level up, bring the last pieces and the puzzle waits to be dug.
+            PlayQuest("loc00q01");
+            PlayQuest("loc00q02");
             Assert.Equal(2, Map.Map.Instance.MapObjectsController.FindExistingObject("b_playerHouse").currentLevel.level);
+            PlayQuest("loc00q03");
+            Assert.Equal(2, Map.Map.Instance.MapObjectsController.FindExistingObject("b_townHall").currentLevel.level);
             Assert.Equal(PuzzleState.NeedDigging, Quests.CurrentState);
 
             // The full puzzle's window digs: the chest's prize, the puzzle's building by its cut-scene, then its comic, read.
             Play.Tap(Hud.m_PuzzleButton);
             var puzzle = Play.Shown<PuzzleWindowUGUI>();
-            Assert.Equal("2/2", Play.Part<Text>(puzzle, "_progressText").text + Play.Part<Text>(puzzle, "_total").text);
+            Assert.Equal("3/3", Play.Part<Text>(puzzle, "_progressText").text + Play.Part<Text>(puzzle, "_total").text);
             Click(puzzle.DigButton);
             Play.Frames(2);
             Click(Play.Part<GameObject>(Play.Shown<ChestRewardWindow>(), "GetRewardButton").GetComponent<Button>());
@@ -120,7 +148,8 @@ public class StoryJobTests
             Map.MapObject pond = Map.Map.Instance.MapObjectsController.FindExistingObject("d_heartPond");
             Assert.Equal((56, 40), (pond.x, pond.y));
             Assert.Equal(1, collections.CurrentCollectionCompositeItems.Find(c => c.Id == "col_pond").Count);
-            Assert.Equal("loc00q01", Quests.CurrentQuest.ID);   // the quest is rewarded once the windows are closed
+            ReadDialog();   // the quest is rewarded once the windows are closed: its finish dialog, then the next quest
+            Assert.Equal("loc00q01", Quests.CurrentQuest.ID);
 
             Application.Quit();
             play.ServerState(state => JSON.JsonEncode(state).Contains("col_pond"));
