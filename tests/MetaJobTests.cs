@@ -45,12 +45,14 @@ public class MetaJobTests
         return Play.Shown<GameCompleteUnityUI>();
     }
 
-    // The win window's continue, then the reward window's button back to the town.
+    // The win window's continue, then the reward window's button back to the town; a level that gave neither points (its
+    // remaining moves' blasts, which fall at random) nor stars goes back at once, as DialogAdapter.ShowFinalDialog does.
     static void BackToTown(GameCompleteUnityUI complete)
     {
         Play.Tap(complete.CloseButton);
         Play.Settle();
-        Play.Shown<uGui.M3.M3RewardGameWindow>().transform.Find("ReturnToTown").GetComponent<Button>().onClick.Invoke();
+        if (GameControllerBase.ScoreController.Points > 0 || GameController.MatchParams.Stars > 0)
+            Play.Shown<uGui.M3.M3RewardGameWindow>().transform.Find("ReturnToTown").GetComponent<Button>().onClick.Invoke();
         Play.Frames(5);
     }
 
