@@ -19,9 +19,11 @@ public class Match3PlayTests
             var (from, to, _) = Play.FindSwap(3, GameElementColor.Color.Red);
             Play.Swap(from, to);
         }
-        Play.Frames(3);   // the targets' counters catch up before the level ends
+        // The level ends once the targets' counters catch up with what the moves took.
         var game = (GameController)GameControllerBase.Instance;
-        Assert.True(game.State == GameController.GameState.FinishGame && !game.IsLevelWin, "not lost: " + game.State + " won " + game.IsLevelWin + " moves " + game.TurnsLeftLogic);
+        for (int wait = 0; wait < 10 && game.State != GameController.GameState.FinishGame; wait++) Play.Frames(1);
+        Assert.True(game.State == GameController.GameState.FinishGame && !game.IsLevelWin, "not lost: " + game.State + " won " + game.IsLevelWin + " moves " + game.TurnsLeftLogic
+            + " counters caught up " + GameControllerBase.TargetController.AreVisualStatesUpdated());
         return Play.Shown<Match3GameLostWindow>();
     }
 
