@@ -776,6 +776,11 @@ namespace MatchGameHost
             if (asset is ShowImageEffect show) show.m_imageSettings = new[] { Settings<ImageSettings>(s => { s.m_overrideDuration = true; s.m_Duration = 0.3f; }) };
             // An explosion's wave passes over the whole field (nine rows of twelve), whatever the piece destroys.
             if (asset is ExplosionEffect explosion) explosion.m_destroyWaveSettings.m_radialToolSettings.m_endRadius = explosion.m_destroyWaveSettings.m_waveFilter.m_DestroyR = 15;
+            // Its particles are a burst of a second (the engine's default lifetime is five), so they are back in their pool
+            // before the level can end.
+            for (Type t = type; t != typeof(ScriptableObject); t = t.BaseType)
+                foreach (FieldInfo f in t.GetFields(Fields))
+                    if (f.GetValue(asset) is ParticleSystem particles) { var main = particles.main; main.startLifetime = 1f; }
             return asset;
         }
 

@@ -119,12 +119,13 @@ namespace MatchGame {
         }
 
         /// <summary>
-        /// Advances the displayed count by one. On reaching the goal, both counters are set to
-        /// exactly Quantity + Penalty, so any excess is dropped.
+        /// Advances the displayed count by one, never past the logic count: a piece the start
+        /// bonuses take before the game starts is counted by neither. On reaching the goal, both
+        /// counters are set to exactly Quantity + Penalty, so any excess is dropped.
         /// </summary>
         public virtual void UpdateViewTargetBase()
         {
-            if (IsComplete() == false)
+            if (IsComplete() == false && CountView < CountLogic)
             {
                 m_countView++;
 

@@ -18,6 +18,15 @@ namespace UnityEngine
         internal MinMaxGradient m_startColor = Color.white;
         internal readonly List<Sprite> m_sheetSprites = new List<Sprite>();
 
+        // A copy made by Instantiate takes the original's settings, as the engine copies them.
+        internal void CopySettingsFrom(ParticleSystem o)
+        {
+            m_duration = o.m_duration; m_simulationSpeed = o.m_simulationSpeed; m_loop = o.m_loop; m_prewarm = o.m_prewarm;
+            m_emissionEnabled = o.m_emissionEnabled; m_maxParticles = o.m_maxParticles; m_startLifetime = o.m_startLifetime;
+            m_startSize = o.m_startSize; m_startRotation = o.m_startRotation; m_startSpeed = o.m_startSpeed; m_startColor = o.m_startColor;
+            m_sheetSprites.AddRange(o.m_sheetSprites);
+        }
+
         public MainModule main { get { return new MainModule(this); } }
         public EmissionModule emission { get { return new EmissionModule(this); } }
         public TextureSheetAnimationModule textureSheetAnimation { get { return new TextureSheetAnimationModule(this); } }
