@@ -116,6 +116,10 @@ namespace MatchGameHost
             Window("FinisherRewardWindow", "Quests.FinisherRewardWindow", false, w => Wire(w, "Quests.FinisherRewardWindow", "m_RewardButton", "OnGetRewardClick"));
             Window("QuestRewardWindow", "Quests.QuestRewardWindow");
             Window("LeaderboardWindow", null, false, Leaderboards);
+            // The rank-up window: its labels of the rank and of its prize, and its button, which the editor wires to close
+            // it (the prize is taken as it closes).
+            Window("RankUpWindow", "Game.Windows.UnityGui.RankUpWindow", false, Closing(w => Part(w.transform.Find("Window").gameObject, "OkButton",
+                "UnityEngine.UI.Image", "UnityEngine.UI.Button", "Game.Windows.UnityGui.UnityUISimpleButton"), "OkButton"));
             // The achievements' window and the item it copies for each: its three stars, its states (in progress, complete) and
             // its price.
             Window("AchievementsWindow", "Game.Windows.UnityGui.Achievements.AchievementsUnityUI", ("ItemPrefab", "Game.Windows.UnityGui.Achievements.AchievementsItemUnityUI"),

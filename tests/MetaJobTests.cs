@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Globalization;
+using System.IO;
 using System.Linq;
 using Game;
 using Game.Windows.UnityGui;
@@ -12,8 +13,8 @@ using UnityEngine.UI;
 using Xunit;
 
 // Meta-progression jobs from the host's start through the game's own buttons: the finisher once the quest line is done,
-// the timed events and the win-counter event, the leaderboards with a visit to another player's town, the achievements.
-// Prestige ranks have no job test: the first commit's PrestigeRanksManager.CheckRank is empty, so no rank is reached.
+// the timed events and the win-counter event, the leaderboards with a visit to another player's town, the achievements,
+// a prestige rank reached.
 [Collection("Engine")]
 public class MetaJobTests
 {
@@ -194,6 +195,49 @@ public class MetaJobTests
             Play.Frames(1);
             Assert.True(Play.Part<Text>(Play.Shown<LeaderboardFriendsTab>(), "m_FriendsInDevelopment").gameObject.activeInHierarchy);
             Assert.Null(UnityEngine.Object.FindObjectOfType<LeaderboardPrestigeTab>());
+            play.NoFaults();
+        }
+    }
+
+    // The prestige the server stand-in holds for the player.
+    static int Published(Play play)
+    {
+        return (int)System.Text.Json.Nodes.JsonNode.Parse(File.ReadAllText(Path.Combine(play.Data, "server", "server.json")))["players"][State.player.gameId]["prestige"];
+    }
+
+    [Fact]
+    public void DecorationsPlacedReachARankWhoseWindowTheNextStartShowsAndItsButtonTakesAndPublishes()
+    {
+        using (var play = new Play())
+        {
+            // The town's objects give 40 prestige (default-prestige_ranks: rank 2 at 50); a tree bought in the store and
+            // placed gives 5.
+            Assert.Equal((40, 1), (State.current.Prestige.Val, State.current.PrestigeRank));
+            for (int i = 0; i < 2; i++)
+            {
+                Play.Tap(Map.Map.Instance.m_HUD.m_BuildingsStoreButton);
+                Play.Shown<DecorationsWindow>().GetDecorationItem(0).m_BuyButtonGreen.onClick.Invoke();
+                Play.Frames(2);
+                Play.Touch(((Map.MapObjectHUD.Build)Map.Map.Instance.MapObjectsController.movingObject.GetHUD("Build")).yesButton.gameObject);
+            }
+            Assert.Equal((50, 1), (State.current.Prestige.Val, State.current.PrestigeRank));
+
+            // The rank is checked as the town is switched on: the next start shows rank 2's window with its prize (five
+            // coins); its button closes it, which gives the prize, saves the rank as seen and publishes the prestige.
+            Application.Quit();
+            play.Boot();
+            Play.Frames(2);
+            var window = Play.Shown<RankUpWindow>();
+            Assert.Equal(("2", "5"), (Play.Part<Text>(window, "m_playerLevelText").text, Play.Part<Text>(window, "m_CurrencyCountText").text));
+            Assert.Equal(40, Published(play));   // as the last start published it
+            int coins = State.current.PremiumCurrency.Val;
+            Play.Tap(window.transform.Find("OkButton").GetComponent<UnityUISimpleButton>());
+            Play.Frames(1);
+            Assert.False(Play.Open(window));
+            Assert.Equal((2, 2, coins + 5), (State.current.PrestigeRank, State.current.HighestPrestigeRank, State.current.PremiumCurrency.Val));
+            Assert.Single((ArrayList)State.current.UsedPrestigeRanks["data"]);
+            Assert.Equal(2, Map.Map.Instance.m_HUD.m_PrestigeProgress.ShownRank);
+            Assert.Equal(50, Published(play));
             play.NoFaults();
         }
     }

@@ -23,7 +23,7 @@ public class StoryTests
     [Fact]
     public void PrestigeRankProgressFollowsTheThresholdsOfTheRanksConfig()
     {
-        // What the HUD's prestige counter shows; CheckRank, which would raise the rank, is empty in the first commit.
+        // What the HUD's prestige counter shows.
         var ranks = new Map.PrestigeRanksManager();
         ranks.Load();   // default-prestige_ranks: 0, 50, 150
         Assert.Equal(1f, ranks.GetRankProgress(new SafeInt(0)));

@@ -67,6 +67,10 @@ namespace Map
         #region Check
         public void CheckRank(bool onEnabled = false)
         {
+            int prestige = Game.State.current.Prestige.Val;
+            int rank = ComputeRank(prestige);
+            UpdateIndicators(rank, prestige, onEnabled);
+            Singleton<Map>.Instance.StartCoroutine(CheckRankCoroutine(rank));
         }
 
         /// <summary>
