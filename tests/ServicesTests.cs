@@ -114,6 +114,10 @@ public class ServicesTests
             WinQuestLevel("level_0002");
             WinQuestLevel("level_0003");
             TakeReward("loc00q02", true);
+            // Back from that level the town's prestige (60) is past rank 2's threshold: its window opens once the town is
+            // free, and its button closes it.
+            Until(() => UnityEngine.Object.FindObjectOfType<RankUpWindow>() is var rank && rank != null && Play.Open(rank), "the rank-up window");
+            Play.Tap(Play.Shown<RankUpWindow>().transform.Find("OkButton").GetComponent<UnityUISimpleButton>());
             // The third: loc00q03's level won.
             Until(() => Tutorial.IsTutorialActive(Tutorial.Type.ThirdQuestNew), "the third quest's tutorial");
             WinQuestLevel("level_0004");
