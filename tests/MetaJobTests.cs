@@ -199,10 +199,12 @@ public class MetaJobTests
         }
     }
 
-    // The prestige the server stand-in holds for the player.
-    static int Published(Play play)
+    // The prestige the server stand-in holds for the player, once it holds the one expected (or ten seconds are past).
+    static int Published(Play play, int expected)
     {
-        return (int)System.Text.Json.Nodes.JsonNode.Parse(File.ReadAllText(Path.Combine(play.Data, "server", "server.json")))["players"][State.player.gameId]["prestige"];
+        Func<int> held = () => (int)System.Text.Json.Nodes.JsonNode.Parse(File.ReadAllText(Path.Combine(play.Data, "server", "server.json")))["players"][State.player.gameId]["prestige"];
+        for (var deadline = DateTime.UtcNow.AddSeconds(10); held() != expected && DateTime.UtcNow < deadline; ) Play.Frames(0.1f);
+        return held();
     }
 
     [Fact]
@@ -229,7 +231,7 @@ public class MetaJobTests
             Play.Frames(2);
             var window = Play.Shown<RankUpWindow>();
             Assert.Equal(("2", "5"), (Play.Part<Text>(window, "m_playerLevelText").text, Play.Part<Text>(window, "m_CurrencyCountText").text));
-            Assert.Equal(40, Published(play));   // as the last start published it
+            Assert.Equal(40, Published(play, 40));   // as the last start published it
             int coins = State.current.PremiumCurrency.Val;
             Play.Tap(window.transform.Find("OkButton").GetComponent<UnityUISimpleButton>());
             Play.Frames(1);
@@ -237,7 +239,7 @@ public class MetaJobTests
             Assert.Equal((2, 2, coins + 5), (State.current.PrestigeRank, State.current.HighestPrestigeRank, State.current.PremiumCurrency.Val));
             Assert.Single((ArrayList)State.current.UsedPrestigeRanks["data"]);
             Assert.Equal(2, Map.Map.Instance.m_HUD.m_PrestigeProgress.ShownRank);
-            Assert.Equal(50, Published(play));
+            Assert.Equal(50, Published(play, 50));
             play.NoFaults();
         }
     }
