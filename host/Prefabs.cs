@@ -24,8 +24,8 @@ namespace MatchGameHost
             Window("PuzzleWindow", "PuzzleContentController PuzzleWindowUGUI", false, w => Wire(w, "PuzzleWindowUGUI", "DigButton", "OnDiggingButtonClick"),
                 ("_puzzleEmpty", "PuzzleEmptySettings"), ("_puzzle", "PuzzleSetting"),
                 ("_puzzleLayout", "UnityEngine.UI.GridLayoutGroup"), ("_puzzleOutlineLayout", "UnityEngine.UI.GridLayoutGroup"));
-            Window("QuestWindow", "Quests.QuestWindowUGUI", false, w => LevelItem(((GameObject)Field(w.GetComponentInChildren<Quests.QuestWindowUGUI>(true), "_levelPrefab"))
-                .GetComponent<Quests.QuestLevelItem>()), ("_levelPrefab", "Quests.QuestLevelItem"));
+            Window("QuestWindow", "Quests.QuestWindowUGUI", false, Closing(w => LevelItem(((GameObject)Field(w.GetComponentInChildren<Quests.QuestWindowUGUI>(true), "_levelPrefab"))
+                .GetComponent<Quests.QuestLevelItem>()), "m_CloseButton"), ("_levelPrefab", "Quests.QuestLevelItem"));
             Window("DecorShopWindow", "Game.Windows.UnityGui.DecorationsWindow", false, ShopItem, ("ItemPrefab", "Game.Windows.UnityGui.DecorationItem"));
             // The match-3's windows; the task and reward windows' scripts sit beside their animation controller.
             Window("Match3/M3GameTaskWindow", "Game.Windows.UnityGui.Match3GameTaskWindow", true, StartBonuses, ("m_rootHints", "Hint/UnityEngine.RectTransform"));
@@ -121,10 +121,11 @@ namespace MatchGameHost
             Window("AchievementsWindow", "Game.Windows.UnityGui.Achievements.AchievementsUnityUI", ("ItemPrefab", "Game.Windows.UnityGui.Achievements.AchievementsItemUnityUI"),
                 ("Levels", "UnityEngine.UI.Image"), ("Levels", "UnityEngine.UI.Image"), ("Levels", "UnityEngine.UI.Image"),
                 ("States", "UnityEngine.RectTransform"), ("States", "UnityEngine.RectTransform"), ("Cost", "UnityEngine.UI.Text"));
-            // The story's windows: the chest of a dug puzzle's rewards, a character's help desire, the comics, a found
-            // collection item and the collections.
+            // The story's windows: the chest of a dug puzzle's rewards, a character's help desire and building desire, the
+            // comics, a found collection item and the collections.
             Window("ChestReward", "Game.Windows.UnityGui.ChestRewardWindow", false, ChestReward);
             Window("CharacterHelpDesireInfoWindow", "Map.UnityGui.CharacterHelpDesireInfoWindow");
+            Window("CharacterDesireInfoWindow", "Map.UnityGui.CharacterDesireInformationWindow");
             Resources.RegisterPrefab("Windows/UUI/Content/ChestPrizes/SmallIconHeart_icon", () => Of("SmallIconHeart_icon", "RewardParams", "Map.Prizes.ChestReward"));
             Window("ComicsWindow", "Map.ComicsWindowUGUI", false, Closing(ComicsWindow, "ComicsButton"));
             Window("CollectionGrabWindow", "uGui.CollectionGrabWindow", true, null);
@@ -591,6 +592,7 @@ namespace MatchGameHost
                         mapObject.levels[level].level = level;
                         // The level's look: a blank sprite of the object's size.
                         sprites.Add(new tk2dSpriteDefinition(id + "_" + level, Vector3.zero, new Vector3(0.36f * mapObject.columns, 0.42f * mapObject.rows, 0f)));
+                        art.spriteDefinitions = sprites.ToArray();   // in the collection before the sprite shows it
                         var sprite = Part(prefab, "level" + level + "/sprite").AddComponent<tk2dSprite>();
                         sprite.SetSprite(art, sprites.Count - 1);
                         mapObject.levels[level].sprites = new tk2dBaseSprite[] { sprite };
@@ -606,7 +608,6 @@ namespace MatchGameHost
                         mapObject.levels[1].NavigationGrid.ObjectNavCell = new[] { new Map.MapObjectNavigationGrid.NavCell { Type = Map.MapObjectNavigationGrid.CellType.Spawn } };
                     }
                 }).GetComponent<Map.MapObject>());
-            art.spriteDefinitions = sprites.ToArray();
             return objects.ToArray();
         }
 
@@ -621,8 +622,11 @@ namespace MatchGameHost
             foreach (var button in prefab.GetComponentsInChildren<Game.Windows.UnityGui.UnityUIButtonWithPrice>(true))
                 foreach (string image in new[] { "m_GameCurrencyIcon", "m_PremiumCurrencyIcon", "m_PriceBackground" })
                     typeof(Game.Windows.UnityGui.UnityUIButtonWithPrice).GetField(image).SetValue(button, Part(button.gameObject, image, "UnityEngine.UI.Image").GetComponent<UnityEngine.UI.Image>());
-            // The prestige bar and the rank each sit on a panel of their own, which a visited town's HUD hides.
             var hud = prefab.GetComponent<Game.Windows.UnityGui.UguiHud>();
+            // The to-do button's check mark is an image of its own, apart from the button's.
+            var todo = hud.m_ToDoListButton.GetComponent<uGui.HUD.ToDoListButton>();
+            typeof(uGui.HUD.ToDoListButton).GetField("_checkMark", Fields).SetValue(todo, Part(todo.gameObject, "_checkMark", "UnityEngine.UI.Image").GetComponent<UnityEngine.UI.Image>());
+            // The prestige bar and the rank each sit on a panel of their own, which a visited town's HUD hides.
             foreach (Component c in new Component[] { hud.m_PrestigeProgress.m_ProgressBar, hud.m_PrestigeProgress.m_Rank })
                 c.transform.SetParent(Part(c.transform.parent.gameObject, c.name + "Panel", "UnityEngine.RectTransform").transform, false);
             // The quest-stars counter: its panel (which the code hides and shows, as a visited town's HUD does) holds the
@@ -797,6 +801,7 @@ namespace MatchGameHost
             ("Game.Windows.UnityGui.UnityUISimpleButton", "UnityEngine.UI.Image"),
             ("Game.Windows.UnityGui.UnityUISimpleButton", "UnityEngine.UI.Button"),
             ("m_QuestsButton", "Game.Windows.UnityGui.QuestButtonUGUI"),
+            ("m_ToDoListButton", "uGui.HUD.ToDoListButton"),
             ("uGui.HUD.TopPanelController", "UnityEngine.CanvasGroup"),
             ("uGui.HUD.TopPanelController", "Panel/UnityEngine.RectTransform"),
             ("_createdButtonRoot", "UnityEngine.CanvasGroup"),

@@ -8,7 +8,7 @@ using Xunit;
 
 // Story jobs from the host's start through the game's own buttons: the quest line (default_quests: loc00, a collection
 // quest, a quest with no reward and two building quests, the three with rewards each with a piece of the puzzle) to the
-// dug puzzle, the collections, the character's help desire.
+// dug puzzle, the collections, the character's help desire, building desire and the location's desire.
 [Collection("Engine")]
 public class StoryJobTests
 {
@@ -201,6 +201,77 @@ public class StoryJobTests
             Assert.Equal(5, Game.State.player.energyState.GetCurrentEnergy());
             Assert.False(popup.gameObject.activeInHierarchy);
             Assert.Empty(desires.UsedList);
+            play.NoFaults();
+        }
+    }
+
+    [Fact]
+    public void BuildingAndLocationDesiresComeDueAfterTheirQuestAndAreMetInTheTown()
+    {
+        using (var play = new Play(levelsWon: 1))
+        {
+            // The first quest's reward taken, the second quest (loc00q01) played: its reward starts both desires' timers.
+            Click(Play.Part<Button>(QuestWindow(), "_finishQuestButton"));
+            Play.Frames(3);
+            Click(Play.Part<Button>(Play.Shown<uGui.CollectionGrabWindow>(), "_tapToContinueButton"));
+            Play.Frames(5);
+            Play.Tap(Play.Part<UnityUISimpleButton>(Play.Shown<Map.CollectionsWindow>(), "m_CloseButton"));
+            ReadDialog();
+            PlayQuest("loc00q01");
+            Play.Tap(Play.Part<UnityUISimpleButton>(Play.Shown<QuestWindowUGUI>(), "m_CloseButton"));   // the next quest's, shown
+            Play.Frames(10);
+
+            // Due after their ten seconds: Bernardo asks for a tree, shown over him; the HUD's to-do button counts the
+            // location's task (two trees cleared, one of them standing) not done.
+            var bernardo = Map.Minions.SpecialCitizensController.Instance.GetCitizen(CitizenName.Bernardo);
+            var popup = bernardo.PopupDesireTouchInstance;
+            Assert.True(popup.gameObject.activeInHierarchy);
+            Assert.True(popup.m_BuildingVariantGO.activeSelf);
+            var todo = Hud.m_ToDoListButton.GetComponent<uGui.HUD.ToDoListButton>();
+            Assert.True(todo.gameObject.activeInHierarchy);
+            Assert.Equal("0/1", Play.Part<Text>(todo, "_progressButton").text);
+
+            // His popup opens the desire's window (none of one tree built, two premium coins); its help button the store,
+            // where a tree is bought and placed: the desire is met and his popup shows its reward.
+            popup.gameObject.SendMessage("OnClick");
+            Play.Frames(1);
+            var window = Play.Shown<Map.UnityGui.CharacterDesireInformationWindow>();
+            Assert.Equal("0/1 2", Play.Part<Text>(window, "m_CurrentBuildingsCount").text + Play.Part<Text>(window, "m_DesiredBuildingsCount").text
+                + " " + Play.Part<Text>(window, "m_CoinsAmount").text);
+            Play.Tap(Play.Part<UnityUISimpleButton>(window, "m_HelpButton"));
+            Play.Frames(1);
+            Play.Shown<DecorationsWindow>().GetDecorationItem(0).m_BuyButtonGreen.onClick.Invoke();
+            Play.Frames(2);
+            var tree = Map.Map.Instance.MapObjectsController.movingObject;
+            Assert.Equal("d_tree", tree.identifier);
+            Play.Touch(((Map.MapObjectHUD.Build)tree.GetHUD("Build")).yesButton.gameObject);
+            Assert.True(popup.m_RewardVariantGO.activeSelf);
+
+            // The popup tapped drops the coins at his feet; a tap on them takes them.
+            int coins = Game.State.current.PremiumCurrency.Val;
+            popup.gameObject.SendMessage("OnClick");
+            Play.Frames(1);
+            Assert.False(popup.gameObject.activeInHierarchy);
+            var prize = Assert.IsType<Map.Prizes.Coins>(Map.Map.Instance.prizes.prizes.Last());
+            prize.SendMessage("OnMouseUpAsButton");
+            Play.Frames(1);
+            Assert.Equal(coins + 2, Game.State.current.PremiumCurrency.Val);
+            Assert.Equal(CharacterDesire.CharacterDesireState.Rewarded, GameCharacterDesiresConfig.Instance.UsedList.Single().m_State);
+
+            // The old tree demolished meets the location's task: the to-do button checks it.
+            Play.Touch(Map.Map.Instance.MapObjectsController.mapObjects.First(m => m.identifier == "d_tree" && m != tree).gameObject);
+            Play.Tap(Play.Part<UnityUIButtonWithPrice>(Hud.GetComponentInChildren<BottomPanelController>(true), "m_DestroyButton"));
+            Play.Frames(14);
+            Assert.Equal(CharacterDesire.CharacterDesireState.Satisfied, GameQuestsSingleton.Instance.CharacterLocationDesiresManager.ActiveDesire.m_Description.m_State);
+            Assert.True(Play.Part<Image>(todo, "_checkMark").gameObject.activeSelf);
+            play.NoFaults();
+
+            // The next start loads both as they were left.
+            Application.Quit();
+            play.Boot();
+            Play.Frames(2);
+            Assert.Equal(CharacterDesire.CharacterDesireState.Satisfied, GameQuestsSingleton.Instance.CharacterLocationDesiresManager.ActiveDesire.m_Description.m_State);
+            Assert.False(GameQuestsSingleton.Instance.CharacterDesiresManager.DoesCharacterHaveDesire(CitizenName.Bernardo));
             play.NoFaults();
         }
     }

@@ -149,6 +149,9 @@ namespace Quests
 
         public void GeneralLoad()
         {
+            Singleton<GameQuestsSingleton>.Instance.QuestsManager.QuestRewardedCallback += this.OnQuestRewarded;
+            this.m_AllLocationDesires = CharacterLocationDesiresConfig.Instance.allList.ToArray();
+            this.m_UsedLocationDesires = CharacterLocationDesiresConfig.Instance.usedList.ToArray();
         }
 
         /// <summary>

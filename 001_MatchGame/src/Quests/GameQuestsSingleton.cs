@@ -106,6 +106,8 @@ namespace Quests
     public void OnSpecialCitizensControllerAwaken()
     {
       QuestsManager.GeneralLoad();
+      CharacterDesiresManager.GeneralLoad();
+      CharacterLocationDesiresManager.GeneralLoad();
       CharacterHelpDesiresManager.GeneralLoad();
     }
 
@@ -115,6 +117,8 @@ namespace Quests
       // repeating timer started here is stopped in OnSpecialCitizensControllerCleared.
       if (Game.State.current.isAlien == false)
       {
+        CharacterDesiresManager.SpecialLoad();
+        CharacterLocationDesiresManager.SpecialLoad();
         CharacterHelpDesiresManager.SpecialLoad();
         // First run after 1 second, then every 0.5 seconds, looked up by method name, so renaming
         // UpdateDesiresManager silently stops it.
@@ -139,6 +143,7 @@ namespace Quests
 
     private void UpdateDesiresManager()
     {
+      CharacterDesiresManager.UpdateWaitingDesires();
       CharacterLocationDesiresManager.UpdateWaitingDesires();
       CharacterHelpDesiresManager.UpdateDesires();
     }
