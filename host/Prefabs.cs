@@ -443,11 +443,13 @@ namespace MatchGameHost
         // ---- the story: quests, puzzles, desires, collections ----
 
         /// <summary>The scripts the town's popups (over a quest's building or a character) carry beside their own: what
-        /// draws the popup and its text (with the text's sub-mesh), and the place its prizes fly from.</summary>
+        /// draws the popup and its text (with the text's sub-mesh), the place its prizes fly from, and a quest popup's touch area
+        /// (its box).</summary>
         public static readonly (string part, string script)[] Popups =
         {
             ("PopupVisible", "UnityEngine.SpriteRenderer"), ("TMPro.TextMeshPro", "UnityEngine.MeshRenderer"), ("TMPro.TextMeshPro", "SubMesh/TMPro.TMP_SubMesh"),
             ("TMPro.TextMeshPro", "SubMesh/UnityEngine.MeshRenderer"), ("Map.Minions.PopupTouch", "PrizeTarget"),
+            ("Map.Minions.PopupQuestTouch", "UnityEngine.BoxCollider2D"),
         };
 
         /// <summary>A character of the town: its movement over the town (resting one to three seconds between its walks) and
@@ -527,7 +529,8 @@ namespace MatchGameHost
             Clips(prefab);
         }
 
-        // The fog over the locations not yet open: a part for each location, with its sprite, which a touch reaches.
+        // The fog over the locations not yet open: a part for each location, with its sprite and its icon (named after the
+        // location), which a touch reaches and over which a quest that opens the location shows its popup.
         public static void Darkness(GameObject prefab)
         {
             Map.Darkness darkness = prefab.AddComponent<Map.Darkness>();
@@ -535,8 +538,9 @@ namespace MatchGameHost
             foreach (Quests.GameLocationsManager.LocationNumber location in Enum.GetValues(typeof(Quests.GameLocationsManager.LocationNumber)))
                 if (location > 0)
                 {
-                    Map.DarknessPart part = Part(prefab, location.ToString(), "Map.DarknessPart", "Map.DarknessPartTouch").GetComponent<Map.DarknessPart>();
+                    Map.DarknessPart part = Part(prefab, location.ToString(), "Map.DarknessPart", "Map.DarknessPartTouch", "Map.DarknessPartQuest").GetComponent<Map.DarknessPart>();
                     part.m_PartId = (int)location;
+                    typeof(Map.DarknessPart).GetField("m_IconName", Fields).SetValue(part, part.DesignName + "_icon");
                     Parts(part.gameObject, 2, false);
                     parts.Add(part);
                 }
@@ -548,7 +552,8 @@ namespace MatchGameHost
         // describes, with a level for each level it has a cost for (from 0, each at its number's place); the buildings
         // quests start from can show their quest, the tavern the puzzle to dig. What the object is its id tells: a
         // decoration ("d_") takes a cell, any number of them may be bought, and it is moved and demolished; a building
-        // ("b_") takes three by three cells and is upgraded; a broken one ("_broken") stays where it is. A master house
+        // ("b_") takes three by three cells and is upgraded; a broken one ("_broken") stays where it is, and a broken
+        // decoration is restored (upgraded) to the decoration its id names without "_broken". A master house
         // ("b_masterHouse_" emerald, ruby, gold or water: of the green, red, yellow or blue pieces) and a garden
         // ("b_garden", ten dust a minute) carry the script of their work. The tavern's keeper, Bernardo, lives in the
         // tavern and comes out of it at its spawn cell. A touch on the object reaches it.
@@ -584,6 +589,8 @@ namespace MatchGameHost
                     mapObject.moveable = !mapObject.broken;
                     mapObject.destroyable = mapObject.isDecoration;
                     mapObject.upgradeable = !mapObject.isDecoration;
+                    mapObject.reconstructable = mapObject.isDecoration && mapObject.broken;
+                    mapObject.possibleUpgrades = mapObject.reconstructable ? new[] { id.Substring(0, id.Length - 7) } : new string[0];
                     mapObject.levels = new Map.MapObjectLevel[descr.Value.Cost.Count];
                     for (int level = 0; level < descr.Value.Cost.Count; level++)
                     {

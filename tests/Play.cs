@@ -176,6 +176,25 @@ sealed class Play : IDisposable
         return game;
     }
 
+    /// <summary>A level opened from the town won: its task window's play button, the swap that wins it (level_0001's reds
+    /// beside the stone, as its copies' are; level_0002's the one its tutorial shows after a tap on its fade), the win
+    /// window and the reward window's button back to the town, until the HUD is back.</summary>
+    public static void WinLevel()
+    {
+        Frames(2);
+        Tap(Part<UnityUISimpleButton>(Shown<Match3GameTaskWindow>(), "m_okBtn"));
+        if (GameControllerBase.Instance.m_levelID == "level_0002")
+        {
+            Tap(GameObject.Find("MatchGame/Tutorial/m_clickableBcg").GetComponent<UnityEngine.UI.Button>());
+            Swap(Cell(1, 2), Cell(0, 2));
+        }
+        else Swap(Cell(0, 2), Cell(0, 3));
+        Tap(Shown<Game.Windows.UnityGui.Currency.GameCompleteUnityUI>().CloseButton);
+        Settle();
+        Shown<uGui.M3.M3RewardGameWindow>().transform.Find("ReturnToTown").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+        Frames(5);
+    }
+
     // ---- the match-3 field: 9 rows (row 0 at the bottom) of 12 cells ----
 
     public static CellView Cell(int r, int c) { return GameControllerBase.GameFieldController.GetCellView(r, c); }

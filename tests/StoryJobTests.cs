@@ -15,25 +15,6 @@ public class StoryJobTests
     static GameQuestsManager Quests => GameQuestsSingleton.Instance.QuestsManager;
     static Game.Windows.UnityGui.UguiHud Hud => Map.Map.Instance.m_HUD;
 
-    // A level started from the town: its task window's play button, the swap that wins it (level_0001's reds beside the
-    // stone, as its copies' are; level_0002's the one its tutorial shows after a tap on its fade), the win window and the
-    // reward window's button back to the town, until the HUD is back.
-    static void WinLevel()
-    {
-        Play.Frames(2);
-        Play.Tap(Play.Part<UnityUISimpleButton>(Play.Shown<Match3GameTaskWindow>(), "m_okBtn"));
-        if (MatchGame.GameControllerBase.Instance.m_levelID == "level_0002")
-        {
-            Play.Tap(GameObject.Find("MatchGame/Tutorial/m_clickableBcg").GetComponent<Button>());
-            Play.Swap(Play.Cell(1, 2), Play.Cell(0, 2));
-        }
-        else Play.Swap(Play.Cell(0, 2), Play.Cell(0, 3));
-        Play.Tap(Play.Shown<Game.Windows.UnityGui.Currency.GameCompleteUnityUI>().CloseButton);
-        Play.Settle();
-        Play.Shown<uGui.M3.M3RewardGameWindow>().transform.Find("ReturnToTown").GetComponent<Button>().onClick.Invoke();
-        Play.Frames(5);
-    }
-
     // The quest window from the HUD's quest-stars button.
     static QuestWindowUGUI QuestWindow()
     {
@@ -58,7 +39,7 @@ public class StoryJobTests
     {
         Assert.Equal((quest, QuestState.Started), (Quests.CurrentQuest.ID, Quests.CurrentQuest.State));
         Play.Tap(Hud.m_QuestsButton);
-        WinLevel();
+        Play.WinLevel();
         if (!Quests.CurrentQuest.HasReward()) return;
         Click(Play.Part<Button>(QuestWindow(), "_finishQuestButton"));
         Play.Frames(8);
@@ -74,7 +55,7 @@ public class StoryJobTests
             Assert.Equal(("loc00q00", QuestState.Started), (Quests.CurrentQuest.ID, Quests.CurrentQuest.State));
             QuestLevelItem level = Assert.Single(QuestWindow().GetComponentsInChildren<QuestLevelItem>());
             Click(level.GetComponent<Button>());
-            WinLevel();
+            Play.WinLevel();
             Assert.True(Quests.CurrentQuest.Levels[0].IsDone);
             Assert.Equal(QuestState.Rewarding, Quests.CurrentQuest.State);
 
@@ -125,7 +106,7 @@ public class StoryJobTests
         {
             GameCollectionsManager collections = GameQuestsSingleton.Instance.GameCollectionsManager;
             Play.Tap(Hud.m_QuestsButton);
-            WinLevel();
+            Play.WinLevel();
 
             // The done quest's popup over its building, tapped, flies its star and drops the quest's collection item.
             var popup = Map.Map.Instance.MapObjectsController.FindExistingObject("b_tavern_broken").GetComponent<Map.MapObjectQuest>().PopupQuestTouchInstance;

@@ -20,6 +20,12 @@ public class TownJobTests
         return Play.Part<T>(Town.m_HUD.GetComponentInChildren<BottomPanelController>(true), field);
     }
 
+    // The bottom panel's first upgrade button (the one it copies for further choices).
+    static UnityUIButtonWithPrice Upgrade()
+    {
+        return Play.Part<System.Collections.Generic.List<UnityUIButtonWithPrice>>(Town.m_HUD.GetComponentInChildren<BottomPanelController>(true), "m_UpgradeButtons")[0];
+    }
+
     /// <summary>A selected town object dragged by the finger until it is over the cell (x, y): the screen pixels the
     /// object's move turns into that many cells at the camera's zoom.</summary>
     static void Drag(MapObject mo, int x, int y)
@@ -250,6 +256,58 @@ public class TownJobTests
             Play.Frames(4);
             Assert.Null(Town.m_SelectedLocation);
             Assert.Null(ninth.hudsTransform.GetComponentInChildren<LocationTitle>());
+            play.NoFaults();
+        }
+    }
+    // A player whose first puzzle is done (the quest line's job) with the town's first two locations open, as the
+    // flashback and the second quest's tutorial leave them: the second puzzle's first quest, which opens the third
+    // location (loc01's), is at hand.
+    static void FirstPuzzleDone()
+    {
+        State.player.UsedQuests = new System.Collections.Hashtable { { "loc00", "1" } };
+        State.current.LastOpenLocationId = (byte)Quests.GameLocationsManager.LocationNumber.Second;
+    }
+
+    [Fact]
+    public void LocationOfAPuzzleShowsItsInfoAndTheQuestRewardedWithItOpensIt()
+    {
+        using (var play = new Play(saved: FirstPuzzleDone))
+        {
+            // The third location's fog, tapped, selects it; its puzzle is in the quests config, so the bottom panel's info
+            // button shows and opens the window about it.
+            var locations = Quests.GameQuestsSingleton.Instance.GameLocationsManager;
+            var third = locations.GetDarknessPart(30);
+            Assert.Equal("loc01", third.DesignName);
+            Play.Touch(third.gameObject);
+            Assert.Same(third, Town.m_SelectedLocation);
+            Play.Tap(Button<UnityUIAnimatedButton>("m_InfoButton"));
+            var info = Play.Shown<Map.UnityGui.LocationInfoUUI>();
+            Assert.Equal(("loc01_name", "loc01_description"), (Play.Part<I2.Loc.Localize>(info, "Title").Term, Play.Part<I2.Loc.Localize>(info, "Description").Term));
+            Play.Frames(4);
+
+            // Before its quest is done the town's broken decoration offers no restoration.
+            MapObject broken = Town.MapObjectsController.FindExistingObject("d_bush_broken");
+            Play.Touch(broken.gameObject);
+            Assert.False(Upgrade().gameObject.activeSelf);
+            Play.Touch(Town.mapPanZoom.gameObject);
+
+            // The quest loc01q00, rewarded with the location: its level won, the popup over the fog gives the reward, which
+            // clears the fog; the location stays open on the next start.
+            var quests = Quests.GameQuestsSingleton.Instance.QuestsManager;
+            Assert.Equal(("loc01q00", Quests.QuestState.Started), (quests.CurrentQuest.ID, quests.CurrentQuest.State));
+            Play.Tap(Town.m_HUD.m_QuestsButton);
+            Play.WinLevel();
+            var popup = third.GetComponent<DarknessPartQuest>().PopupQuestTouchInstance;
+            Assert.True(popup.gameObject.activeInHierarchy);
+            popup.gameObject.SendMessage("OnClick");
+            Play.Frames(8);
+            Assert.Equal(30, locations.CurrentLocationId);
+            Assert.False(third.gameObject.activeSelf);
+            Assert.Equal(1, quests.GetQuestCompleteTotalCount("loc01q00"));
+            play.NoFaults();
+            Application.Quit();
+            play.Boot();
+            Assert.Equal(30, Quests.GameQuestsSingleton.Instance.GameLocationsManager.CurrentLocationId);
             play.NoFaults();
         }
     }

@@ -20,7 +20,7 @@ static class Program
         string dir = args.Length > 0 ? args[0] : Path.Combine("game", "Resources");
         Write(dir, "default-state_broken",
             Obj("b_townHall_broken", 40, 40), Obj("b_tavern_broken", 46, 40), Obj("b_playerHouse", 40, 46),
-            Obj("d_tree", 50, 46), Obj("d_bush", 52, 46),
+            Obj("d_tree", 50, 46), Obj("d_bush", 52, 46), Obj("d_bush_broken", 54, 46),
             Obj("b_garden", 46, 46), Obj("b_masterHouse_emerald", 40, 52));
         Write(dir, "default-state_nice",
             Obj("b_townHall", 40, 40), Obj("b_tavern", 46, 40), Obj("b_playerHouse", 40, 46),

@@ -182,13 +182,18 @@ namespace UnityEngine
         internal void DestroyGameObject()
         {
             if (m_destroyed) return;
-            foreach (Transform child in m_transform.m_children.ToArray()) if (child) child.gameObject.DestroyGameObject();
-            bool active = activeInHierarchy;
+            // As in the engine, the whole hierarchy is switched off (OnDisable, its parts still there) before any of it is
+            // destroyed.
+            if (activeInHierarchy) PropagateActivation(false);
+            DestroyHierarchy();
+        }
+
+        void DestroyHierarchy()
+        {
+            if (m_destroyed) return;
+            foreach (Transform child in m_transform.m_children.ToArray()) if (child) child.gameObject.DestroyHierarchy();
             foreach (Component c in m_components.ToArray())
-            {
-                if (c is MonoBehaviour mb && active) mb.DoDisable(true);
-                if (c is MonoBehaviour mb2) mb2.DoDestroy();
-            }
+                if (c is MonoBehaviour mb) mb.DoDestroy();
             if (m_transform.parent != null) m_transform.parent.m_children.Remove(m_transform);
             m_transform.m_parent = null;
             foreach (Component c in m_components) { c.m_destroyed = true; if (c is Behaviour b) EngineLoop.Unregister(b); }
