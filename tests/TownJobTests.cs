@@ -311,4 +311,44 @@ public class TownJobTests
             play.NoFaults();
         }
     }
+    [Fact]
+    public void BrokenDecorationIsRestoredForItsCostOnceTheQuestLoc01q00IsDone()
+    {
+        using (var play = new Play(saved: FirstPuzzleDone))
+        {
+            // The quest loc01q00 done (its level won, its reward taken from the popup over the fog).
+            Play.Tap(Town.m_HUD.m_QuestsButton);
+            Play.WinLevel();
+            Quests.GameQuestsSingleton.Instance.GameLocationsManager.GetDarknessPart(30).GetComponent<DarknessPartQuest>().PopupQuestTouchInstance.gameObject.SendMessage("OnClick");
+            Play.Frames(8);
+
+            // The broken bush, selected, offers its restoration to the bush for 50 dust; with 40 the dust offer shows the
+            // 10 missing and nothing is spent.
+            State.current.GameCurrency = new SafeInt(40);   // no job of the town gives dust back in a few taps
+            MapObject broken = Town.MapObjectsController.FindExistingObject("d_bush_broken");
+            Play.Touch(broken.gameObject);
+            Assert.Equal("50", Upgrade().m_PriceLabel.text);
+            Play.Tap(Upgrade());
+            var offer = Play.Shown<Map.Store.NoGameCurrencyWindow>();
+            Assert.Equal(10, offer.m_amount);
+            Assert.Equal(40, State.current.GameCurrency.Val);
+            Assert.True(broken);
+            Play.Tap(Play.Part<UnityUISimpleButton>(offer, "m_closeButton"));
+
+            // The garden's prize brings the 10 dust; the restoration then spends the 50 and its cut-scene puts the bush, at
+            // its first level, in the broken one's cell.
+            Play.Touch(((Map.MapObjectHUD.InformerGarden)Town.MapObjectsController.FindExistingObject("b_garden").GetHUD("InformerGarden")).m_InformerTouch.gameObject);
+            Take(Assert.Single(Town.prizes.prizes));
+            Play.Frames(1);
+            Assert.Equal(50, State.current.GameCurrency.Val);
+            Play.Touch(broken.gameObject);
+            Play.Tap(Upgrade());
+            Play.Frames(3);
+            Assert.Equal(0, State.current.GameCurrency.Val);
+            Assert.False(broken);
+            MapObject bush = Town.MapCellsController.GetCell(54, 46).m_MapObject;
+            Assert.Equal(("d_bush", 1), (bush.identifier, bush.currentLevel.level));
+            play.NoFaults();
+        }
+    }
 }
