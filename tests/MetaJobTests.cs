@@ -18,8 +18,8 @@ using Xunit;
 public class MetaJobTests
 {
     // A player whose quest line is done. The game's own way there (the quests' rewards with their windows and cut-scenes)
-    // is the quest line's job, so the saved state holds the one puzzle of default_quests as done.
-    static void QuestLineDone() { State.player.UsedQuests = new Hashtable { { "loc00", "1" } }; }
+    // is the quest line's job, so the saved state holds the two puzzles of default_quests as done.
+    static void QuestLineDone() { State.player.UsedQuests = new Hashtable { { "loc00", "1" }, { "loc01", "1" } }; }
 
     // The win-counter event ("magictree") on the server's event list, open from yesterday to tomorrow.
     static string MagicTree()

@@ -91,7 +91,7 @@ public class StoryJobTests
             Assert.True(Quests.IsPuzzleComplete("loc00"));
             Play.Tap(comics.ComicsButton);
             Assert.False(comics.gameObject.activeInHierarchy);
-            Assert.Null(Quests.CurrentPuzzle);
+            Assert.Equal("loc01", Quests.CurrentPuzzle.ID);   // the next puzzle, whose first quest opens the third location
 
             Application.Quit();   // the game saves on quit
             play.ServerState(state => (string)((Hashtable)state["citizenTasks"])["loc00"] == "1");

@@ -112,7 +112,7 @@ public class TownJobTests
             Application.Quit();
             play.Boot();
             var layout = Town.MapObjectsController.mapObjects.Where(m => m.isDecoration).Select(m => (m.identifier, m.x, m.y)).OrderBy(m => m.x).ToArray();
-            Assert.Equal(new[] { ("d_tree", 56, 50), ("d_bush", 58, 50) }, layout);
+            Assert.Equal(new[] { ("d_bush_broken", 54, 46), ("d_tree", 56, 50), ("d_bush", 58, 50) }, layout);
             play.NoFaults();
         }
     }
