@@ -8,7 +8,8 @@ using UnityEngine.EventSystems;
 using Xunit;
 
 // Town jobs from the host's start with a player past the tutorials, by the game's own buttons and touches: browsing the
-// town, building, moving and demolishing, a garden's prize, element skins and the fog over the locations.
+// town, building, moving and demolishing, a garden's prize, element skins, the fog over the locations, a location's info
+// and its opening by a quest, a broken decoration's restoration.
 [Collection("Engine")]
 public class TownJobTests
 {
@@ -259,6 +260,7 @@ public class TownJobTests
             play.NoFaults();
         }
     }
+
     // A player whose first puzzle is done (the quest line's job) with the town's first two locations open, as the
     // flashback and the second quest's tutorial leave them: the second puzzle's first quest, which opens the third
     // location (loc01's), is at hand.
@@ -283,7 +285,7 @@ public class TownJobTests
             Play.Tap(Button<UnityUIAnimatedButton>("m_InfoButton"));
             var info = Play.Shown<Map.UnityGui.LocationInfoUUI>();
             Assert.Equal(("loc01_name", "loc01_description"), (Play.Part<I2.Loc.Localize>(info, "Title").Term, Play.Part<I2.Loc.Localize>(info, "Description").Term));
-            Play.Frames(4);
+            Play.Frames(4);   // the location is shown no more
 
             // Before its quest is done the town's broken decoration offers no restoration.
             MapObject broken = Town.MapObjectsController.FindExistingObject("d_bush_broken");
@@ -304,6 +306,7 @@ public class TownJobTests
             Assert.Equal(30, locations.CurrentLocationId);
             Assert.False(third.gameObject.activeSelf);
             Assert.Equal(1, quests.GetQuestCompleteTotalCount("loc01q00"));
+            Assert.Equal(Quests.PuzzleState.NeedDigging, quests.CurrentState);   // its piece was the puzzle's one
             play.NoFaults();
             Application.Quit();
             play.Boot();
@@ -311,6 +314,7 @@ public class TownJobTests
             play.NoFaults();
         }
     }
+
     [Fact]
     public void BrokenDecorationIsRestoredForItsCostOnceTheQuestLoc01q00IsDone()
     {
@@ -324,7 +328,7 @@ public class TownJobTests
 
             // The broken bush, selected, offers its restoration to the bush for 50 dust; with 40 the dust offer shows the
             // 10 missing and nothing is spent.
-            State.current.GameCurrency = new SafeInt(40);   // no job of the town gives dust back in a few taps
+            State.current.GameCurrency = new SafeInt(40);   // spending 360 dust in the store takes many taps
             MapObject broken = Town.MapObjectsController.FindExistingObject("d_bush_broken");
             Play.Touch(broken.gameObject);
             Assert.Equal("50", Upgrade().m_PriceLabel.text);
