@@ -75,6 +75,7 @@ public class LevelTests
             var chained = new[] { Play.Cell(3, 8).ElementView, Play.Cell(3, 9).ElementView };
             GameElementBaseView third = Play.Cell(4, 10).ElementView;
 
+            UnityEngine.Random.InitState(1);   // a refill that lines up nothing more by the chains (at random, one in three did)
             Play.Swap(Play.Cell(3, 10), Play.Cell(4, 10));
             Assert.Equal(2, game.TurnsLeftLogic);
             Assert.True(third.IsGameObjectDestroy);
