@@ -8,7 +8,8 @@ using UnityEngine.EventSystems;
 using Xunit;
 
 // Town jobs from the host's start with a player past the tutorials, by the game's own buttons and touches: browsing the
-// town, building, moving and demolishing, a garden's prize, element skins and the fog over the locations.
+// town, building, moving and demolishing, a garden's prize, element skins, the fog over the locations, a location's info
+// and its opening by a quest, a broken decoration's restoration.
 [Collection("Engine")]
 public class TownJobTests
 {
@@ -18,6 +19,12 @@ public class TownJobTests
     static T Button<T>(string field) where T : UnityUISimpleBase
     {
         return Play.Part<T>(Town.m_HUD.GetComponentInChildren<BottomPanelController>(true), field);
+    }
+
+    // The bottom panel's first upgrade button (the one it copies for further choices).
+    static UnityUIButtonWithPrice Upgrade()
+    {
+        return Play.Part<System.Collections.Generic.List<UnityUIButtonWithPrice>>(Town.m_HUD.GetComponentInChildren<BottomPanelController>(true), "m_UpgradeButtons")[0];
     }
 
     /// <summary>A selected town object dragged by the finger until it is over the cell (x, y): the screen pixels the
@@ -106,7 +113,7 @@ public class TownJobTests
             Application.Quit();
             play.Boot();
             var layout = Town.MapObjectsController.mapObjects.Where(m => m.isDecoration).Select(m => (m.identifier, m.x, m.y)).OrderBy(m => m.x).ToArray();
-            Assert.Equal(new[] { ("d_tree", 56, 50), ("d_bush", 58, 50) }, layout);
+            Assert.Equal(new[] { ("d_bush_broken", 54, 46), ("d_tree", 56, 50), ("d_bush", 58, 50) }, layout);
             play.NoFaults();
         }
     }
@@ -250,6 +257,101 @@ public class TownJobTests
             Play.Frames(4);
             Assert.Null(Town.m_SelectedLocation);
             Assert.Null(ninth.hudsTransform.GetComponentInChildren<LocationTitle>());
+            play.NoFaults();
+        }
+    }
+
+    // A player whose first puzzle is done (the quest line's job) with the town's first two locations open, as the
+    // flashback and the second quest's tutorial leave them: the second puzzle's first quest, which opens the third
+    // location (loc01's), is at hand.
+    static void FirstPuzzleDone()
+    {
+        State.player.UsedQuests = new System.Collections.Hashtable { { "loc00", "1" } };
+        State.current.LastOpenLocationId = (byte)Quests.GameLocationsManager.LocationNumber.Second;
+    }
+
+    [Fact]
+    public void LocationOfAPuzzleShowsItsInfoAndTheQuestRewardedWithItOpensIt()
+    {
+        using (var play = new Play(saved: FirstPuzzleDone))
+        {
+            // The third location's fog, tapped, selects it; its puzzle is in the quests config, so the bottom panel's info
+            // button shows and opens the window about it.
+            var locations = Quests.GameQuestsSingleton.Instance.GameLocationsManager;
+            var third = locations.GetDarknessPart(30);
+            Assert.Equal("loc01", third.DesignName);
+            Play.Touch(third.gameObject);
+            Assert.Same(third, Town.m_SelectedLocation);
+            Play.Tap(Button<UnityUIAnimatedButton>("m_InfoButton"));
+            var info = Play.Shown<Map.UnityGui.LocationInfoUUI>();
+            Assert.Equal(("loc01_name", "loc01_description"), (Play.Part<I2.Loc.Localize>(info, "Title").Term, Play.Part<I2.Loc.Localize>(info, "Description").Term));
+            Play.Frames(4);   // the location is shown no more
+
+            // Before its quest is done the town's broken decoration offers no restoration.
+            MapObject broken = Town.MapObjectsController.FindExistingObject("d_bush_broken");
+            Play.Touch(broken.gameObject);
+            Assert.False(Upgrade().gameObject.activeSelf);
+            Play.Touch(Town.mapPanZoom.gameObject);
+
+            // The quest loc01q00, rewarded with the location: its level won, the popup over the fog gives the reward, which
+            // clears the fog; the location stays open on the next start.
+            var quests = Quests.GameQuestsSingleton.Instance.QuestsManager;
+            Assert.Equal(("loc01q00", Quests.QuestState.Started), (quests.CurrentQuest.ID, quests.CurrentQuest.State));
+            Play.Tap(Town.m_HUD.m_QuestsButton);
+            Play.WinLevel();
+            var popup = third.GetComponent<DarknessPartQuest>().PopupQuestTouchInstance;
+            Assert.True(popup.gameObject.activeInHierarchy);
+            popup.gameObject.SendMessage("OnClick");
+            Play.Frames(8);
+            Assert.Equal(30, locations.CurrentLocationId);
+            Assert.False(third.gameObject.activeSelf);
+            Assert.Equal(1, quests.GetQuestCompleteTotalCount("loc01q00"));
+            Assert.Equal(Quests.PuzzleState.NeedDigging, quests.CurrentState);   // its piece was the puzzle's one
+            play.NoFaults();
+            Application.Quit();
+            play.Boot();
+            Assert.Equal(30, Quests.GameQuestsSingleton.Instance.GameLocationsManager.CurrentLocationId);
+            play.NoFaults();
+        }
+    }
+
+    [Fact]
+    public void BrokenDecorationIsRestoredForItsCostOnceTheQuestLoc01q00IsDone()
+    {
+        using (var play = new Play(saved: FirstPuzzleDone))
+        {
+            // The quest loc01q00 done (its level won, its reward taken from the popup over the fog).
+            Play.Tap(Town.m_HUD.m_QuestsButton);
+            Play.WinLevel();
+            Quests.GameQuestsSingleton.Instance.GameLocationsManager.GetDarknessPart(30).GetComponent<DarknessPartQuest>().PopupQuestTouchInstance.gameObject.SendMessage("OnClick");
+            Play.Frames(8);
+
+            // The broken bush, selected, offers its restoration to the bush for 50 dust; with 40 the dust offer shows the
+            // 10 missing and nothing is spent.
+            State.current.GameCurrency = new SafeInt(40);   // spending 360 dust in the store takes many taps
+            MapObject broken = Town.MapObjectsController.FindExistingObject("d_bush_broken");
+            Play.Touch(broken.gameObject);
+            Assert.Equal("50", Upgrade().m_PriceLabel.text);
+            Play.Tap(Upgrade());
+            var offer = Play.Shown<Map.Store.NoGameCurrencyWindow>();
+            Assert.Equal(10, offer.m_amount);
+            Assert.Equal(40, State.current.GameCurrency.Val);
+            Assert.True(broken);
+            Play.Tap(Play.Part<UnityUISimpleButton>(offer, "m_closeButton"));
+
+            // The garden's prize brings the 10 dust; the restoration then spends the 50 and its cut-scene puts the bush, at
+            // its first level, in the broken one's cell.
+            Play.Touch(((Map.MapObjectHUD.InformerGarden)Town.MapObjectsController.FindExistingObject("b_garden").GetHUD("InformerGarden")).m_InformerTouch.gameObject);
+            Take(Assert.Single(Town.prizes.prizes));
+            Play.Frames(1);
+            Assert.Equal(50, State.current.GameCurrency.Val);
+            Play.Touch(broken.gameObject);
+            Play.Tap(Upgrade());
+            Play.Frames(3);
+            Assert.Equal(0, State.current.GameCurrency.Val);
+            Assert.False(broken);
+            MapObject bush = Town.MapCellsController.GetCell(54, 46).m_MapObject;
+            Assert.Equal(("d_bush", 1), (bush.identifier, bush.currentLevel.level));
             play.NoFaults();
         }
     }
