@@ -143,9 +143,7 @@ public class Match3PlayTests
             // booster again, for coins as none is left, and the level starts again with it.
             for (int lives = 4; ; lives--)
             {
-                var lost = LoseLevel();
-                Play.Frames(3);   // the last moves' particles back in their pool before the replay makes the level anew
-                Play.Tap(Play.Part<UnityUISimpleButton>(lost, "m_closeButton"));
+                Play.Tap(Play.Part<UnityUISimpleButton>(LoseLevel(), "m_closeButton"));
                 Assert.Equal(lives, Game.State.player.energyState.GetCurrentEnergy());
                 Play.Tap(Play.Part<UnityUISimpleButton>(Play.Shown<LostLiveWindow>(), "m_replayButton"));
                 Play.Frames(1);
