@@ -270,6 +270,9 @@ public class TownJobTests
         State.current.LastOpenLocationId = (byte)Quests.GameLocationsManager.LocationNumber.Second;
     }
 
+    // Back in the town from the level, the town's prestige (60) is past the second rank's threshold: its window's button closes it.
+    static void RankTwo() => Play.Tap(Play.Shown<RankUpWindow>().transform.Find("OkButton").GetComponent<UnityUISimpleButton>());
+
     [Fact]
     public void LocationOfAPuzzleShowsItsInfoAndTheQuestRewardedWithItOpensIt()
     {
@@ -299,6 +302,7 @@ public class TownJobTests
             Assert.Equal(("loc01q00", Quests.QuestState.Started), (quests.CurrentQuest.ID, quests.CurrentQuest.State));
             Play.Tap(Town.m_HUD.m_QuestsButton);
             Play.WinLevel();
+            RankTwo();
             var popup = third.GetComponent<DarknessPartQuest>().PopupQuestTouchInstance;
             Assert.True(popup.gameObject.activeInHierarchy);
             popup.gameObject.SendMessage("OnClick");
@@ -323,6 +327,7 @@ public class TownJobTests
             // The quest loc01q00 done (its level won, its reward taken from the popup over the fog).
             Play.Tap(Town.m_HUD.m_QuestsButton);
             Play.WinLevel();
+            RankTwo();
             Quests.GameQuestsSingleton.Instance.GameLocationsManager.GetDarknessPart(30).GetComponent<DarknessPartQuest>().PopupQuestTouchInstance.gameObject.SendMessage("OnClick");
             Play.Frames(8);
 
