@@ -68,6 +68,7 @@ public class LevelTests
     {
         using (var play = new Play())
         {
+            Rand.Logic.seed = 1;   // the field's pieces and its refill, so no cascade after the hit reaches the chains again
             GameController game = Play.StartLevel();
             BlockerController blockers = GameControllerBase.BlockerController;
             Assert.Equal(2, blockers.ChainController.ChainsCount);
@@ -75,7 +76,6 @@ public class LevelTests
             var chained = new[] { Play.Cell(3, 8).ElementView, Play.Cell(3, 9).ElementView };
             GameElementBaseView third = Play.Cell(4, 10).ElementView;
 
-            UnityEngine.Random.InitState(1);   // a refill that lines up nothing more by the chains (at random, one in three did)
             Play.Swap(Play.Cell(3, 10), Play.Cell(4, 10));
             Assert.Equal(2, game.TurnsLeftLogic);
             Assert.True(third.IsGameObjectDestroy);
