@@ -35,6 +35,18 @@ public class StoryJobTests
     }
 
     // The quest at hand played from the HUD's quests button and its reward given by the quest window's finish button.
+    // The quest window's finish button gives the first quest's reward: its collection item, shown and listed; then its
+    // finish dialog.
+    static void TakeFirstReward()
+    {
+        Click(Play.Part<Button>(QuestWindow(), "_finishQuestButton"));
+        Play.Frames(3);
+        Click(Play.Part<Button>(Play.Shown<uGui.CollectionGrabWindow>(), "_tapToContinueButton"));
+        Play.Frames(5);
+        Play.Tap(Play.Part<UnityUISimpleButton>(Play.Shown<Map.CollectionsWindow>(), "m_CloseButton"));
+        ReadDialog();
+    }
+
     static void PlayQuest(string quest)
     {
         Assert.Equal((quest, QuestState.Started), (Quests.CurrentQuest.ID, Quests.CurrentQuest.State));
@@ -60,12 +72,7 @@ public class StoryJobTests
             Assert.Equal(QuestState.Rewarding, Quests.CurrentQuest.State);
 
             // The quest window's finish button gives the reward: the collection item, shown and listed, and a piece.
-            Click(Play.Part<Button>(QuestWindow(), "_finishQuestButton"));
-            Play.Frames(3);
-            Click(Play.Part<Button>(Play.Shown<uGui.CollectionGrabWindow>(), "_tapToContinueButton"));
-            Play.Frames(5);
-            Play.Tap(Play.Part<UnityUISimpleButton>(Play.Shown<Map.CollectionsWindow>(), "m_CloseButton"));
-            ReadDialog();
+            TakeFirstReward();
             Assert.Equal((1, 3), (Quests.GetCompleteQuestPieces(), Quests.GetMaxQuestPieces()));
 
             // The next quests, played from the HUD's quests button: the second has no reward; the third's, the player's house
@@ -192,12 +199,7 @@ public class StoryJobTests
         using (var play = new Play(levelsWon: 1))
         {
             // The first quest's reward taken, the second quest (loc00q01) played: its reward starts both desires' timers.
-            Click(Play.Part<Button>(QuestWindow(), "_finishQuestButton"));
-            Play.Frames(3);
-            Click(Play.Part<Button>(Play.Shown<uGui.CollectionGrabWindow>(), "_tapToContinueButton"));
-            Play.Frames(5);
-            Play.Tap(Play.Part<UnityUISimpleButton>(Play.Shown<Map.CollectionsWindow>(), "m_CloseButton"));
-            ReadDialog();
+            TakeFirstReward();
             PlayQuest("loc00q01");
             Play.Tap(Play.Part<UnityUISimpleButton>(Play.Shown<QuestWindowUGUI>(), "m_CloseButton"));   // the next quest's, shown
             Play.Frames(10);
