@@ -80,7 +80,8 @@ public class ScenesTests
             replays.Play();
             Assert.Equal("match3game", SceneManager.GetActiveScene().name);
             Play.Tap(Play.Part<UnityUISimpleButton>(Play.Shown<Match3GameTaskWindow>(), "m_okBtn"));
-            for (int i = 0; i < 50 && replays.IsPlaying; i++) Play.Frames(0.5f);
+            // A move's cascade of refills may take a minute of play (the recording waited for it as long).
+            for (int i = 0; i < 240 && replays.IsPlaying; i++) Play.Frames(0.5f);
             Assert.False(replays.IsPlaying);
             Play.Settle();
             Assert.Equal(field, Field());
