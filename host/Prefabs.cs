@@ -457,16 +457,16 @@ namespace MatchGameHost
             ("Map.Minions.PopupQuestTouch", "UnityEngine.BoxCollider2D"),
         };
 
-        /// <summary>A character of the town: its movement over the town (resting one to three seconds between its walks) and
-        /// its talk, the popups over it.</summary>
+        /// <summary>A character of the town: its movement over the town (resting one to three seconds between its walks, a
+        /// step of its walk in 0.3 s, home after three places visited) and its talk, the popups over it.</summary>
         public static GameObject Citizen(Quests.CitizenName name)
         {
             return Template(name.ToString(), prefab =>
             {
                 Part(prefab, "", "Map.MinionMoveModel", "Map.MinionMoveLogic", "Map.Minions.ScenarioCitizenTalk", "Map.Minions.ScenarioCitizen");
                 prefab.GetComponent<Map.Minions.ScenarioCitizen>().charName = name;
-                typeof(Map.MinionMoveModel).GetField("_sleepMinTime", Fields).SetValue(prefab.GetComponent<Map.MinionMoveModel>(), 1f);
-                typeof(Map.MinionMoveModel).GetField("_sleepMaxTime", Fields).SetValue(prefab.GetComponent<Map.MinionMoveModel>(), 3f);
+                foreach (var (field, value) in new (string, object)[] { ("_sleepMinTime", 1f), ("_sleepMaxTime", 3f), ("_travelSpeed", 0.3f), ("_numberTravelObjects", 3) })
+                    typeof(Map.MinionMoveModel).GetField(field, Fields).SetValue(prefab.GetComponent<Map.MinionMoveModel>(), value);
                 Parts(prefab, 2, false, Popups);
             });
         }
@@ -608,16 +608,21 @@ namespace MatchGameHost
                         sprite.SetSprite(art, sprites.Count - 1);
                         mapObject.levels[level].sprites = new tk2dBaseSprite[] { sprite };
                     }
+                    // Each level's walking grid: its corner cell is where a citizen comes to it, and the door of a building
+                    // that has one (the tavern, where Bernardo lives and comes out at its spawn cell) is beside it.
+                    mapObject.hasDoor = id.StartsWith("b_tavern");
+                    foreach (var level in mapObject.levels)
+                    {
+                        level.NavigationGrid = Part(level.gameObject, "NavigationGrid").AddComponent<Map.MapObjectNavigationGrid>();
+                        level.NavigationGrid.ObjectNavCell = mapObject.hasDoor
+                            ? new[] { new Map.MapObjectNavigationGrid.NavCell { Type = Map.MapObjectNavigationGrid.CellType.Spawn },
+                                new Map.MapObjectNavigationGrid.NavCell { Column = 1, Type = Map.MapObjectNavigationGrid.CellType.Door } }
+                            : new[] { new Map.MapObjectNavigationGrid.NavCell { Type = Map.MapObjectNavigationGrid.CellType.Open } };
+                    }
                     if (questBuildings.Contains(id)) prefab.AddComponent<Map.MapObjectQuest>();
                     if (id == "b_tavern") prefab.AddComponent<Map.MapObjectPuzzle>();
                     Parts(prefab, 3, false);
-                    if (id.StartsWith("b_tavern"))
-                    {
-                        mapObject.hasDoor = true;
-                        mapObject.levels[1].initNames.Add(Quests.CitizenName.Bernardo);
-                        mapObject.levels[1].NavigationGrid = Part(mapObject.levels[1].gameObject, "NavigationGrid").AddComponent<Map.MapObjectNavigationGrid>();
-                        mapObject.levels[1].NavigationGrid.ObjectNavCell = new[] { new Map.MapObjectNavigationGrid.NavCell { Type = Map.MapObjectNavigationGrid.CellType.Spawn } };
-                    }
+                    if (mapObject.hasDoor) mapObject.levels[1].initNames.Add(Quests.CitizenName.Bernardo);
                 }).GetComponent<Map.MapObject>());
             return objects.ToArray();
         }

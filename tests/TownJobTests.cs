@@ -215,7 +215,7 @@ public class TownJobTests
     }
 
     [Fact]
-    public void TownIsPannedAndZoomedWithinItsBounds()
+    public void TownIsPannedAndZoomedWithinItsBoundsAndTheTavernKeeperWalksIt()
     {
         using (var play = new Play())
         {
@@ -239,6 +239,23 @@ public class TownJobTests
             Assert.Equal(size / 2f, camera.orthographicSize, 0.01f);
             Pinch(300f, 10f);
             Assert.Equal(Town.mapPanZoom.pinchMax, camera.orthographicSize, 0.01f);
+
+            // The tavern's keeper walks out of it over the town's open cells, a cell at a time, works beside the objects
+            // he comes to and, three of them visited, goes into his tavern and out again.
+            var bernardo = Map.Minions.SpecialCitizensController.Instance.GetCitizen(Quests.CitizenName.Bernardo).Model;
+            var cells = new System.Collections.Generic.List<(int, int)> { (bernardo.Minion.Row, bernardo.Minion.Column) };
+            bool worked = false, home = false;
+            for (int i = 0; i < 1200 && !(home && bernardo.gameObject.activeSelf); i++)
+            {
+                Play.Frames(0.1f);
+                var cell = (bernardo.Minion.Row, bernardo.Minion.Column);
+                if (cell != cells.Last()) cells.Add(cell);
+                worked |= bernardo.State == MinionMoveModel.MoveState.Work;
+                home |= worked && !bernardo.gameObject.activeSelf;
+            }
+            Assert.True(worked && home && bernardo.gameObject.activeSelf, "worked " + worked + " home " + home);
+            Assert.True(cells.Count > 10);
+            Assert.All(cells.Zip(cells.Skip(1)), step => Assert.Equal(1, Math.Abs(step.First.Item1 - step.Second.Item1) + Math.Abs(step.First.Item2 - step.Second.Item2)));
             play.NoFaults();
         }
     }
