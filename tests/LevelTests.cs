@@ -68,7 +68,10 @@ public class LevelTests
     {
         using (var play = new Play())
         {
-            Rand.Logic.seed = 1;   // the field's pieces and its refill, so no cascade after the hit reaches the chains again
+            // The field's pieces and its refill come from one seed, so no cascade after the hit reaches the chains again: the
+            // game records each level for a replay, and a level that records takes a new seed; with no recording it keeps this.
+            ReplayManager.Instance.StopRecord();
+            Rand.Logic.seed = 1;
             GameController game = Play.StartLevel();
             BlockerController blockers = GameControllerBase.BlockerController;
             Assert.Equal(2, blockers.ChainController.ChainsCount);
