@@ -24,6 +24,14 @@ public class StoryJobTests
 
     static void Click(Button button) { button.onClick.Invoke(); Play.Frames(1); }
 
+    // Bernardo out in the town, waited for as a player waits while he is in his tavern (he goes in after three visits).
+    static Map.Minions.ScenarioCitizen Bernardo()
+    {
+        var bernardo = Map.Minions.SpecialCitizensController.Instance.GetCitizen(CitizenName.Bernardo);
+        for (int wait = 0; wait < 20 && !bernardo.gameObject.activeInHierarchy; wait++) Play.Frames(0.5f);
+        return bernardo;
+    }
+
     // The quest's finish dialog, once it comes, read line by line to its end.
     static void ReadDialog()
     {
@@ -151,7 +159,7 @@ public class StoryJobTests
         using (var play = new Play())
         {
             // Bernardo, the tavern's keeper, is out in the town; with full lives he asks for nothing.
-            var bernardo = Map.Minions.SpecialCitizensController.Instance.GetCitizen(CitizenName.Bernardo);
+            var bernardo = Bernardo();
             Assert.True(bernardo.gameObject.activeInHierarchy);
             Play.Frames(2);
             Assert.False(bernardo.PopupHelpDesireTouchInstance.gameObject.activeInHierarchy);
@@ -167,7 +175,7 @@ public class StoryJobTests
             Play.Tap(Play.Part<UnityUISimpleButton>(Play.Shown<ExitWindow>(), "m_exitAfterActionButton"));
             Play.Frames(5);
             Assert.Equal(4, Game.State.player.energyState.GetCurrentEnergy());
-            bernardo = Map.Minions.SpecialCitizensController.Instance.GetCitizen(CitizenName.Bernardo);   // put in the town again
+            bernardo = Bernardo();   // put in the town again
             var popup = bernardo.PopupHelpDesireTouchInstance;
             Assert.True(popup.gameObject.activeInHierarchy);
             CharacterHelpDesiresConfig desires = CharacterHelpDesiresConfig.Instance;
@@ -206,8 +214,7 @@ public class StoryJobTests
 
             // Due after their ten seconds: Bernardo asks for a tree, shown over him; the HUD's to-do button counts the
             // location's task (two trees cleared, one of them standing) not done.
-            var bernardo = Map.Minions.SpecialCitizensController.Instance.GetCitizen(CitizenName.Bernardo);
-            var popup = bernardo.PopupDesireTouchInstance;
+            var popup = Bernardo().PopupDesireTouchInstance;
             Assert.True(popup.gameObject.activeInHierarchy);
             Assert.True(popup.m_BuildingVariantGO.activeSelf);
             var todo = Hud.m_ToDoListButton.GetComponent<uGui.HUD.ToDoListButton>();
@@ -232,6 +239,7 @@ public class StoryJobTests
 
             // The popup tapped drops the coins at his feet; a tap on them takes them.
             int coins = Game.State.current.PremiumCurrency.Val;
+            Bernardo();
             popup.gameObject.SendMessage("OnClick");
             Play.Frames(1);
             Assert.False(popup.gameObject.activeInHierarchy);
