@@ -178,11 +178,12 @@ sealed class Play : IDisposable
 
     /// <summary>A level opened from the town won: its task window's play button, the swap that wins it (level_0001's reds
     /// beside the stone, as its copies' are; level_0002's the one its tutorial shows after a tap on its fade), the win
-    /// window and the reward window's button back to the town, until the HUD is back.</summary>
-    public static void WinLevel()
+    /// window and the reward window's button back to the town, until the HUD is back. level: the one the quest should start.</summary>
+    public static void WinLevel(string level = null)
     {
         Frames(2);
         Tap(Part<UnityUISimpleButton>(Shown<Match3GameTaskWindow>(), "m_okBtn"));
+        if (level != null) Assert.Equal(level, GameControllerBase.Instance.m_levelID);
         if (GameControllerBase.Instance.m_levelID == "level_0002")
         {
             Tap(GameObject.Find("MatchGame/Tutorial/m_clickableBcg").GetComponent<UnityEngine.UI.Button>());

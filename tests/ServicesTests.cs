@@ -34,31 +34,12 @@ public class ServicesTests
     // The town is the player's again; a tutorial that guides the next step has said what to do.
     static bool Ready(bool guided) => Hud.IsHudShown && !TouchLocker.Locked() && (!guided || Tutorial.Instance.message.m_IsDisplaying);
 
-    /// <summary>The quests button starts the level of the quest at hand, won as level_0001 is won (level_0003 and level_0004
-    /// are its copies: three reds beside the stone), or level_0002 by the swap its tutorial shows after a tap on its fade;
-    /// the reward window goes back to the town.</summary>
+    /// <summary>The quests button starts the level of the quest at hand, won as the level tests win it.</summary>
     static void WinQuestLevel(string level)
     {
         Until(() => Ready(true), "the tutorial's word to play");
         Play.Tap(Hud.m_QuestsButton);
-        Play.Frames(2);
-        Play.Tap(Play.Part<UnityUISimpleButton>(Play.Shown<Match3GameTaskWindow>(), "m_okBtn"));
-        Assert.Equal(level, GameControllerBase.Instance.m_levelID);
-        if (level == "level_0002")
-        {
-            Play.Tap(GameObject.Find("MatchGame/Tutorial/m_clickableBcg").GetComponent<Button>());
-            Play.Swap(Play.Cell(1, 2), Play.Cell(0, 2));
-        }
-        else
-        {
-            var (from, to, _) = Play.FindSwap(3, GameElementColor.Color.Red);
-            Play.Swap(from, to);
-            Play.Swap(Play.Cell(0, 2), Play.Cell(0, 3));
-        }
-        Play.Tap(Play.Shown<Game.Windows.UnityGui.Currency.GameCompleteUnityUI>().CloseButton);
-        Play.Settle();
-        Play.Shown<uGui.M3.M3RewardGameWindow>().transform.Find("ReturnToTown").GetComponent<Button>().onClick.Invoke();
-        Play.Frames(3);
+        Play.WinLevel(level);
     }
 
     /// <summary>A tap on the done quest's popup over its building (as the map's camera hands it on) takes the reward (a
