@@ -123,7 +123,6 @@ namespace UnityEngine
                     CopySerializedFields(pair.Key, pair.Value, map);
             foreach (var pair in map.ToArray())
                 if (pair.Key is Transform st && pair.Value is Transform ct) ct.CopyLocalFrom(st);
-                else if (pair.Key is ParticleSystem sp && pair.Value is ParticleSystem cp) cp.CopySettingsFrom(sp);
             cloneGo.m_activeSelf = false;
             if (parent != null) cloneGo.transform.SetParent(parent, worldPositionStays);
             cloneGo.SetActive(sourceGo.activeSelf);

@@ -11,21 +11,13 @@ namespace UnityEngine
         Particle[] m_particles = new Particle[0];
         bool m_playing;
         float m_playStart;
-        internal float m_duration = 5f, m_simulationSpeed = 1f;
-        internal bool m_loop = true, m_prewarm, m_emissionEnabled = true;
-        internal int m_maxParticles = 1000;
-        internal MinMaxCurve m_startLifetime = 5f, m_startSize = 1f, m_startRotation = 0f, m_startSpeed = 5f;
-        internal MinMaxGradient m_startColor = Color.white;
-        internal readonly List<Sprite> m_sheetSprites = new List<Sprite>();
-
-        // A copy made by Instantiate takes the original's settings, as the engine copies them.
-        internal void CopySettingsFrom(ParticleSystem o)
-        {
-            m_duration = o.m_duration; m_simulationSpeed = o.m_simulationSpeed; m_loop = o.m_loop; m_prewarm = o.m_prewarm;
-            m_emissionEnabled = o.m_emissionEnabled; m_maxParticles = o.m_maxParticles; m_startLifetime = o.m_startLifetime;
-            m_startSize = o.m_startSize; m_startRotation = o.m_startRotation; m_startSpeed = o.m_startSpeed; m_startColor = o.m_startColor;
-            m_sheetSprites.AddRange(o.m_sheetSprites);
-        }
+        // Its settings, which a copy made by Instantiate takes (as every m_serialized field of the engine's).
+        internal float m_serializedDuration = 5f, m_serializedSimulationSpeed = 1f;
+        internal bool m_serializedLoop = true, m_serializedPrewarm, m_serializedEmissionEnabled = true;
+        internal int m_serializedMaxParticles = 1000;
+        internal MinMaxCurve m_serializedStartLifetime = 5f, m_serializedStartSize = 1f, m_serializedStartRotation = 0f, m_serializedStartSpeed = 5f;
+        internal MinMaxGradient m_serializedStartColor = Color.white;
+        internal List<Sprite> m_serializedSheetSprites = new List<Sprite>();
 
         public MainModule main { get { return new MainModule(this); } }
         public EmissionModule emission { get { return new EmissionModule(this); } }
@@ -37,7 +29,7 @@ namespace UnityEngine
             get
             {
                 if (!m_playing) return false;
-                if (!m_loop && Time.time - m_playStart >= m_duration + m_startLifetime.constantMax) m_playing = false;
+                if (!m_serializedLoop && Time.time - m_playStart >= m_serializedDuration + m_serializedStartLifetime.constantMax) m_playing = false;
                 return m_playing;
             }
         }
@@ -66,7 +58,7 @@ namespace UnityEngine
         public void SetParticles(Particle[] particles) { SetParticles(particles, particles.Length); }
         public void SetParticles(Particle[] particles, int size)
         {
-            int n = Math.Min(Math.Min(size, particles.Length), m_maxParticles);
+            int n = Math.Min(Math.Min(size, particles.Length), m_serializedMaxParticles);
             m_particles = new Particle[Math.Max(0, n)];
             Array.Copy(particles, m_particles, m_particles.Length);
         }
@@ -105,32 +97,32 @@ namespace UnityEngine
         {
             readonly ParticleSystem m_ps;
             internal MainModule(ParticleSystem ps) { m_ps = ps; }
-            public float duration { get { return m_ps.m_duration; } set { m_ps.m_duration = value; } }
-            public bool loop { get { return m_ps.m_loop; } set { m_ps.m_loop = value; } }
-            public bool prewarm { get { return m_ps.m_prewarm; } set { m_ps.m_prewarm = value; } }
-            public int maxParticles { get { return m_ps.m_maxParticles; } set { m_ps.m_maxParticles = value; } }
-            public MinMaxGradient startColor { get { return m_ps.m_startColor; } set { m_ps.m_startColor = value; } }
-            public MinMaxCurve startLifetime { get { return m_ps.m_startLifetime; } set { m_ps.m_startLifetime = value; } }
-            public MinMaxCurve startRotation { get { return m_ps.m_startRotation; } set { m_ps.m_startRotation = value; } }
-            public MinMaxCurve startSize { get { return m_ps.m_startSize; } set { m_ps.m_startSize = value; } }
+            public float duration { get { return m_ps.m_serializedDuration; } set { m_ps.m_serializedDuration = value; } }
+            public bool loop { get { return m_ps.m_serializedLoop; } set { m_ps.m_serializedLoop = value; } }
+            public bool prewarm { get { return m_ps.m_serializedPrewarm; } set { m_ps.m_serializedPrewarm = value; } }
+            public int maxParticles { get { return m_ps.m_serializedMaxParticles; } set { m_ps.m_serializedMaxParticles = value; } }
+            public MinMaxGradient startColor { get { return m_ps.m_serializedStartColor; } set { m_ps.m_serializedStartColor = value; } }
+            public MinMaxCurve startLifetime { get { return m_ps.m_serializedStartLifetime; } set { m_ps.m_serializedStartLifetime = value; } }
+            public MinMaxCurve startRotation { get { return m_ps.m_serializedStartRotation; } set { m_ps.m_serializedStartRotation = value; } }
+            public MinMaxCurve startSize { get { return m_ps.m_serializedStartSize; } set { m_ps.m_serializedStartSize = value; } }
         }
 
         public struct EmissionModule
         {
             readonly ParticleSystem m_ps;
             internal EmissionModule(ParticleSystem ps) { m_ps = ps; }
-            public bool enabled { get { return m_ps.m_emissionEnabled; } set { m_ps.m_emissionEnabled = value; } }
+            public bool enabled { get { return m_ps.m_serializedEmissionEnabled; } set { m_ps.m_serializedEmissionEnabled = value; } }
         }
 
         public struct TextureSheetAnimationModule
         {
             readonly ParticleSystem m_ps;
             internal TextureSheetAnimationModule(ParticleSystem ps) { m_ps = ps; }
-            public Sprite GetSprite(int index) { return m_ps.m_sheetSprites[index]; }
+            public Sprite GetSprite(int index) { return m_ps.m_serializedSheetSprites[index]; }
             public void SetSprite(int index, Sprite sprite)
             {
-                if (index < 0 || index >= m_ps.m_sheetSprites.Count) throw new ArgumentOutOfRangeException(nameof(index));
-                m_ps.m_sheetSprites[index] = sprite;
+                if (index < 0 || index >= m_ps.m_serializedSheetSprites.Count) throw new ArgumentOutOfRangeException(nameof(index));
+                m_ps.m_serializedSheetSprites[index] = sprite;
             }
         }
     }
