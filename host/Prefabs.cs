@@ -20,15 +20,21 @@ namespace MatchGameHost
             Resources.RegisterPrefab("TutorialPrefab", () => Template("Tutorial", TutorialHud));
             // The dark cover of the flashback tutorial's town destruction.
             Resources.RegisterPrefab("Prefabs/DarkCaseTransition", () => Of("DarkCaseTransition"));
-            // The puzzle window: its pieces' grids, and beside them the window's counter of pieces with its dig button.
-            Window("PuzzleWindow", "PuzzleContentController PuzzleWindowUGUI", false, w => Wire(w, "PuzzleWindowUGUI", "DigButton", "OnDiggingButtonClick"),
+            // The puzzle window: its pieces' grids, and beside them the window's counter of pieces and the part shown once
+            // the puzzle waits to be dug, with the dig button; its close button.
+            Window("PuzzleWindow", "PuzzleContentController PuzzleWindowUGUI", false, Closed(w =>
+            {
+                var puzzle = w.GetComponentInChildren<PuzzleWindowUGUI>(true);
+                puzzle.DigButton.transform.SetParent(((GameObject)Field(puzzle, "_completePart")).transform, false);
+                Wire(w, "PuzzleWindowUGUI", "DigButton", "OnDiggingButtonClick");
+            }),
                 ("_puzzleEmpty", "PuzzleEmptySettings"), ("_puzzle", "PuzzleSetting"),
                 ("_puzzleLayout", "UnityEngine.UI.GridLayoutGroup"), ("_puzzleOutlineLayout", "UnityEngine.UI.GridLayoutGroup"));
             Window("QuestWindow", "Quests.QuestWindowUGUI", false, Closing(w => LevelItem(((GameObject)Field(w.GetComponentInChildren<Quests.QuestWindowUGUI>(true), "_levelPrefab"))
                 .GetComponent<Quests.QuestLevelItem>()), "m_CloseButton"), ("_levelPrefab", "Quests.QuestLevelItem"));
-            Window("DecorShopWindow", "Game.Windows.UnityGui.DecorationsWindow", false, ShopItem, ("ItemPrefab", "Game.Windows.UnityGui.DecorationItem"));
+            Window("DecorShopWindow", "Game.Windows.UnityGui.DecorationsWindow", false, Closing(ShopItem, "_exitButton"), ("ItemPrefab", "Game.Windows.UnityGui.DecorationItem"));
             // The match-3's windows; the task and reward windows' scripts sit beside their animation controller.
-            Window("Match3/M3GameTaskWindow", "Game.Windows.UnityGui.Match3GameTaskWindow", true, StartBonuses, ("m_rootHints", "Hint/UnityEngine.RectTransform"));
+            Window("Match3/M3GameTaskWindow", "Game.Windows.UnityGui.Match3GameTaskWindow", true, Closing(StartBonuses, "m_okBtn", "m_closeBtn"), ("m_rootHints", "Hint/UnityEngine.RectTransform"));
             Window("Match3/RenvevoM3GameCompleteWindow", "Game.Windows.UnityGui.Currency.GameCompleteUnityUI");
             Window("Match3/RenvevoM3RewardGameWindow", "uGui.M3.M3RewardGameWindow", true, RewardWindow, ("_panelHud", "Panel/UnityEngine.RectTransform"));
             Window("Match3/RenvevoM3GameLostWindow", "Game.Windows.UnityGui.Match3GameLostWindow", false, Closing(null, "m_addStepsButton"));
@@ -43,9 +49,11 @@ namespace MatchGameHost
                 typeof(Game.Windows.UnityGui.Match3UseIntroBonusOnReplayWindow).GetField("m_PossibleBonusMotivations", Fields).SetValue(offer, new[] { "", "", "" });
             }, "m_UseBonusButton", "m_BuyBonusButton", "m_closeBtn"));
             Resources.RegisterPrefab("Windows/UUI/IAPSideInfo", () => Template("IAPSideInfo", SideInfo));
-            // The leave window's two states: before the first move and after it.
-            Window("ExitWindow", "Game.Windows.UnityGui.ExitWindow", false, w => Listed(w, "Game.Windows.UnityGui.ExitWindow", "m_states", 2));
-            Window("Match3/M3LeaveWarningWindow", "Game.Windows.UnityGui.Match3LeaveWarningWindow");
+            // The leave window's two states: before the first move and after it, each with its buttons to leave and to replay;
+            // its close button goes back to the level, as the leave warning's does.
+            Window("ExitWindow", "Game.Windows.UnityGui.ExitWindow", false, Closed(w => Listed(w, "Game.Windows.UnityGui.ExitWindow", "m_states", 2),
+                "CloseButton", "m_exitBeforeActionButton", "m_replayBeforeActionButton", "m_exitAfterActionButton", "m_replayAfterActionButton"));
+            Window("Match3/M3LeaveWarningWindow", "Game.Windows.UnityGui.Match3LeaveWarningWindow", false, Closed(null, "CloseButton", "m_ExitMatch3Button"));
             // The level's booster shop, and the windows of too few coins and of the coin shop they lead to.
             Window("Match3/M3BuyBonusesWindow", "Game.Windows.UnityGui.Match3BuyBonusesWindow", true, Closing(BoosterShop, "m_CloseButton"));
             Window("Match3/HelpTitle", null);
@@ -69,15 +77,17 @@ namespace MatchGameHost
             Window("MailWindow", "Game.MailsWindow", false, w => Pressed(w.transform.Find("Window").gameObject, "Ok", w.GetComponentInChildren<Game.MailsWindow>(true).OnClickOkButton));
             // The settings window: its buttons, the sound switches (each a toggle and a slider that answers a tap) and the
             // language popup.
-            Window("RenvevoSettingsWindow", "SettingsButtonsWindow Game.Windows.UnityGui.SettingsGUI", false, SettingsWindow,
+            Window("RenvevoSettingsWindow", "SettingsButtonsWindow Game.Windows.UnityGui.SettingsGUI", false, Closed(SettingsWindow),
                 ("m_musicSlider", "UnityEngine.EventSystems.EventTrigger"), ("m_sfxSlider", "UnityEngine.EventSystems.EventTrigger"),
                 ("m_VibrationSlider", "UnityEngine.EventSystems.EventTrigger"));
             // The windows the town's bottom panel opens for the selected object or location, and the one that tells of too
             // little dust.
-            Window("BuildingInfoWindow", "Map.UnityGui.BuildInformationUUI", false, BuildingInfo, ("Title", "UnityEngine.UI.Text"), ("Description", "UnityEngine.UI.Text"));
-            Window("LocationInfoWindow", "Map.UnityGui.LocationInfoUUI", ("Title", "UnityEngine.UI.Text"), ("Description", "UnityEngine.UI.Text"));
-            Window("SelectElementsWindow", "Game.SelectElementSkinWindow", false, SkinToggles);
-            Window("NoGameCurrencyWindow", "Map.Store.NoGameCurrencyWindow", true, null);
+            Window("BuildingInfoWindow", "Map.UnityGui.BuildInformationUUI", false, Closed(BuildingInfo), ("Title", "UnityEngine.UI.Text"), ("Description", "UnityEngine.UI.Text"));
+            Window("LocationInfoWindow", "Map.UnityGui.LocationInfoUUI", false, Closed(null), ("Title", "UnityEngine.UI.Text"), ("Description", "UnityEngine.UI.Text"));
+            Window("SelectElementsWindow", "Game.SelectElementSkinWindow", false, Closed(SkinToggles));
+            // The dust offer: its close button, and its buy button, which the editor wires to buy the missing dust for coins.
+            Window("NoGameCurrencyWindow", "Map.Store.NoGameCurrencyWindow", true, Closing(w => UnityEditor.Events.UnityEventTools.AddBoolPersistentListener(Part(w.transform.Find("Window").gameObject,
+                "BuyButton", "UnityEngine.UI.Image", "UnityEngine.UI.Button").GetComponent<UnityEngine.UI.Button>().onClick, w.GetComponent<Map.Store.NoGameCurrencyWindow>().OnBuyBtnClick, false), "m_closeButton"));
             // The building cut-scene's effects: the star over a reward building, the popup of a decoration's count, and
             // the cloud over a decoration replaced by another, by its size.
             Resources.RegisterPrefab("build_upgrade_effect", () => Template("build_upgrade_effect", p => Part(p, "", "UnityEngine.Animator")));
@@ -109,27 +119,26 @@ namespace MatchGameHost
                 Listed(p, "WinCounterEventUnityUI", "rewardWidgets", 3);
             }));
             // A timed event's window, its script beside its animation controller.
-            Window("RenvevoEventsWindow", "Game.EventWindow", true, EventWindow, ("_eventLevelPrefab", "Quests.EventQuestLevelItem"));
+            Window("RenvevoEventsWindow", "Game.EventWindow", true, Closed(EventWindow), ("_eventLevelPrefab", "Quests.EventQuestLevelItem"));
             // The finisher's window with a level item (default_finisher's finisher has one level), its reward window with the
             // button the editor wires, and the quest reward window that its reward's scroll scene squeezes.
-            Window("FinisherWindow", "Quests.FinisherWindowUGUI", false, w => Listed(w, "Quests.FinisherWindowUGUI", "_levels", 1, (item, i) => LevelItem(item)));
+            Window("FinisherWindow", "Quests.FinisherWindowUGUI", false, Closed(w => Listed(w, "Quests.FinisherWindowUGUI", "_levels", 1, (item, i) => LevelItem(item))));
             Window("FinisherRewardWindow", "Quests.FinisherRewardWindow", false, w => Wire(w, "Quests.FinisherRewardWindow", "m_RewardButton", "OnGetRewardClick"));
             Window("QuestRewardWindow", "Quests.QuestRewardWindow");
             Window("LeaderboardWindow", null, false, Leaderboards);
             // The rank-up window: its labels of the rank and of its prize, and its button, which the editor wires to close
             // it (the prize is taken as it closes).
-            Window("RankUpWindow", "Game.Windows.UnityGui.RankUpWindow", false, Closing(w => Part(w.transform.Find("Window").gameObject, "OkButton",
-                "UnityEngine.UI.Image", "UnityEngine.UI.Button", "Game.Windows.UnityGui.UnityUISimpleButton"), "OkButton"));
+            Window("RankUpWindow", "Game.Windows.UnityGui.RankUpWindow", false, Closed(null, "OkButton"));
             // The achievements' window and the item it copies for each: its three stars, its states (in progress, complete) and
             // its price.
-            Window("AchievementsWindow", "Game.Windows.UnityGui.Achievements.AchievementsUnityUI", ("ItemPrefab", "Game.Windows.UnityGui.Achievements.AchievementsItemUnityUI"),
+            Window("AchievementsWindow", "Game.Windows.UnityGui.Achievements.AchievementsUnityUI", false, Closed(null), ("ItemPrefab", "Game.Windows.UnityGui.Achievements.AchievementsItemUnityUI"),
                 ("Levels", "UnityEngine.UI.Image"), ("Levels", "UnityEngine.UI.Image"), ("Levels", "UnityEngine.UI.Image"),
                 ("States", "UnityEngine.RectTransform"), ("States", "UnityEngine.RectTransform"), ("Cost", "UnityEngine.UI.Text"));
             // The story's windows: the chest of a dug puzzle's rewards, a character's help desire and building desire, the
             // comics, a found collection item and the collections.
             Window("ChestReward", "Game.Windows.UnityGui.ChestRewardWindow", false, ChestReward);
-            Window("CharacterHelpDesireInfoWindow", "Map.UnityGui.CharacterHelpDesireInfoWindow");
-            Window("CharacterDesireInfoWindow", "Map.UnityGui.CharacterDesireInformationWindow");
+            Window("CharacterHelpDesireInfoWindow", "Map.UnityGui.CharacterHelpDesireInfoWindow", false, Closing(null, "m_closeButton"));
+            Window("CharacterDesireInfoWindow", "Map.UnityGui.CharacterDesireInformationWindow", false, Closed(null));
             Resources.RegisterPrefab("Windows/UUI/Content/ChestPrizes/SmallIconHeart_icon", () => Of("SmallIconHeart_icon", "RewardParams", "Map.Prizes.ChestReward"));
             Window("ComicsWindow", "Map.ComicsWindowUGUI", false, Closing(ComicsWindow, "ComicsButton"));
             Window("CollectionGrabWindow", "uGui.CollectionGrabWindow", true, null);
@@ -222,6 +231,16 @@ namespace MatchGameHost
             };
         }
 
+        // A window with a button of its own (no script's field) that the editor wires to close it, as it wires the others named.
+        static Action<GameObject> Closed(Action<GameObject> build, string button = "CloseButton", params string[] others)
+        {
+            return Closing(prefab =>
+            {
+                build?.Invoke(prefab);
+                Part(prefab.transform.Find("Window").gameObject, button, "UnityEngine.UI.Image", "UnityEngine.UI.Button", "Game.Windows.UnityGui.UnityUISimpleButton");
+            }, others.Append(button).ToArray());
+        }
+
         // The booster shop's goods, a pack of each kind for premium coins, and an icon for each kind. The packs are the
         // editor's data, which the code does not hold: here one piece each, at the prices the replay window asks for one
         // start booster (Match3UseIntroBonusOnReplayWindow), the hammer at the lowest.
@@ -302,13 +321,16 @@ namespace MatchGameHost
         }
 
         // A shop item's amount and prestige labels sit on panels; its buy buttons (green, and grey while the player cannot
-        // pay) buy.
+        // pay) buy. The shop's exit button tells the shop it closes (and its window event closes it).
         static void ShopItem(GameObject prefab)
         {
-            var item = prefab.GetComponentInChildren<Game.Windows.UnityGui.DecorationsWindow>(true).ItemPrefab.GetComponent<Game.Windows.UnityGui.DecorationItem>();
+            var shop = prefab.GetComponentInChildren<Game.Windows.UnityGui.DecorationsWindow>(true);
+            var item = shop.ItemPrefab.GetComponent<Game.Windows.UnityGui.DecorationItem>();
             Panels(item, "m_amount", "m_PrestigeCount");
             foreach (var buy in new[] { item.m_BuyButtonGreen, item.m_BuyButtonGrey })
                 UnityEditor.Events.UnityEventTools.AddPersistentListener(buy.onClick, item.OnBuyClick);
+            ((Component)Field(shop, "_exitButton")).gameObject.AddComponent<Game.Windows.UnityGui.UnityUISimpleButton>();
+            Wire(prefab, "Game.Windows.UnityGui.DecorationsWindow", "_exitButton", "OnCloseButtonClick");
         }
 
         // The building's window: its prestige labels sit on panels, the building's icon is fitted to a blank background.
@@ -448,11 +470,11 @@ namespace MatchGameHost
         // ---- the story: quests, puzzles, desires, collections ----
 
         /// <summary>The scripts the town's popups (over a quest's building or a character) carry beside their own: what
-        /// draws the popup and its text (with the text's sub-mesh), the place its prizes fly from, and a quest popup's touch area
+        /// draws the popup and its text (with the text's sub-mesh), the animator of a talk popup's cloud, the place its prizes fly from, and a quest popup's touch area
         /// (its box).</summary>
         public static readonly (string part, string script)[] Popups =
         {
-            ("PopupVisible", "UnityEngine.SpriteRenderer"), ("TMPro.TextMeshPro", "UnityEngine.MeshRenderer"), ("TMPro.TextMeshPro", "SubMesh/TMPro.TMP_SubMesh"),
+            ("PopupVisible", "UnityEngine.SpriteRenderer"), ("m_CloudAnimationGO", "UnityEngine.Animator"), ("TMPro.TextMeshPro", "UnityEngine.MeshRenderer"), ("TMPro.TextMeshPro", "SubMesh/TMPro.TMP_SubMesh"),
             ("TMPro.TextMeshPro", "SubMesh/UnityEngine.MeshRenderer"), ("Map.Minions.PopupTouch", "PrizeTarget"),
             ("Map.Minions.PopupQuestTouch", "UnityEngine.BoxCollider2D"),
         };
@@ -753,6 +775,8 @@ namespace MatchGameHost
             ("m_BlackChipMovesPrefab", "GameElementChipMovesView"), ("m_WhiteChipMovesPrefab", "GameElementChipMovesView"),
             ("m_gunPrefab", "GameElementGunView"), ("m_crowd", "MatchGame.GameElementCrowdView"),
             ("MatchGame.GameElementBaseView", "MatchGame.ElementMove"), ("MatchGame.CellView", "UnityEngine.UI.Image"),
+            // the particles of a start booster's explosion (its effect reads their system)
+            ("m_explosionParticles", "UnityEngine.ParticleSystem"),
             // the target controller's displays of one target, and of each of two
             ("m_OneTargetFormatters", "MatchGame.TargetUIFormatter"), ("m_TwoTargetsFirstFormatters", "MatchGame.TargetUIFormatter"),
             ("m_TwoTargetsSecondFormatters", "MatchGame.TargetUIFormatter"),

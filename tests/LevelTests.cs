@@ -96,6 +96,12 @@ public class LevelTests
         using (var play = new Play())
         {
             int lives = Game.State.player.energyState.GetCurrentEnergy();
+            // Closed from its task window before a move, the level goes back to the town free, the window's lock let go.
+            Play.Tap(Play.Part<UnityUISimpleButton>(Play.OpenLevel(), "m_closeBtn"));
+            Play.Frames(2);
+            Assert.True(InTown() && !TouchLocker.Locked());
+            Assert.Equal(lives, Game.State.player.energyState.GetCurrentEnergy());
+
             GameController game = Play.StartLevel();
             for (int move = 0; move < 3; move++)
             {
@@ -107,20 +113,26 @@ public class LevelTests
             Play.Tap(Play.Part<UnityUISimpleButton>(Play.Shown<Match3GameLostWindow>(), "m_closeButton"));
             Play.Tap(Play.Part<UnityUISimpleButton>(Play.Shown<LostLiveWindow>(), "m_closeButton"));
             Play.Frames(2);
-            Assert.True(InTown());
+            Assert.True(InTown() && !TouchLocker.Locked());
             Assert.Equal(lives - 1, Game.State.player.energyState.GetCurrentEnergy());
 
-            // After a move the level's settings button opens the leave window, whose exit costs a life too.
+            // After a move the level's settings button opens the leave window: its close button goes back to the level, its
+            // exit costs a life too.
             game = Play.StartLevel();
             var (a, b, _) = Play.FindSwap(3, GameElementColor.Color.Red);
             Play.Swap(a, b);
-            GameObject.Find("MatchGame/UI/SettingsButton").GetComponent<Button>().onClick.Invoke();
+            var settings = GameObject.Find("MatchGame/UI/SettingsButton").GetComponent<Button>();
+            settings.onClick.Invoke();
+            Play.Frames(1);
+            Play.Tap(Play.Shown<ExitWindow>().transform.Find("CloseButton").GetComponent<Button>());
+            Assert.True(game.State == GameController.GameState.Playing && !TouchLocker.Locked());
+            settings.onClick.Invoke();
             Play.Frames(1);
             var leave = Play.Shown<ExitWindow>();
             Assert.Equal(SettingWindowStates.AfterAction, leave.State);
             Play.Tap(Play.Part<UnityUISimpleButton>(leave, "m_exitAfterActionButton"));
             Play.Frames(2);
-            Assert.True(InTown());
+            Assert.True(InTown() && !TouchLocker.Locked());
             Assert.Equal(lives - 2, Game.State.player.energyState.GetCurrentEnergy());
             play.NoFaults();
         }

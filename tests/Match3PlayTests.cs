@@ -165,6 +165,24 @@ public class Match3PlayTests
     }
 
     [Fact]
+    public void StarStartBoosterBoughtInTheTaskWindowFliesToTheFieldOnOneTapOfPlay()
+    {
+        using (var play = new Play())
+        {
+            var task = Play.OpenLevel();
+            Play.Tap(task.m_IntroductoryBonuses[1].m_BonusButton);
+            Play.Tap(Play.Part<Button>(Play.Shown<Match3BuyBonusesWindow>(), "m_BuyButton"));
+            Play.Tap(Play.Part<UnityUISimpleButton>(task, "m_okBtn"));
+            // The level plays once the star has flown to its cell.
+            var game = (GameController)GameControllerBase.Instance;
+            for (int wait = 0; wait < 10 && game.State != GameController.GameState.Playing; wait++) Play.Frames(1);
+            Assert.Equal(GameController.GameState.Playing, game.State);
+            Assert.Equal(1, Count<BonusStarElementView>());
+            play.NoFaults();
+        }
+    }
+
+    [Fact]
     public void LostLevelGoesOnWithMovesBoughtForCoinsAndOffersNoAd()
     {
         using (var play = new Play())

@@ -118,7 +118,10 @@ public class MetaJobTests
 
             // Back in the town the event's window shows its level done and its finish button.
             Assert.True(State.player.Events.IsCompleteLevel("event_00", "level_0001"));
-            Assert.True(Play.Part<Button>(Play.Shown<EventWindow>(), "_finishButton").gameObject.activeInHierarchy);
+            events = Play.Shown<EventWindow>();
+            Assert.True(Play.Part<Button>(events, "_finishButton").gameObject.activeInHierarchy);
+            Play.Tap(events.transform.Find("Window/CloseButton").GetComponent<Button>());
+            Assert.False(Play.Open(events));
 
             // The second win (the finisher's level, from the quests button) reaches the counter's first milestone: its
             // reward is given and shown in the reward window.

@@ -167,12 +167,15 @@ sealed class Play : IDisposable
         return task;
     }
 
-    /// <summary>The first quest's level opened from the HUD and started by its task window's play button.</summary>
+    /// <summary>The first quest's level opened from the HUD and started by its task window's play button, which hides the
+    /// window and lets go of its touch lock.</summary>
     public static GameController StartLevel()
     {
-        Tap(Part<UnityUISimpleButton>(OpenLevel(), "m_okBtn"));
+        var task = OpenLevel();
+        Tap(Part<UnityUISimpleButton>(task, "m_okBtn"));
         var game = (GameController)GameControllerBase.Instance;
         Assert.Equal(GameController.GameState.Playing, game.State);
+        Assert.False(Open(task) || TouchLocker.Locked());
         return game;
     }
 

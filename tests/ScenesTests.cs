@@ -41,10 +41,14 @@ public class ScenesTests
             Application.Quit();
 
             // The level editor on the player's saved state: its save panel, opened for the server, saves the state under
-            // the level's name, and the server gives it back equal; a level it does not hold is a server error.
+            // the name typed in its field, and the server gives it back equal; a level it does not hold is a server error.
             play.Boot("match3editor");
             Click("SavePanel/SaveToServer");
-            string level = GameObject.Find("SavePanel/_inputField").GetComponent<InputField>().text;
+            var name = GameObject.Find("SavePanel/_inputField").GetComponent<InputField>();
+            name.OnPointerClick(new UnityEngine.EventSystems.PointerEventData(null));
+            name.text = "level_edited";
+            name.OnDeselect(null);
+            string level = "level_edited";
             Click("SavePanel/panel/Save");
             var deadline = System.DateTime.UtcNow.AddSeconds(10);
             EngineLoop.Run(() => play.GameServer.Requests.Any(r => r.StartsWith("save_levels?")) || System.DateTime.UtcNow > deadline);

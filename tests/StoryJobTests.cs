@@ -82,6 +82,12 @@ public class StoryJobTests
             // The quest window's finish button gives the reward: the collection item, shown and listed, and a piece.
             TakeFirstReward();
             Assert.Equal((1, 3), (Quests.GetCompleteQuestPieces(), Quests.GetMaxQuestPieces()));
+            // The puzzle's window has nothing to dig yet; its close button closes it.
+            Play.Tap(Hud.m_PuzzleButton);
+            var puzzle = Play.Shown<PuzzleWindowUGUI>();
+            Assert.False(puzzle.DigButton.gameObject.activeInHierarchy);
+            Play.Tap(puzzle.transform.Find("CloseButton").GetComponent<Button>());
+            Assert.False(Play.Open(puzzle));
 
             // The next quests, played from the HUD's quests button: the second has no reward; the third's, the player's house
             // one level up, and the fourth's, the town hall one level up, bring the last pieces and the puzzle waits to be dug.
@@ -94,9 +100,9 @@ public class StoryJobTests
 
             // The full puzzle's window digs: the chest's prize, the puzzle's building by its cut-scene, then its comic, read.
             Play.Tap(Hud.m_PuzzleButton);
-            var puzzle = Play.Shown<PuzzleWindowUGUI>();
+            puzzle = Play.Shown<PuzzleWindowUGUI>();
             Assert.Equal("3/3", Play.Part<Text>(puzzle, "_progressText").text + Play.Part<Text>(puzzle, "_total").text);
-            Click(puzzle.DigButton);
+            Play.Tap(puzzle.DigButton);
             Play.Frames(2);
             Click(Play.Part<GameObject>(Play.Shown<ChestRewardWindow>(), "GetRewardButton").GetComponent<Button>());
             Play.Frames(8);
@@ -189,6 +195,17 @@ public class StoryJobTests
             Assert.Equal(4, answers.Length);
             var right = Play.Part<CharacterHelpDesireSolutionDescription>(window, "m_RewardableSolution");
             int dust = Game.State.player.GameCurrency.Val;
+
+            // A wrong answer costs its dust, and he says so; his popup, tapped again while he talks, opens the window again.
+            var wrong = answers.First(a => !Play.Part<GameObject>(a, "m_CancelVariantGO").activeSelf && Play.Part<Text>(a, "m_CostText").text != right.DustPrice.ToString());
+            dust -= int.Parse(Play.Part<Text>(wrong, "m_CostText").text);
+            Play.Tap(Play.Part<UnityUISimpleButton>(wrong, "m_UseSolutionButton"));
+            Play.Frames(1);   // the camera goes to him
+            Assert.Equal(dust, Game.State.player.GameCurrency.Val);
+            Assert.True(bernardo.GetComponent<Map.Minions.ScenarioCitizenTalk>().IsTalking);
+            popup.gameObject.SendMessage("OnClick");
+            Play.Frames(1);
+            answers = Play.Shown<Map.UnityGui.CharacterHelpDesireInfoWindow>().GetComponentsInChildren<Map.UnityGui.CharacterHelpDesireSolutionItem>();
 
             // The right answer, paid in dust, is thanked for with a life that flies to the lives' counter.
             Play.Tap(Play.Part<UnityUISimpleButton>(answers.Single(a => Play.Part<Text>(a, "m_CostText").text == right.DustPrice.ToString()), "m_UseSolutionButton"));

@@ -95,18 +95,32 @@ public class TownJobTests
             // A building selected shows its info button, which opens the window about it.
             Play.Touch(Town.MapObjectsController.FindExistingObject("b_playerHouse").gameObject);
             Play.Tap(Button<UnityUIAnimatedButton>("m_InfoButton"));
-            Assert.Equal("obj_b_playerHouse_name", Play.Part<I2.Loc.Localize>(Play.Shown<Map.UnityGui.BuildInformationUUI>(), "Title").Term);
+            var building = Play.Shown<Map.UnityGui.BuildInformationUUI>();
+            Assert.Equal("obj_b_playerHouse_name", Play.Part<I2.Loc.Localize>(building, "Title").Term);
+            Play.Tap(building.transform.Find("CloseButton").GetComponent<UnityEngine.UI.Button>());
+            Assert.False(Play.Open(building));
             Play.Touch(Town.mapPanZoom.gameObject);
 
-            // With too little dust the store offers the tree no more, and its grey button opens the dust offer instead.
+            // With too little dust the store offers the tree no more, and its grey button opens the dust offer instead, whose
+            // buy button buys the 10 missing for coins.
             State.current.GameCurrency = new SafeInt(40);   // no job of the town gives dust back in a few taps
             Play.Tap(Town.m_HUD.m_BuildingsStoreButton);
             var item = Play.Shown<DecorationsWindow>().GetDecorationItem(0);
             Assert.False(item.m_BuyButtonGreen.gameObject.activeSelf);
             item.m_BuyButtonGrey.onClick.Invoke();
             Play.Frames(1);
-            Assert.Equal(10, Play.Shown<Map.Store.NoGameCurrencyWindow>().m_amount);
+            var offer = Play.Shown<Map.Store.NoGameCurrencyWindow>();
+            Assert.Equal(10, offer.m_amount);
             Assert.Equal(40, State.current.GameCurrency.Val);
+            int coins = State.current.PremiumCurrency.Val;
+            Play.Tap(offer.transform.Find("Window/BuyButton").GetComponent<UnityEngine.UI.Button>());
+            Assert.Equal((50, coins - offer.m_coinsAmount), (State.current.GameCurrency.Val, State.current.PremiumCurrency.Val));
+            Assert.False(Play.Open(offer));
+            // The store's exit button closes it.
+            Play.Tap(Town.m_HUD.m_BuildingsStoreButton);
+            var store = Play.Shown<DecorationsWindow>();
+            Play.Tap(Play.Part<UnityEngine.UI.Button>(store, "_exitButton"));
+            Assert.False(Play.Open(store));
             play.NoFaults();
 
             // The next start lays the town out as it was left.
@@ -176,6 +190,8 @@ public class TownJobTests
             green[0].OnPointerClick(new PointerEventData(EventSystem.current));
             Assert.Equal(new[] { true, false }, green.Take(2).Select(t => t.isOn));
             Assert.Equal(0, State.player.elementLevels.GetLevelByKey(ItemLevel.ElementKey.Green));
+            Play.Tap(window.transform.Find("CloseButton").GetComponent<UnityEngine.UI.Button>());
+            Assert.False(Play.Open(window));
             play.NoFaults();
             Application.Quit();
             play.Boot();
@@ -305,7 +321,9 @@ public class TownJobTests
             Play.Tap(Button<UnityUIAnimatedButton>("m_InfoButton"));
             var info = Play.Shown<Map.UnityGui.LocationInfoUUI>();
             Assert.Equal(("loc01_name", "loc01_description"), (Play.Part<I2.Loc.Localize>(info, "Title").Term, Play.Part<I2.Loc.Localize>(info, "Description").Term));
-            Play.Frames(4);   // the location is shown no more
+            Play.Tap(info.transform.Find("CloseButton").GetComponent<UnityEngine.UI.Button>());
+            Assert.False(Play.Open(info));
+            Play.Frames(3);   // the location is shown no more
 
             // Before its quest is done the town's broken decoration offers no restoration.
             MapObject broken = Town.MapObjectsController.FindExistingObject("d_bush_broken");
@@ -360,6 +378,7 @@ public class TownJobTests
             Assert.Equal(40, State.current.GameCurrency.Val);
             Assert.True(broken);
             Play.Tap(Play.Part<UnityUISimpleButton>(offer, "m_closeButton"));
+            Assert.False(Play.Open(offer));
 
             // The garden's prize brings the 10 dust; the restoration then spends the 50 and its cut-scene puts the bush, at
             // its first level, in the broken one's cell.
