@@ -1,6 +1,9 @@
 using System;
 using System.Collections;
 using System.IO;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using System.Text.RegularExpressions;
 using Game;
 using UnityEngine;
 using Xunit;
@@ -227,5 +230,25 @@ public class InfraTests
         // Callers treat null as "server returned nothing": bad text and non-object text decode to null.
         Assert.Null(JSON.JsonDecode("{\"a\":"));
         Assert.Null(JSON.JsonDecode("[1,2]"));
+    }
+
+    static string RepoRoot([CallerFilePath] string here = "") { return Path.GetDirectoryName(Path.GetDirectoryName(here)); }
+
+    // The language source has a text in each language for every term the code reads by a literal name (a call's first
+    // text, or the one after a character), every quest's title and info of default_quests and every town object's name of
+    // default-mapobjects.
+    [Fact]
+    public void LanguageSourceHoldsTheTermsTheCodeAndTheConfigsRead()
+    {
+        string root = RepoRoot(), resources = Path.Combine(root, "game", "Resources");
+        var terms = new[] { "001_MatchGame", "002_I2" }.SelectMany(d => Directory.GetFiles(Path.Combine(root, d, "src"), "*.cs", SearchOption.AllDirectories))
+            .SelectMany(f => Regex.Matches(File.ReadAllText(f), @"\b(?:GetTermTranslation|TryGetTranslation|SetTerm|ShowAlertTranslate|AlertSubwindowLocalize|message\.Show|MessageBox\.Show|DialogMessage)\s*\((?:\s*[\w.]+\s*,)?\s*""([^""]+)""\s*[,)]"))
+            .Select(m => m.Groups[1].Value).ToList();
+        Assert.Contains("alert_collection_assemble_is_not_complete", terms);
+        terms.AddRange(Regex.Matches(File.ReadAllText(Path.Combine(resources, "default_quests.json")), @"""(?:titleId|infoId)"":""(\w+)""").Select(m => m.Groups[1].Value));
+        terms.AddRange(Regex.Matches(File.ReadAllText(Path.Combine(resources, "default-mapobjects.json")), @"""name"":""(\w+)""").Select(m => "obj_" + m.Groups[1].Value + "_name"));
+        var languages = I2.Loc.LocalizationManager.GetAllLanguages();
+        Assert.Equal(3, languages.Count);
+        Assert.Empty(terms.SelectMany(t => languages.Where(l => string.IsNullOrEmpty(I2.Loc.LocalizationManager.GetTermTranslation(t, overrideLanguage: l))).Select(l => t + " " + l)));
     }
 }
