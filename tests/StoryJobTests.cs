@@ -154,6 +154,29 @@ public class StoryJobTests
     }
 
     [Fact]
+    public void IncompleteCollectionsAssembleButtonAlertsThatItsPartsAreMissing()
+    {
+        using (var play = new Play())
+        {
+            // The first quest's reward opens the collections window (the town has no collector's house, whose button would);
+            // its down button selects the grove, whose one part is not found, and its assemble button says so.
+            Play.Tap(Hud.m_QuestsButton);
+            Play.WinLevel();
+            Click(Play.Part<Button>(QuestWindow(), "_finishQuestButton"));
+            Play.Frames(3);
+            Click(Play.Part<Button>(Play.Shown<uGui.CollectionGrabWindow>(), "_tapToContinueButton"));
+            Play.Frames(6);
+            var window = Play.Shown<Map.CollectionsWindow>();
+            Play.Tap(Play.Part<UnityUISimpleButton>(window, "m_CompositeItemsShiftDownButton"));
+            Assert.Equal("col_grove", Play.Part<CollectionCompositeItem>(window, "m_SelectedCompositeItem").Descr.Id);
+            Play.Tap(Play.Part<UnityUISimpleButton>(window, "m_AssembleButtonDisabled"));
+            var alert = GameObject.Find("Canvas/Alerts").GetComponentInChildren<AlertMessage>();
+            Assert.Equal("Not all parts found yet. Parts needed: 1.", alert.m_text.text);
+            play.NoFaults();
+        }
+    }
+
+    [Fact]
     public void HelpDesireComesDueOnItsCharacterOnceALifeIsLostAndItsRightAnswerGivesTheLifeBack()
     {
         using (var play = new Play())

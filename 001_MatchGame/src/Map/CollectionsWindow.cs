@@ -111,7 +111,7 @@ namespace Map
             m_AssembleButtonDisabled.NotFsmAction = () =>
                                                     {
                                                         var alertMessage = LocalizationManager.GetTermTranslation("alert_collection_assemble_is_not_complete");
-                                                        map.m_HUD.ShowAlertTranslate(string.Format(alertMessage, m_SelectedCompositeItem.Descr.Parts.Count));
+                                                        map.m_HUD.ShowAlertTranslate(string.Format(alertMessage, m_SelectedCompositeItem.Descr.Parts.Count), false);
                                                     };
 
             // The "up" button selects the previous item and the "down" button selects the next
