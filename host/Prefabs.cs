@@ -130,6 +130,9 @@ namespace MatchGameHost
             Window("ChestReward", "Game.Windows.UnityGui.ChestRewardWindow", false, ChestReward);
             Window("CharacterHelpDesireInfoWindow", "Map.UnityGui.CharacterHelpDesireInfoWindow");
             Window("CharacterDesireInfoWindow", "Map.UnityGui.CharacterDesireInformationWindow");
+            // The location desire's window: a task item copied for each group of buildings, its take-reward and exit buttons
+            // (which the editor wires to close it) and its chest.
+            Window("CharacterLocationDesireInfoWindow", "Map.UnityGui.CharacterLocationDesireInformationWindow", false, Closing(null, "_buttonExit", "m_TakeRewardButton"));
             Resources.RegisterPrefab("Windows/UUI/Content/ChestPrizes/SmallIconHeart_icon", () => Of("SmallIconHeart_icon", "RewardParams", "Map.Prizes.ChestReward"));
             Window("ComicsWindow", "Map.ComicsWindowUGUI", false, Closing(ComicsWindow, "ComicsButton"));
             Window("CollectionGrabWindow", "uGui.CollectionGrabWindow", true, null);
@@ -656,6 +659,9 @@ namespace MatchGameHost
             // The place on the lives' icon that a won life flies to.
             Part(hud.m_LifeIconButton.gameObject, "", "PrizeTarget");
             Parts(hud.m_LifeIconButton.gameObject, 2, false);
+            // The place on the premium coins' button that won coins fly to.
+            Part(hud.m_CoinsButton.gameObject, "", "PrizeTarget");
+            Parts(hud.m_CoinsButton.gameObject, 2, false);
         }
 
         /// <summary>A button whose click shows the named window (its window, event and operation set as the editor sets

@@ -221,6 +221,15 @@ public class StoryJobTests
             Assert.True(todo.gameObject.activeInHierarchy);
             Assert.Equal("0/1", Play.Part<Text>(todo, "_progressButton").text);
 
+            // The to-do button opens the location's window: a task item for its one group of buildings (the trees), no reward
+            // to take yet; its exit button closes it.
+            Play.Tap(Hud.m_ToDoListButton);
+            var tasks = Play.Shown<Map.UnityGui.CharacterLocationDesireInformationWindow>();
+            Assert.Equal(1, tasks.TaskItemsCount());
+            Assert.False(Play.Part<UnityUISimpleButton>(tasks, "m_TakeRewardButton").gameObject.activeSelf);
+            Play.Tap(Play.Part<UnityUISimpleButton>(tasks, "_buttonExit"));
+            Assert.False(Play.Open(tasks));
+
             // His popup opens the desire's window (none of one tree built, two premium coins); its help button the store,
             // where a tree is bought and placed: the desire is met and his popup shows its reward.
             popup.gameObject.SendMessage("OnClick");
@@ -255,13 +264,23 @@ public class StoryJobTests
             Play.Frames(14);
             Assert.Equal(CharacterDesire.CharacterDesireState.Satisfied, GameQuestsSingleton.Instance.CharacterLocationDesiresManager.ActiveDesire.m_Description.m_State);
             Assert.True(Play.Part<Image>(todo, "_checkMark").gameObject.activeSelf);
+
+            // The location's window, opened again, gives its reward: the chest's button sends its premium coins flying.
+            Play.Tap(Hud.m_ToDoListButton);
+            coins = Game.State.current.PremiumCurrency.Val;
+            Play.Tap(Play.Part<UnityUISimpleButton>(Play.Shown<Map.UnityGui.CharacterLocationDesireInformationWindow>(), "m_TakeRewardButton"));
+            Click(Play.Part<GameObject>(Play.Shown<ChestRewardWindow>(), "GetRewardButton").GetComponent<Button>());
+            Play.Frames(8);
+            Assert.Equal(coins + 5, Game.State.current.PremiumCurrency.Val);
+            Assert.Equal(CharacterDesire.CharacterDesireState.Rewarded, GameQuestsSingleton.Instance.CharacterLocationDesiresManager.ActiveDesire.m_Description.m_State);
             play.NoFaults();
 
             // The next start loads both as they were left.
             Application.Quit();
             play.Boot();
             Play.Frames(2);
-            Assert.Equal(CharacterDesire.CharacterDesireState.Satisfied, GameQuestsSingleton.Instance.CharacterLocationDesiresManager.ActiveDesire.m_Description.m_State);
+            Assert.Equal(CharacterDesire.CharacterDesireState.Rewarded, GameQuestsSingleton.Instance.CharacterLocationDesiresManager.ActiveDesire.m_Description.m_State);
+            Assert.Equal(coins + 5, Game.State.current.PremiumCurrency.Val);
             Assert.False(GameQuestsSingleton.Instance.CharacterDesiresManager.DoesCharacterHaveDesire(CitizenName.Bernardo));
             play.NoFaults();
         }

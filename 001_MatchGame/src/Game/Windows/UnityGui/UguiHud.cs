@@ -341,6 +341,22 @@ namespace Game.Windows.UnityGui
 					_puzzleWindowFSM.Show();
 			};
 
+			m_ToDoListButton.NotFsmAction = () =>
+			{
+				StopMapInteractions();
+				CharacterLocationDesire desire = GameQuestsSingleton.Instance.CharacterLocationDesiresManager.ActiveDesire;
+
+				if (_toDoListInfoWindowFSM == null)
+					_toDoListInfoWindowFSM = DialogsManager.GetWindowFSMUnityUI("CharacterLocationDesireInfoWindow");
+
+				if (_toDoListInfoWindowFSM != null && desire != null)
+				{
+					// Shown first: the task items find their icons' sprites only in an active window.
+					_toDoListInfoWindowFSM.Show();
+					_toDoListInfoWindowFSM.GetComponentInChildren<Map.UnityGui.CharacterLocationDesireInformationWindow>(true).SetDesire(desire);
+				}
+			};
+
 			m_BuildingsStoreButton.NotFsmAction = () =>
 			{
 				StopMapInteractions();
