@@ -113,6 +113,17 @@ public class ScenesTests
             Play.Frames(2);
             Assert.Equal(0, effects.m_effectsTopRoot.childCount);   // each is gone after its time
 
+            // Each explosion plays from the cell (3, 3): its wave destroys the pieces it passes over (the whole field, as far
+            // as the host's explosions reach), whose cells are then filled with new ones.
+            var field = Object.FindObjectOfType<GameField>();
+            foreach (string size in new[] { "Small", "Medium", "Horizontal", "Vertical", " Big", "Extra Big" })
+            {
+                var pieces = field.GameObjects.ToArray();
+                Play.Tap(DemoButton("Explosion " + size));
+                Play.Frames(2);
+                Assert.All(field.GameObjects, piece => Assert.True(piece != null && !pieces.Contains(piece), size));
+            }
+
             Input.SetKey(KeyCode.Alpha2, true);
             Play.Frames(0.2f);
             Input.SetKey(KeyCode.Alpha2, false);

@@ -597,6 +597,36 @@ public class DemoRoot : MonoBehaviour
         y = 3;
         var items = new List<GameField.Point>();
         int count = 0;
+
+        m_effectsManager.GetEffect<ExplosionEffect>(name)
+            .Configuration(m_gameField[x, y], x, y, (xx, yy, power, isDestroy) =>
+            {
+                if (!m_gameField.IsValidPos(xx, yy)) return;
+
+                // A piece the wave does not destroy is only shaken by it.
+                if (!isDestroy)
+                {
+                    m_effectsManager.GetEffect<MoveLocalEffect>("MoveLocalEffect-WaveDeform")
+                        .Configuration(m_gameField.GetWorldPosition(x, y), power, m_gameField[xx, yy])
+                        .Play();
+                    return;
+                }
+
+                count++;
+                m_effectsManager.GetEffect<DestroyObjectEffect>("DestroyObjectEffect-Wave")
+                    .Configure(m_gameField[xx, yy])
+                    .Play(null, () =>
+                    {
+                        items.Add(new GameField.Point(xx, yy));
+                        // The destroyed cells are refilled once no destruction is still playing.
+                        if (--count == 0)
+                        {
+                            m_gameField.FillObjects(items);
+                            items.Clear();
+                        }
+                    });
+            }, null)
+            .Play();
     }
 
     private IEnumerator DealyRoutine(float delay, System.Action action)
