@@ -678,12 +678,6 @@ namespace MatchGameHost
             Part(counter, "StarPoint", "UnityEngine.RectTransform");
             Parts(counter, 2, false);
             Shows(hud.m_QuestStarsButton, "QuestWindow");
-            // The place on the lives' icon that a won life flies to.
-            Part(hud.m_LifeIconButton.gameObject, "", "PrizeTarget");
-            Parts(hud.m_LifeIconButton.gameObject, 2, false);
-            // The place on the premium coins' button that won coins fly to.
-            Part(hud.m_CoinsButton.gameObject, "", "PrizeTarget");
-            Parts(hud.m_CoinsButton.gameObject, 2, false);
         }
 
         /// <summary>A button whose click shows the named window (its window, event and operation set as the editor sets
@@ -857,6 +851,8 @@ namespace MatchGameHost
             ("uGui.HUD.TopPanelController", "Panel/UnityEngine.RectTransform"),
             ("_createdButtonRoot", "UnityEngine.CanvasGroup"),
             ("Map.EnergyTimerCounter", "UnityEngine.Animator"),
+            // the places on the HUD's lives icon and premium coins button that won lives and coins fly to
+            ("m_LifeIconButton", "PrizeTarget"), ("m_CoinsButton", "PrizeTarget"),
         };
 
         /// <summary>Every empty reference of the object's scripts to a script the object carries points at it; every

@@ -240,7 +240,7 @@ public class InfraTests
     [Fact]
     public void LanguageSourceHoldsTheTermsTheCodeAndTheConfigsRead()
     {
-        string root = RepoRoot(), resources = Path.Combine(root, "game", "Resources");
+        string root = RepoRoot(), resources = UnityEngine.Resources.RootPath;
         var terms = new[] { "001_MatchGame", "002_I2" }.SelectMany(d => Directory.GetFiles(Path.Combine(root, d, "src"), "*.cs", SearchOption.AllDirectories))
             .SelectMany(f => Regex.Matches(File.ReadAllText(f), @"\b(?:GetTermTranslation|TryGetTranslation|SetTerm|ShowAlertTranslate|AlertSubwindowLocalize|message\.Show|MessageBox\.Show|DialogMessage)\s*\((?:\s*[\w.]+\s*,)?\s*""([^""]+)""\s*[,)]"))
             .Select(m => m.Groups[1].Value).ToList();
