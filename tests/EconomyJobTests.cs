@@ -72,7 +72,7 @@ public class EconomyJobTests
             // The offer beside it: its buy goes to the publisher SDK, which does not take the payment.
             int coins = Coins;
             var offer = regenerating.GetComponentInChildren<IAPSideInfoUnityUI>();
-            Assert.Equal("coins_small", Play.Part<Text>(offer, "title").text);
+            Assert.Equal("100 Coins", Play.Part<Text>(offer, "title").text);
             Play.Tap(Play.Part<UnityUISimpleButton>(offer, "m_IAPButton"));
             Assert.Equal("coins_small", RenvevoAdapter.instance.lastPaymentItem.id);
             Assert.Equal(coins, Coins);
@@ -124,7 +124,7 @@ public class EconomyJobTests
         {
             Play.Tap(Hud.m_CoinsButton);
             var shop = Play.Shown<CoinsUnityUI>();
-            Assert.Equal(new[] { "coins_small", "coins_pack" }, shop.Items.Select(i => i.Title.text));
+            Assert.Equal(new[] { "100 Coins", "Coin Pack: 300 Coins and 2 Boosters" }, shop.Items.Select(i => i.Title.text));
             Assert.Equal(new[] { "¥6", "¥18" }, shop.Items.Select(i => i.Cost.text));
 
             // A buy: the publisher SDK is asked for the product's payment and answers that it is not paid.
@@ -175,7 +175,7 @@ public class EconomyJobTests
             // The offer that follows: the first of its chain; a buy is not paid.
             Play.Frames(1);
             var offer = Play.Shown<CoinsIconUnityUI>();
-            Assert.Equal("coins_small", Play.Part<Text>(offer, "title").text);
+            Assert.Equal("100 Coins", Play.Part<Text>(offer, "title").text);
             int coins = Coins;
             Play.Tap(Play.Part<UnityUISimpleButton>(offer, "m_iapButton"));
             Assert.Equal("coins_small", RenvevoAdapter.instance.lastPaymentItem.id);
@@ -186,9 +186,9 @@ public class EconomyJobTests
 
             // The HUD's two offer buttons: the first product of each one's chain, opening its details.
             var buttons = Hud.RootDynamicButtons.GetComponentsInChildren<IAPHudButton>();
-            Assert.Equal(new[] { "coins_small", "coins_small" }, buttons.Select(b => b.m_IAPButton_title.text));
+            Assert.Equal(new[] { "100 Coins", "100 Coins" }, buttons.Select(b => b.m_IAPButton_title.text));
             Play.Tap(buttons[1].m_IAPButton);
-            Assert.Equal("coins_small", Play.Part<Text>(Play.Shown<CoinsIconUnityUI>(), "title").text);
+            Assert.Equal("100 Coins", Play.Part<Text>(Play.Shown<CoinsIconUnityUI>(), "title").text);
 
             // The day's bonus is given once: the next start offers the product again but no bonus.
             Application.Quit();

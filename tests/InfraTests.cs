@@ -245,7 +245,8 @@ public class InfraTests
             .SelectMany(f => Regex.Matches(File.ReadAllText(f), @"\b(?:GetTermTranslation|TryGetTranslation|SetTerm|ShowAlertTranslate|AlertSubwindowLocalize|message\.Show|MessageBox\.Show|DialogMessage)\s*\((?:\s*[\w.]+\s*,)?\s*""([^""]+)""\s*[,)]"))
             .Select(m => m.Groups[1].Value).ToList();
         Assert.Contains("alert_collection_assemble_is_not_complete", terms);
-        terms.AddRange(Regex.Matches(File.ReadAllText(Path.Combine(resources, "default_quests.json")), @"""(?:titleId|infoId)"":""(\w+)""").Select(m => m.Groups[1].Value));
+        foreach (string config in new[] { "default_quests.json", "default-puzzle_gameachivment.json" })
+            terms.AddRange(Regex.Matches(File.ReadAllText(Path.Combine(resources, config)), @"""(?:titleId|infoId)"":""(\w+)""").Select(m => m.Groups[1].Value));
         terms.AddRange(Regex.Matches(File.ReadAllText(Path.Combine(resources, "default-mapobjects.json")), @"""name"":""(\w+)""").Select(m => "obj_" + m.Groups[1].Value + "_name"));
         var languages = I2.Loc.LocalizationManager.GetAllLanguages();
         Assert.Equal(3, languages.Count);

@@ -103,6 +103,7 @@ public class MetaJobTests
             // default_events' event_00, running now and open once the quest loc00q01 is done: its button on the HUD.
             Play.Tap(Map.Map.Instance.m_HUD.RootDynamicButtons.GetComponentsInChildren<EventCounter>().Single().GetComponent<UnityUISimpleButton>());
             var events = Play.Shown<EventWindow>();
+            Assert.Equal("Town Festival", Play.Part<Text>(events, "_titleText").text);
             Start(Play.Part<Transform>(events, "_eventLevelsRoot").GetComponentsInChildren<EventQuestLevelItem>().Single());
             Assert.Equal(("level_0001", "event_00"), (GameController.MatchParams.LevelPath, GameController.MatchParams.EventId));
 
@@ -255,8 +256,8 @@ public class MetaJobTests
             // The HUD keeps its achievements button hidden (UguiHud.Activate); its click, as the HUD wires it, opens the window.
             Map.Map.Instance.m_HUD.m_AchievementsButton.GetComponent<Button>().onClick.Invoke();
             var items = Play.Shown<Game.Windows.UnityGui.Achievements.AchievementsUnityUI>().ScrollContent.GetComponentsInChildren<Game.Windows.UnityGui.Achievements.AchievementsItemUnityUI>();
-            Assert.Equal(new[] { "ach_buildings_title 0 / 3", "ach_buildings_title 0 / 10", "ach_wins_title 0 / 5", "ach_wins_title 0 / 20" },
-                items.Select(i => i.Title.text + " " + i.ProgressText.text));
+            Assert.Equal(new[] { "Builder Build 3 buildings 0 / 3", "Builder Build 10 buildings 0 / 10", "Winner Win 5 levels 0 / 5", "Winner Win 20 levels 0 / 20" },
+                items.Select(i => i.Title.text + " " + i.Description.text + " " + i.ProgressText.text));
 
             // The window shows no progress (always "0 / n"), and the first commit pays no achievement's prize: the progress is
             // the config's counters, a level done once its counter reaches its count (a new building counts, as Upgradeable
