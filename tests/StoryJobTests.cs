@@ -261,11 +261,12 @@ public class StoryJobTests
             Assert.True(todo.gameObject.activeInHierarchy);
             Assert.Equal("0/1", Play.Part<Text>(todo, "_progressButton").text);
 
-            // The to-do button opens the location's window: a task item for its one group of buildings (the trees), no reward
+            // The to-do button opens the location's window: a task item for its one group of buildings (the trees cleared), no reward
             // to take yet; its exit button closes it.
             Play.Tap(Hud.m_ToDoListButton);
             var tasks = Play.Shown<Map.UnityGui.CharacterLocationDesireInformationWindow>();
             Assert.Equal(1, tasks.TaskItemsCount());
+            Assert.Equal("Clear the trees in the town", Play.Part<Text>(tasks.GetComponentInChildren<Map.UnityGui.CharacterLocationDesireTaskItem>(), "m_TaskLabel").text);
             Assert.False(Play.Part<UnityUISimpleButton>(tasks, "m_TakeRewardButton").gameObject.activeSelf);
             Play.Tap(Play.Part<UnityUISimpleButton>(tasks, "_buttonExit"));
             Assert.False(Play.Open(tasks));
