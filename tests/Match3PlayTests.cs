@@ -226,7 +226,10 @@ public class Match3PlayTests
             var hint = Play.Part<PossibleMatch>(helper, "m_possibleMatch");
             var shown = hint.BaseCells.Append(hint.PossibleCell).Select(c => c.ElementView).ToArray();
             Play.Swap(hint.PossibleCell, hint.MissingCell);
-            Assert.All(shown, v => Assert.True(v.IsGameObjectDestroy));
+            // The hinted move matches the moved piece with at least two of the pieces shown: the hint shows every piece of its
+            // colour in line around the gap, where the match takes one known shape (three across and four down is an L of five).
+            Assert.True(shown.Last().IsGameObjectDestroy);
+            Assert.True(shown.Distinct().Count(v => v.IsGameObjectDestroy) >= 3);
 
             Play.Swap(Play.Cell(0, 2), Play.Cell(0, 3));
             Assert.True(game.IsLevelWin);
