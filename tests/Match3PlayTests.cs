@@ -227,7 +227,7 @@ public class Match3PlayTests
             var shown = hint.BaseCells.Append(hint.PossibleCell).Select(c => c.ElementView).ToArray();
             Play.Swap(hint.PossibleCell, hint.MissingCell);
             // The hinted move matches the moved piece with at least two of the pieces shown: the hint shows every piece of its
-            // colour in line around the gap, where the match takes one known shape (three across and four down is an L of five).
+            // colour in line around the gap, where the match takes one known shape (of two beside the gap, two above and one below, the L of five).
             Assert.True(shown.Last().IsGameObjectDestroy);
             Assert.True(shown.Distinct().Count(v => v.IsGameObjectDestroy) >= 3);
 
