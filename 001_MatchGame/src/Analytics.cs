@@ -19,6 +19,7 @@ public static class Analytics
     private static void TagEvent(string categoryName, string subCategoryName, object attributes)
     {
         Dictionary<string, object> dictionary = new Dictionary<string, object>() { { subCategoryName, attributes } };
+        string originalCategoryName = categoryName;
         if (Singleton<ABTestingData>.Instance.IsAbTester)
         {
             dictionary = new Dictionary<string, object>() { { categoryName, dictionary } };
@@ -68,12 +69,12 @@ public static class Analytics
         }
 
         // The BI and AppsFlyer paths get a Hashtable built from the unwrapped subcategory and
-        // attributes. They do not see the A/B dictionary. Their category name may still be the
-        // test name, in which case the Match3 and Tutorial filters in SendDataToAppsflyer will not
-        // match.
+        // attributes. They do not see the A/B dictionary. The BI category name may still be the
+        // test name, while AppsFlyer always gets the original category so the Match3 and Tutorial
+        // filters in SendDataToAppsflyer match.
         RenvevoAdapter.instance.SendDataToRenvevoBI(categoryName, subCategoryName, new Hashtable() { { subCategoryName, attributes } });
 
-        SendDataToAppsflyer(categoryName, new Hashtable() { { subCategoryName, attributes } });
+        SendDataToAppsflyer(originalCategoryName, new Hashtable() { { subCategoryName, attributes } });
     }
 
     public enum AnalyticsCategory
