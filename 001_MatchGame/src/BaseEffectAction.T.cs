@@ -16,7 +16,10 @@ public class BaseEffectAction<T> : BaseEffectAction where T : BaseEffectActionSe
 		if (delayDuration <= 0)
 			OnPlay(settings, onCompleted, onProgress);
 		else
-			m_Coroutine = MonoSingleton<CoroutineManager>.Instance.SetDelay(delayDuration, () => { OnPlay(settings, onCompleted, onProgress); });
+		{
+			m_isStop = false;
+			m_Coroutine = MonoSingleton<CoroutineManager>.Instance.SetDelay(delayDuration, () => { if (m_isStop) OnStop(); else OnPlay(settings, onCompleted, onProgress); });
+		}
 	}
 	public void Play(T settings, Action onCompleted = null, Action<float> onProgress = null, BaseEffect parentEffect = null)
 	{
