@@ -42,8 +42,8 @@ public class CircleSlider : MonoBehaviour, ISlider
 
 	public float MaxValue => 1f;
 	public float MinValue => 0f;
-	public RectTransform FillRect => m_Handle;
-	public RectTransform HandleRect => m_Slider ? m_Slider.fillRect : null;
+	public RectTransform FillRect => m_Slider ? m_Slider.fillRect : null;
+	public RectTransform HandleRect => m_Handle;
 	#endregion
 
 	#region Приватные методы
