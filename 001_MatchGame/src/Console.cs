@@ -479,7 +479,7 @@ public class Console : Singleton<Console>
             var y = (int)parametersButtonPrefab.transform.GetComponent<RectTransform>().anchoredPosition.y - 80;
             for (int i = 0; i < action.parameters.Length; i++)
             {
-                CreateButton(action, action.parameters[i], i, y);
+                CreateButton(action, action.parameters[i], i, y - i * 36);
             }
         });
     }
