@@ -65,9 +65,24 @@ public class CoroutineManager : MonoSingleton<CoroutineManager>
 		// numbers share an entry.
 		StopCoroutine(link);
 		
-        _coroutineMap[link] = StartCoroutine(en);
+        var self = new object[1];
+        var routine = StartCoroutine(LinkedCoroutine(link, en, self));
+        if (self[0] == null)
+        {
+            self[0] = routine;
+            _coroutineMap[link] = routine;
+        }
 
-		return _coroutineMap[link];
+		return routine;
+	}
+
+	private IEnumerator LinkedCoroutine(object link, IEnumerator en, object[] self)
+	{
+		while (en.MoveNext()) yield return en.Current;
+
+		Coroutine current;
+		if (self[0] == null) self[0] = en;
+		else if (_coroutineMap.TryGetValue(link, out current) && ReferenceEquals(current, self[0])) _coroutineMap.Remove(link);
 	}
 	
 	/// <summary>
