@@ -48,8 +48,8 @@ public class CurveMoveEffectActionSettings : BaseEffectActionSettings
     public bool m_globalOffset = false;
 
     /// <summary>
-    /// Shallow copy; MoveRoot, m_movePower and m_globalOffset are not copied and stay at their
-    /// defaults in the copy.
+    /// Shallow copy; MoveRoot is not copied and stays at its
+    /// default in the copy.
     /// </summary>
     internal CurveMoveEffectActionSettings GetCopy()
     {
@@ -66,6 +66,8 @@ public class CurveMoveEffectActionSettings : BaseEffectActionSettings
         c.factorTimeFolow = factorTimeFolow;
         c.m_offsetCurve = m_offsetCurve;
         c.m_offsetPower = m_offsetPower;
+        c.m_movePower = m_movePower;
+        c.m_globalOffset = m_globalOffset;
         return c;
     }
 
