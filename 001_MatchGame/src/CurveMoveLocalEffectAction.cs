@@ -48,7 +48,8 @@ public class CurveMoveLocalEffectAction : BaseEffectAction<CurveMoveLocalEffectA
                 // Loops over start positions, which have the same length as the saved ones.
                 for (int i = 0; i < m_startPositions.Length; i++)
                 {
-                    currSetting.Items[i].anchoredPosition = m_savedStartPosition[i];
+                    if (currSetting.Items[i] != null)
+                        currSetting.Items[i].anchoredPosition = m_savedStartPosition[i];
                 }
             }
     }
