@@ -473,7 +473,7 @@ public class EffectController : MonoBehaviour
 
     public GameObject CreateEffect(GameElementSandBankView sandView)
     {
-      GameObject prefab = this._sandKillExplosion;
+      GameObject prefab = this.m_sandFlaskDestroyEffect;
       this.CreateEffect(prefab, (Transform) GameControllerBase.EffectManager.m_effectsTopRoot, (Vector2) sandView.transform.position, false);
       return prefab;
     }
