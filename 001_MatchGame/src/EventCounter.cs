@@ -35,7 +35,7 @@ public class EventCounter : MonoBehaviour
 	    
         _eventValue -= Time.unscaledDeltaTime;
         
-        if (Time.time >= nextTime)
+        if (Time.unscaledTime >= nextTime)
         {
             m_label.text = Misc.GetTime(_eventValue);
             nextTime += interval;
