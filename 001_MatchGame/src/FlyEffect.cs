@@ -264,6 +264,7 @@ public class FlyEffect : BaseEffect
 
        
     m_durations = new float[m_Items.Length];
+    m_maxDuration = 0;
 
 
     if ( m_flyType == FlyType.Duration )
@@ -289,12 +290,16 @@ public class FlyEffect : BaseEffect
                     // distance.
                     m_delayAlpha = Mathf.Lerp(m_MinDistanceTimeMove- m_MainAlpha.Radius, m_MaxDistanceTimeMove- m_MainAlpha.Radius, t);
                     m_durations[ i ] = durat;
+                    if ( m_durations[ i ] > m_durations[ m_maxDuration ] )
+                    {
+                        m_maxDuration = i;
+                    }
       }
     }
     else
     {
 
-            // Time mode never sets this, so there the first item's finish fires effectFinished.
+            // Starts at the first item; the loop below moves it to the slowest one.
             m_maxDuration = 0;
             
             var containerRect2 = _manager.m_effectsMoveRoot;
@@ -331,8 +336,8 @@ public class FlyEffect : BaseEffect
     // particle lifetime.
     var trailAttachers = new Attacher[m_Items.Length];
     var particlesAttachers = new Attacher[m_Items.Length];
-    GameObject gameObjectForTrail = null;
-    Image[] disabledImages = null;
+    var trailObjects = new GameObject[m_Items.Length];
+    var trailImages = new Image[m_Items.Length][];
 
     if (m_enableParticles || m_enableTrail)
     {
@@ -371,9 +376,9 @@ public class FlyEffect : BaseEffect
 
                     particlesAttachers[i] = AttachManager.Attach(instance.transform, item.CenterPosition(), item, true);
 
-          // Only the last item's trail object and image list are remembered, so only they are
-          // restored and destroyed on arrival.
-          gameObjectForTrail = new GameObject("Element(SpriteRender)");
+          // Each item's trail object and image list are remembered, so they are restored and
+          // destroyed on that item's arrival.
+          var gameObjectForTrail = new GameObject("Element(SpriteRender)");
                     gameObjectForTrail.layer = 15;
           gameObjectForTrail.transform.SetParent(item.transform, false);
           gameObjectForTrail.transform.SetAsFirstSibling();
@@ -385,12 +390,14 @@ public class FlyEffect : BaseEffect
           spriteRenderer.sortingOrder = 6;
           spriteRenderer.sprite = trailHolders.TrailSprite;
 
-          disabledImages = item.GetComponentsInChildren<Image>();
+          var disabledImages = item.GetComponentsInChildren<Image>();
 
           foreach (var im in disabledImages)
           {
             im.enabled = false;
           }
+          trailObjects[i] = gameObjectForTrail;
+          trailImages[i] = disabledImages;
                 }
 
       }
@@ -400,6 +407,9 @@ public class FlyEffect : BaseEffect
     {
       var item = m_Items[i];
 
+
+      var gameObjectForTrail = trailObjects[i];
+      var disabledImages = trailImages[i];
 
       // Zero or negative duration means the item is already there: clean up and report arrival at
       // once instead of tweening.
