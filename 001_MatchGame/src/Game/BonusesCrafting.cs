@@ -253,7 +253,7 @@ namespace Game {
             if (craftings.Count == 0) return;
             var craft = craftings[0];
             // Adds the paused span to pauseTime so the finish time moves later by that much.
-            craft.pauseTime += gameState.RealTime - craft.startPause;
+            if (craft.startPause != 0) craft.pauseTime += gameState.RealTime - craft.startPause;
             craft.startPause = 0;
             var cr = craftingsData[0] as Hashtable;
             cr["startPause"] = craft.startPause;
