@@ -22,11 +22,14 @@ namespace Game.Cutscenes
             WindowAnimationController fsm = DialogsManager.GetWindowFSMUnityUI("QuestRewardWindow");
             var rewardWindow = fsm.GetComponentInChildren<QuestRewardWindow>(true);
 
-            // The target is made relative to the 3D camera before projecting, giving a 0..1
-            // viewport point that becomes the window's end position.
-            var viewportPosition = main.cameraUGUI.WorldToViewportPoint(targetCellWorldPosition - Main.Instance.camera3D.transform.position);
+            // The target is projected to the screen by the 3D camera and converted into the
+            // window's anchored space, which becomes the window's end position.
             var rect = rewardWindow.GetComponent<RectTransform>();
             var startPosition = rect.anchoredPosition;
+            Vector2 screenPoint = main.camera3D.WorldToScreenPoint(targetCellWorldPosition);
+            Vector2 localPoint;
+            RectTransformUtility.ScreenPointToLocalPointInRectangle(rect.parent as RectTransform, screenPoint, main.cameraUGUI, out localPoint);
+            var viewportPosition = startPosition + localPoint - (Vector2)rect.localPosition;
 
             Tween.Value(0.5f, 0f)
                 .From(0f)
