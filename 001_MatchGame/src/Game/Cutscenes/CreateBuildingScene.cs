@@ -71,7 +71,7 @@ namespace Game.Cutscenes
 			yield return map.StartCoroutine(HideBuilding(buildingDescr, cleanPositions, doFillCleanedCells));
 			// Neither prestige nor a placed reward is created here, because this path hands out
 			// prestige itself below.
-			MapObject mo = CreateBuild(buildingDescr, false, false);
+			MapObject mo = CreateBuild(buildingDescr, false, false) ?? (buildingDescr.IsUpgrade ? map.MapObjectsController.FindExistingObject(buildingDescr.Id) : null);
 			yield return Quests.GameQuestsSingleton.Instance.QuestsManager.QuestObjectsController.PuzzleAnimation((Vector2)map.m_HUD.transform.position, delegate
 			{
 			}
