@@ -195,9 +195,11 @@ namespace Game
 					spr = UnityEngine.Resources.Load<Sprite>("RenvevoRes/event_icon_default");
 				}
 
-				// Needs an EventCounter on the prefab; eventTimer is used here even if the null
-				// check above failed.
-				eventTimer.SetEventIcon(spr);
+				// The icon is set only when the prefab has an EventCounter.
+				if (eventTimer != null)
+				{
+					eventTimer.SetEventIcon(spr);
+				}
 
 				button.NotFsmAction =
 					() =>
