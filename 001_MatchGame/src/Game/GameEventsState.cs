@@ -23,7 +23,7 @@ namespace Game
             {
                 _completeEventLevels = new List<string>();
                 // First run: the empty list is written as the initial value so the key exists.
-                prefs.Set("user_complete_event_levels", _completeEventLevels);
+                prefs.Set("user_complete_event_levels", JsonHelper.ToJson(_completeEventLevels.ToArray()));
             }
             else
             {
@@ -34,7 +34,7 @@ namespace Game
             if (finishEvents == null)
             {
                 _finishEvents = new List<string>();
-                prefs.Set("user_finish_events", _finishEvents);
+                prefs.Set("user_finish_events", JsonHelper.ToJson(_finishEvents.ToArray()));
             }
             else
             {
@@ -45,7 +45,7 @@ namespace Game
             if (finishDialogs == null)
             {
                 _finishEventDialogs = new List<string>();
-                prefs.Set("user_finish_dialog", _finishEventDialogs);
+                prefs.Set("user_finish_dialog", JsonHelper.ToJson(_finishEventDialogs.ToArray()));
             }
             else
             {
