@@ -23,7 +23,7 @@ namespace Game {
             var completeFinisherLevels = prefs.Get<string>("user_complete_finisher_levels", null);
             if (completeFinisherLevels == null) {
                 _completeFinisherLevels = new List<string>();
-                prefs.Set("user_complete_finisher_levels", _completeFinisherLevels);
+                prefs.Set("user_complete_finisher_levels", JsonHelper.ToJson(_completeFinisherLevels.ToArray()));
             }
             else {
                 _completeFinisherLevels = JsonHelper.FromJson<string>(completeFinisherLevels).ToList();
@@ -32,7 +32,7 @@ namespace Game {
             var finishQuestDialog = prefs.Get<string>("user_finish_finisher_dialog", null);
             if (finishQuestDialog == null) {
                 _finishDialogs = new List<string>();
-                prefs.Set("user_finish_finisher_dialog", _finishDialogs);
+                prefs.Set("user_finish_finisher_dialog", JsonHelper.ToJson(_finishDialogs.ToArray()));
             }
             else {
                 _finishDialogs = JsonHelper.FromJson<string>(finishQuestDialog).ToList();
