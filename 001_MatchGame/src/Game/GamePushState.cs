@@ -119,7 +119,7 @@ namespace Game
             {
                 this._windowLastShowTime = value;
                 // The key must match the one the constructor reads as an int timestamp.
-                this._prefs.Set("user_last_time_when_window_show", value);
+                this._prefs.Set("user_last_time_when_window_show", (int)(value.ToUniversalTime() - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc)).TotalSeconds);
                 this._prefs.Save(false);
             }
         }
