@@ -1706,9 +1706,8 @@ namespace Game
 
 		public void ChangeDeviceID(string deviceId)
 		{
-			// This guard only stops the player's own state when it is not synchronized. A visited
-			// state passes through.
-			if (!this.Synchronized && !this.isAlien)
+			// This guard stops a state that is not synchronized and any visited state.
+			if (!this.Synchronized || this.isAlien)
 			{
 				return;
 			}
