@@ -89,7 +89,7 @@ namespace Game
             if (!IsOnInfinityEnergy)
                 EnergyTimer = 0;
             
-            double currentTimeStamp = State.current.RealTime;
+            double currentTimeStamp = State.current.RealTime - EnergyTimer;
             Prefs.Set("infinity_energy_time", currentTimeStamp);
             _infinityTimeCount += second;
             InfinityParams(true, _infinityTimeCount);
