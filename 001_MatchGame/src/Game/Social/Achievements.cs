@@ -159,7 +159,7 @@ namespace Game.Social
 			if (playTime > 172800f)
 				return;
 			
-			timer += Time.unscaledTime;
+			timer -= Time.unscaledDeltaTime;
 			if (timer > 0f)
 				return;
 			
@@ -182,7 +182,7 @@ namespace Game.Social
 			data["playtime"] = playTime;
 			State.player.MarkAsDirty();
 			
-			IncrementAchievement("play_2_days", Mathf.FloorToInt(playTime / 3600f));
+			Set("play_2_days", Mathf.FloorToInt(playTime / 3600f));
 		}
 		
 		void OnApplicationPause(bool paused)
