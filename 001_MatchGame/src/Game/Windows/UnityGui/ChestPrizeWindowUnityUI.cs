@@ -520,10 +520,10 @@ namespace Game.Windows.UnityGui
                 chestReward.complete += saveRewards[i].OnComplete;
                 chestReward.complete += (() =>
                 {
-                    // Fires only when the count is exactly 1, that is, when the first prize lands.
+                    // Fires only when the count equals the number of prizes, that is, when the last prize lands.
                     // The handler is then set to null, so it never runs again. m_rewardQuantity is
                     // not reset here, so this depends on Init having zeroed it.
-                    if (m_rewardQuantity == 1 && m_rewardsFlyComplete != null)
+                    if (m_rewardQuantity == saveRewards.Length && m_rewardsFlyComplete != null)
                     {
                         m_rewardsFlyComplete();
                         m_rewardsFlyComplete = null;
