@@ -97,6 +97,7 @@ namespace Game.Windows.UnityGui
 
             // lastPosition ends up as the last message in the list that has a zoom description.
             // Skipping jumps the camera straight there.
+            lastPosition = null;
             for (var index = 0; index < dialogDescription.Dialog.Count; index++)
             {
                 if (dialogDescription.Dialog[index].m_ZoomDescription != null)
@@ -108,13 +109,13 @@ namespace Game.Windows.UnityGui
             m_currentDialogEnumerator = dialogDescription.Dialog.GetEnumerator();
             m_dialogWindow.SetActive(true);
 
-            // The first message is shown here without a tap. The listener is added afterwards.
-            ShowNextDialogBox();
+            // The first message is shown here without a tap. The listener is added beforehand.
             TweenUUI.ImageOpacity(m_Fade, m_dialogGuyWakeAnimationClip.length, 0f).From(0).To(1)
                 .RealTime.Start();
             // ResetManager removes this listener. Without that, a second PlayDialog would advance
             // two messages per tap.
             m_ShowNextDialogButton.onClick.AddListener(ShowNextDialogBox);
+            ShowNextDialogBox();
         }
 
         private void ShowNextDialogBox()
