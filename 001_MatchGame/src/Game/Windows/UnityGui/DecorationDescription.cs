@@ -120,6 +120,7 @@ namespace Game.Windows.UnityGui {
 
                     }
                 }
+                countPossibleToBuild = Math.Max(0, countPossibleToBuild);
             }
 
             return countPossibleToBuild;
