@@ -232,8 +232,8 @@ namespace Game.Windows.UnityGui {
             }
 
             // A rank of 0 means no prestige requirement. The comparison locks the item only when
-            // the player's PrestigeRank is strictly above the required value.
-            if (m_descr.Cost.requiredPrestigeRank.Val > 0 && m_descr.Cost.requiredPrestigeRank.Val < State.current.PrestigeRank) {
+            // the player's PrestigeRank is strictly below the required value.
+            if (m_descr.Cost.requiredPrestigeRank.Val > 0 && m_descr.Cost.requiredPrestigeRank.Val > State.current.PrestigeRank) {
                 string lockedMessage = LocalizationManager.GetTermTranslation("decorations_item_locked_by_prestige_rank");
                 string romanRank = Misc.GetPrestigeRankRomanNumber(m_descr.Cost.requiredPrestigeRank.Val);
                 m_LockedByPrestigeRank.text = string.Format(lockedMessage, romanRank);
