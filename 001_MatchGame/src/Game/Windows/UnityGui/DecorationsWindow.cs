@@ -297,7 +297,7 @@ namespace Game.Windows.UnityGui {
 
             // The one-second wait is meant to match the tween length, so onComplete fires after
             // the scroll ends.
-            yield return new WaitForSeconds(1.0f);
+            yield return new WaitForSecondsRealtime(1.0f);
 
             if (onComplete != null) {
                 onComplete();
