@@ -99,16 +99,20 @@ namespace Game.Windows.UnityGui
             if (text.IndexOf(_iconTag, System.StringComparison.Ordinal) != -1)
             {
                 _backGround.gameObject.SetActive(true);
-                // AddComponent runs on every call with the tag, so setting such text again adds
-                // extra Canvas components.
-                Canvas firstCanvas = _backGround.gameObject.AddComponent<Canvas>();
+                // An existing Canvas is reused, so setting such text again adds no extra Canvas
+                // components.
+                Canvas firstCanvas = _backGround.gameObject.GetComponent<Canvas>();
+                if (firstCanvas == null)
+                    firstCanvas = _backGround.gameObject.AddComponent<Canvas>();
                 firstCanvas.overrideSorting = true;
                 // Both canvases share a sorting layer, and the text order 2 draws above the frame
                 // order 1.
                 firstCanvas.sortingLayerID = 4;
                 firstCanvas.sortingOrder = 1;
 
-                Canvas secondCanvas = m_dialogBoxText.gameObject.AddComponent<Canvas>();
+                Canvas secondCanvas = m_dialogBoxText.gameObject.GetComponent<Canvas>();
+                if (secondCanvas == null)
+                    secondCanvas = m_dialogBoxText.gameObject.AddComponent<Canvas>();
                 secondCanvas.overrideSorting = true;
                 secondCanvas.sortingLayerID = 4;
                 secondCanvas.sortingOrder = 2;
