@@ -80,6 +80,10 @@ namespace Game.Windows.UnityGui
                 iapSideInfoUnityUI.transform.localScale = Vector3.one;
                 iapSidInfo = iapSideInfoUnityUI.GetComponent<IAPSideInfoUnityUI>();
             }
+            else
+            {
+                iapSidInfo = iapSideInfoRoot.GetComponentInChildren<IAPSideInfoUnityUI>(true);
+            }
         }
 
         private void OnEnable()
