@@ -90,7 +90,7 @@ namespace Game.Windows.UnityGui
                     m_InStockCountLabel.text = count.ToString();
                     m_State = Match3StartingBonusState.Chosen;
                 }
-                else if (count > 0 && m_State == Match3StartingBonusState.None || m_State == Match3StartingBonusState.Blocked)
+                else if (count > 0 && (m_State == Match3StartingBonusState.None || m_State == Match3StartingBonusState.Blocked))
                 {   // 1 раз показываем
                     m_State = Match3StartingBonusState.InStock;
                     ChangeBonusStateOnScene(false, true, false);
