@@ -28,8 +28,7 @@ namespace Game.Windows.UnityGui
 		private void Awake()
 		{
 			// Awake runs once when the window object first wakes, before Init has set either
-			// field, so these labels show the default of 0 unless the object is woken after
-			// ShowWindow's Init call.
+			// field, so these labels may show the default of 0 until Init sets them again.
 			m_FacebookProgressLabel.text = m_FbProgress.ToString();
 			m_CurrentProgressLabel.text = m_CurrentProgress.ToString();
 		}
@@ -52,12 +51,14 @@ namespace Game.Windows.UnityGui
 		}
 
 		/// <summary>
-		/// Only stores values and button actions; the labels are filled in Awake, not here.
+		/// Stores values and button actions and fills the labels.
 		/// </summary>
 		private void Init(int currentProgress, int socialProgress, Action leaveCurrentButtonAction, Action loadNewButtonAction)
 		{
 			m_CurrentProgress = currentProgress;
 			m_FbProgress = socialProgress;
+			m_FacebookProgressLabel.text = m_FbProgress.ToString();
+			m_CurrentProgressLabel.text = m_CurrentProgress.ToString();
 			// NotFsmAction is reassigned on every show, so callbacks from an earlier show are
 			// replaced, not stacked.
 			m_LeaveCurrentProgressButton.NotFsmAction = leaveCurrentButtonAction;
