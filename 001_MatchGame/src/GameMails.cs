@@ -27,7 +27,7 @@ public class GameMails {
         if (gameMails == null) {
             Mails = new List<Mail>();
             // First run stores the empty list so the key exists.
-            prefs.Set("user_game_message", Mails);
+            prefs.Set("user_game_message", JsonHelper.ToJson(Mails.ToArray()));
         }
         else {
             Mails = JsonHelper.FromJson<Mail>(gameMails).ToList();
