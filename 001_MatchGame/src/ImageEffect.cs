@@ -75,7 +75,8 @@ public class ImageEffect : BaseEffect {
 			m_effectsProgressCount++;
 			m_alphaSettings.Items = images;
 			var action = GetAction<CurveAlphaEffectAction>();
-			action.Play( m_alphaSettings, OnComplete, OnProgress );
+			bool reached = false;
+			action.Play( m_alphaSettings, OnComplete, t => { if ( !reached && ProgressDelay <= t ) { reached = true; OnProgress( t ); } } );
 		}
 		if ( m_materialSettings.m_Enabled )
 		{
@@ -83,7 +84,8 @@ public class ImageEffect : BaseEffect {
 			m_effectsProgressCount++;
 			m_materialSettings.Items = images;
 			var action = GetAction<CurveMaterialPropertyEffectAction>();
-			action.Play( m_materialSettings, OnComplete, OnProgress );
+			bool reached = false;
+			action.Play( m_materialSettings, OnComplete, t => { if ( !reached && ProgressDelay <= t ) { reached = true; OnProgress( t ); } } );
 		}
 		if ( m_scaleSettings.m_Enabled )
 		{
@@ -91,7 +93,8 @@ public class ImageEffect : BaseEffect {
 			m_effectsProgressCount++;
 			m_scaleSettings.Items = m_imagesRects;
 			var action = GetAction<CurveScaleEffectAction>();
-			action.Play( m_scaleSettings, OnComplete, OnProgress );
+			bool reached = false;
+			action.Play( m_scaleSettings, OnComplete, t => { if ( !reached && ProgressDelay <= t ) { reached = true; OnProgress( t ); } } );
 		}
 		if ( m_rotateSettings.m_Enabled )
 		{
@@ -99,7 +102,8 @@ public class ImageEffect : BaseEffect {
 			m_effectsProgressCount++;
 			m_rotateSettings.Items = m_imagesRects;
 			var action = GetAction<CurveRotateEffectAction>();
-			action.Play( m_rotateSettings, OnComplete, OnProgress );
+			bool reached = false;
+			action.Play( m_rotateSettings, OnComplete, t => { if ( !reached && ProgressDelay <= t ) { reached = true; OnProgress( t ); } } );
 		}
 	}
 
