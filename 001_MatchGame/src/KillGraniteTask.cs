@@ -28,7 +28,7 @@ public class KillGraniteTask : KillGameElementTask
 
         if (m_graniteView == null)
         {
-            OnTaskCompleted();
+            TaskCompeleted();
             return;
         }
 
