@@ -38,7 +38,7 @@ public class KillStoneTask : KillGameElementTask
 
         if (m_StoneView == null)
         {
-            OnTaskCompleted();
+            TaskCompeleted();
             return;
         }
 
