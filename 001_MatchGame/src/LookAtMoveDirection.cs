@@ -24,7 +24,7 @@ public class LookAtMoveDirection : MonoBehaviour
 		// threshold of 0.01.
 		if (diff.sqrMagnitude > (m_stepSize * m_stepSize))
 		{
-			transform.LookAt(Vector3.forward, diff);
+			transform.LookAt(transform.position + Vector3.forward, diff);
 
 			m_lastPosition = transform.position;
 		}
