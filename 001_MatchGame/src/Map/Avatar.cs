@@ -80,10 +80,11 @@ namespace Map
 
         IEnumerator LoadAvatar()
         {
+            Game.Social.Friend loadingFriend = friend;
             WWW www = new WWW(friend.imageUrl);
             yield return www;
 
-            if (friend != null)
+            if (friend != null && friend == loadingFriend)
             {
                 // Another load may have filled the image meanwhile. It is then kept and the
                 // download result is dropped.
