@@ -14,8 +14,8 @@ namespace Map.Buildings
 
 		protected override bool IsCrafting()
 		{
-			// Reads passiveBonuses, while the upgrade hooks below pause and resume through
-			// bonuses.craftings.
+			// Reads passiveBonuses, as the upgrade hooks below do when they pause and resume
+			// crafting.
 			return State.current.passiveBonuses.craftings[this.mapObject.instance].IsCrafting();
 		}
 
@@ -42,7 +42,7 @@ namespace Map.Buildings
 		{
 			base.OnUpgradeStart();
 			// Pauses after the base upgrade start so craft time does not pass during the upgrade.
-			State.current.bonuses.craftings[this.mapObject.instance].PauseCraft();
+			State.current.passiveBonuses.craftings[this.mapObject.instance].PauseCraft();
 		}
 
 		public override void OnUpgrade()
@@ -51,7 +51,7 @@ namespace Map.Buildings
 			base.OnUpgrade();
 			// Both finishing and cancelling an upgrade resume crafting the same way after the base
 			// handling.
-			State.current.bonuses.craftings[this.mapObject.instance].ResuseCarft();
+			State.current.passiveBonuses.craftings[this.mapObject.instance].ResuseCarft();
 			if (this.IsCrafting())
 			{
 				this.StartCrafting();
@@ -62,7 +62,7 @@ namespace Map.Buildings
 		{
 			SoundManager.StopSFXObject(this.mapObject.gameObject);
 			base.OnUpgradeCancel();
-			State.current.bonuses.craftings[this.mapObject.instance].ResuseCarft();
+			State.current.passiveBonuses.craftings[this.mapObject.instance].ResuseCarft();
 			if (this.IsCrafting())
 			{
 				this.StartCrafting();
