@@ -107,9 +107,6 @@ namespace Map.Buildings
                     ((InformerMaster)informer).MasterColor = _masterColor;
 
                     State.player.elementLevels.SetLevelByKey(InformerColorToElementKey(_masterColor), mapObject.currentLevel.level);
-                    // Hides the HUD container right after adding the bubble, so the bubble is not
-                    // visible until that container is activated again.
-                    mapObject.hudsTransform.gameObject.SetActive(false);
                 }
             }
             else
