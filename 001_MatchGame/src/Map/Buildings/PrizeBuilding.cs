@@ -94,8 +94,9 @@ namespace Map.Buildings
             else
             {
                 int now = Common.DateTimeToUnixTimeStamp(DateTime.Now);
-                int interval = now - _startPauseTime;
+                int interval = _startPauseTime != 0 ? now - _startPauseTime : 0;
                 m_TimeLeftCrafting -= interval;
+                _startPauseTime = 0;
             }
         }
         #endregion
