@@ -65,11 +65,11 @@ namespace Map.Buildings
 						}
 						else
 						{
-							if(map.MapCellsController.GetCell(this.mapObject.x, this.mapObject.y - 1).m_MapObject == null)
+							if(this.mapObject.y > map.MapCellsController.m_StartingRow && map.MapCellsController.GetCell(this.mapObject.x, this.mapObject.y - 1).m_MapObject == null)
 							{
 								y = this.mapObject.y - 1;
 							}
-							else 	if(map.MapCellsController.GetCell(this.mapObject.x, this.mapObject.y + 1).m_MapObject == null)
+							else 	if(this.mapObject.y < map.MapCellsController.m_StartingRow + map.MapCellsController.m_Rows - 1 && map.MapCellsController.GetCell(this.mapObject.x, this.mapObject.y + 1).m_MapObject == null)
 							{
 								y = this.mapObject.y + 1;
 							}
