@@ -65,7 +65,11 @@ namespace Map
 		public void CloudsOut(System.Action onComplete = null)
 		{
 			if (!visible)
+			{
+				if (onComplete != null)
+					onComplete();
 				return;
+			}
 
 			m_MovingOut = true;
 			visible = false;
