@@ -185,6 +185,7 @@ namespace Map
         private void InitCompositeItems()
         {
             CollectionCompositeItem toSelect = null;
+            m_CurrentMiddleItemNumber = 0;
             foreach (var description in CollectionsManager.CurrentCollectionCompositeItems)
             {
                 GameObject      go   = Instantiate(m_CompositeItemPrefab, m_CompositeItemsContent);
