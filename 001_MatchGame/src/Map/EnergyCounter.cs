@@ -86,6 +86,7 @@ namespace Map
 							m_Scaled = true;
 						}).Start();
 					}
+					currentValue = newValue;
 				}
 				else if (m_Scaled && tween == null)
 				{
