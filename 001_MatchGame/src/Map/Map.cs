@@ -348,10 +348,10 @@ namespace Map
                 if (coins != null)
                      coins.SetCount(prestigeValue);
                 
-                // Autocollect is set even when the prize could not be cast to Prestige; the next
-                // line then uses coins without a check.
+                // Autocollect is set even when the prize could not be cast to Prestige.
                 Prestige.Autocollect = true;
-                coins.SetupAutocollect(m_HUD.m_CoinsDelayBeforeAutocollect);
+                if (coins != null)
+                    coins.SetupAutocollect(m_HUD.m_CoinsDelayBeforeAutocollect);
             }
             if (prefab.identifier == "b_waterMill" && Tutorial.IsTutorialPlayed(Tutorial.Type.Watermill) == false)
             {
@@ -464,7 +464,7 @@ namespace Map
             // Gardens and the tree of life are copied from the current state, since this class
             // does not produce them itself.
             entry.Add("gardens", Game.State.current.Map["gardens"]);
-            entry.Add("tree_of_life", Game.State.current.Map["b_treeOfLife"]);
+            entry.Add("b_treeOfLife", Game.State.current.Map["b_treeOfLife"]);
 
             gameState.Map = entry;
             Dirty = false;
