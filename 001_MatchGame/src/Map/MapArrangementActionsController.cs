@@ -99,7 +99,7 @@ namespace Map
         /// <summary>
         /// Same as the plain overload, but an entry is created only if the predicate accepts its
         /// template and its "x" and "y" cells. Those values must be boxed ints or the cast throws.
-        /// The predicate runs before the null check, so a null template reaches it first.
+        /// The null check runs before the predicate, so a null template never reaches it.
         /// </summary>
         private void CreateMapObjectsFromList(ArrayList objects, Func<MapObject, int, int, bool> createPredicate)
         {
@@ -108,7 +108,7 @@ namespace Map
                 {
                     string ident = objectHash["identifier"] as string;
                     MapObject mapObject = m_AvailableObjectsCollection[ident];
-                    if (createPredicate(mapObject, (int) objectHash["x"], (int) objectHash["y"]) && mapObject != null)
+                    if (mapObject != null && createPredicate(mapObject, (int) objectHash["x"], (int) objectHash["y"]))
                     {
                         MapObject obj = MapObject.CreateFromHashtable(m_Map, mapObject, objectHash);
                     }
