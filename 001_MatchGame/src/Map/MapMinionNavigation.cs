@@ -192,7 +192,7 @@ namespace Map
             {
                 for (int startRow = mo.y * 2; startRow < mo.y * 2 + mo.rows * 2; startRow++)
                 {
-                    objNavCell.Add(new MapObjectNavigationGrid.NavCell() { Row = startRow, Column = startColumn, Type = MapObjectNavigationGrid.CellType.Close });
+                    objNavCell.Add(new MapObjectNavigationGrid.NavCell() { Row = startRow - mo.y * 2, Column = startColumn - mo.x * 2, Type = MapObjectNavigationGrid.CellType.Close });
                     SetNavCellStatus(startRow, startColumn, MapObjectNavigationGrid.CellType.Close);
                 }
             }
