@@ -201,9 +201,10 @@ namespace Map.MapObjectBehaviours
                         }
 
                         Prestige.Autocollect = true;
-                        // Autocollect is set up even when the created prize is not a Prestige, in
-                        // which case prestige is null here.
-                        prestige.SetupAutocollect(map.m_HUD.m_CoinsDelayBeforeAutocollect);
+                        // Autocollect is enabled even when the created prize is not a Prestige, in
+                        // which case prestige is null here and setup is skipped.
+                        if (prestige != null)
+                            prestige.SetupAutocollect(map.m_HUD.m_CoinsDelayBeforeAutocollect);
                     }
 
                     if (mapObject.currentLevel.cost.bonusCoins > 0 && !Game.State.current.isAlien)
@@ -217,7 +218,8 @@ namespace Map.MapObjectBehaviours
                         }
 
                         Coins.Autocollect = true;
-                        bonusCoins.SetupAutocollect(map.m_HUD.m_CoinsDelayBeforeAutocollect);
+                        if (bonusCoins != null)
+                            bonusCoins.SetupAutocollect(map.m_HUD.m_CoinsDelayBeforeAutocollect);
                     }
                     
                     if (!mapObject.IsInClosedLocation(map.LocationsManager.CurrentLocationId))
