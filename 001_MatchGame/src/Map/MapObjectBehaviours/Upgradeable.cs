@@ -331,6 +331,7 @@ namespace Map.MapObjectBehaviours
 
             // Citizens are created as new only when the building is made invisible, and the same
             // flag hides the sprites.
+            var previousLevel = this.mapObject.currentLevel;
             this.SetActiveLevel(this.mapObject.currentLevel.level + 1, false, makeInvisible, makeInvisible);
             this.map.Dirty = true;
             if (this.mapObject.building != null)
@@ -363,7 +364,7 @@ namespace Map.MapObjectBehaviours
 
             // Prestige granted is the difference between the new level and the previous one; for
             // example 15 - 10 gives 5.
-            var prestigeAmount = (int)(this.mapObject.levels[this.mapObject.currentLevel.level].cost.prestige - this.mapObject.levels[this.mapObject.currentLevel.level - 1].cost.prestige);
+            var prestigeAmount = (int)(this.mapObject.currentLevel.cost.prestige - previousLevel.cost.prestige);
             if (!Game.State.current.isAlien && prestigeAmount > 0)
             {
                 var prestige = this.map.prizes.Create(this.mapObject, "prestige", false) as Prestige;
