@@ -204,9 +204,9 @@ namespace Map.MapObjectBehaviours
 
         private void UnrewardDisconnection()
         {
-            // Removes the full prestige of the current level and resets the level so the next
-            // connection pays in full.
-            int prestige = mapObject.currentLevel.cost.prestige.Val;
+            // Removes the full prestige of the current level (none for decorations) and resets the
+            // level so the next connection pays in full.
+            int prestige = mapObject.isDecoration ? 0 : mapObject.currentLevel.cost.prestige.Val;
             lastConnectedLevel = -1;
 
             if (!State.current.isAlien && prestige > 0)
