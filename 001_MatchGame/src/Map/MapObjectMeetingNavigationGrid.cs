@@ -39,13 +39,15 @@ namespace Map
         {
             if (pathType == MeetingNavCellType.Path1)
             {
+                List<MeetingNavCell> cells = new List<MeetingNavCell>(navCellsList);
                 this.m_FirstMeetingPath.Clear();
-                m_FirstMeetingPath.AddRange(navCellsList);
+                m_FirstMeetingPath.AddRange(cells);
             }
             else if (pathType == MeetingNavCellType.Path2)
             {
+                List<MeetingNavCell> cells = new List<MeetingNavCell>(navCellsList);
                 this.m_SecondMeetingPath.Clear();
-                m_SecondMeetingPath.AddRange(navCellsList);
+                m_SecondMeetingPath.AddRange(cells);
             }
         }
 
