@@ -13,17 +13,19 @@ namespace Map
         {
             this.map = map;
             grid = new PathNode[map.MapCellsController.m_Columns, map.MapCellsController.m_Rows];
-            // The grid is indexed by absolute cell coordinates, so this fill only stays inside the
-            // array when the starting column and row are zero.
+            // The grid is indexed relative to the starting column and row, while each node keeps
+            // its absolute cell coordinates.
             for (int i = map.MapCellsController.m_StartingColumn; i < map.MapCellsController.m_StartingColumn + map.MapCellsController.m_Columns; ++i)
                 for (int j = map.MapCellsController.m_StartingRow; j < map.MapCellsController.m_StartingRow + map.MapCellsController.m_Rows; ++j)
-                    grid[i, j] = new PathNode {x = i, y = j};
+                    grid[i - map.MapCellsController.m_StartingColumn, j - map.MapCellsController.m_StartingRow] = new PathNode {x = i, y = j};
             aStar = new SpatialAStar<PathNode, Map>(grid);
         }
 
         public LinkedList<PathNode> Search(int startX, int startY, int endX, int endY)
         {
-            return aStar.Search(startX, startY, endX, endY, map);
+            int sc = map.MapCellsController.m_StartingColumn;
+            int sr = map.MapCellsController.m_StartingRow;
+            return aStar.Search(startX - sc, startY - sr, endX - sc, endY - sr, map);
         }
 
         public class PathNode : IPathNode<Map>
@@ -37,9 +39,9 @@ namespace Map
             /// </summary>
             public float IsWalkable(Map map)
             {
-                // A cell marked Open in the minion navigation grid is treated as blocked, as is
+                // A cell marked Close in the minion navigation grid is treated as blocked, as is
                 // any cell the cells controller reports as not open.
-                if (Singleton<MapMinionNavigation>.Instance.GetNavCellStatus(x, y) == MapObjectNavigationGrid.CellType.Open ||
+                if (Singleton<MapMinionNavigation>.Instance.GetNavCellStatus(x, y) == MapObjectNavigationGrid.CellType.Close ||
                     !map.MapCellsController.IsOpen(x, y))
                     return 0.0f;
 
