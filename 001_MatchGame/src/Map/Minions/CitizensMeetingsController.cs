@@ -65,7 +65,9 @@ namespace Map.Minions
                 Vector2 zoomPosition = this.m_Map.Cell2WorldPosition(q.StartDialogCameraPosition.m_PositionX, q.StartDialogCameraPosition.m_PositionY);
                 this.m_Map.mapPanZoom.ZoomTo(q.StartDialogCameraPosition.m_Zoom, new Vector2(zoomPosition.x, zoomPosition.y), q.StartDialogCameraPosition.m_Duration, 0.0f);
 
-		        this.TryPlayingMeetingDialog(q.StartDialog);
+		        if (!this.TryPlayingMeetingDialog(q.StartDialog) && !this.somethingIsPlaying) {
+		            this._waitDialog = false;
+		        }
 		        yield return new WaitForSeconds(q.StartDialogCameraPosition.m_Duration);
 
                 TouchLocker.Unlock();
@@ -133,7 +135,9 @@ namespace Map.Minions
                 }
 
 				yield return this.m_Map.StartCoroutine(this.m_Map.m_HUD.SmoothSwitchAllHUDButtons(false));
-                this.TryPlayingMeetingDialog(q.FinishDialog);
+                if (!this.TryPlayingMeetingDialog(q.FinishDialog) && !this.somethingIsPlaying) {
+                    this._waitDialog = false;
+                }
 
                 while (this.somethingIsPlaying) {
                     yield return new WaitForEndOfFrame();
