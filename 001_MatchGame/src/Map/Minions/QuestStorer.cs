@@ -216,11 +216,13 @@ namespace Map.Minions
 					if (character != null)
 					{
 						// The upper bound is exclusive for the integer overload. A character with
-						// no stories makes the index 0 invalid, so the next line throws rather
-						// than falling through to the error log.
-						int randomStoryIndex = Random.Range(0, character.m_Stories.Count);
-						CharacterPhrasesPuzzleQuestCharacterStory randomSrory = character.m_Stories[randomStoryIndex];
-						return randomSrory;
+						// no stories falls through to the error log.
+						if (character.m_Stories.Count > 0)
+						{
+							int randomStoryIndex = Random.Range(0, character.m_Stories.Count);
+							CharacterPhrasesPuzzleQuestCharacterStory randomSrory = character.m_Stories[randomStoryIndex];
+							return randomSrory;
+						}
 					}
 				}
 			}
