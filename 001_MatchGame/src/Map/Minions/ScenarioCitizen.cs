@@ -267,6 +267,7 @@ namespace Map.Minions
 					float m = m_PopupShiftDelta.y / m_PopupsTransform.localScale.y;
 
 					PopupQuestTouchInstance.SetShiftDelta(r, m);
+					PopupDesireTouchInstance.SetShiftDelta(r, m);
 					PopupHelpDesireTouchInstance.SetShiftDelta(r, m);
 					m_TalkComponent.PopupTalkInstance.SetShiftDelta(r, m);
 				}
