@@ -263,7 +263,11 @@ namespace Map.Minions
 			PopupTalkInstance.m_Phrase.sortingOrder = layer + 1;
 			// TextMesh Pro draws fallback glyphs in a sub-mesh with its own renderer. Without
 			// setting it too, those glyphs sort under the cloud.
-			PopupTalkInstance.m_Phrase.GetComponentInChildren<TMPro.TMP_SubMesh>().renderer.sortingOrder = layer + 1;
+			TMPro.TMP_SubMesh subMesh = PopupTalkInstance.m_Phrase.GetComponentInChildren<TMPro.TMP_SubMesh>(true);
+			if (subMesh != null)
+			{
+				subMesh.renderer.sortingOrder = layer + 1;
+			}
 			tk2dSprite[] cloudSprites = PopupTalkInstance.m_CloudAnimationGO.transform.GetComponentsInChildren<tk2dSprite>();
 			foreach (tk2dSprite cloudSprite in cloudSprites)
 			{
