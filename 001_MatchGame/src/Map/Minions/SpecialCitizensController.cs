@@ -93,8 +93,8 @@ namespace Map.Minions
 			m_CharacterHelpDesiresManager.OnHelpDesireCompleted += OnHelpDesireCompleted;
 			
 			// Subscription to controller events
-			m_MeetingsController.OnCitizensMeetingStarted		+= OnSceneStarted;
-			m_MeetingsController.OnCitizensMeetingEnded			+= OnSceneEnded;
+			m_MeetingsController.OnCitizensMeetingStarted		+= () => { if (OnSceneStarted != null) OnSceneStarted(); };
+			m_MeetingsController.OnCitizensMeetingEnded			+= () => { if (OnSceneEnded != null) OnSceneEnded(); };
 
 			// Called last so the quest system sees a fully wired controller.
 			GameQuestsSingleton.Instance.OnSpecialCitizensControllerAwaken();
@@ -323,8 +323,8 @@ namespace Map.Minions
 		}
 
 		/// <summary>
-		/// Releases the layer but leaves the citizen's stored layer index as is, so a later
-		/// activation reuses that same value without asking the pool.
+		/// Releases the layer and marks the citizen's stored layer index unassigned with -1, so a
+		/// later activation requests a fresh one from the pool.
 		/// </summary>
 		private void OnHelpDesireCanceled(CharacterHelpDesire canceledDesire)
 		{
@@ -332,6 +332,7 @@ namespace Map.Minions
 			scCit.PopupHelpDesireTouchInstance.gameObject.SetActive(false);
 
 			m_LayersController.ReleaseLayer(scCit.PopupHelpDesireLayer);
+			scCit.SetPopupHelpDesireLayer(-1);
 		}
 
 		private void OnHelpDesireCompleted(CharacterHelpDesire completedDesire)
@@ -340,6 +341,7 @@ namespace Map.Minions
 			scCit.PopupHelpDesireTouchInstance.gameObject.SetActive(false);
 
 			m_LayersController.ReleaseLayer(scCit.PopupHelpDesireLayer);
+			scCit.SetPopupHelpDesireLayer(-1);
 		}
 		#endregion
 
