@@ -85,7 +85,7 @@ namespace Map.Store
             }
             else if (dustCount >= List[List.Count - 1].amount) {
                 // dust is more than perfectly fit in any of the available packages
-                perfectRatio = List[List.Count - 1].amount / List[List.Count - 1].cost;
+                perfectRatio = 1f * List[List.Count - 1].amount / List[List.Count - 1].cost;
             }
             else {
                 for (int i = 0; i < List.Count - 1; i++) {
