@@ -37,8 +37,7 @@ namespace Map.UnityGui
             m_IconUgui.sprite = Resources.Load<Sprite>(m_Location.IconName);
             m_IconUgui.SetNativeSize();
             m_IconUgui.transform.localScale = m_Location.IconScale * Vector3.one;
-            // Shift is added to the current position, so each enable moves the icon further unless
-            // its position is reset elsewhere.
+            // Shift is added to the current position and removed again on disable.
             m_IconUgui.transform.localPosition += new Vector3(m_Location.IconShiftPosition.x, m_Location.IconShiftPosition.y);
 
             Title.SetTerm(m_Location.NameTerm);
@@ -50,6 +49,7 @@ namespace Map.UnityGui
             // Cleared on disable so a later open never briefly shows the previous location's icon
             // and text.
             m_IconUgui.sprite = null;
+            m_IconUgui.transform.localPosition -= new Vector3(m_Location.IconShiftPosition.x, m_Location.IconShiftPosition.y);
 
             Title.gameObject.GetComponent<Text>().text = "[None title]";
             Description.gameObject.GetComponent<Text>().text =
