@@ -34,11 +34,13 @@ namespace MatchGame
                 return;
             }
 
-            // A destroyed view gets OnTaskCompleted but the task manager is not notified.
+            // A destroyed view completes the task at once and notifies the task manager.
             if (m_iceView == null)
             {
+                m_taskCompleted = true;
                 if (OnTaskCompleted != null)
                     OnTaskCompleted();
+                GameControllerBase.TaskManager.NotifyForCompletedTask(this);
                 return;
             }
             
