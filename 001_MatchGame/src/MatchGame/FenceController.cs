@@ -30,6 +30,7 @@ namespace MatchGame
         /// Local positions that already hold a connector, so a shared end gets only one.
         /// </summary>
         private Dictionary<Vector3, bool> RombsPos = new Dictionary<Vector3, bool>();
+        private List<GameObject> m_rombs = new List<GameObject>();
         /// <summary>
         /// Fences marked for removal, waiting for Clear to unlink them from the cell and key maps.
         /// </summary>
@@ -157,6 +158,13 @@ namespace MatchGame
             RombsPos.Clear();
             _EpicenterCell.Clear();
             SandFence.Clear();
+            deleteFence.Clear();
+            foreach (var r in m_rombs)
+            {
+                Destroy(r);
+            }
+
+            m_rombs.Clear();
         }
 
         public bool CheckFence(CellView from, CellView to)
@@ -332,6 +340,7 @@ namespace MatchGame
                     if (!RombsPos.ContainsKey(nextPos))
                     {
                         var secondRomb = Instantiate(Romb, UiController.Instance.m_FenceView.transform);
+                        m_rombs.Add(secondRomb);
                         secondRomb.transform.localPosition = nextPos;
                         RombsPos.Add(nextPos, true);
                     }
@@ -345,6 +354,7 @@ namespace MatchGame
                     if (!RombsPos.ContainsKey(nextPos))
                     {
                         var secondRomb = Instantiate(Romb, UiController.Instance.m_FenceView.transform);
+                        m_rombs.Add(secondRomb);
                         secondRomb.transform.localPosition = nextPos;
                         RombsPos.Add(nextPos, true);
                     }
@@ -357,6 +367,7 @@ namespace MatchGame
                     continue;
                 }
 
+                m_rombs.Add(romb);
                 RombsPos.Add(romb.transform.localPosition, true);
             }
         }
