@@ -14,6 +14,7 @@ namespace MatchGame
     public class GameFieldController : MonoBehaviour
     {
         private bool m_isLevelLoaded;
+        private bool m_isFieldBuilt;
         private CellView[,] m_GameLevel;
         private CatcherView[,] m_TopCatchers;
         private CatcherView[,] m_BottomCatchers;
@@ -380,7 +381,7 @@ namespace MatchGame
                 {
                     Debug.Log($"Loaded level from PlayerPrefs: {path}");
                     this.LoadFromFile(path);
-                    this.m_isLevelLoaded = true;
+                    this.m_isLevelLoaded = this.m_isFieldBuilt;
                     return;
                 }
 
@@ -401,7 +402,7 @@ namespace MatchGame
                 if (File.Exists(path1))
                 {
                     this.LoadFromFile(path1);
-                    this.m_isLevelLoaded = true;
+                    this.m_isLevelLoaded = this.m_isFieldBuilt;
                     return;
                 }
 
@@ -417,7 +418,7 @@ namespace MatchGame
                     TestAdapter.OnLevelLoad(path);
                     Debug.Log($"Loaded level from level settings: '{path}'");
                     this.LoadFromJsonData(file.text);
-                    this.m_isLevelLoaded = true;
+                    this.m_isLevelLoaded = this.m_isFieldBuilt;
                     return;
                 }
 
@@ -426,7 +427,7 @@ namespace MatchGame
                 {
                     Debug.Log($"Loaded level from file in filesystem: {filename}");
                     this.LoadFromFile(filename);
-                    this.m_isLevelLoaded = true;
+                    this.m_isLevelLoaded = this.m_isFieldBuilt;
                     return;
                 }
             }
@@ -449,6 +450,7 @@ namespace MatchGame
         private void LoadFromJsonData(string json)
         {
             GameObjectsFactory.GameFieldDescription descr;
+            this.m_isFieldBuilt = false;
             try
             {
                 descr = JsonUtility.FromJson<GameObjectsFactory.GameFieldDescription>(json);
@@ -669,6 +671,7 @@ namespace MatchGame
                 // Alignment runs last because it counts hole rows and columns in the finished
                 // grid.
                 this.AlignGameField();
+                this.m_isFieldBuilt = true;
             }
         }
 
