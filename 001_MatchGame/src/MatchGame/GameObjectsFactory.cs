@@ -1243,12 +1243,15 @@ public class GameObjectsFactory : MonoBehaviour
     public CatcherView CreateCatcher(CatcherDescription descr)
     {
 	    CatcherView catcherView = null; 
-	    // When both flags are set, two catcher objects are made but only the bottom one's view is
-	    // returned and placed; the top one keeps its prefab position.
+	    // When both flags are set, two catcher objects are made and both are placed on the cell,
+	    // but only the bottom one's view is returned.
 	    if (descr.m_HasTopCatcher)
 	    {
 		    GameObject newGo = Instantiate(m_TopCatcherPrefab, UiController.Instance.m_TopCatchersView.transform);
 		    catcherView = newGo.GetComponent<CatcherView>();
+		    catcherView.transform.localPosition = FromCellPosToXYpos(descr.m_Row, descr.m_Column);
+		    catcherView.transform.localScale = Vector3.one;
+		    catcherView.m_CatcherDescr = descr;
 	    }
 
 	    if (descr.m_HasBottomCatcher)
