@@ -82,7 +82,7 @@ namespace MatchGame
 
         public bool IsStepInRange(int currentGeneratorStep)
         {
-            if (MaxDropSteps == 0 && MinDropSteps == 0)
+            if ((MaxDropSteps == 0 && MinDropSteps == 0) || _currentPeriodValue == 0)
             {
                 return true;
             }
