@@ -27,11 +27,10 @@ namespace MatchGame
                 return;
 
             // A view destroyed before the task ran compares equal to null in Unity. The task then
-            // finishes by calling the completion callback only, without notifying the task
-            // manager.
+            // finishes at once and notifies the task manager.
             if (m_carpetView == null)
             {
-                OnTaskCompleted();
+                TaskCompleted();
                 return;
             }
 
