@@ -49,7 +49,8 @@ namespace MatchGame
             if (OnTaskCompleted != null)
                 OnTaskCompleted();
             // The view's object is destroyed inside completion, so ForceStop also removes it.
-            GameObject.Destroy(_sandBankView.gameObject);
+            if (_sandBankView != null)
+                GameObject.Destroy(_sandBankView.gameObject);
             GameControllerBase.TaskManager.NotifyForCompletedTask(this);
         }
     }
