@@ -60,12 +60,16 @@ namespace MatchGame
             if (m_tweenName == 0)
                 return;
 
-            TweenFactory.RemoveTweenKey(m_tweenName, TweenStopBehavior.Complete);
+            int key = m_tweenName;
             m_tweenName = 0;
+            TweenFactory.RemoveTweenKey(key, TweenStopBehavior.Complete);
         }
 
         private void MoveBySegment()
         {
+            if (m_tweenName == 0)
+                return;
+
             // A line of zero or one point has no segment, so the task completes immediately
             // without moving anything.
             if (pos >= m_line.Length - 1)
