@@ -28,10 +28,11 @@ namespace MatchGame
         
         public override void Run()
         {
-            // With no initiator only the completion callback runs; the task manager is not
-            // notified here.
+            // With no initiator the task manager is notified and the completion callback runs
+            // straight away.
             if (m_initiator == null)
             {
+                GameControllerBase.TaskManager.NotifyForCompletedTask(this);
                 if (OnTaskCompleted != null)
                     OnTaskCompleted();
                 return;
