@@ -442,6 +442,10 @@ namespace MatchGame
             {
                 throw new Exception("Level not loaded");
             }
+            if (IsRecording == true)
+            {
+                throw new Exception("Now is recording");
+            }
             if (IsPlaying == true)
             {
                 throw new Exception("Level is playing");
