@@ -352,12 +352,10 @@ namespace MatchGame
                     {
                         GameControllerBase.TouchController.CreateWaitTouchesAroundCells(cellView, TouchController.TouchType.TouchBySmallStar, targets);
                     }
-                    if (cellView.ElementView == null)
+                    if (cellView.ElementView != null)
                     {
-                        GameControllerBase.TaskManager.ProcessTask(onComplete);
-                        return;
+                        GameControllerBase.BlockerController.ChangeBlockersLevels(cellView, false);
                     }
-                    GameControllerBase.BlockerController.ChangeBlockersLevels(cellView, false);
 
                     //Calculate rewards
                     --countCells;
