@@ -31,6 +31,7 @@ namespace MatchGame
 
         private float _logicSliderValue;
         private float _viewSliderValue;
+        private int _fillVersion;
 
         public bool IsFullViewState
         {
@@ -47,6 +48,8 @@ namespace MatchGame
                 _logicSliderValue = Mathf.Clamp(value, 0f, 1f);
                 if (Mathf.Approximately(_logicSliderValue, 0f))
                 {
+                    _fillVersion++;
+                    IsFilling = false;
                     _viewSliderValue = 0f;
                     _starCircleSlider.Value = 0;
                     EnableWaitEffect = false;
@@ -91,13 +94,22 @@ namespace MatchGame
             }
 
             IsFilling = true;
+            int version = _fillVersion;
             
             MonoSingleton<CoroutineManager>.Instance.SetProgression(this, _viewSliderValue, _logicSliderValue, _speed, (t) =>
             {
+                if (version != _fillVersion)
+                {
+                    return;
+                }
                 _starCircleSlider.Value = t;
                 _viewSliderValue = t;
             }, ()=>
             {
+                if (version != _fillVersion)
+                {
+                    return;
+                }
                 if (IsFullViewState)
                 {
                     // Reaching full turns on the wait effect and runs OnFullFillAction, which the
