@@ -59,11 +59,12 @@ namespace MatchGame
 
         public override void ForceStop()
         {
-            if (!string.IsNullOrEmpty(m_tweenName))
+            while (!string.IsNullOrEmpty(m_tweenName))
             {
-                TweenFactory.RemoveTweenKey(m_tweenName, TweenStopBehavior.Complete);
+                string tweenName = m_tweenName;
                 // The key is cleared so a second ForceStop does nothing.
                 m_tweenName = null;
+                TweenFactory.RemoveTweenKey(tweenName, TweenStopBehavior.Complete);
             }
         }
 
