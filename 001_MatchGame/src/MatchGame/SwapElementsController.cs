@@ -70,6 +70,7 @@ namespace MatchGame
         public void Lock()
         {
             CancelClick();
+            m_CelectedCell = null;
             m_isLocked = true;
         }
         Direction _TurnDirection;
@@ -220,9 +221,10 @@ namespace MatchGame
         /// </summary>
         public void DetectClick(CellView cellView)
         {
-            // During a bomb bonus every tap goes to the bonus, even when input is locked or the
+            // During a bomb or swap bonus every tap goes to the bonus, even when input is locked or the
             // targets are complete.
-            if (GameControllerBase.BonusController.IsActiveBonus(BonusController.BonusType.BombBonus))
+            if (GameControllerBase.BonusController.IsActiveBonus(BonusController.BonusType.BombBonus)
+                || GameControllerBase.BonusController.IsActiveBonus(BonusController.BonusType.SwapBonus))
             {
                 BonusClick(cellView);
                 return;
