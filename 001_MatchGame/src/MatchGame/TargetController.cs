@@ -138,15 +138,15 @@ namespace MatchGame
         /// </summary>
         public void InitializeController(GameObjectsFactory.TargetDescription[] targets)
         {
-            // The slot key is the index in the description array. If CreateTarget returns null for
-            // a description, that slot stays empty and later slots keep their own indices.
+            // The slot key is the order among created targets. If CreateTarget returns null for
+            // a description, it is skipped and later targets take the next free slot.
             for (int i = 0; i < targets.Length; i++)
             {
                 var target = CreateTarget(targets[i]);
                 if (target != null)
                 {
                     target.Key = GameFieldControllerStatsKeyGenerator.GenerateKey(targets[i]);
-                    m_targets.Add((TargetType)i, target);
+                    m_targets.Add((TargetType)m_targets.Count, target);
                 }
             }
 
