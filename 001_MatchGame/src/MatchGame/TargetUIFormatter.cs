@@ -99,6 +99,8 @@ namespace MatchGame
             if(_effect!=null)
                 _effect.Play();
             m_progressText.text = m_target.Progress;
+            if(m_progressTextLeftAmount != null)
+                m_progressTextLeftAmount.text = (m_target.Quantity - m_target.CountView).ToString();
         }
 
 		public void Complete()
