@@ -748,6 +748,7 @@ namespace MatchGame
             m_clickableBcg.gameObject.SetActive(false);
             m_tutorialSteps = -1;
             m_currentSubStep = 0;
+            m_subStepsCount = -1;
             ClearClickRegions();
             ClearRegions();
             GameControllerBase.BordersController.ClearBorders(BordersController.CellType.TutorialCell);
