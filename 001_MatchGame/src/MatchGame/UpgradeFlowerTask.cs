@@ -23,11 +23,10 @@ namespace MatchGame
                 return;
             }
 
-            // Here the callback is invoked without a null check, and the task manager is not
-            // notified.
+            // Without a flower view there is nothing to change, so the task completes at once.
             if (_flowerView == null)
             {
-                OnTaskCompleted.Invoke();
+                TaskCompleted();
                 return;
             }
 
