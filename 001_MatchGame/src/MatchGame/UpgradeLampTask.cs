@@ -32,7 +32,12 @@ namespace MatchGame
 
 			if (m_lampView == null)
 			{
-				OnTaskCompleted();
+				m_taskCompleted = true;
+				if (OnTaskCompleted != null)
+				{
+					OnTaskCompleted();
+				}
+				GameControllerBase.TaskManager.NotifyForCompletedTask(this);
 				return;
 			}
 
