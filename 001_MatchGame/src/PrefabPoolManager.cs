@@ -116,7 +116,8 @@ public class PrefabPoolManager : MonoSingleton<PrefabPoolManager>
 
     public T GetFree<T>(T prefab) where T : MonoBehaviour
     {
-        return GetFree(prefab.gameObject).GetComponent<T>();
+        GameObject instance = GetFree(prefab.gameObject);
+        return instance != null ? instance.GetComponent<T>() : null;
     }
 
     /// <summary>
@@ -148,8 +149,7 @@ public class PrefabPoolManager : MonoSingleton<PrefabPoolManager>
 
     public bool RemoveInstance<T>(T instance) where T : MonoBehaviour
     {
-        RemoveInstance(instance.gameObject);
-        return true;
+        return RemoveInstance(instance.gameObject);
     }
 
     public void ClearPool(GameObject prefab)
