@@ -74,9 +74,9 @@ public class PuzzleContentController : MonoBehaviour
         // Otherwise the existing pieces are reused and their quests are reassigned.
         if (_lastRows != rows ||
             _lastColumns != columns ||
-            _createdItemsByPuzzle != questManager.CurrentPuzzle.ID)
+            _createdItemsByPuzzle != PuzzleToShow.ID)
         {
-            _createdItemsByPuzzle = questManager.CurrentPuzzle.ID;
+            _createdItemsByPuzzle = PuzzleToShow.ID;
             _lastRows = rows;
             _lastColumns = columns;
             SetPuzzleSize();
@@ -98,7 +98,7 @@ public class PuzzleContentController : MonoBehaviour
         {
             ReplacePuzzleInfo();
             // Reused pieces get their tabs, bevels and masks switched on again for the reassigned
-            // quests. These calls only activate objects and never turn any off.
+            // quests. These calls only activate objects, except that inner bevels are reset first.
             CreateBorders(_puzzles);
             CreateBevels(_puzzles);
             CreateMasks(_puzzles);
@@ -350,6 +350,15 @@ public class PuzzleContentController : MonoBehaviour
                 {
                     puzzleSetting.BevelSetting.Side.Left.SetActive(true);
                 }
+
+                puzzleSetting.BevelSetting.Inner.Bottom.Bungle.SetActive(false);
+                puzzleSetting.BevelSetting.Inner.Bottom.Hollow.SetActive(false);
+                puzzleSetting.BevelSetting.Inner.Top.Bungle.SetActive(false);
+                puzzleSetting.BevelSetting.Inner.Top.Hollow.SetActive(false);
+                puzzleSetting.BevelSetting.Inner.Left.Bungle.SetActive(false);
+                puzzleSetting.BevelSetting.Inner.Left.Hollow.SetActive(false);
+                puzzleSetting.BevelSetting.Inner.Right.Bungle.SetActive(false);
+                puzzleSetting.BevelSetting.Inner.Right.Hollow.SetActive(false);
 
                 // An inner bevel is needed only where the neighbouring image is hidden. Next to a
                 // visible piece the two images join without one.
