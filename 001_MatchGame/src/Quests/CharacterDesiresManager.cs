@@ -221,10 +221,10 @@ namespace Quests
 			bool questsCompleted = String.IsNullOrEmpty(cost.requiredQuestId) || Singleton<GameQuestsSingleton>.Instance.QuestsManager.GetQuestCompleteTotalCount(cost.requiredQuestId) > 0;
 
 			// A prestige rank of 0 means there is no requirement. Otherwise the check passes only
-			// when the current rank is less than or equal to the required rank.
+			// when the current rank is greater than or equal to the required rank.
 			bool prestigesDone = cost.requiredPrestigeRank == 0;
 			if (!prestigesDone)
-				prestigesDone = cost.requiredPrestigeRank > 0 && Game.State.current.PrestigeRank <= cost.requiredPrestigeRank;
+				prestigesDone = cost.requiredPrestigeRank > 0 && Game.State.current.PrestigeRank >= cost.requiredPrestigeRank;
 
 			available = questsCompleted && prestigesDone && thereAreSlotsForBuilding;
 
