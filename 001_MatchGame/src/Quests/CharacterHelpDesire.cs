@@ -83,8 +83,8 @@ namespace Quests
 		string m_WrongAnswerLocalizationId = "some_answer";
 
 		/// <summary>
-		/// The number of variants a new description starts with. Clone copies exactly this many, so
-		/// a description with fewer variants makes Clone throw.
+		/// The number of variants a new description starts with. Clone copies every variant the
+		/// source has, however many there are.
 		/// </summary>
 		public static readonly int m_SolutionsNumber = 4;
 
@@ -153,8 +153,8 @@ namespace Quests
 			desire.m_Id = m_Id + "_clone";
 			desire.m_Character = m_Character;
 			desire.m_WrongAnswerLocalizationId = m_WrongAnswerLocalizationId;
-			desire.m_SolutionVariants = new List<CharacterHelpDesireSolutionDescription>(m_SolutionsNumber);
-			for (int i = 0; i < m_SolutionsNumber; i ++)
+			desire.m_SolutionVariants = new List<CharacterHelpDesireSolutionDescription>(m_SolutionVariants.Count);
+			for (int i = 0; i < m_SolutionVariants.Count; i ++)
 			{
 				desire.m_SolutionVariants.Add(m_SolutionVariants[i].Clone());
 			}
