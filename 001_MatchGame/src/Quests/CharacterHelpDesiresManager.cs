@@ -797,8 +797,8 @@ namespace Quests
 		}
 		
 		/// <summary>
-		/// Groups are structs and are copied one by one, but each group's inner building array is
-		/// still the same array as in the source.
+		/// Groups are structs and are copied one by one, and each group's inner building array is
+		/// copied too, so the clone's progress is its own.
 		/// </summary>
 		public						CharacterLocationDesireDescription Clone()
 		{
@@ -814,6 +814,10 @@ namespace Quests
 				for (int i = 0; i < this.m_PossibleBuildings.Length; i++)
 				{
 					desire.m_PossibleBuildings[i] = this.m_PossibleBuildings[i];
+					if (this.m_PossibleBuildings[i].m_PossibleBuildings != null)
+					{
+						desire.m_PossibleBuildings[i].m_PossibleBuildings = (DesireBuildingDescription[])this.m_PossibleBuildings[i].m_PossibleBuildings.Clone();
+					}
 				}
 			}
 			desire.m_Timeout = this.m_Timeout;
