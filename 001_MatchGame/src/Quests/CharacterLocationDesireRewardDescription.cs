@@ -166,6 +166,8 @@ namespace Quests
             chestSettings.PremiumCurrencyPrizePlace = this.PremiumCurrencyPrizePlace;
             chestSettings.GameCurrencyCount = this.GameCurrencyCount;
             chestSettings.GameCurrencyPrizePlace = this.GameCurrencyPrizePlace;
+            chestSettings.Prestige = this.PrestigeCount;
+            chestSettings.PrestigePrizePlace = this.PrestigePrizePlace;
             chestSettings.IntroFirstBonusCount = this.IntroFirstBonusCount;
             chestSettings.IntroFirstBonusPrizePlace = this.IntroFirstBonusPrizePlace;
             chestSettings.IntroSecondBonusCount = this.IntroSecondBonusCount;
