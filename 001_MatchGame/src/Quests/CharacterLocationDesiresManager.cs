@@ -213,9 +213,9 @@ namespace Quests
                     newWaitingDesire.ProceedTimer();
                     continue;
                 }
-                // A Rewarded entry replaces the active list but does not increase
-                // activeDesiresCount. TryToPopDesire removes it later.
-                if (ud.m_State == CharacterDesire.CharacterDesireState.Rewarded)
+                // Unless a desire is already active, a Rewarded entry replaces the active list but
+                // does not increase activeDesiresCount. TryToPopDesire removes it later.
+                if ((ud.m_State == CharacterDesire.CharacterDesireState.Rewarded) && (activeDesiresCount == 0))
                 {
                     if (this.m_ActiveLocationDesires.Count > 0)
                     {
