@@ -62,11 +62,11 @@ namespace Quests
             }
             if (ht.ContainsKey("shiftX"))
             {
-                ShiftPosition.x = int.Parse(ht["shiftX"].ToString());
+                ShiftPosition.x = float.Parse(ht["shiftX"].ToString());
             }
             if (ht.ContainsKey("shiftY"))
             {
-                ShiftPosition.y = int.Parse(ht["shiftY"].ToString());
+                ShiftPosition.y = float.Parse(ht["shiftY"].ToString());
             }
             if (ht.ContainsKey("scale"))
             {
