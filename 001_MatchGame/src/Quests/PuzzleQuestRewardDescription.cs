@@ -79,11 +79,11 @@ namespace Quests
             }
             if (ht.ContainsKey("zoomX"))
             {
-                ZoomPosition.x = int.Parse(ht["zoomX"].ToString());
+                ZoomPosition.x = float.Parse(ht["zoomX"].ToString());
             }
             if (ht.ContainsKey("zoomY"))
             {
-                ZoomPosition.y = int.Parse(ht["zoomY"].ToString());
+                ZoomPosition.y = float.Parse(ht["zoomY"].ToString());
             }
             if (ht.ContainsKey("pinch"))
             {
