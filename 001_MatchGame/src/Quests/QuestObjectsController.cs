@@ -388,7 +388,8 @@ namespace Quests
       {
         if (q != null && !string.IsNullOrEmpty(q.InitBuilding) && string.IsNullOrEmpty(q.Reward.BuildingInfo.Id) && q.Reward.IsCleanTerritory && q.Reward.CleanTerritoryPositions != null && q.Reward.CleanTerritoryPositions.Count > 0)
         {
-          worldPosition = q.Reward.CleanTerritoryPositions[0];
+          Vector2 cellPosition = q.Reward.CleanTerritoryPositions[0];
+          worldPosition = map.Cell2WorldPosition(cellPosition.x, cellPosition.y);
         }
         else
         {
