@@ -300,8 +300,8 @@ namespace Quests
                 new Vector2(position.x, position.y),m_CurrentQuest.Time, 0f)
                 .OnComplete(() =>
                 {
-                    // Custom rewards have no case here, and Collection passes no callback, so
-                    // OnPuzzleQuestRewarded is not called for those types.
+                    // Collection passes no callback: its scene calls OnPuzzleQuestRewarded itself
+                    // once its windows close. Custom plays the cutscene named by the building id.
                     switch (m_CurrentQuest.Reward.Type)
                     {
                         case PuzzleQuestRewardDescription.RewardType.Building:
@@ -309,6 +309,9 @@ namespace Quests
                             break;
                         case PuzzleQuestRewardDescription.RewardType.Collection:
                             Game.Cutscenes.CutsceneCaller.RunDropCollection(m_CurrentQuest.Reward.CollectionItemId);
+                            break;
+                        case PuzzleQuestRewardDescription.RewardType.Custom:
+                            Game.Cutscenes.CutsceneCaller.Run(m_CurrentQuest.Reward.BuildingInfo.Id, OnPuzzleQuestRewarded);
                             break;
                         case PuzzleQuestRewardDescription.RewardType.Decoration:
                             Game.Cutscenes.CutsceneCaller.Run(m_CurrentQuest.Reward.BuildingInfo, m_CurrentQuest.Reward.BuildingInfo.Count,
