@@ -260,18 +260,17 @@ public class RecycleController : MonoBehaviour
             return false;
         }
         
-        // Takes the first two digits in the key as row and column, so this reads correctly only
-        // while both are single digits; for "r3_c12" it gives row 3, column 1.
-        var positionArray = key.Where(char.IsDigit).ToArray();
+        // Reads the numbers between "r" and "_c" and after "_c"; for "r3_c12" it gives row 3, column 12.
+        var separatorIndex = key.IndexOf("_c");
 
-        row = (int)char.GetNumericValue(positionArray[0]);
-        column = (int)char.GetNumericValue(positionArray[1]);
+        row = int.Parse(key.Substring(1, separatorIndex - 1));
+        column = int.Parse(key.Substring(separatorIndex + 2));
 
         return true;
     }
 
     /// <summary>
-    /// The ice dictionary is not cleared here.
+    /// Every view dictionary, ice included, is cleared here.
     /// </summary>
     public void ClearController()
     {
@@ -280,6 +279,7 @@ public class RecycleController : MonoBehaviour
         m_chains.Clear();
         m_boxes.Clear();
         m_fences.Clear();
+        m_ices.Clear();
     }
 
     /// <summary>
