@@ -117,6 +117,7 @@ public class RenvevoManagerHint : MonoBehaviour
         Color _color = _label.color;
         _color.a = 1f;
         _label.color = _color;
+        _label.canvasRenderer.SetAlpha(1f);
         _label.transform.localPosition = Vector3.zero;
         _label.gameObject.SetActive(false);
         poolLabel.Enqueue(_label);
