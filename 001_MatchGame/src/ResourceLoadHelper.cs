@@ -333,9 +333,11 @@ public class ResourceLoadHelper : MonoBehaviour
 				downloadMarks[_url] = true;
 			}
 		}
-
-		OutLog.LogNormal("====>>Downloaded:" + _url);
-		File.WriteAllBytes(file, www.bytes);
+		else
+		{
+			OutLog.LogNormal("====>>Downloaded:" + _url);
+			File.WriteAllBytes(file, www.bytes);
+		}
 		if(downloadMarks.ContainsKey(_url))
 		{
 			downloadMarks[_url] = true;
