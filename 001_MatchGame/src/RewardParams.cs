@@ -91,8 +91,8 @@ public class RewardParams : MonoBehaviour
 		m_icon.sprite = Resources.Load<Sprite>(string.Format("Prizes/{0}",Icon));
 
 		StringBuilder sb = new StringBuilder();
-		// A quantity of exactly "1" is shown as an empty label.
-		if (quantity.Equals("1"))
+		// A single-value quantity of exactly "1" is shown as an empty label.
+		if (type == TypeAmount.OneValue && quantity.Equals("1"))
 		{
 			quantity = string.Empty;
 		}
@@ -105,8 +105,7 @@ public class RewardParams : MonoBehaviour
 				m_amount.text = sb.ToString();
 				break;
 			case TypeAmount.LocalizeAmount:
-				// int.Parse throws on a non-numeric quantity, and on the empty string left when
-				// quantity was "1".
+				// int.Parse throws on a non-numeric quantity.
 				List<string> valueList = Misc.LeftTimeToStringList(int.Parse(quantity));
 
 				for (int i = 0; i < valueList.Count; i++)
