@@ -32,11 +32,14 @@ public struct SafeInt
 		set {
 			offset = Random.Range(-1000,1000);
 			bool negate = Random.value > 0.5f;
+			long mag = System.Math.Abs((long)value);
+			int maxMult = mag == 0 ? 99 : (int)System.Math.Min(99L, (int.MaxValue - 1000L) / mag);
+			if(maxMult < 1) { maxMult = 1; negate = true; offset = 0; }
 			mult = 0;
 			while(mult == 0)
-				mult = Random.Range(1,100) * (negate ? 1 : -1);
-			// Large values overflow. Example: 30,000,000 × 99 is more than int.MaxValue, so the
-			// value does not decode back.
+				mult = Random.Range(1,maxMult + 1) * (negate ? 1 : -1);
+			// mult is limited so that value * mult + offset stays within int range and
+			// the value decodes back.
 			this.value = value * mult + offset;
 		}
 	}
