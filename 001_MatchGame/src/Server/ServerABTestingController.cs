@@ -69,6 +69,7 @@ namespace Server
 					Debug.LogError(ex);
 
 					if (_onComplete != null) _onComplete();
+					return;
 				}
 			}
 
