@@ -162,6 +162,16 @@ namespace Server
             var url = ServerUtils.GetUrl("save_levels", parameters);
             var www = new WWW(url, System.Text.Encoding.ASCII.GetBytes(postData));          
             yield return www;
+            if (!string.IsNullOrEmpty(www.error))
+            {
+                Debug.LogError("ServerLoadLevelController: error saving levels to server - " + www.error);
+                yield break;
+            }
+            var data = JSON.JsonDecode(www.text);
+            if (data != null && data["error"] != null)
+            {
+                Debug.LogError("ServerLoadLevelController: server error - " + data["error"]);
+            }
         }
     }
     }
