@@ -103,9 +103,8 @@ namespace Server
 			String postData = "empty=true";
 			if (friendsOnly) {
                 parameters["friendsonly"] = "yes";
-                // With friendsOnly and a null friends list this throws, because the null is only
-                // logged above.
-                var gameIds = Array.ConvertAll(allFriends, (Game.Social.Friend friend) => {
+                // With friendsOnly and a null friends list an empty friends list is sent.
+                var gameIds = Array.ConvertAll(allFriends ?? new Game.Social.Friend[0], (Game.Social.Friend friend) => {
                     return friend.gameId;
                 });
 		    	postData = "friends=" + ServerUtils.EscapeURL (string.Join (",", gameIds));
