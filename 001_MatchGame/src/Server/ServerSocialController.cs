@@ -117,6 +117,7 @@ namespace Server
             if (!String.IsNullOrEmpty(www.error) || www.bytes == null)
             {
                 Debug.LogError("ServerGameStateController: error connecting to server");
+                OnComplite(false);
                 yield break;
             }
 
@@ -125,11 +126,13 @@ namespace Server
             if (hashtable == null)
             {
                 Debug.LogError("ServerGameStateController: server return null data");
+                OnComplite(false);
                 yield break;
             }
             if (hashtable["error"] != null)
             {
                 Debug.LogError("ServerGameStateController: server error - " + hashtable["error"].ToString());
+                OnComplite(false);
                 yield break;
             }
             
@@ -165,6 +168,10 @@ namespace Server
             if (!String.IsNullOrEmpty(www.error) || www.bytes == null)
             {
                 Debug.LogError("ServerGameStateController: error connecting to server");
+                if (OnComplite != null)
+                {
+                    OnComplite(false);
+                }
                 yield break;
             }
 
@@ -173,11 +180,19 @@ namespace Server
             if (hashtable == null)
             {
                 Debug.LogError("ServerGameStateController: server return null data");
+                if (OnComplite != null)
+                {
+                    OnComplite(false);
+                }
                 yield break;
             }
             if (hashtable["error"] != null)
             {
                 Debug.LogError("ServerGameStateController: server error - " + hashtable["error"].ToString());
+                if (OnComplite != null)
+                {
+                    OnComplite(false);
+                }
                 yield break;
             }
 
