@@ -107,8 +107,8 @@ public class ShowImageEffect : BaseEffect {
 	}
 
 	/// <summary>
-	/// Only layers with m_overrideDuration are shown at all; a layer without it does nothing, and
-	/// if it held the callback, effectFinished never fires.
+	/// Layers with m_overrideDuration apply the shared timing; a layer without it is shown with
+	/// each action's own timing.
 	/// </summary>
 	protected void ExecuteImageSettings( ImageSettings imageSettings, Action onCompleted )
 	{
@@ -133,6 +133,10 @@ public class ShowImageEffect : BaseEffect {
 			{
 				ShowImage(imageSettings.m_imagePrefab, duration, imageSettings.m_alphaSettings, imageSettings.m_materialSettings, imageSettings.m_scaleSettings, imageSettings.m_rotateSettings, onCompleted);
 			}
+		}
+		else
+		{
+			ShowImage(imageSettings.m_imagePrefab, imageSettings.MaxFullDuration, imageSettings.m_alphaSettings, imageSettings.m_materialSettings, imageSettings.m_scaleSettings, imageSettings.m_rotateSettings, onCompleted);
 		}
 	}
 
