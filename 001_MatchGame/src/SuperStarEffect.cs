@@ -163,7 +163,7 @@ public class SuperStarEffect : BaseEffect
         // stretch reaches past both bonuses.
         float targetWidth = dirVector.magnitude + stretchImage.rectTransform.rect.width;
 
-        stretchImage.transform.LookAt(Vector3.forward, m_firstBonus.position);
+        stretchImage.transform.LookAt(stretchImage.transform.position + Vector3.forward, m_firstBonus.position - stretchImage.transform.position);
 
         Vector3 stretchRotation = stretchImage.transform.localRotation.eulerAngles;
         // LookAt points the image's up axis at the first bonus; turning it by -90 degrees lays its
