@@ -456,6 +456,10 @@ public class Tutorial : MonoBehaviour
             Time.timeScale = Game.Main.timeScale;
             tutorialHud.SetActive(false);
 
+            TouchLocker.Unlock3DTouches();
+
+            Game.State.lockLevelUpWindow = false;
+
             if (OnTutorialEnded != null)
             {
                 OnTutorialEnded();
@@ -644,7 +648,15 @@ public class Tutorial : MonoBehaviour
             currentMatch3Tutorial = null;
             
             Time.timeScale = Game.Main.timeScale;
-            tutorialHud.SetActive(false);
+            SpecialTutorial(true);
+            if (currentTutorial == null)
+            {
+                tutorialHud.SetActive(false);
+
+                TouchLocker.Unlock3DTouches();
+
+                Game.State.lockLevelUpWindow = false;
+            }
 
             if (OnTutorialEnded != null)
             {
