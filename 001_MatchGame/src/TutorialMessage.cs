@@ -52,7 +52,7 @@ public class TutorialMessage : MonoBehaviour {
 				else {
 					m_Message.text = messageTerm;
 				}
-				CustomFormatter(messageTerm);
+				CustomFormatter(m_Message.text);
 				Tween.Scale(gameObject, this.m_MessageAppearTime / 2, 0).To(1, 1).RealTime.Start();
 				Tween.Move(this, this.m_MessageAppearTime / 2, 0).To(deltaXPx, yPosition).RealTime.Start();
 				TweenUUI.TextOpacity(m_CharacterName, this.m_MessageAppearTime / 2, 0).To(1).RealTime.Start();
@@ -62,6 +62,11 @@ public class TutorialMessage : MonoBehaviour {
 				TweenUUI.ImageOpacity(tailWidget, this.m_MessageAppearTime / 2, 0).To(1).RealTime.Start();
 				TweenUUI.ImageOpacity(_backGround, this.m_MessageAppearTime / 2, 0).To(0.3f).RealTime.Start();
 				TweenUUI.ImageOpacity(widget, this.m_MessageAppearTime / 2, 0).To(1).RealTime.Start();
+				if (!string.IsNullOrEmpty(m_thingName)) {
+					widget.rectTransform.offsetMax = new Vector2(82f, 0f);
+					TweenUUI.ImageOpacity(m_thingImage, this.m_MessageAppearTime / 2, 0).To(1).RealTime.Start();
+					TweenUUI.ImageOpacity(m_thingRoot, this.m_MessageAppearTime / 2, 0).To(1).RealTime.Start();
+				}
 				
 			}).RealTime.Start();
 		}
@@ -86,7 +91,7 @@ public class TutorialMessage : MonoBehaviour {
 			else {
 				m_Message.text = messageTerm;
 			}
-			CustomFormatter(messageTerm);
+			CustomFormatter(m_Message.text);
 			
 			TweenUUI.TextOpacity(m_CharacterName, this.m_MessageAppearTime, 0).From(0).To(1).RealTime.Start();
 			TweenUUI.ImageOpacity(m_CharacterNameBackground, this.m_MessageAppearTime, 0).To(1).RealTime.Start();
