@@ -60,6 +60,7 @@ namespace Tutorials
 
         protected override void Complete()
         {
+            DialogsManager.onSomeWindowOpened -= SomeWindowOpened;
             Tutorial._isActiveInfinityTutorial = false;
         }
     }
