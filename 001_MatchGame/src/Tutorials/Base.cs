@@ -101,8 +101,8 @@ namespace Tutorials
             _tHuds[Key].Hide = null;
             yield return Singleton<Map.Map>.Instance.StartCoroutine(action);
             // The entry may already be gone if ShowCombineHUD removed it while this hide was
-            // running; ContainsKey is not checked again here.
-            if (_tHuds[Key].Hide == null && _tHuds[Key].Show == null)
+            // running, so ContainsKey is checked again here.
+            if (_tHuds.ContainsKey(Key) && _tHuds[Key].Hide == null && _tHuds[Key].Show == null)
                 _tHuds.Remove(Key);
         }
 
@@ -203,7 +203,7 @@ namespace Tutorials
                 m_PressToContinueTween.Stop();
             tutorial.pressToContinue.color = new Color(tutorial.pressToContinue.color.r, tutorial.pressToContinue.color.g, tutorial.pressToContinue.color.b, 0);
             tutorial.pressToContinue.transform.parent.gameObject.SetActive(true);
-            m_PressToContinueTween = TweenUUI.TextOpacity(tutorial.pressToContinue, tutorial.message.m_MessageAppearTime).From(0).To(0).Start ();
+            m_PressToContinueTween = TweenUUI.TextOpacity(tutorial.pressToContinue, tutorial.message.m_MessageAppearTime).From(0).To(1).Start ();
             if(delay > 0)
                 yield return new WaitForSeconds(delay);
             
@@ -213,7 +213,7 @@ namespace Tutorials
                 yield return null;
             tap = false;
             m_PressToContinueTween = TweenUUI.TextOpacity(tutorial.pressToContinue, tutorial.message.m_MessageAppearTime / 2)
-				.From(0)
+				.From(1)
 				.To(0)				
 				.OnComplete(() =>
 					{
