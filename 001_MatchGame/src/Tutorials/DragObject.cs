@@ -44,8 +44,8 @@ namespace Tutorials
             map.mapPanZoom.ZoomTo(3.8f, zoomPosition, 0.7f, 0f);
 
             Informer helperArrow = null;
-            // The arrow is created only when nothing is selected; line 376 then expects it to
-            // exist through GetHUD.
+            // The arrow is created here only when nothing is selected; otherwise it is created
+            // after the object is picked up.
             if (map.MapObjectsController.selectedObject == null)
             {
                 helperArrow = (Informer)_moveMapObject.CreateHUD("HelperArrow");
@@ -57,6 +57,8 @@ namespace Tutorials
             yield return StartCoroutine(RemoveArrow(_moveMapObject));
             tutorial.message.Hide();
             helperArrow = (Informer)_moveMapObject.GetHUD("HelperArrow");
+            if (helperArrow == null)
+                helperArrow = (Informer)_moveMapObject.CreateHUD("HelperArrow");
             helperArrow.transform.localPosition = UnityEngine.Vector3.zero;
             // The arrow is reset to the object's origin and shifted by (-1.02, -2.48) for the
             // moving state.
@@ -89,9 +91,8 @@ namespace Tutorials
 
         IEnumerator WaitMove()
         {
-            // movingObject must stay non-null here; if the object is dropped before it moves, this
-            // dereferences null.
-            while (!map.MapObjectsController.movingObject.move.Moving())
+            // If the object is dropped before it moves, keep waiting until it is picked up and moving.
+            while (map.MapObjectsController.movingObject == null || !map.MapObjectsController.movingObject.move.Moving())
             {
                 yield return new WaitForEndOfFrame();
             }
