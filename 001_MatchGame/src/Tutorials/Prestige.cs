@@ -157,6 +157,7 @@ namespace Tutorials
                 // hidden left background.
                 map.m_HUD.m_PrestigeProgress.m_VillageNameBackgroundRight.rectTransform.offsetMin = Vector2.zero;
                 map.m_HUD.ForceBlockHud = false;
+                GameQuestsSingleton.Instance.CharacterDesiresManager.UnmuteDesires();
                 yield return StartCoroutine(map.m_HUD.SmoothSwitchAllHUDButtons(true));
             }
         }
