@@ -209,8 +209,8 @@ namespace Tutorials
                         TutorialArrow.Side.Top, 0, 60);
                     // Restoration and unselection are watched at once; whichever flag is set first
                     // decides the branch below.
-                    StartCoroutine(WaitForRestoration());
-                    StartCoroutine(WaitForBuildingUnselection());
+                    var restorationWatcher = StartCoroutine(WaitForRestoration());
+                    var unselectionWatcher = StartCoroutine(WaitForBuildingUnselection());
                     while (!m_RestorationButtonClicked && !m_BuildingUnselected)
                     {
                         yield return null;
@@ -220,9 +220,9 @@ namespace Tutorials
                     {
                         m_SomethingRestored = true;
                         tutorial.arrow.Hide();
-                        // StopCoroutine by name does not stop coroutines started from an
-                        // IEnumerator instance, so these calls may leave the watchers running.
-                        StopCoroutine("WaitForBuildingUnselection");
+                        // The watchers are stopped through the handles returned when they were
+                        // started.
+                        StopCoroutine(unselectionWatcher);
                         yield return new WaitForSeconds(2f);
                     }
                     else if (m_BuildingUnselected)
@@ -234,8 +234,8 @@ namespace Tutorials
                         {
                             tutorial.arrow.Hide();
                         }
-                        StopCoroutine("WaitForRestoration");
-                        StopCoroutine("WaitForBuildingUnselection");
+                        StopCoroutine(restorationWatcher);
+                        StopCoroutine(unselectionWatcher);
                         // The flag is cleared so the next pass of the loop can wait on it again.
                         m_BuildingUnselected = false;
                     }
