@@ -104,6 +104,10 @@ namespace Tutorials
 				yield return StartCoroutine(HideHudElement(dustIndicatorGO.GetComponent<RectTransform>(),TutorialArrow.Side.Left, () => map.m_HUD.m_DustButton.AttachedButton.enabled = false));
 				yield return StartCoroutine(map.m_HUD.SmoothSwitchAllHUDButtons(true));
 			}
+			else
+			{
+				map.TownUISwitcher.SwitchUI(true, true, true);
+			}
 		}
 
 		/// <summary>
