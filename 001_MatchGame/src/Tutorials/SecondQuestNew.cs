@@ -179,6 +179,7 @@ namespace Tutorials
 		/// </summary>
 		private IEnumerator WaitForMatch3Start ()
 		{
+			m_PlayButtonClicked = false;
 			while(!m_PlayButtonClicked)
 			{
 				m_AnyWindowOpened = false;
