@@ -90,6 +90,7 @@ namespace Tutorials
 
 		private IEnumerator WaitForMatch3Start ()
 		{
+			m_PlayButtonClicked = false;
 			while(!m_PlayButtonClicked)
 			{
 				m_AnyWindowOpened = false;
