@@ -403,7 +403,7 @@ namespace uGui.M3
                 m_WhiteElementLevel = MatchGame.GameController.MatchParams.m_WhiteElementLevel,
                 QuestType = GameControllerBase.Instance.QuestType,
                 EventId = GameController.MatchParams.EventId,
-                LevelIndex = GameController.MatchParams.LevelIndex++,
+                LevelIndex = GameController.MatchParams.LevelIndex + 1,
                 Stars = nextLevel.Stars,
                 ShowExitToTownButton = nextLevel.ExitToTownButton,
                 ShowPlayNextLevelButton = nextLevel.PlayNextLevelButton
