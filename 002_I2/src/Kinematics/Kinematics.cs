@@ -11,7 +11,7 @@ namespace Kinematics
 		public UnityEngine.Vector2 followSpeed = new UnityEngine.Vector2(0.9f,0.9f), magnitude = new UnityEngine.Vector2(5.0f,5.0f), inertia = new UnityEngine.Vector2(5.0f,5.0f);
 		public float borderDragFactor = 3.0f;
 		public UnityEngine.Vector2 current = UnityEngine.Vector2.zero, used = UnityEngine.Vector2.zero, target = UnityEngine.Vector2.zero, velocity = UnityEngine.Vector2.zero;
-		public Rect bounds = Rect.MinMaxRect(float.MinValue,float.MaxValue,float.MinValue,float.MaxValue), limit = Rect.MinMaxRect(float.MinValue,float.MaxValue,float.MinValue,float.MaxValue), maxTargetLimit = Rect.MinMaxRect(float.MinValue,float.MaxValue,float.MinValue,float.MaxValue);
+		public Rect bounds = Rect.MinMaxRect(float.MinValue,float.MinValue,float.MaxValue,float.MaxValue), limit = Rect.MinMaxRect(float.MinValue,float.MinValue,float.MaxValue,float.MaxValue), maxTargetLimit = Rect.MinMaxRect(float.MinValue,float.MinValue,float.MaxValue,float.MaxValue);
 		private bool frozen = false, hasXTarget = false, hasYTarget = false, hasBounds = false, hasLimit = false;
 	
 		/// <summary>
