@@ -37,8 +37,10 @@ namespace MatchGame
 
             if (_gameElementBoxView == null)
             {
+                m_taskCompleted = true;
                 if (OnTaskCompleted != null)
                     OnTaskCompleted();
+                GameControllerBase.TaskManager.NotifyForCompletedTask(this);
                 return;
             }
 

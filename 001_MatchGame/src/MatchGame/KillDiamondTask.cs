@@ -32,7 +32,7 @@ namespace MatchGame
 
             if (_diamondView == null)
             {
-                OnTaskCompleted.Invoke();
+                TaskCompeleted();
                 return;
             }
 

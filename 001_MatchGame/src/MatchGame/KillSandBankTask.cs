@@ -24,7 +24,7 @@ namespace MatchGame
 
             if (_sandBankView == null)
             {
-                OnTaskCompleted();
+                TaskCompleted();
                 return;
             }
 

@@ -25,7 +25,7 @@ namespace MatchGame
 
             if (_sandView == null)
             {
-                OnTaskCompleted();
+                TaskCompeleted();
                 return;
             }
 
