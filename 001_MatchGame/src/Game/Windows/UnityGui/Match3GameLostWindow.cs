@@ -386,7 +386,7 @@ namespace Game.Windows.UnityGui
         void InitIAPSideInfo()
         {
             // Instantiates the side-info prefab only if the root is empty, so re-running Awake
-            // does not add copies. When the root already has children, iapSidInfo stays unset.
+            // does not add copies. When the root already has children, their side info is used.
             if(iapSideInfoRoot.transform.childCount == 0) {
                 GameObject go = Object.Instantiate(UnityEngine.Resources.Load<GameObject>("Windows/UUI/IAPSideInfo")) as GameObject;
                 go.transform.parent = iapSideInfoRoot.transform;
@@ -394,6 +394,9 @@ namespace Game.Windows.UnityGui
                 go.transform.localScale = Vector3.one;
 
                 iapSidInfo = go.GetComponent<IAPSideInfoUnityUI>();
+            }
+            else {
+                iapSidInfo = iapSideInfoRoot.GetComponentInChildren<IAPSideInfoUnityUI>(true);
             }
         }
 
