@@ -75,7 +75,11 @@ namespace Game
         public void CloudsOut(System.Action onComplete = null, bool applyTouchLocker = true, bool applyWindowsLocker = true)
 		{
 			if (!visible)
+			{
+				if (onComplete != null)
+					onComplete();
 				return;
+			}
 
 			m_MovingOut = true;
 			visible = false;
