@@ -73,11 +73,10 @@ namespace Map.MapObjectBehaviours
                         prestigePrize.SetCount((int)this.mapObject.GetFirstLevel().cost.prestige);
                     }
 
-                    // The prize is assumed to exist here; a failed Create would throw on the next
-                    // line.
                     Prestige.Autocollect = true;
 
-                    prestigePrize.SetupAutocollect(this.map.m_HUD.m_CoinsDelayBeforeAutocollect);
+                    if (prestigePrize != null)
+                        prestigePrize.SetupAutocollect(this.map.m_HUD.m_CoinsDelayBeforeAutocollect);
                 }
 
                 this.SetActiveLevel(1);
@@ -375,7 +374,8 @@ namespace Map.MapObjectBehaviours
 
                 Prestige.Autocollect = true;
 
-                prestige.SetupAutocollect(this.map.m_HUD.m_CoinsDelayBeforeAutocollect);
+                if (prestige != null)
+                    prestige.SetupAutocollect(this.map.m_HUD.m_CoinsDelayBeforeAutocollect);
             }
 
             var lvlUp = UnityEngine.Random.Range(0, 2);
