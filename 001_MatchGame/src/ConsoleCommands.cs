@@ -171,7 +171,7 @@ public class ConsoleCommands {
 
 				// The prestige difference is read at the new current level and the one above it,
 				// e.g. costs of 50 and 80 take 30 prestige away; the rank is then re-checked.
-				int costDifference = obj.levels[obj.currentLevel.level + 1].cost.prestige.Val - obj.levels[obj.currentLevel.level].cost.prestige.Val;
+				int costDifference = obj.GetLevel(obj.currentLevel.level + 1).cost.prestige.Val - obj.currentLevel.cost.prestige.Val;
 				State.current.Prestige = State.current.Prestige - costDifference;
 				GameQuestsSingleton.Instance.PrestigeRanksManager.CheckRank(false);
 			} else

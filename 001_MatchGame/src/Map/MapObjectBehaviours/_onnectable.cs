@@ -232,11 +232,11 @@ namespace Map.MapObjectBehaviours
                 else if (lastConnectedLevel < mapObject.currentLevel.level)
                 {
                     // For example, moving to a level worth 30 from one worth 20 pays 10.
-                    prestige = mapObject.levels[mapObject.currentLevel.level].cost.prestige.Val - mapObject.levels[mapObject.currentLevel.level - 1].cost.prestige.Val;
+                    prestige = mapObject.currentLevel.cost.prestige.Val - mapObject.GetLevel(mapObject.currentLevel.level - 1).cost.prestige.Val;
                 }
                 else if (mapObject.currentLevel.level < lastConnectedLevel)
                 {
-                    prestige = mapObject.levels[mapObject.currentLevel.level].cost.prestige.Val - mapObject.levels[lastConnectedLevel].cost.prestige.Val;
+                    prestige = mapObject.currentLevel.cost.prestige.Val - mapObject.GetLevel(lastConnectedLevel).cost.prestige.Val;
                 }
             }
             else
