@@ -189,7 +189,9 @@ namespace Map.Minions
             // Text is one layer above the cloud so it draws on top; the TMP submesh needs the same
             // order set separately.
             this.PopupTalkInstance.m_Phrase.sortingOrder = layer + 1;
-            this.PopupTalkInstance.m_Phrase.GetComponentInChildren<TMPro.TMP_SubMesh>().renderer.sortingOrder = (layer + 1);
+            TMPro.TMP_SubMesh subMesh = this.PopupTalkInstance.m_Phrase.GetComponentInChildren<TMPro.TMP_SubMesh>(true);
+            if (subMesh != null)
+                subMesh.renderer.sortingOrder = (layer + 1);
 
             foreach (tk2dSprite cloudSprite in this.PopupTalkInstance.m_CloudAnimationGO.transform.GetComponentsInChildren<tk2dSprite>()) {
                 cloudSprite.SortingOrder = layer;
