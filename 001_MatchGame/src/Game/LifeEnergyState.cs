@@ -14,14 +14,13 @@ namespace Game {
             // Credits lives earned while the game was closed. Example: 4000 s away with restore
             // time 1800 restores 2 lives and leaves 400 s on the timer.
             int restoredLifesCount = Mathf.FloorToInt(energyTimer / GameConfig.LifeRestoreTime);
+            // Keeps only the remainder of a partial cycle; ChangeEnergy clamps any overflow above
+            // the maximum.
+            EnergyTimer = energyTimer - restoredLifesCount * GameConfig.LifeRestoreTime;
             if (restoredLifesCount > 0)
             {
                 ChangeEnergy(GetCurrentEnergy() + restoredLifesCount, true);
             }
-
-            // Keeps only the remainder of a partial cycle; ChangeEnergy clamps any overflow above
-            // the maximum.
-            EnergyTimer = energyTimer - restoredLifesCount * GameConfig.LifeRestoreTime;
         }
 
         public sealed override int GetCurrentEnergy()
@@ -80,7 +79,7 @@ namespace Game {
                     {
                         EnergyTimer = 0;
                     }
-                    Prefs.Set("life_energy_time", State.current.RealTime);
+                    Prefs.Set("life_energy_time", State.current.RealTime - EnergyTimer);
                 }
             }
             // Saves even when the value is unchanged.
