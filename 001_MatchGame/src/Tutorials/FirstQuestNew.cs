@@ -169,6 +169,7 @@ namespace Tutorials
 
 		IEnumerator WaitForMatch3Start()
 	    {
+		    m_PlayButtonClicked = false;
 		    while (!m_PlayButtonClicked)
 		    {
 			    m_AnyWindowOpened = false;
