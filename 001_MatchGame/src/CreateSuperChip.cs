@@ -232,7 +232,7 @@ public class CreateSuperChip : BaseEffect
         float item_distance = direction.magnitude;
         // The image is turned toward the target, and the 90 degree offset puts its width along the
         // line to the chip.
-        pImage.transform.LookAt(Vector3.forward, target.position);
+        pImage.transform.LookAt(pImage.transform.position + Vector3.forward, target.position - pImage.transform.position);
 
         Vector3 oldEuler = pImage.transform.localRotation.eulerAngles;
         oldEuler.z -= 90;
