@@ -21,7 +21,7 @@ public class ConsoleCommands {
 
 	public void ResetFriendsTimers() {
 		if (State.player != null && State.player.Synchronized) {
-			foreach (var f in Friends.Get())
+			foreach (var f in Friends.Get() ?? new Game.Social.Friend[0])
 				State.player.ResetEventTime("friend-" + f.gameId);		
 		}
 	}
