@@ -91,14 +91,15 @@ namespace MatchGame
         private void Update()
         {
             // Update does nothing until a drag has started on a cell; a completed level or an
-            // active bomb bonus also stops drag swaps.
+            // active bomb or swap bonus also stops drag swaps.
             if (SelectedCell == null)
                 return;
 
             if (GameControllerBase.TargetController.IsLogicStatesTargetsCompleted())
                 return;
 
-            if (GameControllerBase.BonusController.IsActiveBonus(BonusController.BonusType.BombBonus))
+            if (GameControllerBase.BonusController.IsActiveBonus(BonusController.BonusType.BombBonus)
+                || GameControllerBase.BonusController.IsActiveBonus(BonusController.BonusType.SwapBonus))
                 return;
 
             if (Input.touchCount == 0)
