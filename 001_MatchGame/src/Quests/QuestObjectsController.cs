@@ -242,6 +242,9 @@ namespace Quests
           case PuzzleQuestRewardDescription.RewardType.Location:
             Game.Cutscenes.CutsceneCaller.Run((GameLocationsManager.LocationNumber)quest.Reward.Location, onPuzzleQuestRewarded);
             break;
+          case PuzzleQuestRewardDescription.RewardType.Custom:
+            Game.Cutscenes.CutsceneCaller.Run(quest.Reward.BuildingInfo.Id, onPuzzleQuestRewarded);
+            break;
         }
       });
       tween.Start();
