@@ -162,6 +162,10 @@ public class TownJobTests
             Play.Tap(button);
             Assert.Empty(Town.prizes.prizes);
             Assert.StartsWith("Ready in 00:5", GameObject.Find("Canvas/Alerts").GetComponentInChildren<AlertMessage>().m_text.text);
+            // A return to the front with no pause before it (the engine sends one at the start too) takes no time off.
+            EngineLoop.SendToAll("OnApplicationPause", false);
+            Play.Tap(button);
+            Assert.Empty(Town.prizes.prizes);
             Play.Frames(60);
             Play.Tap(button);
             prize = Assert.IsType<Map.Prizes.Dust>(Assert.Single(Town.prizes.prizes));
