@@ -20,7 +20,7 @@ public class EventCounter : MonoBehaviour
     [SerializeField] 
     private Image m_icon;
 
-    private Action _eventСompleted;
+    private Action _eventCompleted;
     private float nextTime;
     private int interval = 1;
     private bool _startEvent = true;
@@ -45,8 +45,8 @@ public class EventCounter : MonoBehaviour
             if (_eventValue > 0) 
 				return;
             
-            if(_eventСompleted != null)
-                _eventСompleted();
+            if(_eventCompleted != null)
+                _eventCompleted();
             
             _startEvent = false;
         }
@@ -58,7 +58,7 @@ public class EventCounter : MonoBehaviour
         m_label.text = Misc.GetTime(_eventValue);
         // Zero makes the next Update refresh the label at once.
         nextTime = 0;
-        _eventСompleted = complete;
+        _eventCompleted = complete;
         _startEvent = true;
     }
     

@@ -48,12 +48,12 @@ public class GameElementGun : GameElementSuper
     public GunDescription Description { get; private set; }
 
 
-    public void ReduceСharge()
+    public void ReduceCharge()
     {
         CurrentCharge--;
     }
 
-    public void UpdateСharge()
+    public void UpdateCharge()
     {
         CurrentCharge = Description.ChargeCount;
     }

@@ -214,7 +214,7 @@ public class GameElementGunView : SuperElementBaseView
     /// </summary>
     public override bool TryKill(CellView.KillEnemyParams killEnemyParams)
     {
-        GunModel.ReduceСharge();
+        GunModel.ReduceCharge();
         // At zero the gun fires. It leaves its cell during the shot so the shot does not hit it,
         // then reloads.
         if (GunModel.CurrentCharge == 0)
@@ -222,7 +222,7 @@ public class GameElementGunView : SuperElementBaseView
             var cell = GameControllerBase.GameFieldController.GetCellView(killEnemyParams.Row, killEnemyParams.Column);
             cell.ElementView = null;
             CreateShot(killEnemyParams);
-            GunModel.UpdateСharge();
+            GunModel.UpdateCharge();
             // The reloaded count is captured now because the model may change again before the
             // task completes.
             var level = GunModel.CurrentCharge;

@@ -27,7 +27,7 @@ using TMPro;
         
         bool m_isPause;
 
-        struct CellСoordinat
+        struct CellCoordinat
         {
             public int row;
             public int column;
@@ -180,11 +180,11 @@ using TMPro;
                     
                     // Neighbours may lie off the board; GetCellView's result is then caught by the
                     // null check below, after the fence check.
-                    var checkList = new List<CellСoordinat>() {
-                    new CellСoordinat() {row = row + 1, column = column},
-                    new CellСoordinat() {row = row - 1, column = column},
-                    new CellСoordinat() {row = row, column = column + 1},
-                    new CellСoordinat() {row = row, column = column - 1},
+                    var checkList = new List<CellCoordinat>() {
+                    new CellCoordinat() {row = row + 1, column = column},
+                    new CellCoordinat() {row = row - 1, column = column},
+                    new CellCoordinat() {row = row, column = column + 1},
+                    new CellCoordinat() {row = row, column = column - 1},
                 };
                     
                     foreach (var checkCell in checkList)

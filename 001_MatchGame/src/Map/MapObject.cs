@@ -68,7 +68,7 @@ namespace Map
         public Moveable move;
         public Upgradeable upgrade;
         public Destroyable destroy;
-        public Сonnectable connect;
+        public Connectable connect;
 
         [NonSerialized]
         public Map map;
@@ -438,7 +438,7 @@ namespace Map
             result.move = new Moveable(map, result);
             result.upgrade = new Upgradeable(map, result);
             result.destroy = new Destroyable(map, result);
-            result.connect = new Сonnectable(map, result);
+            result.connect = new Connectable(map, result);
             result.x = x;
             result.y = y;
 

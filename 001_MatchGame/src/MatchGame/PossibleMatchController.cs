@@ -18,12 +18,12 @@ namespace MatchGame
 
             ThreeCellColor,
 
-            BestСolors
+            BestColors
         }
 
         /// <summary>
         /// Per-scan memo keyed by the neighbour colour layout. Once a center with a given layout
-        /// yields a match, later centers with the same layout are skipped. BestСolors is never
+        /// yields a match, later centers with the same layout are skipped. BestColors is never
         /// marked this way.
         /// </summary>
         private readonly Dictionary<colorOptions, bool> _nextCell = new Dictionary<colorOptions, bool>();
@@ -48,7 +48,7 @@ namespace MatchGame
             _nextCell.Add(colorOptions.TwoCellColor, false);
             _nextCell.Add(colorOptions.ThreeCellColor, false);
             _nextCell.Add(colorOptions.None, true);
-            _nextCell.Add(colorOptions.BestСolors, false);
+            _nextCell.Add(colorOptions.BestColors, false);
         }
 
         /// <summary>
@@ -281,11 +281,11 @@ namespace MatchGame
             Result(FindPossible(upCell, cellRow, cellColumn, controller, 3, 2), ref match, ref count, upCell, centerCell);
             Result(FindPossible(downCell, cellRow, cellColumn, controller, 1, 0), ref match, ref count, downCell, centerCell);
 
-            // A match marks its own layout key, except BestСolors, and always marks the two- and
+            // A match marks its own layout key, except BestColors, and always marks the two- and
             // three-colour keys. Later centers with those layouts are then skipped.
             if (match.IsHavePossibleMatch)
             {
-                if (key != colorOptions.BestСolors)
+                if (key != colorOptions.BestColors)
                 {
                     _nextCell[key] = true;
                 }
@@ -392,7 +392,7 @@ namespace MatchGame
         /// <summary>
         /// Maps the neighbour colour counts to a key. Examples: 4 distinct colours gives None; 3
         /// colours gives ThreeCellColor; {A:2, B:2} gives TwoCellColor; a single neighbour gives
-        /// None; anything else, such as {A:3} or {A:2, B:1}, gives BestСolors.
+        /// None; anything else, such as {A:3} or {A:2, B:1}, gives BestColors.
         /// </summary>
         private colorOptions GetColorKey()
         {
@@ -429,7 +429,7 @@ namespace MatchGame
                     return colorOptions.None;
                 }
             }
-            return colorOptions.BestСolors;
+            return colorOptions.BestColors;
         }
 
         /// <summary>

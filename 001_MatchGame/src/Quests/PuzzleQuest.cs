@@ -29,7 +29,7 @@ namespace Quests
         private PuzzleQuestCustomIconDescription m_CustomIcon    = new PuzzleQuestCustomIconDescription();
         private bool                        m_isRewardPuzzlePiece = true;
         private bool                        m_isEnable           = true;
-        private bool                        m_isForсeStartM3Game = false;
+        private bool                        m_isForceStartM3Game = false;
 
         public int row;
         public int column;
@@ -133,8 +133,8 @@ namespace Quests
 
         public bool IsForceStartM3
         {
-            get { return m_isForсeStartM3Game; }
-            set { m_isForсeStartM3Game = value; }
+            get { return m_isForceStartM3Game; }
+            set { m_isForceStartM3Game = value; }
         }
         
         public bool Enable
@@ -269,7 +269,7 @@ namespace Quests
             copy.m_infoId = m_infoId;
             copy.m_isEnable = m_isEnable;
             copy.m_isRewardPuzzlePiece = m_isRewardPuzzlePiece;
-            copy.m_isForсeStartM3Game = m_isForсeStartM3Game;
+            copy.m_isForceStartM3Game = m_isForceStartM3Game;
             copy.m_levels = new List<QuestLevel>();
             for (var i = 0; i < m_levels.Count; i++)
             {
@@ -305,7 +305,7 @@ namespace Quests
             h["infoId"] = m_infoId;
             h["enable"] = m_isEnable;
             h["puzzlePiece"] = m_isRewardPuzzlePiece;
-            h["forcem3"] = m_isForсeStartM3Game;
+            h["forcem3"] = m_isForceStartM3Game;
             var levels = new ArrayList();
             for (var i = 0; i < m_levels.Count; i++)
             {
@@ -393,7 +393,7 @@ namespace Quests
             }
             if (ht.ContainsKey("forcem3"))
             {
-                m_isForсeStartM3Game = bool.Parse(ht["forcem3"].ToString());
+                m_isForceStartM3Game = bool.Parse(ht["forcem3"].ToString());
             }
             if (ht["initChar"] != null)
             {

@@ -308,9 +308,9 @@ namespace uGui.M3
         /// -72 moves the title 36 down. The title shift is added to its current position on every
         /// call.
         /// </summary>
-        private void ChangePostion(bool toСhange)
+        private void ChangePostion(bool toChange)
         {
-            if( toСhange == false)
+            if( toChange == false)
                 return;
             
             for(int i = 0; i < _gameObjectsPosition.Length; i++)

@@ -6,12 +6,12 @@ using Map.MapObjectBehaviours;
 
 namespace Map.MapObjectBehaviours
 {
-    public class Сonnectable : Base
+    public class Connectable : Base
     {
         private bool m_WasConnectedOnLastUpdate;
         private int lastConnectedLevel = -1;
 
-        public Сonnectable(Map map, MapObject mapObject) : base(map, mapObject) { }
+        public Connectable(Map map, MapObject mapObject) : base(map, mapObject) { }
 
         public bool IsConnected => m_WasConnectedOnLastUpdate;
 
