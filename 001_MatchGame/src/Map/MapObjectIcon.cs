@@ -32,34 +32,33 @@ namespace Map
         {
             // Starting at 1 rather than 0 keeps the divisor above zero when the list is empty or
             // all sprite bounds are zero.
-            float a = 1f;
-            float num2 = 1f;
+            float maxWidth = 1f;
+            float maxHeight = 1f;
             foreach (tk2dSprite sprite in icon.sprite2)
             {
                 // untrimmedBoundsData[1] is multiplied by 100 to move it into the same units as
                 // targetHeight.
-                float num3 = sprite.CurrentSprite.untrimmedBoundsData[1].x * 100f;
-                float num4 = sprite.CurrentSprite.untrimmedBoundsData[1].y * 100f;
-                if (num3 > a)
+                float width = sprite.CurrentSprite.untrimmedBoundsData[1].x * 100f;
+                float height = sprite.CurrentSprite.untrimmedBoundsData[1].y * 100f;
+                if (width > maxWidth)
                 {
-                    a = num3;
+                    maxWidth = width;
                 }
-                if (num4 > num2)
+                if (height > maxHeight)
                 {
-                    num2 = num4;
+                    maxHeight = height;
                 }
             }
-            float num5 = 1f;
-            num5 = targetHeight / Mathf.Max(a, num2);
+            float scale = targetHeight / Mathf.Max(maxWidth, maxHeight);
             // Unless spreading is asked for, small icons are never enlarged past their native
             // size; only shrinking applies.
             if (!spreadSmallIcons)
             {
-                num5 = Mathf.Min(num5, 1f);
+                scale = Mathf.Min(scale, 1f);
             }
             foreach (tk2dSprite sprite in icon.sprite2)
             {
-                sprite.scale = (Vector3) (Vector3.one * num5);
+                sprite.scale = Vector3.one * scale;
             }
             return icon;
         }
@@ -72,29 +71,29 @@ namespace Map
         {
             Sprite sprite = _background.sprite;
             float x = sprite.textureRect.size.x;
-            float a = 1f;
-            tk2dSprite sprite2 = icon.sprite2[0];
+            float scale = 1f;
+            tk2dSprite firstSprite = icon.sprite2[0];
             // With several sprites only the first one's bounds are measured; the rest follow
             // through the shared root scale.
             if (icon.sprite2.Count > 1)
             {
-                float num2 = sprite2.CurrentSprite.untrimmedBoundsData[1].x * 100f;
-                float num3 = sprite2.CurrentSprite.untrimmedBoundsData[1].y * 100f;
-                a = x / Mathf.Max(num2, num3);
-                boundsPosition = (Vector2) sprite2.CurrentSprite.GetBounds().center;
+                float width = firstSprite.CurrentSprite.untrimmedBoundsData[1].x * 100f;
+                float height = firstSprite.CurrentSprite.untrimmedBoundsData[1].y * 100f;
+                scale = x / Mathf.Max(width, height);
+                boundsPosition = (Vector2) firstSprite.CurrentSprite.GetBounds().center;
             }
             else
             {
                 // Adds a collider just to read the world size of a lone sprite; the collider stays
                 // on the sprite after this call.
-                BoxCollider2D collider = sprite2.gameObject.AddComponent<BoxCollider2D>();
+                BoxCollider2D collider = firstSprite.gameObject.AddComponent<BoxCollider2D>();
                 Vector3 size = collider.bounds.size;
-                a = sprite.bounds.size.x / Mathf.Max(size.x, size.y);
+                scale = sprite.bounds.size.x / Mathf.Max(size.x, size.y);
             }
             // For example, a 200-pixel background on a 400-unit sprite gives 0.5, which is then
             // clamped to the given range.
-            float num4 = Mathf.Clamp(a, scaleMin, scaleMax);
-            icon.transform.localScale = num4 * Vector3.one;
+            float clampedScale = Mathf.Clamp(scale, scaleMin, scaleMax);
+            icon.transform.localScale = clampedScale * Vector3.one;
             return boundsPosition;
         }
 
@@ -142,12 +141,12 @@ namespace Map
         /// </summary>
         public static MapObjectIcon CreateIcon2(MapObject mapObject, int level, Transform parent)
         {
-            GameObject obj2 = new GameObject("BuildingIcon");
-            obj2.transform.SetParent(parent);
-            obj2.transform.localPosition = Vector3.zero;
-            obj2.transform.localScale = Vector3.one;
-            obj2.layer = parent.gameObject.layer;
-            MapObjectIcon mapObjectIcon = obj2.AddComponent<MapObjectIcon>();
+            GameObject iconObject = new GameObject("BuildingIcon");
+            iconObject.transform.SetParent(parent);
+            iconObject.transform.localPosition = Vector3.zero;
+            iconObject.transform.localScale = Vector3.one;
+            iconObject.layer = parent.gameObject.layer;
+            MapObjectIcon mapObjectIcon = iconObject.AddComponent<MapObjectIcon>();
             Map map = Singleton<Game.Main>.Instance.map;
             tk2dSpriteCollectionData collectionData = map.GetCollectionData(mapObject.GetCollectionID());
             CreateIconPartGO(collectionData, ref mapObjectIcon, mapObject, level);
@@ -160,12 +159,12 @@ namespace Map
         /// </summary>
         public static MapObjectIcon CreateIcon3(string spriteCollectionName, string spriteName, Transform parent)
         {
-            GameObject obj2 = new GameObject("BuildingIcon");
-            obj2.transform.SetParent(parent);
-            obj2.transform.localPosition = Vector3.zero;
-            obj2.transform.localScale = Vector3.one;
-            obj2.layer = parent.gameObject.layer;
-            MapObjectIcon mapObjectIcon = obj2.AddComponent<MapObjectIcon>();
+            GameObject iconObject = new GameObject("BuildingIcon");
+            iconObject.transform.SetParent(parent);
+            iconObject.transform.localPosition = Vector3.zero;
+            iconObject.transform.localScale = Vector3.one;
+            iconObject.layer = parent.gameObject.layer;
+            MapObjectIcon mapObjectIcon = iconObject.AddComponent<MapObjectIcon>();
 			Map map = Singleton<Map>.Instance;
             tk2dSpriteCollectionData collectionData = map.GetCollectionData(spriteCollectionName);
             if (collectionData == null)
@@ -183,12 +182,12 @@ namespace Map
         /// </summary>
         public static MapObjectIcon CreateIconDublicate(MapObject mapObject, int level, RectTransform parent)
         {
-            GameObject obj2 = new GameObject("BuildingIcon");
-            obj2.transform.SetParent(parent);
-            obj2.transform.localPosition = Vector3.zero;
-            obj2.transform.localScale = Vector3.one;
-            obj2.layer = parent.gameObject.layer;
-            MapObjectIcon mapObjectIcon = obj2.AddComponent<MapObjectIcon>();
+            GameObject iconObject = new GameObject("BuildingIcon");
+            iconObject.transform.SetParent(parent);
+            iconObject.transform.localPosition = Vector3.zero;
+            iconObject.transform.localScale = Vector3.one;
+            iconObject.layer = parent.gameObject.layer;
+            MapObjectIcon mapObjectIcon = iconObject.AddComponent<MapObjectIcon>();
             GameObject go = UnityEngine.Object.Instantiate<GameObject>(mapObject.gameObject, mapObjectIcon.transform);
             go.name = mapObject.gameObject.name;
             MapObject component = go.GetComponent<MapObject>();
@@ -383,15 +382,15 @@ namespace Map
                 return;
             }
             float z = 0f;
-            foreach (int num2 in list)
+            foreach (int spriteId in list)
             {
-                GameObject obj2 = new GameObject(String.Format("SpriteID_{0}", num2));
-                obj2.transform.SetParent(mapObjectIcon.gameObject.transform);
-                obj2.transform.localPosition = new Vector3(0f, 0f, z);
-                obj2.transform.localScale = Vector3.one;
-                obj2.layer = mapObjectIcon.gameObject.layer;
-                tk2dSprite sprite3 = obj2.AddComponent<tk2dSprite>();
-                sprite3.SetSprite(spriteCollection, num2);
+                GameObject spriteObject = new GameObject(String.Format("SpriteID_{0}", spriteId));
+                spriteObject.transform.SetParent(mapObjectIcon.gameObject.transform);
+                spriteObject.transform.localPosition = new Vector3(0f, 0f, z);
+                spriteObject.transform.localScale = Vector3.one;
+                spriteObject.layer = mapObjectIcon.gameObject.layer;
+                tk2dSprite sprite3 = spriteObject.AddComponent<tk2dSprite>();
+                sprite3.SetSprite(spriteCollection, spriteId);
                 mapObjectIcon.sprite2.Add(sprite3);
                 // Each later sprite sits 0.1 closer on z so list order decides what draws on top.
                 z -= 0.1f;
