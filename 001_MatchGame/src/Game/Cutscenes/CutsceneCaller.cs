@@ -14,20 +14,19 @@ namespace Game.Cutscenes
 		{
 			// Only "s01", "s02" and "s03" pick a fixed cutscene. Any other id, including null, is
 			// treated as a building id.
-			string text = id;
-			if (text != null)
+			if (id != null)
 			{
-				if (text == "s01")
+				if (id == "s01")
 				{
 					BuildSphereScene.Run(callback, Prizecomplete);
 					return;
 				}
-				if (text == "s02")
+				if (id == "s02")
 				{
 					ReplaceSphereCutscene.Run(callback, Prizecomplete);
 					return;
 				}
-				if (text == "s03")
+				if (id == "s03")
 				{
 					RemoveStatueClouds.Run(callback, Prizecomplete);
 					return;
