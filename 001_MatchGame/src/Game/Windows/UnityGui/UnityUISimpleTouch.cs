@@ -92,8 +92,8 @@ namespace Game.Windows.UnityGui
 			// compete.
 			if (this.scale && !this.scaleOnClick)
 			{
-				float num = down ? this.scaleFactor : 1f;
-				this.scaleTween = Tween.Scale(base.transform, down ? this.pressTime : this.releaseTime, 0f).To(num, num).Start();
+				float targetScale = down ? this.scaleFactor : 1f;
+				this.scaleTween = Tween.Scale(base.transform, down ? this.pressTime : this.releaseTime, 0f).To(targetScale, targetScale).Start();
 			}
 			if (this.pressed != null)
 			{
