@@ -42,15 +42,15 @@ namespace Map
         public bool IsMapCellWalkable(int row, int column)
         {
             // For example, map cell (3,1) checks nav cells (6,2) and (7,3).
-            int num = row * 2;
-            int num2 = column * 2;
+            int navRow = row * 2;
+            int navColumn = column * 2;
             for (int i = 0; i < this.ObjectNavCell.Length; i++)
             {
-                if (((this.ObjectNavCell[i].Row == num) && (this.ObjectNavCell[i].Column == num2)) && (this.ObjectNavCell[i].Type != CellType.Close))
+                if (this.ObjectNavCell[i].Row == navRow && this.ObjectNavCell[i].Column == navColumn && this.ObjectNavCell[i].Type != CellType.Close)
                 {
                     return true;
                 }
-                if (((this.ObjectNavCell[i].Row == (num + 1)) && (this.ObjectNavCell[i].Column == (num2 + 1))) && (this.ObjectNavCell[i].Type != CellType.Close))
+                if (this.ObjectNavCell[i].Row == navRow + 1 && this.ObjectNavCell[i].Column == navColumn + 1 && this.ObjectNavCell[i].Type != CellType.Close)
                 {
                     return true;
                 }
