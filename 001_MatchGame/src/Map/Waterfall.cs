@@ -54,35 +54,34 @@ namespace Map
                 {
                     // Triangle wave: alpha rises 0→1 over the first half of f and falls back over
                     // the second half.
-                    float num = f * 2f;
-                    if (num > 1f)
+                    float alpha = f * 2f;
+                    if (alpha > 1f)
                     {
-                        num = 2f - num;
+                        alpha = 2f - alpha;
                     }
 
-                    tk2dSprite[] array = waterLines1;
-                    foreach (tk2dSprite a in array)
+                    foreach (tk2dSprite sprite in waterLines1)
                     {
-                        tk2dTools.SetAlpha(a, num);
+                        tk2dTools.SetAlpha(sprite, alpha);
                     }
 
                     Vector3 localPosition = Vector3.zero;
                     for (int j = 0; j < 2; j++)
                     {
-                        num = f * 2f;
-                        if (num > 1f)
+                        alpha = f * 2f;
+                        if (alpha > 1f)
                         {
-                            num = 2f - num;
+                            alpha = 2f - alpha;
                         }
 
                         // Doubling makes the values above 1 over the middle of the cycle, so the
                         // lines sit at full alpha there.
-                        num *= 2f;
+                        alpha *= 2f;
                         localPosition.y = 0.1f - 0.2f * f;
-                        localPosition.x = ((j == 0) ? 0f : 0.05f);
+                        localPosition.x = j == 0 ? 0f : 0.05f;
                         localPosition.z = -0.01f;
-                        tk2dTools.SetAlpha(waterLines2[j], num);
-                        tk2dTools.SetAlpha(waterLines3[j], num);
+                        tk2dTools.SetAlpha(waterLines2[j], alpha);
+                        tk2dTools.SetAlpha(waterLines3[j], alpha);
                         waterLines2[j].transform.localPosition = localPosition;
                         waterLines3[j].transform.localPosition = localPosition;
                         // Diagonal lines shift equally in x and y, by 0.075 down to -0.075.
@@ -92,7 +91,7 @@ namespace Map
                             localPosition.x += 0.05f;
                         }
 
-                        tk2dTools.SetAlpha(waterLines4[j], num);
+                        tk2dTools.SetAlpha(waterLines4[j], alpha);
                         waterLines4[j].transform.localPosition = localPosition;
                         // The second frame of each pair runs half a cycle behind the first, so the
                         // two alternate.
