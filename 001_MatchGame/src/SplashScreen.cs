@@ -39,10 +39,10 @@ public class SplashScreen : MonoBehaviour
 			{
 				return;
 			}
-			float num = Mathf.Clamp01(value);
+			float progress = Mathf.Clamp01(value);
 			// For example, 0.4 puts the slider at 0.7 and the label at "40 %".
-			m_progress.value = 0.5f + num / 2f;
-			m_progressLabel.text = string.Format("{0} %", Mathf.RoundToInt(num * 100f));
+			m_progress.value = 0.5f + progress / 2f;
+			m_progressLabel.text = string.Format("{0} %", Mathf.RoundToInt(progress * 100f));
 		}
 	}
 
