@@ -121,8 +121,8 @@ namespace Map
 			public ArrayList GetArr()
 			{
 				var arrayList = new ArrayList();
-				var num = Mathf.Min(Cost.Count, DestrCost.Count);
-				for (var index = 0; index < num; ++index)
+				var pairCount = Mathf.Min(Cost.Count, DestrCost.Count);
+				for (var index = 0; index < pairCount; ++index)
 				{
 					arrayList.Add(Cost[index]);
 					arrayList.Add(DestrCost[index]);
