@@ -69,12 +69,12 @@ namespace Map.MapObjectHUD
 
             if (mapObject.huds != null)
             {
-                var temp = 0.0F;
+                var stackHeight = 0.0F;
                 for (var i = 0; i < mapObject.huds.Count; i++)
                 {
                     var hud = mapObject.huds.ElementAt(i).Value;
-                    hud.transform.localPosition = new Vector3(0.0F, temp + hud.height / 2.0F);
-                    temp += hud.height;
+                    hud.transform.localPosition = new Vector3(0.0F, stackHeight + hud.height / 2.0F);
+                    stackHeight += hud.height;
                 }
             }
         }
