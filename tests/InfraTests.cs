@@ -241,7 +241,7 @@ public class InfraTests
     public void LanguageSourceHoldsTheTermsTheCodeAndTheConfigsRead()
     {
         string root = RepoRoot(), resources = UnityEngine.Resources.RootPath;
-        var terms = new[] { "001_MatchGame", "002_I2" }.SelectMany(d => Directory.GetFiles(Path.Combine(root, d, "src"), "*.cs", SearchOption.AllDirectories))
+        var terms = Directory.GetFiles(Path.Combine(root, "game"), "*.cs", SearchOption.AllDirectories).Where(f => !f.Contains(Path.DirectorySeparatorChar + "obj" + Path.DirectorySeparatorChar))
             .SelectMany(f => Regex.Matches(File.ReadAllText(f), @"\b(?:GetTermTranslation|TryGetTranslation|SetTerm|ShowAlertTranslate|AlertSubwindowLocalize|message\.Show|MessageBox\.Show|DialogMessage)\s*\((?:\s*[\w.]+\s*,)?\s*""([^""]+)""\s*[,)]"))
             .Select(m => m.Groups[1].Value).ToList();
         Assert.Contains("alert_collection_assemble_is_not_complete", terms);
