@@ -65,24 +65,25 @@ public class CoroutineManager : MonoSingleton<CoroutineManager>
 		// numbers share an entry.
 		StopCoroutine(link);
 		
-        var self = new object[1];
-        var routine = StartCoroutine(LinkedCoroutine(link, en, self));
-        if (self[0] == null)
+        Coroutine routine = null;
+        bool finished = false;
+        // A finished coroutine leaves the map, unless the link was given another one meanwhile.
+        routine = StartCoroutine(RunLinked(en, () =>
         {
-            self[0] = routine;
-            _coroutineMap[link] = routine;
-        }
+            finished = true;
+            Coroutine current;
+            if (routine != null && _coroutineMap.TryGetValue(link, out current) && ReferenceEquals(current, routine)) _coroutineMap.Remove(link);
+        }));
+        if (!finished) _coroutineMap[link] = routine;
 
 		return routine;
 	}
 
-	private IEnumerator LinkedCoroutine(object link, IEnumerator en, object[] self)
+	private IEnumerator RunLinked(IEnumerator en, Action onFinished)
 	{
 		while (en.MoveNext()) yield return en.Current;
 
-		Coroutine current;
-		if (self[0] == null) self[0] = en;
-		else if (_coroutineMap.TryGetValue(link, out current) && ReferenceEquals(current, self[0])) _coroutineMap.Remove(link);
+		onFinished();
 	}
 	
 	/// <summary>
