@@ -42,4 +42,21 @@ public class EngineTests
         Assert.Single(seen, v => v >= 1f);
         for (int i = 1; i < seen.Count; i++) Assert.True(seen[i] >= seen[i - 1]);
     }
+
+    // An effect's rotate action turns an item by its curve: from the angle it had, or from 0 when the settings reset it.
+    [Fact]
+    public void CurveRotateTurnsFromTheItemsAngleUnlessTheSettingsResetIt()
+    {
+        var item = (RectTransform)new GameObject("item", typeof(RectTransform)).transform;
+        item.localEulerAngles = new Vector3(0f, 0f, 30f);
+        var settings = new CurveRotateEffectActionSettings { Items = new[] { item }, m_rotateCurve = AnimationCurve.Linear(0f, 0f, 1f, 0.25f), m_Duration = 0.5f };
+        new CurveRotateEffectAction().Play(settings);
+        EngineLoop.RunFrames(40, 1f / 60f);
+        Assert.Equal(120f, item.localEulerAngles.z, 2);
+
+        settings.m_resetRotation = true;
+        new CurveRotateEffectAction().Play(settings);
+        EngineLoop.RunFrames(40, 1f / 60f);
+        Assert.Equal(90f, item.localEulerAngles.z, 2);
+    }
 }
