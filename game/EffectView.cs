@@ -19,28 +19,30 @@ public class EffectView : MonoBehaviour
 
     void OnEnable()
     {
-        // With no action delay the callback fires when the lifetime ends. This rewrites the
-        // serialized fields, so a second OnEnable on a pooled instance sees the changed values.
-        if (m_secondsToAction == 0)
+        // With no action delay the callback fires when the lifetime ends. The serialized fields
+        // stay as set, so a pooled instance gets the same times on each OnEnable.
+        float secondsToAction = m_secondsToAction;
+        float secondsToDestroying = m_secondsToDestroying;
+        if (secondsToAction == 0)
         {
-            m_secondsToAction = m_secondsToDestroying;
-            m_secondsToDestroying = 0;
+            secondsToAction = secondsToDestroying;
+            secondsToDestroying = 0;
         }
         else
         {
             // Turns the total lifetime into the time remaining after the action; for example 2 and
             // 0.5 give 1.5 more seconds.
-            m_secondsToDestroying = m_secondsToDestroying - m_secondsToAction;
+            secondsToDestroying = secondsToDestroying - secondsToAction;
         }
-        StartCoroutine(DestroyBytime());
+        StartCoroutine(DestroyBytime(secondsToAction, secondsToDestroying));
     }
 
-    private IEnumerator DestroyBytime()
+    private IEnumerator DestroyBytime(float secondsToAction, float secondsToDestroying)
     {
-        yield return new WaitForSeconds(m_secondsToAction);
+        yield return new WaitForSeconds(secondsToAction);
         ActionComplete();
 
-        yield return new WaitForSeconds(m_secondsToDestroying);
+        yield return new WaitForSeconds(secondsToDestroying);
         PrefabPoolManager.Instance.RemoveInstance(gameObject);
     }
 

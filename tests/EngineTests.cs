@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -58,5 +59,31 @@ public class EngineTests
         new CurveRotateEffectAction().Play(settings);
         EngineLoop.RunFrames(40, 1f / 60f);
         Assert.Equal(90f, item.localEulerAngles.z, 2);
+    }
+
+    // A pooled effect (ice, box, sand) fires its action and goes back to the pool at the same times on every use.
+    [Fact]
+    public void PooledEffectViewKeepsItsTimesOnEveryUse()
+    {
+        var prefab = new GameObject("effect");
+        prefab.SetActive(false);
+        var view = prefab.AddComponent<EffectView>();
+        typeof(EffectView).GetField("m_secondsToDestroying", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(view, 1f);
+        typeof(EffectView).GetField("m_secondsToAction", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(view, 0.5f);
+        PrefabPoolManager.Instance.CreatePool(prefab, 1);   // one instance, used again each time
+        for (int use = 0; use < 3; use++)
+        {
+            int fired = 0;
+            GameObject effect = PrefabPoolManager.Instance.GetFree(prefab);
+            effect.GetComponent<EffectView>().OnEffectComplete = () => fired++;
+            effect.SetActive(true);
+            EngineLoop.RunFrames(27, 1f / 60f);
+            Assert.Equal(0, fired);
+            EngineLoop.RunFrames(6, 1f / 60f);
+            Assert.Equal(1, fired);
+            Assert.True(effect.activeSelf);
+            EngineLoop.RunFrames(33, 1f / 60f);
+            Assert.False(effect.activeSelf);
+        }
     }
 }
