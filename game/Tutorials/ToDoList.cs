@@ -150,6 +150,7 @@ namespace Tutorials
 			
 			map.mapPanZoom.UnlockScroll();
 			map.m_HUD.ForceBlockHud = false;
+			Singleton<GameQuestsSingleton>.Instance.CharacterHelpDesiresManager.UnapplySpecialLock();
 
 			yield return StartCoroutine(map.m_HUD.SmoothSwitchAllHUDButtons(true));
 		}
