@@ -228,18 +228,18 @@ namespace uGui
 
         private void InitImage(FollowingButtonType type)
         {
+            // The raycaster is fetched lazily here, before any early return, and it must exist
+            // before the click handler is used.
+            if (_graphicRaycaster == null)
+            {
+                _graphicRaycaster = _followButton.GetComponent<GraphicRaycaster>();
+            }
+
             // Star and Puzzle are always rebuilt, because the star progress text can change
             // between calls. Other types skip the work when they are unchanged.
             if (_currentType == type && type != FollowingButtonType.Star && type != FollowingButtonType.Puzzle)
             {
                 return;
-            }
-
-            // The raycaster is fetched lazily here, and it must exist before the click handler is
-            // used.
-            if (_graphicRaycaster == null)
-            {
-                _graphicRaycaster = _followButton.GetComponent<GraphicRaycaster>();
             }
 
             switch (type)
