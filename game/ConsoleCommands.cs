@@ -166,14 +166,14 @@ public class ConsoleCommands {
 				// Level 1 can only go down when the object is broken.
 				if (obj.currentLevel.level > 1 || (obj.currentLevel.level == 1 && obj.broken)) {
 					obj.upgrade.SetActiveLevel(obj.currentLevel.level - 1, false, false, false);
+
+					// The prestige difference is read at the new current level and the one above it,
+					// e.g. costs of 50 and 80 take 30 prestige away; the rank is then re-checked.
+					int costDifference = obj.GetLevel(obj.currentLevel.level + 1).cost.prestige.Val - obj.currentLevel.cost.prestige.Val;
+					State.current.Prestige = State.current.Prestige - costDifference;
+					GameQuestsSingleton.Instance.PrestigeRanksManager.CheckRank(false);
 				}
 				obj.select.UnSelect();
-
-				// The prestige difference is read at the new current level and the one above it,
-				// e.g. costs of 50 and 80 take 30 prestige away; the rank is then re-checked.
-				int costDifference = obj.GetLevel(obj.currentLevel.level + 1).cost.prestige.Val - obj.currentLevel.cost.prestige.Val;
-				State.current.Prestige = State.current.Prestige - costDifference;
-				GameQuestsSingleton.Instance.PrestigeRanksManager.CheckRank(false);
 			} else
 				Debug.LogError("No Selected Object");
 		}
