@@ -75,9 +75,10 @@ namespace MatchGame
         public override void ForceStop()
         {
             // Finishing both tweens in turn and then forcing the end state leaves the objects at
-            // the target position whichever phase was running.
-            TweenFactory.RemoveTweenKey($"PortalTransporterShow_{ID}", TweenStopBehavior.Complete);
+            // the target position whichever phase was running. The hide goes first, since
+            // finishing it starts the show.
             TweenFactory.RemoveTweenKey($"PortalTransporterHide_{ID}", TweenStopBehavior.Complete);
+            TweenFactory.RemoveTweenKey($"PortalTransporterShow_{ID}", TweenStopBehavior.Complete);
 
             _lily.transform.localPosition = _position;
 
