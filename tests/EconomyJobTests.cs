@@ -153,11 +153,12 @@ public class EconomyJobTests
         }
     }
 
-    // The start-up popups of a player past level 13: the daily bonus, then an offer; the HUD's offer buttons.
+    // The start-up popups of a player past level 13: the daily bonus, then an offer; the HUD's offer buttons; the reward
+    // window used again for a coupon.
     [Fact]
     public void StartPopupsGiveTheDaysBonusOnceAndOfferAProductThatTheHudButtonsOfferToo()
     {
-        using (var play = new Play(levelsWon: 13))
+        using (var play = new Play(levelsWon: 13, server: "{\"coupons\":{\"SPRING50\":{\"coin_icon\":50,\"dust_icon\":20}}}"))
         {
             var daily = Play.Shown<DailyBonusUnityUI>();
             Assert.Equal("第1天", Play.Part<Text>(daily, "describe").text);
@@ -189,6 +190,19 @@ public class EconomyJobTests
             Assert.Equal(new[] { "100 Coins", "100 Coins" }, buttons.Select(b => b.m_IAPButton_title.text));
             Play.Tap(buttons[1].m_IAPButton);
             Assert.Equal("100 Coins", Play.Part<Text>(Play.Shown<CoinsIconUnityUI>(), "title").text);
+            Play.Tap(Play.Shown<CoinsIconUnityUI>().CloseButton);
+            Play.Frames(1);
+
+            // The reward window shows a coupon's reward next: taking it gives nothing more, the day's bonus included.
+            Play.Tap(Hud.m_SettingsButton);
+            Play.Tap(Play.Part<UnityUISimpleButton>(Play.Shown<SettingsButtonsWindow>(), "m_licenseAgreementButton"));
+            var coupon = Play.Shown<CouponUnityUI>();
+            Play.Part<InputField>(coupon, "inputField").text = "SPRING50";
+            Play.Tap(Play.Part<UnityUISimpleButton>(coupon, "m_drawButton"));
+            Assert.True(Until(() => Play.Part<GameObject>(chest, "GetRewardButton").activeSelf));
+            Assert.Equal(dust + 120, Dust);
+            Press(Play.Part<GameObject>(chest, "GetRewardButton"));
+            Assert.Equal(dust + 120, Dust);
 
             // The day's bonus is given once: the next start offers the product again but no bonus.
             Application.Quit();
@@ -196,7 +210,7 @@ public class EconomyJobTests
             Play.Frames(1);
             Assert.Null(UnityEngine.Object.FindObjectOfType<DailyBonusUnityUI>());
             Play.Shown<CoinsIconUnityUI>();
-            Assert.Equal(dust + 100, Dust);
+            Assert.Equal(dust + 120, Dust);
             play.NoFaults();
         }
     }

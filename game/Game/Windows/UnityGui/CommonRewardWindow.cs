@@ -115,9 +115,8 @@ namespace Game.Windows.UnityGui
             _animTrigger = AnimTrigger.openChest_prizes_1;
             animator.SetTrigger(_animTrigger.ToString());
 
-            // += adds a new handler on every SetReward without removing earlier ones, so a reused
-            // window runs older handlers too and can apply rewards again.
-            m_rewardsFlyComplete += () =>
+            // Each SetReward replaces the handler, so a reused window runs only the latest one.
+            m_rewardsFlyComplete = () =>
             {
                 m_MaskArea.SetActive(false);
                 m_Fade.SetActive(false);
