@@ -44,7 +44,8 @@ namespace MatchGame
                     int h = 0;
                     GameControllerBase.GameFieldController.GetLevelDimensions(ref w, ref h);
 
-                    // GetCellView takes the column first, so j walks the width and i the height.
+                    // GetLevelDimensions gives the rows, then the columns, so w counts rows and h
+                    // columns; GetCellView takes the row first, so j walks the rows and i the columns.
                     for(int i = 0; i < h; i++)
                     {
                         for(int j = 0; j < w; j++)
